@@ -113,7 +113,7 @@ namespace Packing_Tool
             }
         }
 
-        public void UpdateIntInFile(int PJSel, int Tipo, string Archivo, int Valor, byte[] Valores)
+        public void UpdateIntInFile(int PJSel, int Tipo, string Archivo, int Valor, byte[] Valores = null)
         {
             using (FileStream stream = new FileStream(Archivo, FileMode.Open, FileAccess.ReadWrite))
             {

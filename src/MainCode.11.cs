@@ -6,7 +6,6 @@ using System.IO;
 using System.Resources;
 using Packing_Tool.Properties;
 using System.Globalization;
-using Microsoft.WindowsAPICodePack.Taskbar;
 
 namespace Packing_Tool
 {

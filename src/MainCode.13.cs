@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Reflection;
-using Microsoft.WindowsAPICodePack.Taskbar;
 
 namespace Packing_Tool
 {

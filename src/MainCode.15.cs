@@ -4,7 +4,6 @@ using System.IO;
 using System.Resources;
 using System.Media;
 using System.Windows.Forms;
-using Microsoft.WindowsAPICodePack.Shell;
 
 namespace Packing_Tool
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using SPARKING_STUDIO.Properties;
 
 #endregion
 

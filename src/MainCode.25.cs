@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using FileExplorer;
 using System.IO;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Xml.Linq;
 using System.Linq;
 using System.Globalization;
-using Helpers;
 
 namespace Packing_Tool
 {
     using static Math;
-    using static Strings;
-    using static Struct;
 
     public partial class MainCode : Form
     {

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Security.Cryptography;
-using MICROSOFT_DDS_HELPER;
 using System.ComponentModel;
 using System.Media;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 namespace Packing_Tool
 {
