@@ -496,9 +496,9 @@ namespace Packing_Tool
             for (int cb1 = 0; cb1 < pCount; cb1++)
             {
                 // The same counter is used both as the destination offset and as the source
-                // offset, so the 16 entries are copied in BMP order with no swap. Every entry
-                // takes its alpha from the single index cAlp.
-                UpdatePaletteByteData(DBTFile, ImagenBMP, Alpha, cAlp, PosicionPaleta, contador, contador);
+                // offset, so the 16 entries are copied in BMP order with no swap. Each entry
+                // takes its own alpha, counted on from cAlp.
+                UpdatePaletteByteData(DBTFile, ImagenBMP, Alpha, cAlp + cb1, PosicionPaleta, contador, contador);
                 contador += 4;
             }
         }
