@@ -35,6 +35,7 @@
             this.ImageList = new System.Windows.Forms.ListBox();
             this.TabPage_CNF3 = new System.Windows.Forms.TabPage();
             this.PictureDBT = new System.Windows.Forms.PictureBox();
+            this.panel1 = new System.Windows.Forms.Panel();
             this.DBT_UnionBox = new System.Windows.Forms.TextBox();
             this.label3 = new System.Windows.Forms.Label();
             this.DBT_GlowBox = new System.Windows.Forms.TextBox();
@@ -2413,20 +2414,24 @@
             this.importSuperAttackMenu,
             this.importSkillMenu,
             this.toolStripMenuItem5});
+            this.menuStrip1.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.menuStrip1.Name = "menuStrip1";
             // fileToolStripMenuItem
             this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.openBtn,
             this.saveAsBtn,
             this.SettingsMenuItem});
+            this.fileToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Text = "File";
             // openBtn
+            this.openBtn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.openBtn.Name = "openBtn";
             this.openBtn.Text = "Open";
             this.openBtn.Click += new System.EventHandler(this.GenerateUI);
             // saveAsBtn
             this.saveAsBtn.Enabled = false;
+            this.saveAsBtn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.saveAsBtn.Name = "saveAsBtn";
             this.saveAsBtn.Text = "Save As";
             this.saveAsBtn.Click += new System.EventHandler(this.SaveNewFile);
@@ -2436,21 +2441,26 @@
             this.unpackAllFilesToolStripMenuItem,
             this.makePakToolStripMenuItem,
             this.packageAllFoldersToolStripMenuItem});
+            this.packingToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.packingToolStripMenuItem.Name = "packingToolStripMenuItem";
             this.packingToolStripMenuItem.Text = "Packing";
             // unpackToolStripMenuItem
+            this.unpackToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.unpackToolStripMenuItem.Name = "unpackToolStripMenuItem";
             this.unpackToolStripMenuItem.Text = "Unpack";
             this.unpackToolStripMenuItem.Click += new System.EventHandler(this.UnpackBtn_Click);
             // unpackAllFilesToolStripMenuItem
+            this.unpackAllFilesToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.unpackAllFilesToolStripMenuItem.Name = "unpackAllFilesToolStripMenuItem";
             this.unpackAllFilesToolStripMenuItem.Text = "Unpack All Files";
             this.unpackAllFilesToolStripMenuItem.Click += new System.EventHandler(this.UnpackAllFiles);
             // makePakToolStripMenuItem
+            this.makePakToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.makePakToolStripMenuItem.Name = "makePakToolStripMenuItem";
             this.makePakToolStripMenuItem.Text = "Make Pak";
             this.makePakToolStripMenuItem.Click += new System.EventHandler(this.MakePakBtn_Click);
             // packageAllFoldersToolStripMenuItem
+            this.packageAllFoldersToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.packageAllFoldersToolStripMenuItem.Name = "packageAllFoldersToolStripMenuItem";
             this.packageAllFoldersToolStripMenuItem.Text = "Package All Folders";
             this.packageAllFoldersToolStripMenuItem.Click += new System.EventHandler(this.PakAll);
@@ -2460,21 +2470,26 @@
             this.decompressAllFilesToolStripMenuItem,
             this.compressToolStripMenuItem,
             this.compressAllFilesToolStripMenuItem});
+            this.encryptionToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.encryptionToolStripMenuItem.Name = "encryptionToolStripMenuItem";
             this.encryptionToolStripMenuItem.Text = "Encryption";
             // decompressToolStripMenuItem
+            this.decompressToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.decompressToolStripMenuItem.Name = "decompressToolStripMenuItem";
             this.decompressToolStripMenuItem.Text = "Decompress";
             this.decompressToolStripMenuItem.Click += new System.EventHandler(this.DecompressFile);
             // decompressAllFilesToolStripMenuItem
+            this.decompressAllFilesToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.decompressAllFilesToolStripMenuItem.Name = "decompressAllFilesToolStripMenuItem";
             this.decompressAllFilesToolStripMenuItem.Text = "Decompress All Files";
             this.decompressAllFilesToolStripMenuItem.Click += new System.EventHandler(this.DecompressAllFiles);
             // compressToolStripMenuItem
+            this.compressToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.compressToolStripMenuItem.Name = "compressToolStripMenuItem";
             this.compressToolStripMenuItem.Text = "Compress";
             this.compressToolStripMenuItem.Click += new System.EventHandler(this.CompressFile);
             // compressAllFilesToolStripMenuItem
+            this.compressAllFilesToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.compressAllFilesToolStripMenuItem.Name = "compressAllFilesToolStripMenuItem";
             this.compressAllFilesToolStripMenuItem.Text = "Compress All Files";
             this.compressAllFilesToolStripMenuItem.Click += new System.EventHandler(this.CompressAllFiles);
@@ -2531,6 +2546,7 @@
             this.TabControlManager.Controls.Add(this.TabPage_FodEditor);
             this.TabControlManager.Controls.Add(this.TabPage_SwapTool);
             this.TabControlManager.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.TabControlManager.ItemSize = new System.Drawing.Size(0, 1);
             this.TabControlManager.SizeMode = System.Windows.Forms.TabSizeMode.Fixed;
             this.TabControlManager.SelectedIndex = 0;
             this.TabControlManager.Name = "TabControlManager";
@@ -2564,7 +2580,7 @@
             this.groupBox1.Controls.Add(this.label316);
             this.groupBox1.Location = new System.Drawing.Point(3, 3);
             this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(1212, 474);
+            this.groupBox1.Size = new System.Drawing.Size(1120, 474);
             this.groupBox1.Text = "Images";
             // ImageList
             this.ImageList.Location = new System.Drawing.Point(6, 19);
@@ -2586,33 +2602,43 @@
             // PictureDBT
             this.PictureDBT.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
             this.PictureDBT.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.PictureDBT.Location = new System.Drawing.Point(1412, 120);
+            this.PictureDBT.Location = new System.Drawing.Point(1320, 120);
             this.PictureDBT.Name = "PictureDBT";
             this.PictureDBT.Size = new System.Drawing.Size(256, 256);
+            // panel1
+            this.panel1.Controls.Add(this.groupBox18);
+            this.panel1.Controls.Add(this.groupBox19);
+            this.panel1.Controls.Add(this.groupBox39);
+            this.panel1.Controls.Add(this.tabControl4);
+            this.panel1.Controls.Add(this.progressBar1);
+            this.panel1.Location = new System.Drawing.Point(281, 3);
+            this.panel1.Name = "panel1";
+            this.panel1.Size = new System.Drawing.Size(950, 796);
+            this.panel1.TabIndex = 0;
             // DBT_UnionBox
-            this.DBT_UnionBox.Location = new System.Drawing.Point(722, 19);
+            this.DBT_UnionBox.Location = new System.Drawing.Point(761, 19);
             this.DBT_UnionBox.Name = "DBT_UnionBox";
             this.DBT_UnionBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_UnionBox.TabIndex = 1;
             this.DBT_UnionBox.TextChanged += new System.EventHandler(this.changeUnion);
             // label3
-            this.label3.Location = new System.Drawing.Point(636, 22);
+            this.label3.Location = new System.Drawing.Point(662, 21);
             this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(82, 13);
+            this.label3.Size = new System.Drawing.Size(95, 17);
             this.label3.Text = "Union";
             // DBT_GlowBox
-            this.DBT_GlowBox.Location = new System.Drawing.Point(530, 19);
+            this.DBT_GlowBox.Location = new System.Drawing.Point(556, 19);
             this.DBT_GlowBox.Name = "DBT_GlowBox";
             this.DBT_GlowBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_GlowBox.TabIndex = 2;
             this.DBT_GlowBox.TextChanged += new System.EventHandler(this.changeGlow);
             // label2
-            this.label2.Location = new System.Drawing.Point(444, 22);
+            this.label2.Location = new System.Drawing.Point(457, 21);
             this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(82, 13);
+            this.label2.Size = new System.Drawing.Size(95, 17);
             this.label2.Text = "Glow";
             // DBT_IDBox
-            this.DBT_IDBox.Location = new System.Drawing.Point(338, 19);
+            this.DBT_IDBox.Location = new System.Drawing.Point(351, 19);
             this.DBT_IDBox.Name = "DBT_IDBox";
             this.DBT_IDBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_IDBox.TabIndex = 3;
@@ -2731,11 +2757,7 @@
             this.TabPage_MissionMain.Text = "Tab Page Mission Main";
             // TabPage_Model
             this.TabPage_Model.Controls.Add(this.ModelFileGroupBox);
-            this.TabPage_Model.Controls.Add(this.groupBox18);
-            this.TabPage_Model.Controls.Add(this.tabControl4);
-            this.TabPage_Model.Controls.Add(this.groupBox19);
-            this.TabPage_Model.Controls.Add(this.groupBox39);
-            this.TabPage_Model.Controls.Add(this.progressBar1);
+            this.TabPage_Model.Controls.Add(this.panel1);
             this.TabPage_Model.AutoScroll = true;
             this.TabPage_Model.Name = "TabPage_Model";
             this.TabPage_Model.Text = "Tab Page Model";
@@ -2765,29 +2787,29 @@
             this.TabPage_MiniCam.Name = "TabPage_MiniCam";
             this.TabPage_MiniCam.Text = "Tab Page Mini Cam";
             // HealthBars
-            this.HealthBars.Location = new System.Drawing.Point(463, 3);
+            this.HealthBars.Location = new System.Drawing.Point(487, 3);
             this.HealthBars.Name = "HealthBars";
             this.HealthBars.Size = new System.Drawing.Size(100, 20);
             this.HealthBars.TabIndex = 0;
             this.HealthBars.TextChanged += new System.EventHandler(this.UpdateValue);
             // label36
-            this.label36.Location = new System.Drawing.Point(252, 22);
+            this.label36.Location = new System.Drawing.Point(252, 21);
             this.label36.Name = "label36";
-            this.label36.Size = new System.Drawing.Size(82, 13);
+            this.label36.Size = new System.Drawing.Size(95, 17);
             this.label36.Text = "Material";
             // label35
-            this.label35.Location = new System.Drawing.Point(383, 6);
+            this.label35.Location = new System.Drawing.Point(395, 5);
             this.label35.Name = "label35";
-            this.label35.Size = new System.Drawing.Size(76, 13);
+            this.label35.Size = new System.Drawing.Size(88, 17);
             this.label35.Text = "Health Bars";
             // label34
-            this.label34.Location = new System.Drawing.Point(875, 6);
+            this.label34.Location = new System.Drawing.Point(911, 5);
             this.label34.Name = "label34";
-            this.label34.Size = new System.Drawing.Size(76, 13);
+            this.label34.Size = new System.Drawing.Size(88, 17);
             this.label34.Text = "Blast Stocks";
             // BlastNumber
             this.BlastNumber.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.BlastNumber.Location = new System.Drawing.Point(955, 3);
+            this.BlastNumber.Location = new System.Drawing.Point(1003, 3);
             this.BlastNumber.Name = "BlastNumber";
             this.BlastNumber.Size = new System.Drawing.Size(160, 21);
             this.BlastNumber.TabIndex = 1;
@@ -2796,7 +2818,7 @@
             this.BlastNumber.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // SelectKiBar
             this.SelectKiBar.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SelectKiBar.Location = new System.Drawing.Point(709, 3);
+            this.SelectKiBar.Location = new System.Drawing.Point(745, 3);
             this.SelectKiBar.Name = "SelectKiBar";
             this.SelectKiBar.Size = new System.Drawing.Size(160, 21);
             this.SelectKiBar.TabIndex = 2;
@@ -2804,209 +2826,209 @@
             "0", "1", "2", "3", "4", "5", "6", "7", "8", "9"});
             this.SelectKiBar.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label33
-            this.label33.Location = new System.Drawing.Point(629, 6);
+            this.label33.Location = new System.Drawing.Point(653, 5);
             this.label33.Name = "label33";
-            this.label33.Size = new System.Drawing.Size(76, 13);
+            this.label33.Size = new System.Drawing.Size(88, 17);
             this.label33.Text = "Ki Bars";
             // HKBCharaSel
             this.HKBCharaSel.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.HKBCharaSel.Location = new System.Drawing.Point(83, 3);
+            this.HKBCharaSel.Location = new System.Drawing.Point(95, 3);
             this.HKBCharaSel.Name = "HKBCharaSel";
             this.HKBCharaSel.Size = new System.Drawing.Size(160, 21);
             this.HKBCharaSel.TabIndex = 3;
             this.HKBCharaSel.SelectedIndexChanged += new System.EventHandler(this.ChangeCharaHKB);
             // resImgBox
             this.resImgBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.resImgBox.Location = new System.Drawing.Point(249, 3);
+            this.resImgBox.Location = new System.Drawing.Point(261, 3);
             this.resImgBox.Name = "resImgBox";
             this.resImgBox.Size = new System.Drawing.Size(128, 128);
             // label24
-            this.label24.Location = new System.Drawing.Point(3, 6);
+            this.label24.Location = new System.Drawing.Point(3, 5);
             this.label24.Name = "label24";
-            this.label24.Size = new System.Drawing.Size(76, 13);
+            this.label24.Size = new System.Drawing.Size(88, 17);
             this.label24.Text = "Character";
             // label23
-            this.label23.Location = new System.Drawing.Point(744, 49);
+            this.label23.Location = new System.Drawing.Point(522, 75);
             this.label23.Name = "label23";
-            this.label23.Size = new System.Drawing.Size(76, 13);
+            this.label23.Size = new System.Drawing.Size(88, 17);
             this.label23.Text = "Camera 3";
             // CameraBox3
-            this.CameraBox3.Location = new System.Drawing.Point(824, 46);
+            this.CameraBox3.Location = new System.Drawing.Point(614, 73);
             this.CameraBox3.Name = "CameraBox3";
             this.CameraBox3.Size = new System.Drawing.Size(100, 20);
             this.CameraBox3.TabIndex = 0;
             this.CameraBox3.TextChanged += new System.EventHandler(this.UpdateValue);
             // CameraBox2
-            this.CameraBox2.Location = new System.Drawing.Point(578, 46);
+            this.CameraBox2.Location = new System.Drawing.Point(356, 73);
             this.CameraBox2.Name = "CameraBox2";
             this.CameraBox2.Size = new System.Drawing.Size(100, 20);
             this.CameraBox2.TabIndex = 1;
             this.CameraBox2.TextChanged += new System.EventHandler(this.UpdateValue);
             // label20
-            this.label20.Location = new System.Drawing.Point(498, 49);
+            this.label20.Location = new System.Drawing.Point(264, 75);
             this.label20.Name = "label20";
-            this.label20.Size = new System.Drawing.Size(76, 13);
+            this.label20.Size = new System.Drawing.Size(88, 17);
             this.label20.Text = "Camera 2";
             // CameraBox1
-            this.CameraBox1.Location = new System.Drawing.Point(332, 46);
+            this.CameraBox1.Location = new System.Drawing.Point(98, 73);
             this.CameraBox1.Name = "CameraBox1";
             this.CameraBox1.Size = new System.Drawing.Size(100, 20);
             this.CameraBox1.TabIndex = 2;
             this.CameraBox1.TextChanged += new System.EventHandler(this.UpdateValue);
             // label18
-            this.label18.Location = new System.Drawing.Point(252, 49);
+            this.label18.Location = new System.Drawing.Point(6, 75);
             this.label18.Name = "label18";
-            this.label18.Size = new System.Drawing.Size(76, 13);
+            this.label18.Size = new System.Drawing.Size(88, 17);
             this.label18.Text = "Camera 1";
             // RestrictionBox4
             this.RestrictionBox4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.RestrictionBox4.Location = new System.Drawing.Point(92, 229);
+            this.RestrictionBox4.Location = new System.Drawing.Point(105, 229);
             this.RestrictionBox4.Name = "RestrictionBox4";
             this.RestrictionBox4.Size = new System.Drawing.Size(160, 21);
             this.RestrictionBox4.TabIndex = 0;
             this.RestrictionBox4.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label17
-            this.label17.Location = new System.Drawing.Point(6, 232);
+            this.label17.Location = new System.Drawing.Point(6, 231);
             this.label17.Name = "label17";
-            this.label17.Size = new System.Drawing.Size(82, 13);
+            this.label17.Size = new System.Drawing.Size(95, 17);
             this.label17.Text = "Restriction 4";
             // RestrictionBox3
             this.RestrictionBox3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.RestrictionBox3.Location = new System.Drawing.Point(92, 159);
+            this.RestrictionBox3.Location = new System.Drawing.Point(105, 159);
             this.RestrictionBox3.Name = "RestrictionBox3";
             this.RestrictionBox3.Size = new System.Drawing.Size(160, 21);
             this.RestrictionBox3.TabIndex = 1;
             this.RestrictionBox3.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label16
-            this.label16.Location = new System.Drawing.Point(6, 162);
+            this.label16.Location = new System.Drawing.Point(6, 161);
             this.label16.Name = "label16";
-            this.label16.Size = new System.Drawing.Size(82, 13);
+            this.label16.Size = new System.Drawing.Size(95, 17);
             this.label16.Text = "Restriction 3";
             // label15
-            this.label15.Location = new System.Drawing.Point(6, 92);
+            this.label15.Location = new System.Drawing.Point(6, 91);
             this.label15.Name = "label15";
-            this.label15.Size = new System.Drawing.Size(82, 13);
+            this.label15.Size = new System.Drawing.Size(95, 17);
             this.label15.Text = "Restriction 2";
             // RestrictionBox2
             this.RestrictionBox2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.RestrictionBox2.Location = new System.Drawing.Point(92, 89);
+            this.RestrictionBox2.Location = new System.Drawing.Point(105, 89);
             this.RestrictionBox2.Name = "RestrictionBox2";
             this.RestrictionBox2.Size = new System.Drawing.Size(160, 21);
             this.RestrictionBox2.TabIndex = 2;
             this.RestrictionBox2.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // RestrictionBox1
             this.RestrictionBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.RestrictionBox1.Location = new System.Drawing.Point(92, 19);
+            this.RestrictionBox1.Location = new System.Drawing.Point(105, 19);
             this.RestrictionBox1.Name = "RestrictionBox1";
             this.RestrictionBox1.Size = new System.Drawing.Size(160, 21);
             this.RestrictionBox1.TabIndex = 3;
             this.RestrictionBox1.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label14
-            this.label14.Location = new System.Drawing.Point(6, 22);
+            this.label14.Location = new System.Drawing.Point(6, 21);
             this.label14.Name = "label14";
-            this.label14.Size = new System.Drawing.Size(82, 13);
+            this.label14.Size = new System.Drawing.Size(95, 17);
             this.label14.Text = "Restriction 1";
             // PriceEZ7
-            this.PriceEZ7.Location = new System.Drawing.Point(1076, 19);
+            this.PriceEZ7.Location = new System.Drawing.Point(77, 45);
             this.PriceEZ7.Name = "PriceEZ7";
             this.PriceEZ7.Size = new System.Drawing.Size(100, 20);
             this.PriceEZ7.TabIndex = 0;
             // label13
-            this.label13.Location = new System.Drawing.Point(1014, 22);
+            this.label13.Location = new System.Drawing.Point(6, 47);
             this.label13.Name = "label13";
-            this.label13.Size = new System.Drawing.Size(58, 13);
+            this.label13.Size = new System.Drawing.Size(67, 17);
             this.label13.Text = "Price EZ7";
             // PriceEZ6
-            this.PriceEZ6.Location = new System.Drawing.Point(908, 19);
+            this.PriceEZ6.Location = new System.Drawing.Point(962, 19);
             this.PriceEZ6.Name = "PriceEZ6";
             this.PriceEZ6.Size = new System.Drawing.Size(100, 20);
             this.PriceEZ6.TabIndex = 1;
             // label12
-            this.label12.Location = new System.Drawing.Point(846, 22);
+            this.label12.Location = new System.Drawing.Point(891, 21);
             this.label12.Name = "label12";
-            this.label12.Size = new System.Drawing.Size(58, 13);
+            this.label12.Size = new System.Drawing.Size(67, 17);
             this.label12.Text = "Price EZ6";
             // PriceEZ5
-            this.PriceEZ5.Location = new System.Drawing.Point(740, 19);
+            this.PriceEZ5.Location = new System.Drawing.Point(785, 19);
             this.PriceEZ5.Name = "PriceEZ5";
             this.PriceEZ5.Size = new System.Drawing.Size(100, 20);
             this.PriceEZ5.TabIndex = 2;
             this.PriceEZ5.TextChanged += new System.EventHandler(this.UpdateValue);
             // label11
-            this.label11.Location = new System.Drawing.Point(678, 22);
+            this.label11.Location = new System.Drawing.Point(714, 21);
             this.label11.Name = "label11";
-            this.label11.Size = new System.Drawing.Size(58, 13);
+            this.label11.Size = new System.Drawing.Size(67, 17);
             this.label11.Text = "Price EZ5";
             // PriceEZ4
-            this.PriceEZ4.Location = new System.Drawing.Point(572, 19);
+            this.PriceEZ4.Location = new System.Drawing.Point(608, 19);
             this.PriceEZ4.Name = "PriceEZ4";
             this.PriceEZ4.Size = new System.Drawing.Size(100, 20);
             this.PriceEZ4.TabIndex = 3;
             this.PriceEZ4.TextChanged += new System.EventHandler(this.UpdateValue);
             // label10
-            this.label10.Location = new System.Drawing.Point(510, 22);
+            this.label10.Location = new System.Drawing.Point(537, 21);
             this.label10.Name = "label10";
-            this.label10.Size = new System.Drawing.Size(58, 13);
+            this.label10.Size = new System.Drawing.Size(67, 17);
             this.label10.Text = "Price EZ4";
             // PriceEZ3
-            this.PriceEZ3.Location = new System.Drawing.Point(404, 19);
+            this.PriceEZ3.Location = new System.Drawing.Point(431, 19);
             this.PriceEZ3.Name = "PriceEZ3";
             this.PriceEZ3.Size = new System.Drawing.Size(100, 20);
             this.PriceEZ3.TabIndex = 4;
             this.PriceEZ3.TextChanged += new System.EventHandler(this.UpdateValue);
             // label9
-            this.label9.Location = new System.Drawing.Point(342, 22);
+            this.label9.Location = new System.Drawing.Point(360, 21);
             this.label9.Name = "label9";
-            this.label9.Size = new System.Drawing.Size(58, 13);
+            this.label9.Size = new System.Drawing.Size(67, 17);
             this.label9.Text = "Price EZ3";
             // PriceEZ2
-            this.PriceEZ2.Location = new System.Drawing.Point(236, 19);
+            this.PriceEZ2.Location = new System.Drawing.Point(254, 19);
             this.PriceEZ2.Name = "PriceEZ2";
             this.PriceEZ2.Size = new System.Drawing.Size(100, 20);
             this.PriceEZ2.TabIndex = 5;
             this.PriceEZ2.TextChanged += new System.EventHandler(this.UpdateValue);
             // label8
-            this.label8.Location = new System.Drawing.Point(174, 22);
+            this.label8.Location = new System.Drawing.Point(183, 21);
             this.label8.Name = "label8";
-            this.label8.Size = new System.Drawing.Size(58, 13);
+            this.label8.Size = new System.Drawing.Size(67, 17);
             this.label8.Text = "Price EZ2";
             // PriceEZ1
-            this.PriceEZ1.Location = new System.Drawing.Point(68, 19);
+            this.PriceEZ1.Location = new System.Drawing.Point(77, 19);
             this.PriceEZ1.Name = "PriceEZ1";
             this.PriceEZ1.Size = new System.Drawing.Size(100, 20);
             this.PriceEZ1.TabIndex = 6;
             this.PriceEZ1.TextChanged += new System.EventHandler(this.UpdateValue);
             // label5
-            this.label5.Location = new System.Drawing.Point(6, 22);
+            this.label5.Location = new System.Drawing.Point(6, 21);
             this.label5.Name = "label5";
-            this.label5.Size = new System.Drawing.Size(58, 13);
+            this.label5.Size = new System.Drawing.Size(67, 17);
             this.label5.Text = "Price EZ1";
             // EZSpacesBox_0E
             this.EZSpacesBox_0E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.EZSpacesBox_0E.Location = new System.Drawing.Point(86, 46);
+            this.EZSpacesBox_0E.Location = new System.Drawing.Point(614, 46);
             this.EZSpacesBox_0E.Name = "EZSpacesBox_0E";
             this.EZSpacesBox_0E.Size = new System.Drawing.Size(160, 21);
             this.EZSpacesBox_0E.TabIndex = 3;
             this.EZSpacesBox_0E.Items.AddRange(new object[] {
             "0", "1", "2", "3", "4", "5", "6", "7"});
             // label4
-            this.label4.Location = new System.Drawing.Point(6, 49);
+            this.label4.Location = new System.Drawing.Point(522, 48);
             this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(76, 13);
+            this.label4.Size = new System.Drawing.Size(88, 17);
             this.label4.Text = "Z-Item Slots";
             // label21
-            this.label21.Location = new System.Drawing.Point(498, 22);
+            this.label21.Location = new System.Drawing.Point(522, 21);
             this.label21.Name = "label21";
-            this.label21.Size = new System.Drawing.Size(76, 13);
+            this.label21.Size = new System.Drawing.Size(88, 17);
             this.label21.Text = "Type";
             // label22
-            this.label22.Location = new System.Drawing.Point(3, 6);
+            this.label22.Location = new System.Drawing.Point(3, 5);
             this.label22.Name = "label22";
-            this.label22.Size = new System.Drawing.Size(58, 13);
+            this.label22.Size = new System.Drawing.Size(67, 17);
             this.label22.Text = "Character";
             // TypeBox_08
             this.TypeBox_08.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TypeBox_08.Location = new System.Drawing.Point(578, 19);
+            this.TypeBox_08.Location = new System.Drawing.Point(614, 19);
             this.TypeBox_08.Name = "TypeBox_08";
             this.TypeBox_08.Size = new System.Drawing.Size(160, 21);
             this.TypeBox_08.TabIndex = 4;
@@ -3030,20 +3052,20 @@
             "238", "239", "240", "241", "242", "243", "244", "245", "246", "247", "248", "249", "250", "251",
             "252", "253", "254", "255"});
             // SelectCharaText
-            this.SelectCharaText.Location = new System.Drawing.Point(6, 76);
+            this.SelectCharaText.Location = new System.Drawing.Point(6, 75);
             this.SelectCharaText.Name = "SelectCharaText";
-            this.SelectCharaText.Size = new System.Drawing.Size(46, 13);
+            this.SelectCharaText.Size = new System.Drawing.Size(53, 17);
             this.SelectCharaText.Text = "Super";
             // CharaBox
             this.CharaBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.CharaBox.Location = new System.Drawing.Point(65, 3);
+            this.CharaBox.Location = new System.Drawing.Point(74, 3);
             this.CharaBox.Name = "CharaBox";
             this.CharaBox.Size = new System.Drawing.Size(160, 21);
             this.CharaBox.TabIndex = 0;
             this.CharaBox.SelectedIndexChanged += new System.EventHandler(this.CNF3SeleccionarPJ);
             // CNF3ImgBox
             this.CNF3ImgBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.CNF3ImgBox.Location = new System.Drawing.Point(231, 3);
+            this.CNF3ImgBox.Location = new System.Drawing.Point(240, 3);
             this.CNF3ImgBox.Name = "CNF3ImgBox";
             this.CNF3ImgBox.Size = new System.Drawing.Size(128, 128);
             // groupBox6
@@ -3052,9 +3074,9 @@
             this.groupBox6.Controls.Add(this.CharInfoImportBox);
             this.groupBox6.Controls.Add(this.CharInfoImportBtn);
             this.groupBox6.Controls.Add(this.label510);
-            this.groupBox6.Location = new System.Drawing.Point(337, 269);
+            this.groupBox6.Location = new System.Drawing.Point(350, 214);
             this.groupBox6.Name = "groupBox6";
-            this.groupBox6.Size = new System.Drawing.Size(564, 48);
+            this.groupBox6.Size = new System.Drawing.Size(575, 48);
             this.groupBox6.Text = "Record";
             // groupBox5
             this.groupBox5.Controls.Add(this.RestrictionBox1);
@@ -3069,9 +3091,9 @@
             this.groupBox5.Controls.Add(this.label15);
             this.groupBox5.Controls.Add(this.label16);
             this.groupBox5.Controls.Add(this.label17);
-            this.groupBox5.Location = new System.Drawing.Point(3, 269);
+            this.groupBox5.Location = new System.Drawing.Point(3, 214);
             this.groupBox5.Name = "groupBox5";
-            this.groupBox5.Size = new System.Drawing.Size(328, 299);
+            this.groupBox5.Size = new System.Drawing.Size(341, 299);
             this.groupBox5.Text = "Restrictions";
             // groupBox4
             this.groupBox4.Controls.Add(this.PriceEZ1);
@@ -3088,9 +3110,9 @@
             this.groupBox4.Controls.Add(this.label11);
             this.groupBox4.Controls.Add(this.label12);
             this.groupBox4.Controls.Add(this.label13);
-            this.groupBox4.Location = new System.Drawing.Point(3, 218);
+            this.groupBox4.Location = new System.Drawing.Point(3, 137);
             this.groupBox4.Name = "groupBox4";
-            this.groupBox4.Size = new System.Drawing.Size(1182, 45);
+            this.groupBox4.Size = new System.Drawing.Size(1068, 71);
             this.groupBox4.Text = "Z-Item Prices";
             // groupBox3
             this.groupBox3.Controls.Add(this.CNF3_00);
@@ -3113,54 +3135,54 @@
             this.groupBox3.Controls.Add(this.label18);
             this.groupBox3.Controls.Add(this.label20);
             this.groupBox3.Controls.Add(this.label23);
-            this.groupBox3.Location = new System.Drawing.Point(3, 137);
+            this.groupBox3.Location = new System.Drawing.Point(374, 3);
             this.groupBox3.Name = "groupBox3";
-            this.groupBox3.Size = new System.Drawing.Size(1236, 75);
+            this.groupBox3.Size = new System.Drawing.Size(780, 128);
             this.groupBox3.Text = "Character";
             // Item20Param7
-            this.Item20Param7.Location = new System.Drawing.Point(447, 3);
+            this.Item20Param7.Location = new System.Drawing.Point(3, 141);
             this.Item20Param7.Name = "Item20Param7";
             this.Item20Param7.Size = new System.Drawing.Size(68, 17);
             this.Item20Param7.TabIndex = 0;
             this.Item20Param7.Text = "0x14.7";
             this.Item20Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param8
-            this.Item20Param8.Location = new System.Drawing.Point(521, 3);
+            this.Item20Param8.Location = new System.Drawing.Point(3, 164);
             this.Item20Param8.Name = "Item20Param8";
             this.Item20Param8.Size = new System.Drawing.Size(68, 17);
             this.Item20Param8.TabIndex = 1;
             this.Item20Param8.Text = "0x14.8";
             this.Item20Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param6
-            this.Item20Param6.Location = new System.Drawing.Point(373, 3);
+            this.Item20Param6.Location = new System.Drawing.Point(3, 118);
             this.Item20Param6.Name = "Item20Param6";
             this.Item20Param6.Size = new System.Drawing.Size(68, 17);
             this.Item20Param6.TabIndex = 2;
             this.Item20Param6.Text = "0x14.6";
             this.Item20Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param5
-            this.Item20Param5.Location = new System.Drawing.Point(299, 3);
+            this.Item20Param5.Location = new System.Drawing.Point(3, 95);
             this.Item20Param5.Name = "Item20Param5";
             this.Item20Param5.Size = new System.Drawing.Size(68, 17);
             this.Item20Param5.TabIndex = 3;
             this.Item20Param5.Text = "0x14.5";
             this.Item20Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param4
-            this.Item20Param4.Location = new System.Drawing.Point(225, 3);
+            this.Item20Param4.Location = new System.Drawing.Point(3, 72);
             this.Item20Param4.Name = "Item20Param4";
             this.Item20Param4.Size = new System.Drawing.Size(68, 17);
             this.Item20Param4.TabIndex = 4;
             this.Item20Param4.Text = "0x14.4";
             this.Item20Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param3
-            this.Item20Param3.Location = new System.Drawing.Point(151, 3);
+            this.Item20Param3.Location = new System.Drawing.Point(3, 49);
             this.Item20Param3.Name = "Item20Param3";
             this.Item20Param3.Size = new System.Drawing.Size(68, 17);
             this.Item20Param3.TabIndex = 5;
             this.Item20Param3.Text = "0x14.3";
             this.Item20Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param2
-            this.Item20Param2.Location = new System.Drawing.Point(77, 3);
+            this.Item20Param2.Location = new System.Drawing.Point(3, 26);
             this.Item20Param2.Name = "Item20Param2";
             this.Item20Param2.Size = new System.Drawing.Size(68, 17);
             this.Item20Param2.TabIndex = 6;
@@ -3178,7 +3200,7 @@
             this.ZITemsTab.Controls.Add(this.tabPage3);
             this.ZITemsTab.Controls.Add(this.tabPage4);
             this.ZITemsTab.Controls.Add(this.tabPage2);
-            this.ZITemsTab.Location = new System.Drawing.Point(609, 108);
+            this.ZITemsTab.Location = new System.Drawing.Point(3, 771);
             this.ZITemsTab.Name = "ZITemsTab";
             this.ZITemsTab.Size = new System.Drawing.Size(600, 118);
             this.ZITemsTab.TabIndex = 0;
@@ -3219,119 +3241,119 @@
             this.tabPage1.Size = new System.Drawing.Size(592, 92);
             this.tabPage1.Text = "0x24-0x27";
             // Item30Param8
-            this.Item30Param8.Location = new System.Drawing.Point(521, 49);
+            this.Item30Param8.Location = new System.Drawing.Point(3, 532);
             this.Item30Param8.Name = "Item30Param8";
             this.Item30Param8.Size = new System.Drawing.Size(68, 17);
             this.Item30Param8.TabIndex = 0;
             this.Item30Param8.Text = "0x1E.8";
             this.Item30Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param7
-            this.Item30Param7.Location = new System.Drawing.Point(447, 49);
+            this.Item30Param7.Location = new System.Drawing.Point(3, 509);
             this.Item30Param7.Name = "Item30Param7";
             this.Item30Param7.Size = new System.Drawing.Size(68, 17);
             this.Item30Param7.TabIndex = 1;
             this.Item30Param7.Text = "0x1E.7";
             this.Item30Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param5
-            this.Item30Param5.Location = new System.Drawing.Point(299, 49);
+            this.Item30Param5.Location = new System.Drawing.Point(3, 463);
             this.Item30Param5.Name = "Item30Param5";
             this.Item30Param5.Size = new System.Drawing.Size(68, 17);
             this.Item30Param5.TabIndex = 2;
             this.Item30Param5.Text = "0x1E.5";
             this.Item30Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param3
-            this.Item30Param3.Location = new System.Drawing.Point(151, 49);
+            this.Item30Param3.Location = new System.Drawing.Point(3, 417);
             this.Item30Param3.Name = "Item30Param3";
             this.Item30Param3.Size = new System.Drawing.Size(68, 17);
             this.Item30Param3.TabIndex = 3;
             this.Item30Param3.Text = "0x1E.3";
             this.Item30Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param7
-            this.Item29Param7.Location = new System.Drawing.Point(447, 26);
+            this.Item29Param7.Location = new System.Drawing.Point(3, 325);
             this.Item29Param7.Name = "Item29Param7";
             this.Item29Param7.Size = new System.Drawing.Size(68, 17);
             this.Item29Param7.TabIndex = 4;
             this.Item29Param7.Text = "0x1D.7";
             this.Item29Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param6
-            this.Item29Param6.Location = new System.Drawing.Point(373, 26);
+            this.Item29Param6.Location = new System.Drawing.Point(3, 302);
             this.Item29Param6.Name = "Item29Param6";
             this.Item29Param6.Size = new System.Drawing.Size(68, 17);
             this.Item29Param6.TabIndex = 5;
             this.Item29Param6.Text = "0x1D.6";
             this.Item29Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param5
-            this.Item29Param5.Location = new System.Drawing.Point(299, 26);
+            this.Item29Param5.Location = new System.Drawing.Point(3, 279);
             this.Item29Param5.Name = "Item29Param5";
             this.Item29Param5.Size = new System.Drawing.Size(68, 17);
             this.Item29Param5.TabIndex = 6;
             this.Item29Param5.Text = "0x1D.5";
             this.Item29Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param4
-            this.Item29Param4.Location = new System.Drawing.Point(225, 26);
+            this.Item29Param4.Location = new System.Drawing.Point(3, 256);
             this.Item29Param4.Name = "Item29Param4";
             this.Item29Param4.Size = new System.Drawing.Size(68, 17);
             this.Item29Param4.TabIndex = 7;
             this.Item29Param4.Text = "0x1D.4";
             this.Item29Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param2
-            this.Item29Param2.Location = new System.Drawing.Point(77, 26);
+            this.Item29Param2.Location = new System.Drawing.Point(3, 210);
             this.Item29Param2.Name = "Item29Param2";
             this.Item29Param2.Size = new System.Drawing.Size(68, 17);
             this.Item29Param2.TabIndex = 8;
             this.Item29Param2.Text = "0x1D.2";
             this.Item29Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param1
-            this.Item29Param1.Location = new System.Drawing.Point(3, 26);
+            this.Item29Param1.Location = new System.Drawing.Point(3, 187);
             this.Item29Param1.Name = "Item29Param1";
             this.Item29Param1.Size = new System.Drawing.Size(68, 17);
             this.Item29Param1.TabIndex = 9;
             this.Item29Param1.Text = "0x1D.1";
             this.Item29Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param8
-            this.Item28Param8.Location = new System.Drawing.Point(521, 3);
+            this.Item28Param8.Location = new System.Drawing.Point(3, 164);
             this.Item28Param8.Name = "Item28Param8";
             this.Item28Param8.Size = new System.Drawing.Size(68, 17);
             this.Item28Param8.TabIndex = 10;
             this.Item28Param8.Text = "0x1C.8";
             this.Item28Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param7
-            this.Item28Param7.Location = new System.Drawing.Point(447, 3);
+            this.Item28Param7.Location = new System.Drawing.Point(3, 141);
             this.Item28Param7.Name = "Item28Param7";
             this.Item28Param7.Size = new System.Drawing.Size(68, 17);
             this.Item28Param7.TabIndex = 11;
             this.Item28Param7.Text = "0x1C.7";
             this.Item28Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param6
-            this.Item28Param6.Location = new System.Drawing.Point(373, 3);
+            this.Item28Param6.Location = new System.Drawing.Point(3, 118);
             this.Item28Param6.Name = "Item28Param6";
             this.Item28Param6.Size = new System.Drawing.Size(68, 17);
             this.Item28Param6.TabIndex = 12;
             this.Item28Param6.Text = "0x1C.6";
             this.Item28Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param5
-            this.Item28Param5.Location = new System.Drawing.Point(299, 3);
+            this.Item28Param5.Location = new System.Drawing.Point(3, 95);
             this.Item28Param5.Name = "Item28Param5";
             this.Item28Param5.Size = new System.Drawing.Size(68, 17);
             this.Item28Param5.TabIndex = 13;
             this.Item28Param5.Text = "0x1C.5";
             this.Item28Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param4
-            this.Item28Param4.Location = new System.Drawing.Point(225, 3);
+            this.Item28Param4.Location = new System.Drawing.Point(3, 72);
             this.Item28Param4.Name = "Item28Param4";
             this.Item28Param4.Size = new System.Drawing.Size(68, 17);
             this.Item28Param4.TabIndex = 14;
             this.Item28Param4.Text = "0x1C.4";
             this.Item28Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param3
-            this.Item28Param3.Location = new System.Drawing.Point(151, 3);
+            this.Item28Param3.Location = new System.Drawing.Point(3, 49);
             this.Item28Param3.Name = "Item28Param3";
             this.Item28Param3.Size = new System.Drawing.Size(68, 17);
             this.Item28Param3.TabIndex = 15;
             this.Item28Param3.Text = "0x1C.3";
             this.Item28Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param2
-            this.Item28Param2.Location = new System.Drawing.Point(77, 3);
+            this.Item28Param2.Location = new System.Drawing.Point(3, 26);
             this.Item28Param2.Name = "Item28Param2";
             this.Item28Param2.Size = new System.Drawing.Size(68, 17);
             this.Item28Param2.TabIndex = 16;
@@ -3345,154 +3367,154 @@
             this.Item28Param1.Text = "0x1C.1";
             this.Item28Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param8
-            this.Item27Param8.Location = new System.Drawing.Point(521, 72);
+            this.Item27Param8.Location = new System.Drawing.Point(3, 716);
             this.Item27Param8.Name = "Item27Param8";
             this.Item27Param8.Size = new System.Drawing.Size(68, 17);
             this.Item27Param8.TabIndex = 0;
             this.Item27Param8.Text = "0x1B.8";
             this.Item27Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param7
-            this.Item27Param7.Location = new System.Drawing.Point(447, 72);
+            this.Item27Param7.Location = new System.Drawing.Point(3, 693);
             this.Item27Param7.Name = "Item27Param7";
             this.Item27Param7.Size = new System.Drawing.Size(68, 17);
             this.Item27Param7.TabIndex = 1;
             this.Item27Param7.Text = "0x1B.7";
             this.Item27Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param6
-            this.Item27Param6.Location = new System.Drawing.Point(373, 72);
+            this.Item27Param6.Location = new System.Drawing.Point(3, 670);
             this.Item27Param6.Name = "Item27Param6";
             this.Item27Param6.Size = new System.Drawing.Size(68, 17);
             this.Item27Param6.TabIndex = 2;
             this.Item27Param6.Text = "0x1B.6";
             this.Item27Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param5
-            this.Item27Param5.Location = new System.Drawing.Point(299, 72);
+            this.Item27Param5.Location = new System.Drawing.Point(3, 647);
             this.Item27Param5.Name = "Item27Param5";
             this.Item27Param5.Size = new System.Drawing.Size(68, 17);
             this.Item27Param5.TabIndex = 3;
             this.Item27Param5.Text = "0x1B.5";
             this.Item27Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param4
-            this.Item27Param4.Location = new System.Drawing.Point(225, 72);
+            this.Item27Param4.Location = new System.Drawing.Point(3, 624);
             this.Item27Param4.Name = "Item27Param4";
             this.Item27Param4.Size = new System.Drawing.Size(68, 17);
             this.Item27Param4.TabIndex = 4;
             this.Item27Param4.Text = "0x1B.4";
             this.Item27Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param3
-            this.Item27Param3.Location = new System.Drawing.Point(151, 72);
+            this.Item27Param3.Location = new System.Drawing.Point(3, 601);
             this.Item27Param3.Name = "Item27Param3";
             this.Item27Param3.Size = new System.Drawing.Size(68, 17);
             this.Item27Param3.TabIndex = 5;
             this.Item27Param3.Text = "0x1B.3";
             this.Item27Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param2
-            this.Item27Param2.Location = new System.Drawing.Point(77, 72);
+            this.Item27Param2.Location = new System.Drawing.Point(3, 578);
             this.Item27Param2.Name = "Item27Param2";
             this.Item27Param2.Size = new System.Drawing.Size(68, 17);
             this.Item27Param2.TabIndex = 6;
             this.Item27Param2.Text = "0x1B.2";
             this.Item27Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param8
-            this.Item26Param8.Location = new System.Drawing.Point(521, 49);
+            this.Item26Param8.Location = new System.Drawing.Point(3, 532);
             this.Item26Param8.Name = "Item26Param8";
             this.Item26Param8.Size = new System.Drawing.Size(68, 17);
             this.Item26Param8.TabIndex = 7;
             this.Item26Param8.Text = "0x1A.8";
             this.Item26Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param7
-            this.Item26Param7.Location = new System.Drawing.Point(447, 49);
+            this.Item26Param7.Location = new System.Drawing.Point(3, 509);
             this.Item26Param7.Name = "Item26Param7";
             this.Item26Param7.Size = new System.Drawing.Size(68, 17);
             this.Item26Param7.TabIndex = 8;
             this.Item26Param7.Text = "0x1A.7";
             this.Item26Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param6
-            this.Item26Param6.Location = new System.Drawing.Point(373, 49);
+            this.Item26Param6.Location = new System.Drawing.Point(3, 486);
             this.Item26Param6.Name = "Item26Param6";
             this.Item26Param6.Size = new System.Drawing.Size(68, 17);
             this.Item26Param6.TabIndex = 9;
             this.Item26Param6.Text = "0x1A.6";
             this.Item26Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param4
-            this.Item26Param4.Location = new System.Drawing.Point(225, 49);
+            this.Item26Param4.Location = new System.Drawing.Point(3, 440);
             this.Item26Param4.Name = "Item26Param4";
             this.Item26Param4.Size = new System.Drawing.Size(68, 17);
             this.Item26Param4.TabIndex = 10;
             this.Item26Param4.Text = "0x1A.4";
             this.Item26Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param3
-            this.Item26Param3.Location = new System.Drawing.Point(151, 49);
+            this.Item26Param3.Location = new System.Drawing.Point(3, 417);
             this.Item26Param3.Name = "Item26Param3";
             this.Item26Param3.Size = new System.Drawing.Size(68, 17);
             this.Item26Param3.TabIndex = 11;
             this.Item26Param3.Text = "0x1A.3";
             this.Item26Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param1
-            this.Item26Param1.Location = new System.Drawing.Point(3, 49);
+            this.Item26Param1.Location = new System.Drawing.Point(3, 371);
             this.Item26Param1.Name = "Item26Param1";
             this.Item26Param1.Size = new System.Drawing.Size(68, 17);
             this.Item26Param1.TabIndex = 12;
             this.Item26Param1.Text = "0x1A.1";
             this.Item26Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param7
-            this.Item25Param7.Location = new System.Drawing.Point(447, 26);
+            this.Item25Param7.Location = new System.Drawing.Point(3, 325);
             this.Item25Param7.Name = "Item25Param7";
             this.Item25Param7.Size = new System.Drawing.Size(68, 17);
             this.Item25Param7.TabIndex = 13;
             this.Item25Param7.Text = "0x19.7";
             this.Item25Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param5
-            this.Item25Param5.Location = new System.Drawing.Point(299, 26);
+            this.Item25Param5.Location = new System.Drawing.Point(3, 279);
             this.Item25Param5.Name = "Item25Param5";
             this.Item25Param5.Size = new System.Drawing.Size(68, 17);
             this.Item25Param5.TabIndex = 14;
             this.Item25Param5.Text = "0x19.5";
             this.Item25Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param3
-            this.Item25Param3.Location = new System.Drawing.Point(151, 26);
+            this.Item25Param3.Location = new System.Drawing.Point(3, 233);
             this.Item25Param3.Name = "Item25Param3";
             this.Item25Param3.Size = new System.Drawing.Size(68, 17);
             this.Item25Param3.TabIndex = 15;
             this.Item25Param3.Text = "0x19.3";
             this.Item25Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param1
-            this.Item25Param1.Location = new System.Drawing.Point(3, 26);
+            this.Item25Param1.Location = new System.Drawing.Point(3, 187);
             this.Item25Param1.Name = "Item25Param1";
             this.Item25Param1.Size = new System.Drawing.Size(68, 17);
             this.Item25Param1.TabIndex = 16;
             this.Item25Param1.Text = "0x19.1";
             this.Item25Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param7
-            this.Item24Param7.Location = new System.Drawing.Point(447, 3);
+            this.Item24Param7.Location = new System.Drawing.Point(3, 141);
             this.Item24Param7.Name = "Item24Param7";
             this.Item24Param7.Size = new System.Drawing.Size(68, 17);
             this.Item24Param7.TabIndex = 17;
             this.Item24Param7.Text = "0x18.7";
             this.Item24Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param5
-            this.Item24Param5.Location = new System.Drawing.Point(299, 3);
+            this.Item24Param5.Location = new System.Drawing.Point(3, 95);
             this.Item24Param5.Name = "Item24Param5";
             this.Item24Param5.Size = new System.Drawing.Size(68, 17);
             this.Item24Param5.TabIndex = 18;
             this.Item24Param5.Text = "0x18.5";
             this.Item24Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param4
-            this.Item24Param4.Location = new System.Drawing.Point(225, 3);
+            this.Item24Param4.Location = new System.Drawing.Point(3, 72);
             this.Item24Param4.Name = "Item24Param4";
             this.Item24Param4.Size = new System.Drawing.Size(68, 17);
             this.Item24Param4.TabIndex = 19;
             this.Item24Param4.Text = "0x18.4";
             this.Item24Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param3
-            this.Item24Param3.Location = new System.Drawing.Point(151, 3);
+            this.Item24Param3.Location = new System.Drawing.Point(3, 49);
             this.Item24Param3.Name = "Item24Param3";
             this.Item24Param3.Size = new System.Drawing.Size(68, 17);
             this.Item24Param3.TabIndex = 20;
             this.Item24Param3.Text = "0x18.3";
             this.Item24Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param2
-            this.Item24Param2.Location = new System.Drawing.Point(77, 3);
+            this.Item24Param2.Location = new System.Drawing.Point(3, 26);
             this.Item24Param2.Name = "Item24Param2";
             this.Item24Param2.Size = new System.Drawing.Size(68, 17);
             this.Item24Param2.TabIndex = 21;
@@ -3524,35 +3546,35 @@
             this.Item37Param4.Text = "0x25.4";
             this.Item37Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param6
-            this.Item35Param6.Location = new System.Drawing.Point(373, 72);
+            this.Item35Param6.Location = new System.Drawing.Point(3, 670);
             this.Item35Param6.Name = "Item35Param6";
             this.Item35Param6.Size = new System.Drawing.Size(68, 17);
             this.Item35Param6.TabIndex = 0;
             this.Item35Param6.Text = "0x23.6";
             this.Item35Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param5
-            this.Item35Param5.Location = new System.Drawing.Point(299, 72);
+            this.Item35Param5.Location = new System.Drawing.Point(3, 647);
             this.Item35Param5.Name = "Item35Param5";
             this.Item35Param5.Size = new System.Drawing.Size(68, 17);
             this.Item35Param5.TabIndex = 1;
             this.Item35Param5.Text = "0x23.5";
             this.Item35Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param4
-            this.Item35Param4.Location = new System.Drawing.Point(225, 72);
+            this.Item35Param4.Location = new System.Drawing.Point(3, 624);
             this.Item35Param4.Name = "Item35Param4";
             this.Item35Param4.Size = new System.Drawing.Size(68, 17);
             this.Item35Param4.TabIndex = 2;
             this.Item35Param4.Text = "0x23.4";
             this.Item35Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param3
-            this.Item35Param3.Location = new System.Drawing.Point(151, 72);
+            this.Item35Param3.Location = new System.Drawing.Point(3, 601);
             this.Item35Param3.Name = "Item35Param3";
             this.Item35Param3.Size = new System.Drawing.Size(68, 17);
             this.Item35Param3.TabIndex = 3;
             this.Item35Param3.Text = "0x23.3";
             this.Item35Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param2
-            this.Item35Param2.Location = new System.Drawing.Point(77, 72);
+            this.Item35Param2.Location = new System.Drawing.Point(3, 578);
             this.Item35Param2.Name = "Item35Param2";
             this.Item35Param2.Size = new System.Drawing.Size(68, 17);
             this.Item35Param2.TabIndex = 4;
@@ -3580,7 +3602,7 @@
             this.Item38Param2.Text = "0x26.2";
             this.Item38Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param1
-            this.Item35Param1.Location = new System.Drawing.Point(3, 72);
+            this.Item35Param1.Location = new System.Drawing.Point(3, 555);
             this.Item35Param1.Name = "Item35Param1";
             this.Item35Param1.Size = new System.Drawing.Size(68, 17);
             this.Item35Param1.TabIndex = 5;
@@ -3594,140 +3616,140 @@
             this.Item38Param5.Text = "0x26.5";
             this.Item38Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param8
-            this.Item34Param8.Location = new System.Drawing.Point(521, 49);
+            this.Item34Param8.Location = new System.Drawing.Point(3, 532);
             this.Item34Param8.Name = "Item34Param8";
             this.Item34Param8.Size = new System.Drawing.Size(68, 17);
             this.Item34Param8.TabIndex = 6;
             this.Item34Param8.Text = "0x22.8";
             this.Item34Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param7
-            this.Item34Param7.Location = new System.Drawing.Point(447, 49);
+            this.Item34Param7.Location = new System.Drawing.Point(3, 509);
             this.Item34Param7.Name = "Item34Param7";
             this.Item34Param7.Size = new System.Drawing.Size(68, 17);
             this.Item34Param7.TabIndex = 7;
             this.Item34Param7.Text = "0x22.7";
             this.Item34Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param6
-            this.Item34Param6.Location = new System.Drawing.Point(373, 49);
+            this.Item34Param6.Location = new System.Drawing.Point(3, 486);
             this.Item34Param6.Name = "Item34Param6";
             this.Item34Param6.Size = new System.Drawing.Size(68, 17);
             this.Item34Param6.TabIndex = 8;
             this.Item34Param6.Text = "0x22.6";
             this.Item34Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param5
-            this.Item34Param5.Location = new System.Drawing.Point(299, 49);
+            this.Item34Param5.Location = new System.Drawing.Point(3, 463);
             this.Item34Param5.Name = "Item34Param5";
             this.Item34Param5.Size = new System.Drawing.Size(68, 17);
             this.Item34Param5.TabIndex = 9;
             this.Item34Param5.Text = "0x22.5";
             this.Item34Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param4
-            this.Item34Param4.Location = new System.Drawing.Point(225, 49);
+            this.Item34Param4.Location = new System.Drawing.Point(3, 440);
             this.Item34Param4.Name = "Item34Param4";
             this.Item34Param4.Size = new System.Drawing.Size(68, 17);
             this.Item34Param4.TabIndex = 10;
             this.Item34Param4.Text = "0x22.4";
             this.Item34Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param3
-            this.Item34Param3.Location = new System.Drawing.Point(151, 49);
+            this.Item34Param3.Location = new System.Drawing.Point(3, 417);
             this.Item34Param3.Name = "Item34Param3";
             this.Item34Param3.Size = new System.Drawing.Size(68, 17);
             this.Item34Param3.TabIndex = 11;
             this.Item34Param3.Text = "0x22.3";
             this.Item34Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param2
-            this.Item34Param2.Location = new System.Drawing.Point(77, 49);
+            this.Item34Param2.Location = new System.Drawing.Point(3, 394);
             this.Item34Param2.Name = "Item34Param2";
             this.Item34Param2.Size = new System.Drawing.Size(68, 17);
             this.Item34Param2.TabIndex = 12;
             this.Item34Param2.Text = "0x22.2";
             this.Item34Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param1
-            this.Item34Param1.Location = new System.Drawing.Point(3, 49);
+            this.Item34Param1.Location = new System.Drawing.Point(3, 371);
             this.Item34Param1.Name = "Item34Param1";
             this.Item34Param1.Size = new System.Drawing.Size(68, 17);
             this.Item34Param1.TabIndex = 13;
             this.Item34Param1.Text = "0x22.1";
             this.Item34Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param8
-            this.Item33Param8.Location = new System.Drawing.Point(521, 26);
+            this.Item33Param8.Location = new System.Drawing.Point(3, 348);
             this.Item33Param8.Name = "Item33Param8";
             this.Item33Param8.Size = new System.Drawing.Size(68, 17);
             this.Item33Param8.TabIndex = 14;
             this.Item33Param8.Text = "0x21.8";
             this.Item33Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param7
-            this.Item33Param7.Location = new System.Drawing.Point(447, 26);
+            this.Item33Param7.Location = new System.Drawing.Point(3, 325);
             this.Item33Param7.Name = "Item33Param7";
             this.Item33Param7.Size = new System.Drawing.Size(68, 17);
             this.Item33Param7.TabIndex = 15;
             this.Item33Param7.Text = "0x21.7";
             this.Item33Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param6
-            this.Item33Param6.Location = new System.Drawing.Point(373, 26);
+            this.Item33Param6.Location = new System.Drawing.Point(3, 302);
             this.Item33Param6.Name = "Item33Param6";
             this.Item33Param6.Size = new System.Drawing.Size(68, 17);
             this.Item33Param6.TabIndex = 16;
             this.Item33Param6.Text = "0x21.6";
             this.Item33Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param5
-            this.Item33Param5.Location = new System.Drawing.Point(299, 26);
+            this.Item33Param5.Location = new System.Drawing.Point(3, 279);
             this.Item33Param5.Name = "Item33Param5";
             this.Item33Param5.Size = new System.Drawing.Size(68, 17);
             this.Item33Param5.TabIndex = 17;
             this.Item33Param5.Text = "0x21.5";
             this.Item33Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param3
-            this.Item33Param3.Location = new System.Drawing.Point(151, 26);
+            this.Item33Param3.Location = new System.Drawing.Point(3, 233);
             this.Item33Param3.Name = "Item33Param3";
             this.Item33Param3.Size = new System.Drawing.Size(68, 17);
             this.Item33Param3.TabIndex = 18;
             this.Item33Param3.Text = "0x21.3";
             this.Item33Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param8
-            this.Item32Param8.Location = new System.Drawing.Point(521, 3);
+            this.Item32Param8.Location = new System.Drawing.Point(3, 164);
             this.Item32Param8.Name = "Item32Param8";
             this.Item32Param8.Size = new System.Drawing.Size(68, 17);
             this.Item32Param8.TabIndex = 19;
             this.Item32Param8.Text = "0x20.8";
             this.Item32Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param7
-            this.Item32Param7.Location = new System.Drawing.Point(447, 3);
+            this.Item32Param7.Location = new System.Drawing.Point(3, 141);
             this.Item32Param7.Name = "Item32Param7";
             this.Item32Param7.Size = new System.Drawing.Size(68, 17);
             this.Item32Param7.TabIndex = 20;
             this.Item32Param7.Text = "0x20.7";
             this.Item32Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param6
-            this.Item32Param6.Location = new System.Drawing.Point(373, 3);
+            this.Item32Param6.Location = new System.Drawing.Point(3, 118);
             this.Item32Param6.Name = "Item32Param6";
             this.Item32Param6.Size = new System.Drawing.Size(68, 17);
             this.Item32Param6.TabIndex = 21;
             this.Item32Param6.Text = "0x20.6";
             this.Item32Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param5
-            this.Item32Param5.Location = new System.Drawing.Point(299, 3);
+            this.Item32Param5.Location = new System.Drawing.Point(3, 95);
             this.Item32Param5.Name = "Item32Param5";
             this.Item32Param5.Size = new System.Drawing.Size(68, 17);
             this.Item32Param5.TabIndex = 22;
             this.Item32Param5.Text = "0x20.5";
             this.Item32Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param4
-            this.Item32Param4.Location = new System.Drawing.Point(225, 3);
+            this.Item32Param4.Location = new System.Drawing.Point(3, 72);
             this.Item32Param4.Name = "Item32Param4";
             this.Item32Param4.Size = new System.Drawing.Size(68, 17);
             this.Item32Param4.TabIndex = 23;
             this.Item32Param4.Text = "0x20.4";
             this.Item32Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param3
-            this.Item32Param3.Location = new System.Drawing.Point(151, 3);
+            this.Item32Param3.Location = new System.Drawing.Point(3, 49);
             this.Item32Param3.Name = "Item32Param3";
             this.Item32Param3.Size = new System.Drawing.Size(68, 17);
             this.Item32Param3.TabIndex = 24;
             this.Item32Param3.Text = "0x20.3";
             this.Item32Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param2
-            this.Item32Param2.Location = new System.Drawing.Point(77, 3);
+            this.Item32Param2.Location = new System.Drawing.Point(3, 26);
             this.Item32Param2.Name = "Item32Param2";
             this.Item32Param2.Size = new System.Drawing.Size(68, 17);
             this.Item32Param2.TabIndex = 25;
@@ -3741,56 +3763,56 @@
             this.Item32Param1.Text = "0x20.1";
             this.Item32Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param1
-            this.Item33Param1.Location = new System.Drawing.Point(3, 26);
+            this.Item33Param1.Location = new System.Drawing.Point(3, 187);
             this.Item33Param1.Name = "Item33Param1";
             this.Item33Param1.Size = new System.Drawing.Size(68, 17);
             this.Item33Param1.TabIndex = 27;
             this.Item33Param1.Text = "0x21.1";
             this.Item33Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param2
-            this.Item31Param2.Location = new System.Drawing.Point(77, 72);
+            this.Item31Param2.Location = new System.Drawing.Point(3, 578);
             this.Item31Param2.Name = "Item31Param2";
             this.Item31Param2.Size = new System.Drawing.Size(68, 17);
             this.Item31Param2.TabIndex = 18;
             this.Item31Param2.Text = "0x1F.2";
             this.Item31Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param8
-            this.Item31Param8.Location = new System.Drawing.Point(521, 72);
+            this.Item31Param8.Location = new System.Drawing.Point(3, 716);
             this.Item31Param8.Name = "Item31Param8";
             this.Item31Param8.Size = new System.Drawing.Size(68, 17);
             this.Item31Param8.TabIndex = 19;
             this.Item31Param8.Text = "0x1F.8";
             this.Item31Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param7
-            this.Item31Param7.Location = new System.Drawing.Point(447, 72);
+            this.Item31Param7.Location = new System.Drawing.Point(3, 693);
             this.Item31Param7.Name = "Item31Param7";
             this.Item31Param7.Size = new System.Drawing.Size(68, 17);
             this.Item31Param7.TabIndex = 20;
             this.Item31Param7.Text = "0x1F.7";
             this.Item31Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param6
-            this.Item31Param6.Location = new System.Drawing.Point(373, 72);
+            this.Item31Param6.Location = new System.Drawing.Point(3, 670);
             this.Item31Param6.Name = "Item31Param6";
             this.Item31Param6.Size = new System.Drawing.Size(68, 17);
             this.Item31Param6.TabIndex = 21;
             this.Item31Param6.Text = "0x1F.6";
             this.Item31Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param5
-            this.Item31Param5.Location = new System.Drawing.Point(299, 72);
+            this.Item31Param5.Location = new System.Drawing.Point(3, 647);
             this.Item31Param5.Name = "Item31Param5";
             this.Item31Param5.Size = new System.Drawing.Size(68, 17);
             this.Item31Param5.TabIndex = 22;
             this.Item31Param5.Text = "0x1F.5";
             this.Item31Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param4
-            this.Item31Param4.Location = new System.Drawing.Point(225, 72);
+            this.Item31Param4.Location = new System.Drawing.Point(3, 624);
             this.Item31Param4.Name = "Item31Param4";
             this.Item31Param4.Size = new System.Drawing.Size(68, 17);
             this.Item31Param4.TabIndex = 23;
             this.Item31Param4.Text = "0x1F.4";
             this.Item31Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param3
-            this.Item31Param3.Location = new System.Drawing.Point(151, 72);
+            this.Item31Param3.Location = new System.Drawing.Point(3, 601);
             this.Item31Param3.Name = "Item31Param3";
             this.Item31Param3.Size = new System.Drawing.Size(68, 17);
             this.Item31Param3.TabIndex = 24;
@@ -3892,7 +3914,7 @@
             this.Item36Param1.Text = "0x24.1";
             this.Item36Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param8
-            this.Item35Param8.Location = new System.Drawing.Point(521, 72);
+            this.Item35Param8.Location = new System.Drawing.Point(3, 716);
             this.Item35Param8.Name = "Item35Param8";
             this.Item35Param8.Size = new System.Drawing.Size(68, 17);
             this.Item35Param8.TabIndex = 28;
@@ -3945,112 +3967,112 @@
             this.Item36Param6.Text = "0x24.6";
             this.Item36Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param7
-            this.Item35Param7.Location = new System.Drawing.Point(447, 72);
+            this.Item35Param7.Location = new System.Drawing.Point(3, 693);
             this.Item35Param7.Name = "Item35Param7";
             this.Item35Param7.Size = new System.Drawing.Size(68, 17);
             this.Item35Param7.TabIndex = 29;
             this.Item35Param7.Text = "0x23.7";
             this.Item35Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param2
-            this.Item33Param2.Location = new System.Drawing.Point(77, 26);
+            this.Item33Param2.Location = new System.Drawing.Point(3, 210);
             this.Item33Param2.Name = "Item33Param2";
             this.Item33Param2.Size = new System.Drawing.Size(68, 17);
             this.Item33Param2.TabIndex = 30;
             this.Item33Param2.Text = "0x21.2";
             this.Item33Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param8
-            this.Item29Param8.Location = new System.Drawing.Point(521, 26);
+            this.Item29Param8.Location = new System.Drawing.Point(3, 348);
             this.Item29Param8.Name = "Item29Param8";
             this.Item29Param8.Size = new System.Drawing.Size(68, 17);
             this.Item29Param8.TabIndex = 25;
             this.Item29Param8.Text = "0x1D.8";
             this.Item29Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param3
-            this.Item29Param3.Location = new System.Drawing.Point(151, 26);
+            this.Item29Param3.Location = new System.Drawing.Point(3, 233);
             this.Item29Param3.Name = "Item29Param3";
             this.Item29Param3.Size = new System.Drawing.Size(68, 17);
             this.Item29Param3.TabIndex = 26;
             this.Item29Param3.Text = "0x1D.3";
             this.Item29Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param6
-            this.Item30Param6.Location = new System.Drawing.Point(373, 49);
+            this.Item30Param6.Location = new System.Drawing.Point(3, 486);
             this.Item30Param6.Name = "Item30Param6";
             this.Item30Param6.Size = new System.Drawing.Size(68, 17);
             this.Item30Param6.TabIndex = 27;
             this.Item30Param6.Text = "0x1E.6";
             this.Item30Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param4
-            this.Item30Param4.Location = new System.Drawing.Point(225, 49);
+            this.Item30Param4.Location = new System.Drawing.Point(3, 440);
             this.Item30Param4.Name = "Item30Param4";
             this.Item30Param4.Size = new System.Drawing.Size(68, 17);
             this.Item30Param4.TabIndex = 28;
             this.Item30Param4.Text = "0x1E.4";
             this.Item30Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param2
-            this.Item30Param2.Location = new System.Drawing.Point(77, 49);
+            this.Item30Param2.Location = new System.Drawing.Point(3, 394);
             this.Item30Param2.Name = "Item30Param2";
             this.Item30Param2.Size = new System.Drawing.Size(68, 17);
             this.Item30Param2.TabIndex = 29;
             this.Item30Param2.Text = "0x1E.2";
             this.Item30Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param1
-            this.Item30Param1.Location = new System.Drawing.Point(3, 49);
+            this.Item30Param1.Location = new System.Drawing.Point(3, 371);
             this.Item30Param1.Name = "Item30Param1";
             this.Item30Param1.Size = new System.Drawing.Size(68, 17);
             this.Item30Param1.TabIndex = 30;
             this.Item30Param1.Text = "0x1E.1";
             this.Item30Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param1
-            this.Item27Param1.Location = new System.Drawing.Point(3, 72);
+            this.Item27Param1.Location = new System.Drawing.Point(3, 555);
             this.Item27Param1.Name = "Item27Param1";
             this.Item27Param1.Size = new System.Drawing.Size(68, 17);
             this.Item27Param1.TabIndex = 23;
             this.Item27Param1.Text = "0x1B.1";
             this.Item27Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param2
-            this.Item26Param2.Location = new System.Drawing.Point(77, 49);
+            this.Item26Param2.Location = new System.Drawing.Point(3, 394);
             this.Item26Param2.Name = "Item26Param2";
             this.Item26Param2.Size = new System.Drawing.Size(68, 17);
             this.Item26Param2.TabIndex = 24;
             this.Item26Param2.Text = "0x1A.2";
             this.Item26Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param8
-            this.Item25Param8.Location = new System.Drawing.Point(521, 26);
+            this.Item25Param8.Location = new System.Drawing.Point(3, 348);
             this.Item25Param8.Name = "Item25Param8";
             this.Item25Param8.Size = new System.Drawing.Size(68, 17);
             this.Item25Param8.TabIndex = 25;
             this.Item25Param8.Text = "0x19.8";
             this.Item25Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param6
-            this.Item25Param6.Location = new System.Drawing.Point(373, 26);
+            this.Item25Param6.Location = new System.Drawing.Point(3, 302);
             this.Item25Param6.Name = "Item25Param6";
             this.Item25Param6.Size = new System.Drawing.Size(68, 17);
             this.Item25Param6.TabIndex = 26;
             this.Item25Param6.Text = "0x19.6";
             this.Item25Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param4
-            this.Item25Param4.Location = new System.Drawing.Point(225, 26);
+            this.Item25Param4.Location = new System.Drawing.Point(3, 256);
             this.Item25Param4.Name = "Item25Param4";
             this.Item25Param4.Size = new System.Drawing.Size(68, 17);
             this.Item25Param4.TabIndex = 27;
             this.Item25Param4.Text = "0x19.4";
             this.Item25Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param2
-            this.Item25Param2.Location = new System.Drawing.Point(77, 26);
+            this.Item25Param2.Location = new System.Drawing.Point(3, 210);
             this.Item25Param2.Name = "Item25Param2";
             this.Item25Param2.Size = new System.Drawing.Size(68, 17);
             this.Item25Param2.TabIndex = 28;
             this.Item25Param2.Text = "0x19.2";
             this.Item25Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param8
-            this.Item24Param8.Location = new System.Drawing.Point(521, 3);
+            this.Item24Param8.Location = new System.Drawing.Point(3, 164);
             this.Item24Param8.Name = "Item24Param8";
             this.Item24Param8.Size = new System.Drawing.Size(68, 17);
             this.Item24Param8.TabIndex = 29;
             this.Item24Param8.Text = "0x18.8";
             this.Item24Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param6
-            this.Item24Param6.Location = new System.Drawing.Point(373, 3);
+            this.Item24Param6.Location = new System.Drawing.Point(3, 118);
             this.Item24Param6.Name = "Item24Param6";
             this.Item24Param6.Size = new System.Drawing.Size(68, 17);
             this.Item24Param6.TabIndex = 30;
@@ -4081,62 +4103,62 @@
             this.groupBox2.Controls.Add(this.SelectCharaText);
             this.groupBox2.Location = new System.Drawing.Point(3, 3);
             this.groupBox2.Name = "groupBox2";
-            this.groupBox2.Size = new System.Drawing.Size(1086, 99);
+            this.groupBox2.Size = new System.Drawing.Size(1121, 99);
             this.groupBox2.Text = "Item";
             // label32
-            this.label32.Location = new System.Drawing.Point(870, 49);
+            this.label32.Location = new System.Drawing.Point(898, 48);
             this.label32.Name = "label32";
-            this.label32.Size = new System.Drawing.Size(46, 13);
+            this.label32.Size = new System.Drawing.Size(53, 17);
             this.label32.Text = "Ki";
             // ItemSuper
-            this.ItemSuper.Location = new System.Drawing.Point(56, 73);
+            this.ItemSuper.Location = new System.Drawing.Point(63, 73);
             this.ItemSuper.Name = "ItemSuper";
             this.ItemSuper.Size = new System.Drawing.Size(100, 20);
             this.ItemSuper.TabIndex = 0;
             // label31
-            this.label31.Location = new System.Drawing.Point(654, 49);
+            this.label31.Location = new System.Drawing.Point(675, 48);
             this.label31.Name = "label31";
-            this.label31.Size = new System.Drawing.Size(46, 13);
+            this.label31.Size = new System.Drawing.Size(53, 17);
             this.label31.Text = "Defense";
             // ItemKi
-            this.ItemKi.Location = new System.Drawing.Point(920, 46);
+            this.ItemKi.Location = new System.Drawing.Point(955, 46);
             this.ItemKi.Name = "ItemKi";
             this.ItemKi.Size = new System.Drawing.Size(100, 20);
             this.ItemKi.TabIndex = 1;
             // label30
-            this.label30.Location = new System.Drawing.Point(438, 49);
+            this.label30.Location = new System.Drawing.Point(452, 48);
             this.label30.Name = "label30";
-            this.label30.Size = new System.Drawing.Size(46, 13);
+            this.label30.Size = new System.Drawing.Size(53, 17);
             this.label30.Text = "Attack";
             // ItemDefense
-            this.ItemDefense.Location = new System.Drawing.Point(704, 46);
+            this.ItemDefense.Location = new System.Drawing.Point(732, 46);
             this.ItemDefense.Name = "ItemDefense";
             this.ItemDefense.Size = new System.Drawing.Size(100, 20);
             this.ItemDefense.TabIndex = 2;
             // label29
-            this.label29.Location = new System.Drawing.Point(222, 22);
+            this.label29.Location = new System.Drawing.Point(229, 21);
             this.label29.Name = "label29";
-            this.label29.Size = new System.Drawing.Size(46, 13);
+            this.label29.Size = new System.Drawing.Size(53, 17);
             this.label29.Text = "ID";
             // ItemAttack
-            this.ItemAttack.Location = new System.Drawing.Point(488, 46);
+            this.ItemAttack.Location = new System.Drawing.Point(509, 46);
             this.ItemAttack.Name = "ItemAttack";
             this.ItemAttack.Size = new System.Drawing.Size(100, 20);
             this.ItemAttack.TabIndex = 3;
             // ItemID
-            this.ItemID.Location = new System.Drawing.Point(272, 19);
+            this.ItemID.Location = new System.Drawing.Point(286, 19);
             this.ItemID.Name = "ItemID";
             this.ItemID.Size = new System.Drawing.Size(100, 20);
             this.ItemID.TabIndex = 4;
             this.ItemID.TextChanged += new System.EventHandler(this.UpdateValue);
             // label28
-            this.label28.Location = new System.Drawing.Point(438, 22);
+            this.label28.Location = new System.Drawing.Point(452, 21);
             this.label28.Name = "label28";
-            this.label28.Size = new System.Drawing.Size(46, 13);
+            this.label28.Size = new System.Drawing.Size(53, 17);
             this.label28.Text = "Type";
             // ItemTipo
             this.ItemTipo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.ItemTipo.Location = new System.Drawing.Point(488, 19);
+            this.ItemTipo.Location = new System.Drawing.Point(509, 19);
             this.ItemTipo.Name = "ItemTipo";
             this.ItemTipo.Size = new System.Drawing.Size(160, 21);
             this.ItemTipo.TabIndex = 5;
@@ -4162,7 +4184,7 @@
             this.ItemTipo.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // ItemEnable
             this.ItemEnable.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.ItemEnable.Location = new System.Drawing.Point(272, 46);
+            this.ItemEnable.Location = new System.Drawing.Point(286, 46);
             this.ItemEnable.Name = "ItemEnable";
             this.ItemEnable.Size = new System.Drawing.Size(160, 21);
             this.ItemEnable.TabIndex = 6;
@@ -4187,29 +4209,29 @@
             "252", "253", "254", "255"});
             this.ItemEnable.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label7
-            this.label7.Location = new System.Drawing.Point(222, 49);
+            this.label7.Location = new System.Drawing.Point(229, 48);
             this.label7.Name = "label7";
-            this.label7.Size = new System.Drawing.Size(46, 13);
+            this.label7.Size = new System.Drawing.Size(53, 17);
             this.label7.Text = "Enabled";
             // label27
-            this.label27.Location = new System.Drawing.Point(6, 49);
+            this.label27.Location = new System.Drawing.Point(6, 48);
             this.label27.Name = "label27";
-            this.label27.Size = new System.Drawing.Size(46, 13);
+            this.label27.Size = new System.Drawing.Size(53, 17);
             this.label27.Text = "Price";
             // label6
-            this.label6.Location = new System.Drawing.Point(654, 22);
+            this.label6.Location = new System.Drawing.Point(675, 21);
             this.label6.Name = "label6";
-            this.label6.Size = new System.Drawing.Size(46, 13);
+            this.label6.Size = new System.Drawing.Size(53, 17);
             this.label6.Text = "Level";
             // ItemPrice
-            this.ItemPrice.Location = new System.Drawing.Point(56, 46);
+            this.ItemPrice.Location = new System.Drawing.Point(63, 46);
             this.ItemPrice.Name = "ItemPrice";
             this.ItemPrice.Size = new System.Drawing.Size(100, 20);
             this.ItemPrice.TabIndex = 7;
             this.ItemPrice.TextChanged += new System.EventHandler(this.UpdateValue);
             // ItemLevel
             this.ItemLevel.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.ItemLevel.Location = new System.Drawing.Point(704, 19);
+            this.ItemLevel.Location = new System.Drawing.Point(732, 19);
             this.ItemLevel.Name = "ItemLevel";
             this.ItemLevel.Size = new System.Drawing.Size(160, 21);
             this.ItemLevel.TabIndex = 8;
@@ -4234,18 +4256,18 @@
             "252", "253", "254", "255"});
             this.ItemLevel.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label26
-            this.label26.Location = new System.Drawing.Point(870, 22);
+            this.label26.Location = new System.Drawing.Point(898, 21);
             this.label26.Name = "label26";
-            this.label26.Size = new System.Drawing.Size(46, 13);
+            this.label26.Size = new System.Drawing.Size(53, 17);
             this.label26.Text = "Slots";
             // label25
-            this.label25.Location = new System.Drawing.Point(6, 22);
+            this.label25.Location = new System.Drawing.Point(6, 21);
             this.label25.Name = "label25";
-            this.label25.Size = new System.Drawing.Size(46, 13);
+            this.label25.Size = new System.Drawing.Size(53, 17);
             this.label25.Text = "Item";
             // ItemEspacios
             this.ItemEspacios.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.ItemEspacios.Location = new System.Drawing.Point(920, 19);
+            this.ItemEspacios.Location = new System.Drawing.Point(955, 19);
             this.ItemEspacios.Name = "ItemEspacios";
             this.ItemEspacios.Size = new System.Drawing.Size(160, 21);
             this.ItemEspacios.TabIndex = 9;
@@ -4270,26 +4292,26 @@
             "252", "253", "254", "255"});
             this.ItemEspacios.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label19
-            this.label19.Location = new System.Drawing.Point(3, 6);
+            this.label19.Location = new System.Drawing.Point(3, 5);
             this.label19.Name = "label19";
-            this.label19.Size = new System.Drawing.Size(70, 13);
+            this.label19.Size = new System.Drawing.Size(81, 17);
             this.label19.Text = "Row";
             // ItemListBox
             this.ItemListBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.ItemListBox.Location = new System.Drawing.Point(56, 19);
+            this.ItemListBox.Location = new System.Drawing.Point(63, 19);
             this.ItemListBox.Name = "ItemListBox";
             this.ItemListBox.Size = new System.Drawing.Size(160, 21);
             this.ItemListBox.TabIndex = 10;
             this.ItemListBox.SelectedIndexChanged += new System.EventHandler(this.CambiarItem);
             // Item26Param5
-            this.Item26Param5.Location = new System.Drawing.Point(299, 49);
+            this.Item26Param5.Location = new System.Drawing.Point(3, 463);
             this.Item26Param5.Name = "Item26Param5";
             this.Item26Param5.Size = new System.Drawing.Size(68, 17);
             this.Item26Param5.TabIndex = 31;
             this.Item26Param5.Text = "0x1A.5";
             this.Item26Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param1
-            this.Item31Param1.Location = new System.Drawing.Point(3, 72);
+            this.Item31Param1.Location = new System.Drawing.Point(3, 555);
             this.Item31Param1.Name = "Item31Param1";
             this.Item31Param1.Size = new System.Drawing.Size(68, 17);
             this.Item31Param1.TabIndex = 31;
@@ -4303,7 +4325,7 @@
             this.Item39Param1.Text = "0x27.1";
             this.Item39Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param4
-            this.Item33Param4.Location = new System.Drawing.Point(225, 26);
+            this.Item33Param4.Location = new System.Drawing.Point(3, 256);
             this.Item33Param4.Name = "Item33Param4";
             this.Item33Param4.Size = new System.Drawing.Size(68, 17);
             this.Item33Param4.TabIndex = 31;
@@ -4317,9 +4339,9 @@
             this.Char7Control.Controls.Add(this.tabPage51);
             this.Char7Control.Controls.Add(this.tabPage52);
             this.Char7Control.Controls.Add(this.tabPage53);
-            this.Char7Control.Location = new System.Drawing.Point(1013, 213);
+            this.Char7Control.Location = new System.Drawing.Point(1062, 40);
             this.Char7Control.Name = "Char7Control";
-            this.Char7Control.Size = new System.Drawing.Size(164, 53);
+            this.Char7Control.Size = new System.Drawing.Size(170, 52);
             this.Char7Control.TabIndex = 0;
             // tabPage47
             this.tabPage47.Controls.Add(this.Casilla7);
@@ -4407,37 +4429,37 @@
             this.SubCasilla7_6.SelectedIndexChanged += new System.EventHandler(this.CambiarCasillaSecundaria);
             // RosterImgPJ7_6
             this.RosterImgPJ7_6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ7_6.Location = new System.Drawing.Point(423, 283);
+            this.RosterImgPJ7_6.Location = new System.Drawing.Point(1174, 224);
             this.RosterImgPJ7_6.Name = "RosterImgPJ7_6";
-            this.RosterImgPJ7_6.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ7_6.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ7_5
             this.RosterImgPJ7_5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ7_5.Location = new System.Drawing.Point(353, 283);
+            this.RosterImgPJ7_5.Location = new System.Drawing.Point(1118, 224);
             this.RosterImgPJ7_5.Name = "RosterImgPJ7_5";
-            this.RosterImgPJ7_5.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ7_5.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ7_4
             this.RosterImgPJ7_4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ7_4.Location = new System.Drawing.Point(283, 283);
+            this.RosterImgPJ7_4.Location = new System.Drawing.Point(1062, 224);
             this.RosterImgPJ7_4.Name = "RosterImgPJ7_4";
-            this.RosterImgPJ7_4.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ7_4.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ7_3
             this.RosterImgPJ7_3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ7_3.Location = new System.Drawing.Point(213, 283);
+            this.RosterImgPJ7_3.Location = new System.Drawing.Point(1174, 168);
             this.RosterImgPJ7_3.Name = "RosterImgPJ7_3";
-            this.RosterImgPJ7_3.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ7_3.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ7_2
             this.RosterImgPJ7_2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ7_2.Location = new System.Drawing.Point(143, 283);
+            this.RosterImgPJ7_2.Location = new System.Drawing.Point(1118, 168);
             this.RosterImgPJ7_2.Name = "RosterImgPJ7_2";
-            this.RosterImgPJ7_2.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ7_2.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ7_1
             this.RosterImgPJ7_1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ7_1.Location = new System.Drawing.Point(73, 283);
+            this.RosterImgPJ7_1.Location = new System.Drawing.Point(1062, 168);
             this.RosterImgPJ7_1.Name = "RosterImgPJ7_1";
-            this.RosterImgPJ7_1.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ7_1.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ7_0
             this.RosterImgPJ7_0.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ7_0.Location = new System.Drawing.Point(3, 283);
+            this.RosterImgPJ7_0.Location = new System.Drawing.Point(1115, 98);
             this.RosterImgPJ7_0.Name = "RosterImgPJ7_0";
             this.RosterImgPJ7_0.Size = new System.Drawing.Size(64, 64);
             // Char6Control
@@ -4448,9 +4470,9 @@
             this.Char6Control.Controls.Add(this.tabPage42);
             this.Char6Control.Controls.Add(this.tabPage43);
             this.Char6Control.Controls.Add(this.tabPage44);
-            this.Char6Control.Location = new System.Drawing.Point(353, 213);
+            this.Char6Control.Location = new System.Drawing.Point(886, 40);
             this.Char6Control.Name = "Char6Control";
-            this.Char6Control.Size = new System.Drawing.Size(164, 53);
+            this.Char6Control.Size = new System.Drawing.Size(170, 52);
             this.Char6Control.TabIndex = 1;
             // tabPage38
             this.tabPage38.Controls.Add(this.Casilla6);
@@ -4544,9 +4566,9 @@
             this.Char5Control.Controls.Add(this.tabPage35);
             this.Char5Control.Controls.Add(this.tabPage36);
             this.Char5Control.Controls.Add(this.tabPage37);
-            this.Char5Control.Location = new System.Drawing.Point(873, 143);
+            this.Char5Control.Location = new System.Drawing.Point(710, 40);
             this.Char5Control.Name = "Char5Control";
-            this.Char5Control.Size = new System.Drawing.Size(164, 53);
+            this.Char5Control.Size = new System.Drawing.Size(170, 52);
             this.Char5Control.TabIndex = 2;
             // tabPage31
             this.tabPage31.Controls.Add(this.Casilla5);
@@ -4640,9 +4662,9 @@
             this.Char4Control.Controls.Add(this.tabPage28);
             this.Char4Control.Controls.Add(this.tabPage29);
             this.Char4Control.Controls.Add(this.tabPage30);
-            this.Char4Control.Location = new System.Drawing.Point(213, 143);
+            this.Char4Control.Location = new System.Drawing.Point(534, 40);
             this.Char4Control.Name = "Char4Control";
-            this.Char4Control.Size = new System.Drawing.Size(164, 53);
+            this.Char4Control.Size = new System.Drawing.Size(170, 52);
             this.Char4Control.TabIndex = 3;
             // tabPage24
             this.tabPage24.Controls.Add(this.Casilla4);
@@ -4736,9 +4758,9 @@
             this.Char3Control.Controls.Add(this.tabPage21);
             this.Char3Control.Controls.Add(this.tabPage22);
             this.Char3Control.Controls.Add(this.tabPage23);
-            this.Char3Control.Location = new System.Drawing.Point(733, 73);
+            this.Char3Control.Location = new System.Drawing.Point(358, 40);
             this.Char3Control.Name = "Char3Control";
-            this.Char3Control.Size = new System.Drawing.Size(164, 53);
+            this.Char3Control.Size = new System.Drawing.Size(170, 52);
             this.Char3Control.TabIndex = 4;
             // tabPage17
             this.tabPage17.Controls.Add(this.Casilla3);
@@ -4832,9 +4854,9 @@
             this.Char2Control.Controls.Add(this.tabPage16);
             this.Char2Control.Controls.Add(this.tabPage45);
             this.Char2Control.Controls.Add(this.tabPage46);
-            this.Char2Control.Location = new System.Drawing.Point(73, 73);
+            this.Char2Control.Location = new System.Drawing.Point(182, 40);
             this.Char2Control.Name = "Char2Control";
-            this.Char2Control.Size = new System.Drawing.Size(164, 53);
+            this.Char2Control.Size = new System.Drawing.Size(170, 52);
             this.Char2Control.TabIndex = 5;
             // tabPage12
             this.tabPage12.Controls.Add(this.Casilla2);
@@ -4922,209 +4944,209 @@
             this.SubCasilla2_6.SelectedIndexChanged += new System.EventHandler(this.CambiarCasillaSecundaria);
             // RosterImgPJ6_6
             this.RosterImgPJ6_6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ6_6.Location = new System.Drawing.Point(943, 213);
+            this.RosterImgPJ6_6.Location = new System.Drawing.Point(998, 224);
             this.RosterImgPJ6_6.Name = "RosterImgPJ6_6";
-            this.RosterImgPJ6_6.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ6_6.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ5_6
             this.RosterImgPJ5_6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ5_6.Location = new System.Drawing.Point(283, 213);
+            this.RosterImgPJ5_6.Location = new System.Drawing.Point(822, 224);
             this.RosterImgPJ5_6.Name = "RosterImgPJ5_6";
-            this.RosterImgPJ5_6.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ5_6.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ4_6
             this.RosterImgPJ4_6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ4_6.Location = new System.Drawing.Point(803, 143);
+            this.RosterImgPJ4_6.Location = new System.Drawing.Point(646, 224);
             this.RosterImgPJ4_6.Name = "RosterImgPJ4_6";
-            this.RosterImgPJ4_6.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ4_6.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ3_6
             this.RosterImgPJ3_6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ3_6.Location = new System.Drawing.Point(143, 143);
+            this.RosterImgPJ3_6.Location = new System.Drawing.Point(470, 224);
             this.RosterImgPJ3_6.Name = "RosterImgPJ3_6";
-            this.RosterImgPJ3_6.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ3_6.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ2_6
             this.RosterImgPJ2_6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ2_6.Location = new System.Drawing.Point(663, 73);
+            this.RosterImgPJ2_6.Location = new System.Drawing.Point(294, 224);
             this.RosterImgPJ2_6.Name = "RosterImgPJ2_6";
-            this.RosterImgPJ2_6.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ2_6.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ6_5
             this.RosterImgPJ6_5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ6_5.Location = new System.Drawing.Point(873, 213);
+            this.RosterImgPJ6_5.Location = new System.Drawing.Point(942, 224);
             this.RosterImgPJ6_5.Name = "RosterImgPJ6_5";
-            this.RosterImgPJ6_5.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ6_5.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ5_5
             this.RosterImgPJ5_5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ5_5.Location = new System.Drawing.Point(213, 213);
+            this.RosterImgPJ5_5.Location = new System.Drawing.Point(766, 224);
             this.RosterImgPJ5_5.Name = "RosterImgPJ5_5";
-            this.RosterImgPJ5_5.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ5_5.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ4_5
             this.RosterImgPJ4_5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ4_5.Location = new System.Drawing.Point(733, 143);
+            this.RosterImgPJ4_5.Location = new System.Drawing.Point(590, 224);
             this.RosterImgPJ4_5.Name = "RosterImgPJ4_5";
-            this.RosterImgPJ4_5.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ4_5.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ3_5
             this.RosterImgPJ3_5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ3_5.Location = new System.Drawing.Point(73, 143);
+            this.RosterImgPJ3_5.Location = new System.Drawing.Point(414, 224);
             this.RosterImgPJ3_5.Name = "RosterImgPJ3_5";
-            this.RosterImgPJ3_5.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ3_5.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ2_5
             this.RosterImgPJ2_5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ2_5.Location = new System.Drawing.Point(593, 73);
+            this.RosterImgPJ2_5.Location = new System.Drawing.Point(238, 224);
             this.RosterImgPJ2_5.Name = "RosterImgPJ2_5";
-            this.RosterImgPJ2_5.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ2_5.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ6_4
             this.RosterImgPJ6_4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ6_4.Location = new System.Drawing.Point(803, 213);
+            this.RosterImgPJ6_4.Location = new System.Drawing.Point(886, 224);
             this.RosterImgPJ6_4.Name = "RosterImgPJ6_4";
-            this.RosterImgPJ6_4.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ6_4.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ5_4
             this.RosterImgPJ5_4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ5_4.Location = new System.Drawing.Point(143, 213);
+            this.RosterImgPJ5_4.Location = new System.Drawing.Point(710, 224);
             this.RosterImgPJ5_4.Name = "RosterImgPJ5_4";
-            this.RosterImgPJ5_4.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ5_4.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ4_4
             this.RosterImgPJ4_4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ4_4.Location = new System.Drawing.Point(663, 143);
+            this.RosterImgPJ4_4.Location = new System.Drawing.Point(534, 224);
             this.RosterImgPJ4_4.Name = "RosterImgPJ4_4";
-            this.RosterImgPJ4_4.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ4_4.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ3_4
             this.RosterImgPJ3_4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ3_4.Location = new System.Drawing.Point(3, 143);
+            this.RosterImgPJ3_4.Location = new System.Drawing.Point(358, 224);
             this.RosterImgPJ3_4.Name = "RosterImgPJ3_4";
-            this.RosterImgPJ3_4.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ3_4.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ2_4
             this.RosterImgPJ2_4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ2_4.Location = new System.Drawing.Point(523, 73);
+            this.RosterImgPJ2_4.Location = new System.Drawing.Point(182, 224);
             this.RosterImgPJ2_4.Name = "RosterImgPJ2_4";
-            this.RosterImgPJ2_4.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ2_4.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ6_3
             this.RosterImgPJ6_3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ6_3.Location = new System.Drawing.Point(733, 213);
+            this.RosterImgPJ6_3.Location = new System.Drawing.Point(998, 168);
             this.RosterImgPJ6_3.Name = "RosterImgPJ6_3";
-            this.RosterImgPJ6_3.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ6_3.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ5_3
             this.RosterImgPJ5_3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ5_3.Location = new System.Drawing.Point(73, 213);
+            this.RosterImgPJ5_3.Location = new System.Drawing.Point(822, 168);
             this.RosterImgPJ5_3.Name = "RosterImgPJ5_3";
-            this.RosterImgPJ5_3.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ5_3.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ4_3
             this.RosterImgPJ4_3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ4_3.Location = new System.Drawing.Point(593, 143);
+            this.RosterImgPJ4_3.Location = new System.Drawing.Point(646, 168);
             this.RosterImgPJ4_3.Name = "RosterImgPJ4_3";
-            this.RosterImgPJ4_3.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ4_3.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ3_3
             this.RosterImgPJ3_3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ3_3.Location = new System.Drawing.Point(1113, 73);
+            this.RosterImgPJ3_3.Location = new System.Drawing.Point(470, 168);
             this.RosterImgPJ3_3.Name = "RosterImgPJ3_3";
-            this.RosterImgPJ3_3.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ3_3.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ2_3
             this.RosterImgPJ2_3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ2_3.Location = new System.Drawing.Point(453, 73);
+            this.RosterImgPJ2_3.Location = new System.Drawing.Point(294, 168);
             this.RosterImgPJ2_3.Name = "RosterImgPJ2_3";
-            this.RosterImgPJ2_3.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ2_3.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ6_2
             this.RosterImgPJ6_2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ6_2.Location = new System.Drawing.Point(663, 213);
+            this.RosterImgPJ6_2.Location = new System.Drawing.Point(942, 168);
             this.RosterImgPJ6_2.Name = "RosterImgPJ6_2";
-            this.RosterImgPJ6_2.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ6_2.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ5_2
             this.RosterImgPJ5_2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ5_2.Location = new System.Drawing.Point(3, 213);
+            this.RosterImgPJ5_2.Location = new System.Drawing.Point(766, 168);
             this.RosterImgPJ5_2.Name = "RosterImgPJ5_2";
-            this.RosterImgPJ5_2.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ5_2.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ4_2
             this.RosterImgPJ4_2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ4_2.Location = new System.Drawing.Point(523, 143);
+            this.RosterImgPJ4_2.Location = new System.Drawing.Point(590, 168);
             this.RosterImgPJ4_2.Name = "RosterImgPJ4_2";
-            this.RosterImgPJ4_2.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ4_2.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ3_2
             this.RosterImgPJ3_2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ3_2.Location = new System.Drawing.Point(1043, 73);
+            this.RosterImgPJ3_2.Location = new System.Drawing.Point(414, 168);
             this.RosterImgPJ3_2.Name = "RosterImgPJ3_2";
-            this.RosterImgPJ3_2.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ3_2.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ2_2
             this.RosterImgPJ2_2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ2_2.Location = new System.Drawing.Point(383, 73);
+            this.RosterImgPJ2_2.Location = new System.Drawing.Point(238, 168);
             this.RosterImgPJ2_2.Name = "RosterImgPJ2_2";
-            this.RosterImgPJ2_2.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ2_2.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ6_1
             this.RosterImgPJ6_1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ6_1.Location = new System.Drawing.Point(593, 213);
+            this.RosterImgPJ6_1.Location = new System.Drawing.Point(886, 168);
             this.RosterImgPJ6_1.Name = "RosterImgPJ6_1";
-            this.RosterImgPJ6_1.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ6_1.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ5_1
             this.RosterImgPJ5_1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ5_1.Location = new System.Drawing.Point(1113, 143);
+            this.RosterImgPJ5_1.Location = new System.Drawing.Point(710, 168);
             this.RosterImgPJ5_1.Name = "RosterImgPJ5_1";
-            this.RosterImgPJ5_1.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ5_1.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ4_1
             this.RosterImgPJ4_1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ4_1.Location = new System.Drawing.Point(453, 143);
+            this.RosterImgPJ4_1.Location = new System.Drawing.Point(534, 168);
             this.RosterImgPJ4_1.Name = "RosterImgPJ4_1";
-            this.RosterImgPJ4_1.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ4_1.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ3_1
             this.RosterImgPJ3_1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ3_1.Location = new System.Drawing.Point(973, 73);
+            this.RosterImgPJ3_1.Location = new System.Drawing.Point(358, 168);
             this.RosterImgPJ3_1.Name = "RosterImgPJ3_1";
-            this.RosterImgPJ3_1.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ3_1.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ2_1
             this.RosterImgPJ2_1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ2_1.Location = new System.Drawing.Point(313, 73);
+            this.RosterImgPJ2_1.Location = new System.Drawing.Point(182, 168);
             this.RosterImgPJ2_1.Name = "RosterImgPJ2_1";
-            this.RosterImgPJ2_1.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ2_1.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ6_0
             this.RosterImgPJ6_0.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ6_0.Location = new System.Drawing.Point(523, 213);
+            this.RosterImgPJ6_0.Location = new System.Drawing.Point(939, 98);
             this.RosterImgPJ6_0.Name = "RosterImgPJ6_0";
             this.RosterImgPJ6_0.Size = new System.Drawing.Size(64, 64);
             // RosterImgPJ5_0
             this.RosterImgPJ5_0.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ5_0.Location = new System.Drawing.Point(1043, 143);
+            this.RosterImgPJ5_0.Location = new System.Drawing.Point(763, 98);
             this.RosterImgPJ5_0.Name = "RosterImgPJ5_0";
             this.RosterImgPJ5_0.Size = new System.Drawing.Size(64, 64);
             // RosterImgPJ4_0
             this.RosterImgPJ4_0.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ4_0.Location = new System.Drawing.Point(383, 143);
+            this.RosterImgPJ4_0.Location = new System.Drawing.Point(587, 98);
             this.RosterImgPJ4_0.Name = "RosterImgPJ4_0";
             this.RosterImgPJ4_0.Size = new System.Drawing.Size(64, 64);
             // RosterImgPJ3_0
             this.RosterImgPJ3_0.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ3_0.Location = new System.Drawing.Point(903, 73);
+            this.RosterImgPJ3_0.Location = new System.Drawing.Point(411, 98);
             this.RosterImgPJ3_0.Name = "RosterImgPJ3_0";
             this.RosterImgPJ3_0.Size = new System.Drawing.Size(64, 64);
             // RosterImgPJ2_0
             this.RosterImgPJ2_0.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ2_0.Location = new System.Drawing.Point(243, 73);
+            this.RosterImgPJ2_0.Location = new System.Drawing.Point(235, 98);
             this.RosterImgPJ2_0.Name = "RosterImgPJ2_0";
             this.RosterImgPJ2_0.Size = new System.Drawing.Size(64, 64);
             // RosterImgPJ1_6
             this.RosterImgPJ1_6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ1_6.Location = new System.Drawing.Point(3, 73);
+            this.RosterImgPJ1_6.Location = new System.Drawing.Point(118, 224);
             this.RosterImgPJ1_6.Name = "RosterImgPJ1_6";
-            this.RosterImgPJ1_6.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ1_6.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ1_5
             this.RosterImgPJ1_5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ1_5.Location = new System.Drawing.Point(1130, 3);
+            this.RosterImgPJ1_5.Location = new System.Drawing.Point(62, 224);
             this.RosterImgPJ1_5.Name = "RosterImgPJ1_5";
-            this.RosterImgPJ1_5.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ1_5.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ1_4
             this.RosterImgPJ1_4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ1_4.Location = new System.Drawing.Point(1060, 3);
+            this.RosterImgPJ1_4.Location = new System.Drawing.Point(6, 224);
             this.RosterImgPJ1_4.Name = "RosterImgPJ1_4";
-            this.RosterImgPJ1_4.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ1_4.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ1_3
             this.RosterImgPJ1_3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ1_3.Location = new System.Drawing.Point(990, 3);
+            this.RosterImgPJ1_3.Location = new System.Drawing.Point(118, 168);
             this.RosterImgPJ1_3.Name = "RosterImgPJ1_3";
-            this.RosterImgPJ1_3.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ1_3.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ1_2
             this.RosterImgPJ1_2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ1_2.Location = new System.Drawing.Point(920, 3);
+            this.RosterImgPJ1_2.Location = new System.Drawing.Point(62, 168);
             this.RosterImgPJ1_2.Name = "RosterImgPJ1_2";
-            this.RosterImgPJ1_2.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ1_2.Size = new System.Drawing.Size(50, 50);
             // RosterImgPJ1_1
             this.RosterImgPJ1_1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ1_1.Location = new System.Drawing.Point(850, 3);
+            this.RosterImgPJ1_1.Location = new System.Drawing.Point(6, 168);
             this.RosterImgPJ1_1.Name = "RosterImgPJ1_1";
-            this.RosterImgPJ1_1.Size = new System.Drawing.Size(64, 64);
+            this.RosterImgPJ1_1.Size = new System.Drawing.Size(50, 50);
             // Char1Control
             this.Char1Control.Controls.Add(this.tabPage5);
             this.Char1Control.Controls.Add(this.tabPage6);
@@ -5133,9 +5155,9 @@
             this.Char1Control.Controls.Add(this.tabPage9);
             this.Char1Control.Controls.Add(this.tabPage10);
             this.Char1Control.Controls.Add(this.tabPage11);
-            this.Char1Control.Location = new System.Drawing.Point(610, 3);
+            this.Char1Control.Location = new System.Drawing.Point(6, 40);
             this.Char1Control.Name = "Char1Control";
-            this.Char1Control.Size = new System.Drawing.Size(164, 53);
+            this.Char1Control.Size = new System.Drawing.Size(170, 52);
             this.Char1Control.TabIndex = 6;
             // tabPage5
             this.tabPage5.Controls.Add(this.Casilla1);
@@ -5222,41 +5244,41 @@
             this.SubCasilla1_6.TabIndex = 0;
             this.SubCasilla1_6.SelectedIndexChanged += new System.EventHandler(this.CambiarCasillaSecundaria);
             // label38
-            this.label38.Location = new System.Drawing.Point(243, 6);
+            this.label38.Location = new System.Drawing.Point(254, 5);
             this.label38.Name = "label38";
-            this.label38.Size = new System.Drawing.Size(70, 13);
+            this.label38.Size = new System.Drawing.Size(81, 17);
             this.label38.Text = "Total Slots";
             // RosterFila
             this.RosterFila.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.RosterFila.Location = new System.Drawing.Point(77, 3);
+            this.RosterFila.Location = new System.Drawing.Point(88, 3);
             this.RosterFila.Name = "RosterFila";
             this.RosterFila.Size = new System.Drawing.Size(160, 21);
             this.RosterFila.TabIndex = 7;
             this.RosterFila.SelectedIndexChanged += new System.EventHandler(this.CambiarFila);
             // RosterCasillasTotales
-            this.RosterCasillasTotales.Location = new System.Drawing.Point(317, 3);
+            this.RosterCasillasTotales.Location = new System.Drawing.Point(339, 3);
             this.RosterCasillasTotales.Name = "RosterCasillasTotales";
             this.RosterCasillasTotales.Size = new System.Drawing.Size(100, 20);
             this.RosterCasillasTotales.TabIndex = 8;
             // label37
-            this.label37.Location = new System.Drawing.Point(312, 22);
+            this.label37.Location = new System.Drawing.Point(312, 21);
             this.label37.Name = "label37";
-            this.label37.Size = new System.Drawing.Size(70, 13);
+            this.label37.Size = new System.Drawing.Size(81, 17);
             this.label37.Text = "Reference";
             // RosterImgPJ1_0
             this.RosterImgPJ1_0.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.RosterImgPJ1_0.Location = new System.Drawing.Point(780, 3);
+            this.RosterImgPJ1_0.Location = new System.Drawing.Point(59, 98);
             this.RosterImgPJ1_0.Name = "RosterImgPJ1_0";
             this.RosterImgPJ1_0.Size = new System.Drawing.Size(64, 64);
             // ReferencePJ
             this.ReferencePJ.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.ReferencePJ.Location = new System.Drawing.Point(386, 19);
+            this.ReferencePJ.Location = new System.Drawing.Point(397, 19);
             this.ReferencePJ.Name = "ReferencePJ";
             this.ReferencePJ.Size = new System.Drawing.Size(160, 21);
             this.ReferencePJ.TabIndex = 0;
             this.ReferencePJ.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // button1
-            this.button1.Location = new System.Drawing.Point(483, 3);
+            this.button1.Location = new System.Drawing.Point(505, 3);
             this.button1.Name = "button1";
             this.button1.Size = new System.Drawing.Size(121, 23);
             this.button1.TabIndex = 9;
@@ -5277,109 +5299,109 @@
             this.TabPage_Opponent.Text = "Tab Page Opponent";
             // MisionOpSetBox
             this.MisionOpSetBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionOpSetBox.Location = new System.Drawing.Point(269, 3);
+            this.MisionOpSetBox.Location = new System.Drawing.Point(283, 3);
             this.MisionOpSetBox.Name = "MisionOpSetBox";
             this.MisionOpSetBox.Size = new System.Drawing.Size(160, 21);
             this.MisionOpSetBox.TabIndex = 0;
             this.MisionOpSetBox.SelectedIndexChanged += new System.EventHandler(this.ReadMisionOpParams);
             // label39
-            this.label39.Location = new System.Drawing.Point(219, 6);
+            this.label39.Location = new System.Drawing.Point(226, 5);
             this.label39.Name = "label39";
-            this.label39.Size = new System.Drawing.Size(46, 13);
+            this.label39.Size = new System.Drawing.Size(53, 17);
             this.label39.Text = "Set";
             // MisionOpSelectBox
             this.MisionOpSelectBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionOpSelectBox.Location = new System.Drawing.Point(53, 3);
+            this.MisionOpSelectBox.Location = new System.Drawing.Point(60, 3);
             this.MisionOpSelectBox.Name = "MisionOpSelectBox";
             this.MisionOpSelectBox.Size = new System.Drawing.Size(160, 21);
             this.MisionOpSelectBox.TabIndex = 1;
             this.MisionOpSelectBox.SelectedIndexChanged += new System.EventHandler(this.FillFileBytes);
             // label40
-            this.label40.Location = new System.Drawing.Point(3, 6);
+            this.label40.Location = new System.Drawing.Point(3, 5);
             this.label40.Name = "label40";
-            this.label40.Size = new System.Drawing.Size(46, 13);
+            this.label40.Size = new System.Drawing.Size(53, 17);
             this.label40.Text = "Mission";
             // label258
-            this.label258.Location = new System.Drawing.Point(556, 22);
+            this.label258.Location = new System.Drawing.Point(578, 21);
             this.label258.Name = "label258";
-            this.label258.Size = new System.Drawing.Size(70, 13);
+            this.label258.Size = new System.Drawing.Size(81, 17);
             this.label258.Text = "Char IA5";
             // label259
-            this.label259.Location = new System.Drawing.Point(556, 22);
+            this.label259.Location = new System.Drawing.Point(578, 21);
             this.label259.Name = "label259";
-            this.label259.Size = new System.Drawing.Size(70, 13);
+            this.label259.Size = new System.Drawing.Size(81, 17);
             this.label259.Text = "Char IA4";
             // label260
-            this.label260.Location = new System.Drawing.Point(556, 22);
+            this.label260.Location = new System.Drawing.Point(578, 21);
             this.label260.Name = "label260";
-            this.label260.Size = new System.Drawing.Size(70, 13);
+            this.label260.Size = new System.Drawing.Size(81, 17);
             this.label260.Text = "Char IA3";
             // label261
-            this.label261.Location = new System.Drawing.Point(556, 22);
+            this.label261.Location = new System.Drawing.Point(578, 21);
             this.label261.Name = "label261";
-            this.label261.Size = new System.Drawing.Size(70, 13);
+            this.label261.Size = new System.Drawing.Size(81, 17);
             this.label261.Text = "Char IA2";
             // label262
-            this.label262.Location = new System.Drawing.Point(556, 22);
+            this.label262.Location = new System.Drawing.Point(578, 21);
             this.label262.Name = "label262";
-            this.label262.Size = new System.Drawing.Size(70, 13);
+            this.label262.Size = new System.Drawing.Size(81, 17);
             this.label262.Text = "Char IA1";
             // label263
-            this.label263.Location = new System.Drawing.Point(316, 22);
+            this.label263.Location = new System.Drawing.Point(327, 21);
             this.label263.Name = "label263";
-            this.label263.Size = new System.Drawing.Size(70, 13);
+            this.label263.Size = new System.Drawing.Size(81, 17);
             this.label263.Text = "Char Skin 5";
             // label264
-            this.label264.Location = new System.Drawing.Point(76, 22);
+            this.label264.Location = new System.Drawing.Point(76, 21);
             this.label264.Name = "label264";
-            this.label264.Size = new System.Drawing.Size(70, 13);
+            this.label264.Size = new System.Drawing.Size(81, 17);
             this.label264.Text = "Char 5";
             // label265
-            this.label265.Location = new System.Drawing.Point(316, 22);
+            this.label265.Location = new System.Drawing.Point(327, 21);
             this.label265.Name = "label265";
-            this.label265.Size = new System.Drawing.Size(70, 13);
+            this.label265.Size = new System.Drawing.Size(81, 17);
             this.label265.Text = "Char Skin 4";
             // label267
-            this.label267.Location = new System.Drawing.Point(76, 22);
+            this.label267.Location = new System.Drawing.Point(76, 21);
             this.label267.Name = "label267";
-            this.label267.Size = new System.Drawing.Size(70, 13);
+            this.label267.Size = new System.Drawing.Size(81, 17);
             this.label267.Text = "Char 4";
             // label268
-            this.label268.Location = new System.Drawing.Point(316, 22);
+            this.label268.Location = new System.Drawing.Point(327, 21);
             this.label268.Name = "label268";
-            this.label268.Size = new System.Drawing.Size(70, 13);
+            this.label268.Size = new System.Drawing.Size(81, 17);
             this.label268.Text = "Char Skin 3";
             // label269
-            this.label269.Location = new System.Drawing.Point(76, 22);
+            this.label269.Location = new System.Drawing.Point(76, 21);
             this.label269.Name = "label269";
-            this.label269.Size = new System.Drawing.Size(70, 13);
+            this.label269.Size = new System.Drawing.Size(81, 17);
             this.label269.Text = "Char 3";
             // MisionCharIABox5
-            this.MisionCharIABox5.Location = new System.Drawing.Point(630, 19);
+            this.MisionCharIABox5.Location = new System.Drawing.Point(663, 19);
             this.MisionCharIABox5.Name = "MisionCharIABox5";
             this.MisionCharIABox5.Size = new System.Drawing.Size(100, 20);
             this.MisionCharIABox5.TabIndex = 0;
             this.MisionCharIABox5.Leave += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharIABox4
-            this.MisionCharIABox4.Location = new System.Drawing.Point(630, 19);
+            this.MisionCharIABox4.Location = new System.Drawing.Point(663, 19);
             this.MisionCharIABox4.Name = "MisionCharIABox4";
             this.MisionCharIABox4.Size = new System.Drawing.Size(100, 20);
             this.MisionCharIABox4.TabIndex = 0;
             this.MisionCharIABox4.Leave += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharIABox3
-            this.MisionCharIABox3.Location = new System.Drawing.Point(630, 19);
+            this.MisionCharIABox3.Location = new System.Drawing.Point(663, 19);
             this.MisionCharIABox3.Name = "MisionCharIABox3";
             this.MisionCharIABox3.Size = new System.Drawing.Size(100, 20);
             this.MisionCharIABox3.TabIndex = 0;
             this.MisionCharIABox3.Leave += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharIABox2
-            this.MisionCharIABox2.Location = new System.Drawing.Point(630, 19);
+            this.MisionCharIABox2.Location = new System.Drawing.Point(663, 19);
             this.MisionCharIABox2.Name = "MisionCharIABox2";
             this.MisionCharIABox2.Size = new System.Drawing.Size(100, 20);
             this.MisionCharIABox2.TabIndex = 0;
             this.MisionCharIABox2.Leave += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharIABox1
-            this.MisionCharIABox1.Location = new System.Drawing.Point(630, 19);
+            this.MisionCharIABox1.Location = new System.Drawing.Point(663, 19);
             this.MisionCharIABox1.Name = "MisionCharIABox1";
             this.MisionCharIABox1.Size = new System.Drawing.Size(100, 20);
             this.MisionCharIABox1.TabIndex = 0;
@@ -5453,26 +5475,26 @@
             this.MisionCharItem3Box5.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem2Box5
             this.MisionCharItem2Box5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem2Box5.Location = new System.Drawing.Point(962, 19);
+            this.MisionCharItem2Box5.Location = new System.Drawing.Point(995, 19);
             this.MisionCharItem2Box5.Name = "MisionCharItem2Box5";
             this.MisionCharItem2Box5.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem2Box5.TabIndex = 7;
             this.MisionCharItem2Box5.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem1Box5
             this.MisionCharItem1Box5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem1Box5.Location = new System.Drawing.Point(796, 19);
+            this.MisionCharItem1Box5.Location = new System.Drawing.Point(829, 19);
             this.MisionCharItem1Box5.Name = "MisionCharItem1Box5";
             this.MisionCharItem1Box5.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem1Box5.TabIndex = 8;
             this.MisionCharItem1Box5.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // label266
-            this.label266.Location = new System.Drawing.Point(316, 22);
+            this.label266.Location = new System.Drawing.Point(327, 21);
             this.label266.Name = "label266";
-            this.label266.Size = new System.Drawing.Size(70, 13);
+            this.label266.Size = new System.Drawing.Size(81, 17);
             this.label266.Text = "Char Skin 2";
             // MisionCharSkinBox5
             this.MisionCharSkinBox5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharSkinBox5.Location = new System.Drawing.Point(390, 19);
+            this.MisionCharSkinBox5.Location = new System.Drawing.Point(412, 19);
             this.MisionCharSkinBox5.Name = "MisionCharSkinBox5";
             this.MisionCharSkinBox5.Size = new System.Drawing.Size(160, 21);
             this.MisionCharSkinBox5.TabIndex = 9;
@@ -5498,7 +5520,7 @@
             this.MisionCharSkinBox5.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharBox5
             this.MisionCharBox5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharBox5.Location = new System.Drawing.Point(150, 19);
+            this.MisionCharBox5.Location = new System.Drawing.Point(161, 19);
             this.MisionCharBox5.Name = "MisionCharBox5";
             this.MisionCharBox5.Size = new System.Drawing.Size(160, 21);
             this.MisionCharBox5.TabIndex = 10;
@@ -5547,26 +5569,26 @@
             this.MisionCharItem3Box4.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem2Box4
             this.MisionCharItem2Box4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem2Box4.Location = new System.Drawing.Point(962, 19);
+            this.MisionCharItem2Box4.Location = new System.Drawing.Point(995, 19);
             this.MisionCharItem2Box4.Name = "MisionCharItem2Box4";
             this.MisionCharItem2Box4.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem2Box4.TabIndex = 7;
             this.MisionCharItem2Box4.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem1Box4
             this.MisionCharItem1Box4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem1Box4.Location = new System.Drawing.Point(796, 19);
+            this.MisionCharItem1Box4.Location = new System.Drawing.Point(829, 19);
             this.MisionCharItem1Box4.Name = "MisionCharItem1Box4";
             this.MisionCharItem1Box4.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem1Box4.TabIndex = 8;
             this.MisionCharItem1Box4.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // label254
-            this.label254.Location = new System.Drawing.Point(76, 22);
+            this.label254.Location = new System.Drawing.Point(76, 21);
             this.label254.Name = "label254";
-            this.label254.Size = new System.Drawing.Size(70, 13);
+            this.label254.Size = new System.Drawing.Size(81, 17);
             this.label254.Text = "Char 2";
             // MisionCharSkinBox4
             this.MisionCharSkinBox4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharSkinBox4.Location = new System.Drawing.Point(390, 19);
+            this.MisionCharSkinBox4.Location = new System.Drawing.Point(412, 19);
             this.MisionCharSkinBox4.Name = "MisionCharSkinBox4";
             this.MisionCharSkinBox4.Size = new System.Drawing.Size(160, 21);
             this.MisionCharSkinBox4.TabIndex = 9;
@@ -5592,7 +5614,7 @@
             this.MisionCharSkinBox4.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharBox4
             this.MisionCharBox4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharBox4.Location = new System.Drawing.Point(150, 19);
+            this.MisionCharBox4.Location = new System.Drawing.Point(161, 19);
             this.MisionCharBox4.Name = "MisionCharBox4";
             this.MisionCharBox4.Size = new System.Drawing.Size(160, 21);
             this.MisionCharBox4.TabIndex = 10;
@@ -5641,26 +5663,26 @@
             this.MisionCharItem3Box3.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem2Box3
             this.MisionCharItem2Box3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem2Box3.Location = new System.Drawing.Point(962, 19);
+            this.MisionCharItem2Box3.Location = new System.Drawing.Point(995, 19);
             this.MisionCharItem2Box3.Name = "MisionCharItem2Box3";
             this.MisionCharItem2Box3.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem2Box3.TabIndex = 7;
             this.MisionCharItem2Box3.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem1Box3
             this.MisionCharItem1Box3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem1Box3.Location = new System.Drawing.Point(796, 19);
+            this.MisionCharItem1Box3.Location = new System.Drawing.Point(829, 19);
             this.MisionCharItem1Box3.Name = "MisionCharItem1Box3";
             this.MisionCharItem1Box3.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem1Box3.TabIndex = 8;
             this.MisionCharItem1Box3.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // label242
-            this.label242.Location = new System.Drawing.Point(316, 22);
+            this.label242.Location = new System.Drawing.Point(327, 21);
             this.label242.Name = "label242";
-            this.label242.Size = new System.Drawing.Size(70, 13);
+            this.label242.Size = new System.Drawing.Size(81, 17);
             this.label242.Text = "Char Skin 1";
             // MisionCharSkinBox3
             this.MisionCharSkinBox3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharSkinBox3.Location = new System.Drawing.Point(390, 19);
+            this.MisionCharSkinBox3.Location = new System.Drawing.Point(412, 19);
             this.MisionCharSkinBox3.Name = "MisionCharSkinBox3";
             this.MisionCharSkinBox3.Size = new System.Drawing.Size(160, 21);
             this.MisionCharSkinBox3.TabIndex = 9;
@@ -5686,7 +5708,7 @@
             this.MisionCharSkinBox3.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharBox3
             this.MisionCharBox3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharBox3.Location = new System.Drawing.Point(150, 19);
+            this.MisionCharBox3.Location = new System.Drawing.Point(161, 19);
             this.MisionCharBox3.Name = "MisionCharBox3";
             this.MisionCharBox3.Size = new System.Drawing.Size(160, 21);
             this.MisionCharBox3.TabIndex = 10;
@@ -5735,26 +5757,26 @@
             this.MisionCharItem3Box2.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem2Box2
             this.MisionCharItem2Box2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem2Box2.Location = new System.Drawing.Point(962, 19);
+            this.MisionCharItem2Box2.Location = new System.Drawing.Point(995, 19);
             this.MisionCharItem2Box2.Name = "MisionCharItem2Box2";
             this.MisionCharItem2Box2.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem2Box2.TabIndex = 7;
             this.MisionCharItem2Box2.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem1Box2
             this.MisionCharItem1Box2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem1Box2.Location = new System.Drawing.Point(796, 19);
+            this.MisionCharItem1Box2.Location = new System.Drawing.Point(829, 19);
             this.MisionCharItem1Box2.Name = "MisionCharItem1Box2";
             this.MisionCharItem1Box2.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem1Box2.TabIndex = 8;
             this.MisionCharItem1Box2.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // label230
-            this.label230.Location = new System.Drawing.Point(76, 22);
+            this.label230.Location = new System.Drawing.Point(76, 21);
             this.label230.Name = "label230";
-            this.label230.Size = new System.Drawing.Size(70, 13);
+            this.label230.Size = new System.Drawing.Size(81, 17);
             this.label230.Text = "Char 1";
             // MisionCharSkinBox2
             this.MisionCharSkinBox2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharSkinBox2.Location = new System.Drawing.Point(390, 19);
+            this.MisionCharSkinBox2.Location = new System.Drawing.Point(412, 19);
             this.MisionCharSkinBox2.Name = "MisionCharSkinBox2";
             this.MisionCharSkinBox2.Size = new System.Drawing.Size(160, 21);
             this.MisionCharSkinBox2.TabIndex = 9;
@@ -5780,7 +5802,7 @@
             this.MisionCharSkinBox2.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharBox2
             this.MisionCharBox2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharBox2.Location = new System.Drawing.Point(150, 19);
+            this.MisionCharBox2.Location = new System.Drawing.Point(161, 19);
             this.MisionCharBox2.Name = "MisionCharBox2";
             this.MisionCharBox2.Size = new System.Drawing.Size(160, 21);
             this.MisionCharBox2.TabIndex = 10;
@@ -5829,26 +5851,26 @@
             this.MisionCharItem3Box1.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem2Box1
             this.MisionCharItem2Box1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem2Box1.Location = new System.Drawing.Point(962, 19);
+            this.MisionCharItem2Box1.Location = new System.Drawing.Point(995, 19);
             this.MisionCharItem2Box1.Name = "MisionCharItem2Box1";
             this.MisionCharItem2Box1.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem2Box1.TabIndex = 7;
             this.MisionCharItem2Box1.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // MisionCharItem1Box1
             this.MisionCharItem1Box1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharItem1Box1.Location = new System.Drawing.Point(796, 19);
+            this.MisionCharItem1Box1.Location = new System.Drawing.Point(829, 19);
             this.MisionCharItem1Box1.Name = "MisionCharItem1Box1";
             this.MisionCharItem1Box1.Size = new System.Drawing.Size(160, 21);
             this.MisionCharItem1Box1.TabIndex = 8;
             this.MisionCharItem1Box1.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentItems);
             // label223
-            this.label223.Location = new System.Drawing.Point(3, 60);
+            this.label223.Location = new System.Drawing.Point(3, 59);
             this.label223.Name = "label223";
-            this.label223.Size = new System.Drawing.Size(46, 13);
+            this.label223.Size = new System.Drawing.Size(53, 17);
             this.label223.Text = "DP";
             // MisionCharSkinBox1
             this.MisionCharSkinBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharSkinBox1.Location = new System.Drawing.Point(390, 19);
+            this.MisionCharSkinBox1.Location = new System.Drawing.Point(412, 19);
             this.MisionCharSkinBox1.Name = "MisionCharSkinBox1";
             this.MisionCharSkinBox1.Size = new System.Drawing.Size(160, 21);
             this.MisionCharSkinBox1.TabIndex = 9;
@@ -5874,14 +5896,14 @@
             this.MisionCharSkinBox1.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentChar);
             // MisionCharBox1
             this.MisionCharBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionCharBox1.Location = new System.Drawing.Point(150, 19);
+            this.MisionCharBox1.Location = new System.Drawing.Point(161, 19);
             this.MisionCharBox1.Name = "MisionCharBox1";
             this.MisionCharBox1.Size = new System.Drawing.Size(160, 21);
             this.MisionCharBox1.TabIndex = 10;
             this.MisionCharBox1.SelectedIndexChanged += new System.EventHandler(this.UpdateOpponentChar);
             // MisionDPBox
             this.MisionDPBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionDPBox.Location = new System.Drawing.Point(53, 57);
+            this.MisionDPBox.Location = new System.Drawing.Point(60, 57);
             this.MisionDPBox.Name = "MisionDPBox";
             this.MisionDPBox.Size = new System.Drawing.Size(160, 21);
             this.MisionDPBox.TabIndex = 0;
@@ -5889,13 +5911,13 @@
             "0", "1", "2", "3", "4", "5"});
             this.MisionDPBox.SelectedIndexChanged += new System.EventHandler(this.UpdateMainMissionValues);
             // label210
-            this.label210.Location = new System.Drawing.Point(771, 33);
+            this.label210.Location = new System.Drawing.Point(792, 32);
             this.label210.Name = "label210";
-            this.label210.Size = new System.Drawing.Size(46, 13);
+            this.label210.Size = new System.Drawing.Size(53, 17);
             this.label210.Text = "Limit";
             // MisionLimitBox
             this.MisionLimitBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionLimitBox.Location = new System.Drawing.Point(821, 30);
+            this.MisionLimitBox.Location = new System.Drawing.Point(849, 30);
             this.MisionLimitBox.Name = "MisionLimitBox";
             this.MisionLimitBox.Size = new System.Drawing.Size(160, 21);
             this.MisionLimitBox.TabIndex = 1;
@@ -5903,37 +5925,37 @@
             "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12", "13", "14"});
             this.MisionLimitBox.SelectedIndexChanged += new System.EventHandler(this.UpdateMainMissionValues);
             // label209
-            this.label209.Location = new System.Drawing.Point(259, 33);
+            this.label209.Location = new System.Drawing.Point(266, 32);
             this.label209.Name = "label209";
-            this.label209.Size = new System.Drawing.Size(46, 13);
+            this.label209.Size = new System.Drawing.Size(53, 17);
             this.label209.Text = "Song";
             // MisionSongBox
             this.MisionSongBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionSongBox.Location = new System.Drawing.Point(309, 30);
+            this.MisionSongBox.Location = new System.Drawing.Point(323, 30);
             this.MisionSongBox.Name = "MisionSongBox";
             this.MisionSongBox.Size = new System.Drawing.Size(160, 21);
             this.MisionSongBox.TabIndex = 2;
             this.MisionSongBox.SelectedIndexChanged += new System.EventHandler(this.UpdateMainMissionValues);
             // label207
-            this.label207.Location = new System.Drawing.Point(3, 33);
+            this.label207.Location = new System.Drawing.Point(3, 32);
             this.label207.Name = "label207";
-            this.label207.Size = new System.Drawing.Size(46, 13);
+            this.label207.Size = new System.Drawing.Size(53, 17);
             this.label207.Text = "Map";
             // MisionMapBox
             this.MisionMapBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionMapBox.Location = new System.Drawing.Point(53, 30);
+            this.MisionMapBox.Location = new System.Drawing.Point(60, 30);
             this.MisionMapBox.Name = "MisionMapBox";
             this.MisionMapBox.Size = new System.Drawing.Size(160, 21);
             this.MisionMapBox.TabIndex = 3;
             this.MisionMapBox.SelectedIndexChanged += new System.EventHandler(this.UpdateMainMissionValues);
             // label206
-            this.label206.Location = new System.Drawing.Point(771, 6);
+            this.label206.Location = new System.Drawing.Point(792, 5);
             this.label206.Name = "label206";
-            this.label206.Size = new System.Drawing.Size(46, 13);
+            this.label206.Size = new System.Drawing.Size(53, 17);
             this.label206.Text = "Time";
             // MisionTimeBox
             this.MisionTimeBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionTimeBox.Location = new System.Drawing.Point(821, 3);
+            this.MisionTimeBox.Location = new System.Drawing.Point(849, 3);
             this.MisionTimeBox.Name = "MisionTimeBox";
             this.MisionTimeBox.Size = new System.Drawing.Size(160, 21);
             this.MisionTimeBox.TabIndex = 4;
@@ -5958,21 +5980,21 @@
             "252", "253", "254", "255"});
             this.MisionTimeBox.SelectedIndexChanged += new System.EventHandler(this.UpdateMainMissionValues);
             // label205
-            this.label205.Location = new System.Drawing.Point(3, 6);
+            this.label205.Location = new System.Drawing.Point(3, 5);
             this.label205.Name = "label205";
-            this.label205.Size = new System.Drawing.Size(46, 13);
+            this.label205.Size = new System.Drawing.Size(53, 17);
             this.label205.Text = "Mission";
             // MisionSelectBox
             this.MisionSelectBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionSelectBox.Location = new System.Drawing.Point(53, 3);
+            this.MisionSelectBox.Location = new System.Drawing.Point(60, 3);
             this.MisionSelectBox.Name = "MisionSelectBox";
             this.MisionSelectBox.Size = new System.Drawing.Size(200, 21);
             this.MisionSelectBox.TabIndex = 5;
             this.MisionSelectBox.SelectedIndexChanged += new System.EventHandler(this.SelectMissionMain);
             // label204
-            this.label204.Location = new System.Drawing.Point(597, 87);
+            this.label204.Location = new System.Drawing.Point(609, 86);
             this.label204.Name = "label204";
-            this.label204.Size = new System.Drawing.Size(28, 13);
+            this.label204.Size = new System.Drawing.Size(32, 17);
             this.label204.Text = "0x97";
             // othersToolStripMenuItem
             this.othersToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
@@ -5983,19 +6005,23 @@
             this.toolStripMenuItem2,
             this.DBTCreateBtn,
             this.TESTToolStripBtn});
+            this.othersToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.othersToolStripMenuItem.Name = "othersToolStripMenuItem";
             this.othersToolStripMenuItem.Text = "Others";
             // dBTExportToolStripMenuItem
             this.dBTExportToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.exportAsPNG,
             this.exportAsBMP});
+            this.dBTExportToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.dBTExportToolStripMenuItem.Name = "dBTExportToolStripMenuItem";
             this.dBTExportToolStripMenuItem.Text = "DBT Export";
             // exportAsPNG
+            this.exportAsPNG.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.exportAsPNG.Name = "exportAsPNG";
             this.exportAsPNG.Text = "Export as PNG";
             this.exportAsPNG.Click += new System.EventHandler(this.DBTExportFolder);
             // exportAsBMP
+            this.exportAsBMP.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.exportAsBMP.Name = "exportAsBMP";
             this.exportAsBMP.Text = "Export as BMP";
             this.exportAsBMP.Click += new System.EventHandler(this.DBTExportFolder);
@@ -6007,22 +6033,22 @@
             this.tabControl17.Controls.Add(this.tabPage60);
             this.tabControl17.Location = new System.Drawing.Point(6, 19);
             this.tabControl17.Name = "tabControl17";
-            this.tabControl17.Size = new System.Drawing.Size(1196, 396);
+            this.tabControl17.Size = new System.Drawing.Size(1220, 396);
             this.tabControl17.TabIndex = 0;
             // tabPage54
             this.tabPage54.Controls.Add(this.groupBox7);
             this.tabPage54.Controls.Add(this.File17Param8083);
             this.tabPage54.Name = "tabPage54";
-            this.tabPage54.Size = new System.Drawing.Size(1188, 370);
+            this.tabPage54.Size = new System.Drawing.Size(1212, 370);
             this.tabPage54.Text = "Flags";
             // label86
-            this.label86.Location = new System.Drawing.Point(399, 87);
+            this.label86.Location = new System.Drawing.Point(407, 86);
             this.label86.Name = "label86";
-            this.label86.Size = new System.Drawing.Size(28, 13);
+            this.label86.Size = new System.Drawing.Size(32, 17);
             this.label86.Text = "0x96";
             // File17Param97
             this.File17Param97.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param97.Location = new System.Drawing.Point(629, 84);
+            this.File17Param97.Location = new System.Drawing.Point(645, 84);
             this.File17Param97.Name = "File17Param97";
             this.File17Param97.Size = new System.Drawing.Size(160, 21);
             this.File17Param97.TabIndex = 0;
@@ -6047,13 +6073,13 @@
             "252", "253", "254", "255"});
             this.File17Param97.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label85
-            this.label85.Location = new System.Drawing.Point(201, 87);
+            this.label85.Location = new System.Drawing.Point(205, 86);
             this.label85.Name = "label85";
-            this.label85.Size = new System.Drawing.Size(28, 13);
+            this.label85.Size = new System.Drawing.Size(32, 17);
             this.label85.Text = "0x95";
             // File17Param96
             this.File17Param96.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param96.Location = new System.Drawing.Point(431, 84);
+            this.File17Param96.Location = new System.Drawing.Point(443, 84);
             this.File17Param96.Name = "File17Param96";
             this.File17Param96.Size = new System.Drawing.Size(160, 21);
             this.File17Param96.TabIndex = 1;
@@ -6078,13 +6104,13 @@
             "252", "253", "254", "255"});
             this.File17Param96.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label84
-            this.label84.Location = new System.Drawing.Point(3, 87);
+            this.label84.Location = new System.Drawing.Point(3, 86);
             this.label84.Name = "label84";
-            this.label84.Size = new System.Drawing.Size(28, 13);
+            this.label84.Size = new System.Drawing.Size(32, 17);
             this.label84.Text = "0x94";
             // File17Param95
             this.File17Param95.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param95.Location = new System.Drawing.Point(233, 84);
+            this.File17Param95.Location = new System.Drawing.Point(241, 84);
             this.File17Param95.Name = "File17Param95";
             this.File17Param95.Size = new System.Drawing.Size(160, 21);
             this.File17Param95.TabIndex = 2;
@@ -6109,13 +6135,13 @@
             "252", "253", "254", "255"});
             this.File17Param95.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label83
-            this.label83.Location = new System.Drawing.Point(993, 60);
+            this.label83.Location = new System.Drawing.Point(1013, 59);
             this.label83.Name = "label83";
-            this.label83.Size = new System.Drawing.Size(28, 13);
+            this.label83.Size = new System.Drawing.Size(32, 17);
             this.label83.Text = "0x93";
             // File17Param94
             this.File17Param94.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param94.Location = new System.Drawing.Point(35, 84);
+            this.File17Param94.Location = new System.Drawing.Point(39, 84);
             this.File17Param94.Name = "File17Param94";
             this.File17Param94.Size = new System.Drawing.Size(160, 21);
             this.File17Param94.TabIndex = 3;
@@ -6140,13 +6166,13 @@
             "252", "253", "254", "255"});
             this.File17Param94.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label82
-            this.label82.Location = new System.Drawing.Point(795, 60);
+            this.label82.Location = new System.Drawing.Point(811, 59);
             this.label82.Name = "label82";
-            this.label82.Size = new System.Drawing.Size(28, 13);
+            this.label82.Size = new System.Drawing.Size(32, 17);
             this.label82.Text = "0x92";
             // File17Param93
             this.File17Param93.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param93.Location = new System.Drawing.Point(1025, 57);
+            this.File17Param93.Location = new System.Drawing.Point(1049, 57);
             this.File17Param93.Name = "File17Param93";
             this.File17Param93.Size = new System.Drawing.Size(160, 21);
             this.File17Param93.TabIndex = 4;
@@ -6171,13 +6197,13 @@
             "252", "253", "254", "255"});
             this.File17Param93.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label81
-            this.label81.Location = new System.Drawing.Point(597, 60);
+            this.label81.Location = new System.Drawing.Point(609, 59);
             this.label81.Name = "label81";
-            this.label81.Size = new System.Drawing.Size(28, 13);
+            this.label81.Size = new System.Drawing.Size(32, 17);
             this.label81.Text = "0x91";
             // File17Param92
             this.File17Param92.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param92.Location = new System.Drawing.Point(827, 57);
+            this.File17Param92.Location = new System.Drawing.Point(847, 57);
             this.File17Param92.Name = "File17Param92";
             this.File17Param92.Size = new System.Drawing.Size(160, 21);
             this.File17Param92.TabIndex = 5;
@@ -6202,13 +6228,13 @@
             "252", "253", "254", "255"});
             this.File17Param92.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label80
-            this.label80.Location = new System.Drawing.Point(399, 60);
+            this.label80.Location = new System.Drawing.Point(407, 59);
             this.label80.Name = "label80";
-            this.label80.Size = new System.Drawing.Size(28, 13);
+            this.label80.Size = new System.Drawing.Size(32, 17);
             this.label80.Text = "0x90";
             // File17Param91
             this.File17Param91.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param91.Location = new System.Drawing.Point(629, 57);
+            this.File17Param91.Location = new System.Drawing.Point(645, 57);
             this.File17Param91.Name = "File17Param91";
             this.File17Param91.Size = new System.Drawing.Size(160, 21);
             this.File17Param91.TabIndex = 6;
@@ -6233,13 +6259,13 @@
             "252", "253", "254", "255"});
             this.File17Param91.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label79
-            this.label79.Location = new System.Drawing.Point(201, 60);
+            this.label79.Location = new System.Drawing.Point(205, 59);
             this.label79.Name = "label79";
-            this.label79.Size = new System.Drawing.Size(28, 13);
+            this.label79.Size = new System.Drawing.Size(32, 17);
             this.label79.Text = "0x8F";
             // File17Param90
             this.File17Param90.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param90.Location = new System.Drawing.Point(431, 57);
+            this.File17Param90.Location = new System.Drawing.Point(443, 57);
             this.File17Param90.Name = "File17Param90";
             this.File17Param90.Size = new System.Drawing.Size(160, 21);
             this.File17Param90.TabIndex = 7;
@@ -6264,13 +6290,13 @@
             "252", "253", "254", "255"});
             this.File17Param90.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label78
-            this.label78.Location = new System.Drawing.Point(3, 60);
+            this.label78.Location = new System.Drawing.Point(3, 59);
             this.label78.Name = "label78";
-            this.label78.Size = new System.Drawing.Size(28, 13);
+            this.label78.Size = new System.Drawing.Size(32, 17);
             this.label78.Text = "0x8E";
             // File17Param8F
             this.File17Param8F.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param8F.Location = new System.Drawing.Point(233, 57);
+            this.File17Param8F.Location = new System.Drawing.Point(241, 57);
             this.File17Param8F.Name = "File17Param8F";
             this.File17Param8F.Size = new System.Drawing.Size(160, 21);
             this.File17Param8F.TabIndex = 8;
@@ -6295,13 +6321,13 @@
             "252", "253", "254", "255"});
             this.File17Param8F.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label77
-            this.label77.Location = new System.Drawing.Point(399, 33);
+            this.label77.Location = new System.Drawing.Point(407, 32);
             this.label77.Name = "label77";
-            this.label77.Size = new System.Drawing.Size(28, 13);
+            this.label77.Size = new System.Drawing.Size(32, 17);
             this.label77.Text = "0x8A";
             // File17Param8E
             this.File17Param8E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param8E.Location = new System.Drawing.Point(35, 57);
+            this.File17Param8E.Location = new System.Drawing.Point(39, 57);
             this.File17Param8E.Name = "File17Param8E";
             this.File17Param8E.Size = new System.Drawing.Size(160, 21);
             this.File17Param8E.TabIndex = 9;
@@ -6326,13 +6352,13 @@
             "252", "253", "254", "255"});
             this.File17Param8E.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label73
-            this.label73.Location = new System.Drawing.Point(201, 33);
+            this.label73.Location = new System.Drawing.Point(205, 32);
             this.label73.Name = "label73";
-            this.label73.Size = new System.Drawing.Size(28, 13);
+            this.label73.Size = new System.Drawing.Size(32, 17);
             this.label73.Text = "0x89";
             // File17Param8A
             this.File17Param8A.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param8A.Location = new System.Drawing.Point(431, 30);
+            this.File17Param8A.Location = new System.Drawing.Point(443, 30);
             this.File17Param8A.Name = "File17Param8A";
             this.File17Param8A.Size = new System.Drawing.Size(160, 21);
             this.File17Param8A.TabIndex = 10;
@@ -6357,13 +6383,13 @@
             "252", "253", "254", "255"});
             this.File17Param8A.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label72
-            this.label72.Location = new System.Drawing.Point(3, 33);
+            this.label72.Location = new System.Drawing.Point(3, 32);
             this.label72.Name = "label72";
-            this.label72.Size = new System.Drawing.Size(28, 13);
+            this.label72.Size = new System.Drawing.Size(32, 17);
             this.label72.Text = "0x88";
             // File17Param89
             this.File17Param89.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param89.Location = new System.Drawing.Point(233, 30);
+            this.File17Param89.Location = new System.Drawing.Point(241, 30);
             this.File17Param89.Name = "File17Param89";
             this.File17Param89.Size = new System.Drawing.Size(160, 21);
             this.File17Param89.TabIndex = 11;
@@ -6388,13 +6414,13 @@
             "252", "253", "254", "255"});
             this.File17Param89.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label71
-            this.label71.Location = new System.Drawing.Point(993, 6);
+            this.label71.Location = new System.Drawing.Point(1013, 5);
             this.label71.Name = "label71";
-            this.label71.Size = new System.Drawing.Size(28, 13);
+            this.label71.Size = new System.Drawing.Size(32, 17);
             this.label71.Text = "0x87";
             // File17Param88
             this.File17Param88.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param88.Location = new System.Drawing.Point(35, 30);
+            this.File17Param88.Location = new System.Drawing.Point(39, 30);
             this.File17Param88.Name = "File17Param88";
             this.File17Param88.Size = new System.Drawing.Size(160, 21);
             this.File17Param88.TabIndex = 12;
@@ -6419,13 +6445,13 @@
             "252", "253", "254", "255"});
             this.File17Param88.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label70
-            this.label70.Location = new System.Drawing.Point(795, 6);
+            this.label70.Location = new System.Drawing.Point(811, 5);
             this.label70.Name = "label70";
-            this.label70.Size = new System.Drawing.Size(28, 13);
+            this.label70.Size = new System.Drawing.Size(32, 17);
             this.label70.Text = "0x86";
             // File17Param87
             this.File17Param87.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param87.Location = new System.Drawing.Point(1025, 3);
+            this.File17Param87.Location = new System.Drawing.Point(1049, 3);
             this.File17Param87.Name = "File17Param87";
             this.File17Param87.Size = new System.Drawing.Size(160, 21);
             this.File17Param87.TabIndex = 13;
@@ -6450,13 +6476,13 @@
             "252", "253", "254", "255"});
             this.File17Param87.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label69
-            this.label69.Location = new System.Drawing.Point(597, 6);
+            this.label69.Location = new System.Drawing.Point(609, 5);
             this.label69.Name = "label69";
-            this.label69.Size = new System.Drawing.Size(28, 13);
+            this.label69.Size = new System.Drawing.Size(32, 17);
             this.label69.Text = "0x85";
             // File17Param86
             this.File17Param86.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param86.Location = new System.Drawing.Point(827, 3);
+            this.File17Param86.Location = new System.Drawing.Point(847, 3);
             this.File17Param86.Name = "File17Param86";
             this.File17Param86.Size = new System.Drawing.Size(160, 21);
             this.File17Param86.TabIndex = 14;
@@ -6481,13 +6507,13 @@
             "252", "253", "254", "255"});
             this.File17Param86.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label68
-            this.label68.Location = new System.Drawing.Point(399, 6);
+            this.label68.Location = new System.Drawing.Point(407, 5);
             this.label68.Name = "label68";
-            this.label68.Size = new System.Drawing.Size(28, 13);
+            this.label68.Size = new System.Drawing.Size(32, 17);
             this.label68.Text = "0x84";
             // File17Param85
             this.File17Param85.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param85.Location = new System.Drawing.Point(629, 3);
+            this.File17Param85.Location = new System.Drawing.Point(645, 3);
             this.File17Param85.Name = "File17Param85";
             this.File17Param85.Size = new System.Drawing.Size(160, 21);
             this.File17Param85.TabIndex = 15;
@@ -6512,13 +6538,13 @@
             "252", "253", "254", "255"});
             this.File17Param85.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label67
-            this.label67.Location = new System.Drawing.Point(3, 60);
+            this.label67.Location = new System.Drawing.Point(3, 59);
             this.label67.Name = "label67";
-            this.label67.Size = new System.Drawing.Size(28, 13);
+            this.label67.Size = new System.Drawing.Size(32, 17);
             this.label67.Text = "0xAC";
             // File17Param84
             this.File17Param84.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param84.Location = new System.Drawing.Point(431, 3);
+            this.File17Param84.Location = new System.Drawing.Point(443, 3);
             this.File17Param84.Name = "File17Param84";
             this.File17Param84.Size = new System.Drawing.Size(160, 21);
             this.File17Param84.TabIndex = 16;
@@ -6596,7 +6622,7 @@
             this.tabPage55.Controls.Add(this.label76);
             this.tabPage55.Controls.Add(this.label375);
             this.tabPage55.Name = "tabPage55";
-            this.tabPage55.Size = new System.Drawing.Size(1188, 370);
+            this.tabPage55.Size = new System.Drawing.Size(1212, 370);
             this.tabPage55.Text = "0x04-0x7F";
             // tabPage56
             this.tabPage56.Controls.Add(this.File17ParamA0);
@@ -6672,16 +6698,16 @@
             this.tabPage56.Controls.Add(this.label392);
             this.tabPage56.Controls.Add(this.label63);
             this.tabPage56.Name = "tabPage56";
-            this.tabPage56.Size = new System.Drawing.Size(1188, 370);
+            this.tabPage56.Size = new System.Drawing.Size(1212, 370);
             this.tabPage56.Text = "0xA0-0xCF";
             // label111
-            this.label111.Location = new System.Drawing.Point(993, 33);
+            this.label111.Location = new System.Drawing.Point(1013, 32);
             this.label111.Name = "label111";
-            this.label111.Size = new System.Drawing.Size(28, 13);
+            this.label111.Size = new System.Drawing.Size(32, 17);
             this.label111.Text = "0xAB";
             // File17ParamAC
             this.File17ParamAC.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamAC.Location = new System.Drawing.Point(35, 57);
+            this.File17ParamAC.Location = new System.Drawing.Point(39, 57);
             this.File17ParamAC.Name = "File17ParamAC";
             this.File17ParamAC.Size = new System.Drawing.Size(160, 21);
             this.File17ParamAC.TabIndex = 0;
@@ -6707,33 +6733,33 @@
             this.File17ParamAC.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamAB
             this.File17ParamAB.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamAB.Location = new System.Drawing.Point(1025, 30);
+            this.File17ParamAB.Location = new System.Drawing.Point(1049, 30);
             this.File17ParamAB.Name = "File17ParamAB";
             this.File17ParamAB.Size = new System.Drawing.Size(160, 21);
             this.File17ParamAB.TabIndex = 1;
             this.File17ParamAB.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamAA
             this.File17ParamAA.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamAA.Location = new System.Drawing.Point(827, 30);
+            this.File17ParamAA.Location = new System.Drawing.Point(847, 30);
             this.File17ParamAA.Name = "File17ParamAA";
             this.File17ParamAA.Size = new System.Drawing.Size(160, 21);
             this.File17ParamAA.TabIndex = 2;
             this.File17ParamAA.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label110
-            this.label110.Location = new System.Drawing.Point(795, 33);
+            this.label110.Location = new System.Drawing.Point(811, 32);
             this.label110.Name = "label110";
-            this.label110.Size = new System.Drawing.Size(28, 13);
+            this.label110.Size = new System.Drawing.Size(32, 17);
             this.label110.Text = "0xAA";
             // File17ParamA8
             this.File17ParamA8.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA8.Location = new System.Drawing.Point(431, 30);
+            this.File17ParamA8.Location = new System.Drawing.Point(443, 30);
             this.File17ParamA8.Name = "File17ParamA8";
             this.File17ParamA8.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA8.TabIndex = 3;
             this.File17ParamA8.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamA7
             this.File17ParamA7.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA7.Location = new System.Drawing.Point(233, 30);
+            this.File17ParamA7.Location = new System.Drawing.Point(241, 30);
             this.File17ParamA7.Name = "File17ParamA7";
             this.File17ParamA7.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA7.TabIndex = 4;
@@ -6759,7 +6785,7 @@
             this.File17ParamA7.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamA6
             this.File17ParamA6.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA6.Location = new System.Drawing.Point(35, 30);
+            this.File17ParamA6.Location = new System.Drawing.Point(39, 30);
             this.File17ParamA6.Name = "File17ParamA6";
             this.File17ParamA6.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA6.TabIndex = 5;
@@ -6784,13 +6810,13 @@
             "252", "253", "254", "255"});
             this.File17ParamA6.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label106
-            this.label106.Location = new System.Drawing.Point(399, 33);
+            this.label106.Location = new System.Drawing.Point(407, 32);
             this.label106.Name = "label106";
-            this.label106.Size = new System.Drawing.Size(28, 13);
+            this.label106.Size = new System.Drawing.Size(32, 17);
             this.label106.Text = "0xA8";
             // File17ParamA4
             this.File17ParamA4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA4.Location = new System.Drawing.Point(827, 3);
+            this.File17ParamA4.Location = new System.Drawing.Point(847, 3);
             this.File17ParamA4.Name = "File17ParamA4";
             this.File17ParamA4.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA4.TabIndex = 6;
@@ -6816,7 +6842,7 @@
             this.File17ParamA4.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamA3
             this.File17ParamA3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA3.Location = new System.Drawing.Point(629, 3);
+            this.File17ParamA3.Location = new System.Drawing.Point(645, 3);
             this.File17ParamA3.Name = "File17ParamA3";
             this.File17ParamA3.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA3.TabIndex = 7;
@@ -6842,7 +6868,7 @@
             this.File17ParamA3.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamA2
             this.File17ParamA2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA2.Location = new System.Drawing.Point(431, 3);
+            this.File17ParamA2.Location = new System.Drawing.Point(443, 3);
             this.File17ParamA2.Name = "File17ParamA2";
             this.File17ParamA2.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA2.TabIndex = 8;
@@ -6867,13 +6893,13 @@
             "252", "253", "254", "255"});
             this.File17ParamA2.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label102
-            this.label102.Location = new System.Drawing.Point(201, 33);
+            this.label102.Location = new System.Drawing.Point(205, 32);
             this.label102.Name = "label102";
-            this.label102.Size = new System.Drawing.Size(28, 13);
+            this.label102.Size = new System.Drawing.Size(32, 17);
             this.label102.Text = "0xA7";
             // File17ParamA0
             this.File17ParamA0.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA0.Location = new System.Drawing.Point(35, 3);
+            this.File17ParamA0.Location = new System.Drawing.Point(39, 3);
             this.File17ParamA0.Name = "File17ParamA0";
             this.File17ParamA0.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA0.TabIndex = 9;
@@ -6898,60 +6924,60 @@
             "252", "253", "254", "255"});
             this.File17ParamA0.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17Param9F
-            this.File17Param9F.Location = new System.Drawing.Point(1025, 111);
+            this.File17Param9F.Location = new System.Drawing.Point(1049, 111);
             this.File17Param9F.Name = "File17Param9F";
             this.File17Param9F.Size = new System.Drawing.Size(100, 20);
             this.File17Param9F.TabIndex = 17;
             this.File17Param9F.TextChanged += new System.EventHandler(this.UpdateValue);
             // label96
-            this.label96.Location = new System.Drawing.Point(3, 33);
+            this.label96.Location = new System.Drawing.Point(3, 32);
             this.label96.Name = "label96";
-            this.label96.Size = new System.Drawing.Size(28, 13);
+            this.label96.Size = new System.Drawing.Size(32, 17);
             this.label96.Text = "0xA6";
             // File17Param9E
-            this.File17Param9E.Location = new System.Drawing.Point(827, 111);
+            this.File17Param9E.Location = new System.Drawing.Point(847, 111);
             this.File17Param9E.Name = "File17Param9E";
             this.File17Param9E.Size = new System.Drawing.Size(100, 20);
             this.File17Param9E.TabIndex = 18;
             this.File17Param9E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label91
-            this.label91.Location = new System.Drawing.Point(795, 6);
+            this.label91.Location = new System.Drawing.Point(811, 5);
             this.label91.Name = "label91";
-            this.label91.Size = new System.Drawing.Size(28, 13);
+            this.label91.Size = new System.Drawing.Size(32, 17);
             this.label91.Text = "0xA4";
             // label92
-            this.label92.Location = new System.Drawing.Point(597, 6);
+            this.label92.Location = new System.Drawing.Point(609, 5);
             this.label92.Name = "label92";
-            this.label92.Size = new System.Drawing.Size(28, 13);
+            this.label92.Size = new System.Drawing.Size(32, 17);
             this.label92.Text = "0xA3";
             // File17Param9C
-            this.File17Param9C.Location = new System.Drawing.Point(431, 111);
+            this.File17Param9C.Location = new System.Drawing.Point(443, 111);
             this.File17Param9C.Name = "File17Param9C";
             this.File17Param9C.Size = new System.Drawing.Size(100, 20);
             this.File17Param9C.TabIndex = 19;
             this.File17Param9C.TextChanged += new System.EventHandler(this.UpdateValue);
             // File17Param9B
             this.File17Param9B.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param9B.Location = new System.Drawing.Point(233, 111);
+            this.File17Param9B.Location = new System.Drawing.Point(241, 111);
             this.File17Param9B.Name = "File17Param9B";
             this.File17Param9B.Size = new System.Drawing.Size(160, 21);
             this.File17Param9B.TabIndex = 20;
             this.File17Param9B.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17Param9A
             this.File17Param9A.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param9A.Location = new System.Drawing.Point(35, 111);
+            this.File17Param9A.Location = new System.Drawing.Point(39, 111);
             this.File17Param9A.Name = "File17Param9A";
             this.File17Param9A.Size = new System.Drawing.Size(160, 21);
             this.File17Param9A.TabIndex = 21;
             this.File17Param9A.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label113
-            this.label113.Location = new System.Drawing.Point(399, 6);
+            this.label113.Location = new System.Drawing.Point(407, 5);
             this.label113.Name = "label113";
-            this.label113.Size = new System.Drawing.Size(28, 13);
+            this.label113.Size = new System.Drawing.Size(32, 17);
             this.label113.Text = "0xA2";
             // File17Param98
             this.File17Param98.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param98.Location = new System.Drawing.Point(827, 84);
+            this.File17Param98.Location = new System.Drawing.Point(847, 84);
             this.File17Param98.Name = "File17Param98";
             this.File17Param98.Size = new System.Drawing.Size(160, 21);
             this.File17Param98.TabIndex = 22;
@@ -6974,76 +7000,76 @@
             this.tabPage57.Controls.Add(this.label459);
             this.tabPage57.Controls.Add(this.label458);
             this.tabPage57.Name = "tabPage57";
-            this.tabPage57.Size = new System.Drawing.Size(1188, 370);
+            this.tabPage57.Size = new System.Drawing.Size(1212, 370);
             this.tabPage57.Text = "Other";
             // label117
-            this.label117.Location = new System.Drawing.Point(3, 6);
+            this.label117.Location = new System.Drawing.Point(3, 5);
             this.label117.Name = "label117";
-            this.label117.Size = new System.Drawing.Size(28, 13);
+            this.label117.Size = new System.Drawing.Size(32, 17);
             this.label117.Text = "0xA0";
             // File17ParamBD
             this.File17ParamBD.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamBD.Location = new System.Drawing.Point(629, 111);
+            this.File17ParamBD.Location = new System.Drawing.Point(645, 111);
             this.File17ParamBD.Name = "File17ParamBD";
             this.File17ParamBD.Size = new System.Drawing.Size(160, 21);
             this.File17ParamBD.TabIndex = 10;
             this.File17ParamBD.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label118
-            this.label118.Location = new System.Drawing.Point(993, 114);
+            this.label118.Location = new System.Drawing.Point(1013, 113);
             this.label118.Name = "label118";
-            this.label118.Size = new System.Drawing.Size(28, 13);
+            this.label118.Size = new System.Drawing.Size(32, 17);
             this.label118.Text = "0x9F";
             // File17ParamBC
             this.File17ParamBC.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamBC.Location = new System.Drawing.Point(431, 111);
+            this.File17ParamBC.Location = new System.Drawing.Point(443, 111);
             this.File17ParamBC.Name = "File17ParamBC";
             this.File17ParamBC.Size = new System.Drawing.Size(160, 21);
             this.File17ParamBC.TabIndex = 11;
             this.File17ParamBC.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label119
-            this.label119.Location = new System.Drawing.Point(795, 114);
+            this.label119.Location = new System.Drawing.Point(811, 113);
             this.label119.Name = "label119";
-            this.label119.Size = new System.Drawing.Size(28, 13);
+            this.label119.Size = new System.Drawing.Size(32, 17);
             this.label119.Text = "0x9E";
             // File17ParamBB
             this.File17ParamBB.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamBB.Location = new System.Drawing.Point(233, 111);
+            this.File17ParamBB.Location = new System.Drawing.Point(241, 111);
             this.File17ParamBB.Name = "File17ParamBB";
             this.File17ParamBB.Size = new System.Drawing.Size(160, 21);
             this.File17ParamBB.TabIndex = 12;
             this.File17ParamBB.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label114
-            this.label114.Location = new System.Drawing.Point(399, 114);
+            this.label114.Location = new System.Drawing.Point(407, 113);
             this.label114.Name = "label114";
-            this.label114.Size = new System.Drawing.Size(28, 13);
+            this.label114.Size = new System.Drawing.Size(32, 17);
             this.label114.Text = "0x9C";
             // File17ParamB7
             this.File17ParamB7.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB7.Location = new System.Drawing.Point(827, 84);
+            this.File17ParamB7.Location = new System.Drawing.Point(847, 84);
             this.File17ParamB7.Name = "File17ParamB7";
             this.File17ParamB7.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB7.TabIndex = 13;
             this.File17ParamB7.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label115
-            this.label115.Location = new System.Drawing.Point(201, 114);
+            this.label115.Location = new System.Drawing.Point(205, 113);
             this.label115.Name = "label115";
-            this.label115.Size = new System.Drawing.Size(28, 13);
+            this.label115.Size = new System.Drawing.Size(32, 17);
             this.label115.Text = "0x9B";
             // File17ParamB4
             this.File17ParamB4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB4.Location = new System.Drawing.Point(233, 84);
+            this.File17ParamB4.Location = new System.Drawing.Point(241, 84);
             this.File17ParamB4.Name = "File17ParamB4";
             this.File17ParamB4.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB4.TabIndex = 14;
             this.File17ParamB4.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label116
-            this.label116.Location = new System.Drawing.Point(3, 114);
+            this.label116.Location = new System.Drawing.Point(3, 113);
             this.label116.Name = "label116";
-            this.label116.Size = new System.Drawing.Size(28, 13);
+            this.label116.Size = new System.Drawing.Size(32, 17);
             this.label116.Text = "0x9A";
             // File17ParamB1
             this.File17ParamB1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB1.Location = new System.Drawing.Point(827, 57);
+            this.File17ParamB1.Location = new System.Drawing.Point(847, 57);
             this.File17ParamB1.Name = "File17ParamB1";
             this.File17ParamB1.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB1.TabIndex = 15;
@@ -7068,7 +7094,7 @@
             "252", "253", "254", "255"});
             this.File17ParamB1.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamAE
-            this.File17ParamAE.Location = new System.Drawing.Point(233, 57);
+            this.File17ParamAE.Location = new System.Drawing.Point(241, 57);
             this.File17ParamAE.Name = "File17ParamAE";
             this.File17ParamAE.Size = new System.Drawing.Size(100, 20);
             this.File17ParamAE.TabIndex = 16;
@@ -7598,35 +7624,35 @@
             this.File17Param8083.Text = "File 17Param 8083";
             this.File17Param8083.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label66
-            this.label66.Location = new System.Drawing.Point(795, 87);
+            this.label66.Location = new System.Drawing.Point(811, 86);
             this.label66.Name = "label66";
-            this.label66.Size = new System.Drawing.Size(28, 13);
+            this.label66.Size = new System.Drawing.Size(32, 17);
             this.label66.Text = "0x98";
             // File17Param82
-            this.File17Param82.Location = new System.Drawing.Point(233, 3);
+            this.File17Param82.Location = new System.Drawing.Point(241, 3);
             this.File17Param82.Name = "File17Param82";
             this.File17Param82.Size = new System.Drawing.Size(100, 20);
             this.File17Param82.TabIndex = 23;
             this.File17Param82.TextChanged += new System.EventHandler(this.UpdateValue);
             // label65
-            this.label65.Location = new System.Drawing.Point(597, 114);
+            this.label65.Location = new System.Drawing.Point(609, 113);
             this.label65.Name = "label65";
-            this.label65.Size = new System.Drawing.Size(28, 13);
+            this.label65.Size = new System.Drawing.Size(32, 17);
             this.label65.Text = "0xBD";
             // File17Param80
-            this.File17Param80.Location = new System.Drawing.Point(35, 3);
+            this.File17Param80.Location = new System.Drawing.Point(39, 3);
             this.File17Param80.Name = "File17Param80";
             this.File17Param80.Size = new System.Drawing.Size(100, 20);
             this.File17Param80.TabIndex = 24;
             this.File17Param80.TextChanged += new System.EventHandler(this.UpdateValue);
             // TextAura
-            this.TextAura.Location = new System.Drawing.Point(399, 114);
+            this.TextAura.Location = new System.Drawing.Point(407, 113);
             this.TextAura.Name = "TextAura";
-            this.TextAura.Size = new System.Drawing.Size(28, 13);
+            this.TextAura.Size = new System.Drawing.Size(32, 17);
             this.TextAura.Text = "0xBC";
             // File17Param03
             this.File17Param03.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param03.Location = new System.Drawing.Point(233, 3);
+            this.File17Param03.Location = new System.Drawing.Point(241, 3);
             this.File17Param03.Name = "File17Param03";
             this.File17Param03.Size = new System.Drawing.Size(160, 21);
             this.File17Param03.TabIndex = 0;
@@ -7651,13 +7677,13 @@
             "252", "253", "254", "255"});
             this.File17Param03.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label52
-            this.label52.Location = new System.Drawing.Point(201, 114);
+            this.label52.Location = new System.Drawing.Point(205, 113);
             this.label52.Name = "label52";
-            this.label52.Size = new System.Drawing.Size(28, 13);
+            this.label52.Size = new System.Drawing.Size(32, 17);
             this.label52.Text = "0xBB";
             // File17Param02
             this.File17Param02.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param02.Location = new System.Drawing.Point(35, 3);
+            this.File17Param02.Location = new System.Drawing.Point(39, 3);
             this.File17Param02.Name = "File17Param02";
             this.File17Param02.Size = new System.Drawing.Size(160, 21);
             this.File17Param02.TabIndex = 1;
@@ -8135,177 +8161,177 @@
             this.tabPage60.Controls.Add(this.label119);
             this.tabPage60.Controls.Add(this.label118);
             this.tabPage60.Name = "tabPage60";
-            this.tabPage60.Size = new System.Drawing.Size(1188, 370);
+            this.tabPage60.Size = new System.Drawing.Size(1212, 370);
             this.tabPage60.Text = "0x80-0x9F";
             // label134
-            this.label134.Location = new System.Drawing.Point(795, 87);
+            this.label134.Location = new System.Drawing.Point(811, 86);
             this.label134.Name = "label134";
-            this.label134.Size = new System.Drawing.Size(28, 13);
+            this.label134.Size = new System.Drawing.Size(32, 17);
             this.label134.Text = "0xB7";
             // File17ParamC8
-            this.File17ParamC8.Location = new System.Drawing.Point(1025, 138);
+            this.File17ParamC8.Location = new System.Drawing.Point(1049, 138);
             this.File17ParamC8.Name = "File17ParamC8";
             this.File17ParamC8.Size = new System.Drawing.Size(100, 20);
             this.File17ParamC8.TabIndex = 17;
             this.File17ParamC8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label136
-            this.label136.Location = new System.Drawing.Point(201, 87);
+            this.label136.Location = new System.Drawing.Point(205, 86);
             this.label136.Name = "label136";
-            this.label136.Size = new System.Drawing.Size(28, 13);
+            this.label136.Size = new System.Drawing.Size(32, 17);
             this.label136.Text = "0xB4";
             // File17Param72
-            this.File17Param72.Location = new System.Drawing.Point(233, 81);
+            this.File17Param72.Location = new System.Drawing.Point(782, 81);
             this.File17Param72.Name = "File17Param72";
             this.File17Param72.Size = new System.Drawing.Size(100, 20);
             this.File17Param72.TabIndex = 0;
             this.File17Param72.TextChanged += new System.EventHandler(this.UpdateValue);
             // label144
-            this.label144.Location = new System.Drawing.Point(795, 60);
+            this.label144.Location = new System.Drawing.Point(811, 59);
             this.label144.Name = "label144";
-            this.label144.Size = new System.Drawing.Size(28, 13);
+            this.label144.Size = new System.Drawing.Size(32, 17);
             this.label144.Text = "0xB1";
             // File17Param70
-            this.File17Param70.Location = new System.Drawing.Point(65, 81);
+            this.File17Param70.Location = new System.Drawing.Point(605, 81);
             this.File17Param70.Name = "File17Param70";
             this.File17Param70.Size = new System.Drawing.Size(100, 20);
             this.File17Param70.TabIndex = 1;
             this.File17Param70.TextChanged += new System.EventHandler(this.UpdateValue);
             // label145
-            this.label145.Location = new System.Drawing.Point(201, 60);
+            this.label145.Location = new System.Drawing.Point(205, 59);
             this.label145.Name = "label145";
-            this.label145.Size = new System.Drawing.Size(28, 13);
+            this.label145.Size = new System.Drawing.Size(32, 17);
             this.label145.Text = "0xAE";
             // File17Param6C
-            this.File17Param6C.Location = new System.Drawing.Point(1073, 55);
+            this.File17Param6C.Location = new System.Drawing.Point(428, 81);
             this.File17Param6C.Name = "File17Param6C";
             this.File17Param6C.Size = new System.Drawing.Size(100, 20);
             this.File17Param6C.TabIndex = 2;
             this.File17Param6C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label140
-            this.label140.Location = new System.Drawing.Point(201, 6);
+            this.label140.Location = new System.Drawing.Point(205, 5);
             this.label140.Name = "label140";
-            this.label140.Size = new System.Drawing.Size(28, 13);
+            this.label140.Size = new System.Drawing.Size(32, 17);
             this.label140.Text = "0x82";
             // label139
-            this.label139.Location = new System.Drawing.Point(3, 6);
+            this.label139.Location = new System.Drawing.Point(3, 5);
             this.label139.Name = "label139";
-            this.label139.Size = new System.Drawing.Size(28, 13);
+            this.label139.Size = new System.Drawing.Size(32, 17);
             this.label139.Text = "0x80";
             // label138
-            this.label138.Location = new System.Drawing.Point(201, 6);
+            this.label138.Location = new System.Drawing.Point(205, 5);
             this.label138.Name = "label138";
-            this.label138.Size = new System.Drawing.Size(28, 13);
+            this.label138.Size = new System.Drawing.Size(32, 17);
             this.label138.Text = "Aura";
             // label61
-            this.label61.Location = new System.Drawing.Point(3, 6);
+            this.label61.Location = new System.Drawing.Point(3, 5);
             this.label61.Name = "label61";
-            this.label61.Size = new System.Drawing.Size(28, 13);
+            this.label61.Size = new System.Drawing.Size(32, 17);
             this.label61.Text = "0x02";
             // File17Param68
-            this.File17Param68.Location = new System.Drawing.Point(905, 55);
+            this.File17Param68.Location = new System.Drawing.Point(251, 81);
             this.File17Param68.Name = "File17Param68";
             this.File17Param68.Size = new System.Drawing.Size(100, 20);
             this.File17Param68.TabIndex = 3;
             this.File17Param68.TextChanged += new System.EventHandler(this.UpdateValue);
             // label63
-            this.label63.Location = new System.Drawing.Point(993, 141);
+            this.label63.Location = new System.Drawing.Point(1013, 140);
             this.label63.Name = "label63";
-            this.label63.Size = new System.Drawing.Size(28, 13);
+            this.label63.Size = new System.Drawing.Size(32, 17);
             this.label63.Text = "0xC8";
             // File17Param5C
-            this.File17Param5C.Location = new System.Drawing.Point(401, 55);
+            this.File17Param5C.Location = new System.Drawing.Point(782, 55);
             this.File17Param5C.Name = "File17Param5C";
             this.File17Param5C.Size = new System.Drawing.Size(100, 20);
             this.File17Param5C.TabIndex = 4;
             this.File17Param5C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label87
-            this.label87.Location = new System.Drawing.Point(171, 84);
+            this.label87.Location = new System.Drawing.Point(711, 83);
             this.label87.Name = "label87";
-            this.label87.Size = new System.Drawing.Size(58, 13);
+            this.label87.Size = new System.Drawing.Size(67, 17);
             this.label87.Text = "0x72";
             // label56
-            this.label56.Location = new System.Drawing.Point(3, 84);
+            this.label56.Location = new System.Drawing.Point(534, 83);
             this.label56.Name = "label56";
-            this.label56.Size = new System.Drawing.Size(58, 13);
+            this.label56.Size = new System.Drawing.Size(67, 17);
             this.label56.Text = "0x70";
             // label59
-            this.label59.Location = new System.Drawing.Point(1011, 58);
+            this.label59.Location = new System.Drawing.Point(357, 83);
             this.label59.Name = "label59";
-            this.label59.Size = new System.Drawing.Size(58, 13);
+            this.label59.Size = new System.Drawing.Size(67, 17);
             this.label59.Text = "0x6C";
             // label60
-            this.label60.Location = new System.Drawing.Point(843, 58);
+            this.label60.Location = new System.Drawing.Point(180, 83);
             this.label60.Name = "label60";
-            this.label60.Size = new System.Drawing.Size(58, 13);
+            this.label60.Size = new System.Drawing.Size(67, 17);
             this.label60.Text = "0x68";
             // TextUNK24
-            this.TextUNK24.Location = new System.Drawing.Point(339, 58);
+            this.TextUNK24.Location = new System.Drawing.Point(711, 57);
             this.TextUNK24.Name = "TextUNK24";
-            this.TextUNK24.Size = new System.Drawing.Size(58, 13);
+            this.TextUNK24.Size = new System.Drawing.Size(67, 17);
             this.TextUNK24.Text = "0x5C";
             // File17Param24
-            this.File17Param24.Location = new System.Drawing.Point(905, 3);
+            this.File17Param24.Location = new System.Drawing.Point(959, 3);
             this.File17Param24.Name = "File17Param24";
             this.File17Param24.Size = new System.Drawing.Size(100, 20);
             this.File17Param24.TabIndex = 5;
             this.File17Param24.TextChanged += new System.EventHandler(this.UpdateValue);
             // TextUNK20
-            this.TextUNK20.Location = new System.Drawing.Point(843, 6);
+            this.TextUNK20.Location = new System.Drawing.Point(888, 5);
             this.TextUNK20.Name = "TextUNK20";
-            this.TextUNK20.Size = new System.Drawing.Size(58, 13);
+            this.TextUNK20.Size = new System.Drawing.Size(67, 17);
             this.TextUNK20.Text = "0x24";
             // File17Param20
-            this.File17Param20.Location = new System.Drawing.Point(737, 3);
+            this.File17Param20.Location = new System.Drawing.Point(782, 3);
             this.File17Param20.Name = "File17Param20";
             this.File17Param20.Size = new System.Drawing.Size(100, 20);
             this.File17Param20.TabIndex = 6;
             this.File17Param20.TextChanged += new System.EventHandler(this.UpdateValue);
             // TextUNK1C
-            this.TextUNK1C.Location = new System.Drawing.Point(675, 6);
+            this.TextUNK1C.Location = new System.Drawing.Point(711, 5);
             this.TextUNK1C.Name = "TextUNK1C";
-            this.TextUNK1C.Size = new System.Drawing.Size(58, 13);
+            this.TextUNK1C.Size = new System.Drawing.Size(67, 17);
             this.TextUNK1C.Text = "0x20";
             // File17Param1C
-            this.File17Param1C.Location = new System.Drawing.Point(569, 3);
+            this.File17Param1C.Location = new System.Drawing.Point(605, 3);
             this.File17Param1C.Name = "File17Param1C";
             this.File17Param1C.Size = new System.Drawing.Size(100, 20);
             this.File17Param1C.TabIndex = 7;
             this.File17Param1C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label94
-            this.label94.Location = new System.Drawing.Point(507, 6);
+            this.label94.Location = new System.Drawing.Point(534, 5);
             this.label94.Name = "label94";
-            this.label94.Size = new System.Drawing.Size(58, 13);
+            this.label94.Size = new System.Drawing.Size(67, 17);
             this.label94.Text = "0x1C";
             // label146
-            this.label146.Location = new System.Drawing.Point(993, 87);
+            this.label146.Location = new System.Drawing.Point(1013, 86);
             this.label146.Name = "label146";
-            this.label146.Size = new System.Drawing.Size(28, 13);
+            this.label146.Size = new System.Drawing.Size(32, 17);
             this.label146.Text = "0x99";
             // label147
-            this.label147.Location = new System.Drawing.Point(201, 6);
+            this.label147.Location = new System.Drawing.Point(205, 5);
             this.label147.Name = "label147";
-            this.label147.Size = new System.Drawing.Size(28, 13);
+            this.label147.Size = new System.Drawing.Size(32, 17);
             this.label147.Text = "0xA1";
             // label149
-            this.label149.Location = new System.Drawing.Point(993, 6);
+            this.label149.Location = new System.Drawing.Point(1013, 5);
             this.label149.Name = "label149";
-            this.label149.Size = new System.Drawing.Size(28, 13);
+            this.label149.Size = new System.Drawing.Size(32, 17);
             this.label149.Text = "0xA5";
             // label150
-            this.label150.Location = new System.Drawing.Point(597, 114);
+            this.label150.Location = new System.Drawing.Point(609, 113);
             this.label150.Name = "label150";
-            this.label150.Size = new System.Drawing.Size(28, 13);
+            this.label150.Size = new System.Drawing.Size(32, 17);
             this.label150.Text = "0x9D";
             // File17Param99
             this.File17Param99.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param99.Location = new System.Drawing.Point(1025, 84);
+            this.File17Param99.Location = new System.Drawing.Point(1049, 84);
             this.File17Param99.Name = "File17Param99";
             this.File17Param99.Size = new System.Drawing.Size(160, 21);
             this.File17Param99.TabIndex = 25;
             this.File17Param99.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamA1
             this.File17ParamA1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA1.Location = new System.Drawing.Point(233, 3);
+            this.File17ParamA1.Location = new System.Drawing.Point(241, 3);
             this.File17ParamA1.Name = "File17ParamA1";
             this.File17ParamA1.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA1.TabIndex = 18;
@@ -8331,7 +8357,7 @@
             this.File17ParamA1.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamA5
             this.File17ParamA5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA5.Location = new System.Drawing.Point(1025, 3);
+            this.File17ParamA5.Location = new System.Drawing.Point(1049, 3);
             this.File17ParamA5.Name = "File17ParamA5";
             this.File17ParamA5.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA5.TabIndex = 19;
@@ -8356,140 +8382,140 @@
             "252", "253", "254", "255"});
             this.File17ParamA5.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17Param9D
-            this.File17Param9D.Location = new System.Drawing.Point(629, 111);
+            this.File17Param9D.Location = new System.Drawing.Point(645, 111);
             this.File17Param9D.Name = "File17Param9D";
             this.File17Param9D.Size = new System.Drawing.Size(100, 20);
             this.File17Param9D.TabIndex = 26;
             this.File17Param9D.TextChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamA9
             this.File17ParamA9.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamA9.Location = new System.Drawing.Point(629, 30);
+            this.File17ParamA9.Location = new System.Drawing.Point(645, 30);
             this.File17ParamA9.Name = "File17ParamA9";
             this.File17ParamA9.Size = new System.Drawing.Size(160, 21);
             this.File17ParamA9.TabIndex = 20;
             this.File17ParamA9.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label103
-            this.label103.Location = new System.Drawing.Point(597, 33);
+            this.label103.Location = new System.Drawing.Point(609, 32);
             this.label103.Name = "label103";
-            this.label103.Size = new System.Drawing.Size(28, 13);
+            this.label103.Size = new System.Drawing.Size(32, 17);
             this.label103.Text = "0xA9";
             // label90
-            this.label90.Location = new System.Drawing.Point(597, 141);
+            this.label90.Location = new System.Drawing.Point(609, 140);
             this.label90.Name = "label90";
-            this.label90.Size = new System.Drawing.Size(28, 13);
+            this.label90.Size = new System.Drawing.Size(32, 17);
             this.label90.Text = "0xC5";
             // label95
-            this.label95.Location = new System.Drawing.Point(399, 141);
+            this.label95.Location = new System.Drawing.Point(407, 140);
             this.label95.Name = "label95";
-            this.label95.Size = new System.Drawing.Size(28, 13);
+            this.label95.Size = new System.Drawing.Size(32, 17);
             this.label95.Text = "0xC4";
             // label98
-            this.label98.Location = new System.Drawing.Point(597, 60);
+            this.label98.Location = new System.Drawing.Point(609, 59);
             this.label98.Name = "label98";
-            this.label98.Size = new System.Drawing.Size(28, 13);
+            this.label98.Size = new System.Drawing.Size(32, 17);
             this.label98.Text = "0xB0";
             // label99
-            this.label99.Location = new System.Drawing.Point(201, 141);
+            this.label99.Location = new System.Drawing.Point(205, 140);
             this.label99.Name = "label99";
-            this.label99.Size = new System.Drawing.Size(28, 13);
+            this.label99.Size = new System.Drawing.Size(32, 17);
             this.label99.Text = "0xC3";
             // label97
-            this.label97.Location = new System.Drawing.Point(3, 114);
+            this.label97.Location = new System.Drawing.Point(3, 113);
             this.label97.Name = "label97";
-            this.label97.Size = new System.Drawing.Size(28, 13);
+            this.label97.Size = new System.Drawing.Size(32, 17);
             this.label97.Text = "0xB9";
             // label89
-            this.label89.Location = new System.Drawing.Point(3, 87);
+            this.label89.Location = new System.Drawing.Point(3, 86);
             this.label89.Name = "label89";
-            this.label89.Size = new System.Drawing.Size(28, 13);
+            this.label89.Size = new System.Drawing.Size(32, 17);
             this.label89.Text = "0xB3";
             // label93
-            this.label93.Location = new System.Drawing.Point(597, 87);
+            this.label93.Location = new System.Drawing.Point(609, 86);
             this.label93.Name = "label93";
-            this.label93.Size = new System.Drawing.Size(28, 13);
+            this.label93.Size = new System.Drawing.Size(32, 17);
             this.label93.Text = "0xB6";
             // label100
-            this.label100.Location = new System.Drawing.Point(3, 141);
+            this.label100.Location = new System.Drawing.Point(3, 140);
             this.label100.Name = "label100";
-            this.label100.Size = new System.Drawing.Size(28, 13);
+            this.label100.Size = new System.Drawing.Size(32, 17);
             this.label100.Text = "0xC1";
             // label101
-            this.label101.Location = new System.Drawing.Point(993, 114);
+            this.label101.Location = new System.Drawing.Point(1013, 113);
             this.label101.Name = "label101";
-            this.label101.Size = new System.Drawing.Size(28, 13);
+            this.label101.Size = new System.Drawing.Size(32, 17);
             this.label101.Text = "0xC0";
             // label121
-            this.label121.Location = new System.Drawing.Point(399, 60);
+            this.label121.Location = new System.Drawing.Point(407, 59);
             this.label121.Name = "label121";
-            this.label121.Size = new System.Drawing.Size(28, 13);
+            this.label121.Size = new System.Drawing.Size(32, 17);
             this.label121.Text = "0xAF";
             // File17ParamC5
             this.File17ParamC5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamC5.Location = new System.Drawing.Point(629, 138);
+            this.File17ParamC5.Location = new System.Drawing.Point(645, 138);
             this.File17ParamC5.Name = "File17ParamC5";
             this.File17ParamC5.Size = new System.Drawing.Size(160, 21);
             this.File17ParamC5.TabIndex = 21;
             this.File17ParamC5.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label122
-            this.label122.Location = new System.Drawing.Point(795, 114);
+            this.label122.Location = new System.Drawing.Point(811, 113);
             this.label122.Name = "label122";
-            this.label122.Size = new System.Drawing.Size(28, 13);
+            this.label122.Size = new System.Drawing.Size(32, 17);
             this.label122.Text = "0xBF";
             // label123
-            this.label123.Location = new System.Drawing.Point(993, 87);
+            this.label123.Location = new System.Drawing.Point(1013, 86);
             this.label123.Name = "label123";
-            this.label123.Size = new System.Drawing.Size(28, 13);
+            this.label123.Size = new System.Drawing.Size(32, 17);
             this.label123.Text = "0xB8";
             // File17ParamC4
             this.File17ParamC4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamC4.Location = new System.Drawing.Point(431, 138);
+            this.File17ParamC4.Location = new System.Drawing.Point(443, 138);
             this.File17ParamC4.Name = "File17ParamC4";
             this.File17ParamC4.Size = new System.Drawing.Size(160, 21);
             this.File17ParamC4.TabIndex = 22;
             this.File17ParamC4.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label124
-            this.label124.Location = new System.Drawing.Point(399, 87);
+            this.label124.Location = new System.Drawing.Point(407, 86);
             this.label124.Name = "label124";
-            this.label124.Size = new System.Drawing.Size(28, 13);
+            this.label124.Size = new System.Drawing.Size(32, 17);
             this.label124.Text = "0xB5";
             // label125
-            this.label125.Location = new System.Drawing.Point(993, 60);
+            this.label125.Location = new System.Drawing.Point(1013, 59);
             this.label125.Name = "label125";
-            this.label125.Size = new System.Drawing.Size(28, 13);
+            this.label125.Size = new System.Drawing.Size(32, 17);
             this.label125.Text = "0xB2";
             // File17ParamB0
-            this.File17ParamB0.Location = new System.Drawing.Point(629, 57);
+            this.File17ParamB0.Location = new System.Drawing.Point(645, 57);
             this.File17ParamB0.Name = "File17ParamB0";
             this.File17ParamB0.Size = new System.Drawing.Size(100, 20);
             this.File17ParamB0.TabIndex = 23;
             this.File17ParamB0.TextChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamC3
             this.File17ParamC3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamC3.Location = new System.Drawing.Point(233, 138);
+            this.File17ParamC3.Location = new System.Drawing.Point(241, 138);
             this.File17ParamC3.Name = "File17ParamC3";
             this.File17ParamC3.Size = new System.Drawing.Size(160, 21);
             this.File17ParamC3.TabIndex = 24;
             this.File17ParamC3.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label126
-            this.label126.Location = new System.Drawing.Point(3, 84);
+            this.label126.Location = new System.Drawing.Point(702, 83);
             this.label126.Name = "label126";
-            this.label126.Size = new System.Drawing.Size(106, 13);
+            this.label126.Size = new System.Drawing.Size(123, 17);
             this.label126.Text = "0x1B4";
             // label127
-            this.label127.Location = new System.Drawing.Point(867, 58);
+            this.label127.Location = new System.Drawing.Point(469, 83);
             this.label127.Name = "label127";
-            this.label127.Size = new System.Drawing.Size(106, 13);
+            this.label127.Size = new System.Drawing.Size(123, 17);
             this.label127.Text = "0x1A8";
             // File17ParamB9
             this.File17ParamB9.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB9.Location = new System.Drawing.Point(35, 111);
+            this.File17ParamB9.Location = new System.Drawing.Point(39, 111);
             this.File17ParamB9.Name = "File17ParamB9";
             this.File17ParamB9.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB9.TabIndex = 25;
             this.File17ParamB9.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamB3
             this.File17ParamB3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB3.Location = new System.Drawing.Point(35, 84);
+            this.File17ParamB3.Location = new System.Drawing.Point(39, 84);
             this.File17ParamB3.Name = "File17ParamB3";
             this.File17ParamB3.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB3.TabIndex = 26;
@@ -8515,90 +8541,90 @@
             this.File17ParamB3.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamB6
             this.File17ParamB6.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB6.Location = new System.Drawing.Point(629, 84);
+            this.File17ParamB6.Location = new System.Drawing.Point(645, 84);
             this.File17ParamB6.Name = "File17ParamB6";
             this.File17ParamB6.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB6.TabIndex = 27;
             this.File17ParamB6.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label105
-            this.label105.Location = new System.Drawing.Point(219, 58);
+            this.label105.Location = new System.Drawing.Point(702, 57);
             this.label105.Name = "label105";
-            this.label105.Size = new System.Drawing.Size(106, 13);
+            this.label105.Size = new System.Drawing.Size(123, 17);
             this.label105.Text = "0x184";
             // File17ParamC1
             this.File17ParamC1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamC1.Location = new System.Drawing.Point(35, 138);
+            this.File17ParamC1.Location = new System.Drawing.Point(39, 138);
             this.File17ParamC1.Name = "File17ParamC1";
             this.File17ParamC1.Size = new System.Drawing.Size(160, 21);
             this.File17ParamC1.TabIndex = 28;
             this.File17ParamC1.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label107
-            this.label107.Location = new System.Drawing.Point(435, 58);
+            this.label107.Location = new System.Drawing.Point(3, 83);
             this.label107.Name = "label107";
-            this.label107.Size = new System.Drawing.Size(106, 13);
+            this.label107.Size = new System.Drawing.Size(123, 17);
             this.label107.Text = "0x190";
             // label108
-            this.label108.Location = new System.Drawing.Point(651, 58);
+            this.label108.Location = new System.Drawing.Point(236, 83);
             this.label108.Name = "label108";
-            this.label108.Size = new System.Drawing.Size(106, 13);
+            this.label108.Size = new System.Drawing.Size(123, 17);
             this.label108.Text = "0x19C";
             // File17ParamC0
             this.File17ParamC0.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamC0.Location = new System.Drawing.Point(1025, 111);
+            this.File17ParamC0.Location = new System.Drawing.Point(1049, 111);
             this.File17ParamC0.Name = "File17ParamC0";
             this.File17ParamC0.Size = new System.Drawing.Size(160, 21);
             this.File17ParamC0.TabIndex = 29;
             this.File17ParamC0.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label109
-            this.label109.Location = new System.Drawing.Point(607, 6);
+            this.label109.Location = new System.Drawing.Point(607, 5);
             this.label109.Name = "label109";
-            this.label109.Size = new System.Drawing.Size(112, 13);
+            this.label109.Size = new System.Drawing.Size(130, 17);
             this.label109.Text = "0x13E";
             // label112
-            this.label112.Location = new System.Drawing.Point(279, 32);
+            this.label112.Location = new System.Drawing.Point(571, 31);
             this.label112.Name = "label112";
-            this.label112.Size = new System.Drawing.Size(28, 13);
+            this.label112.Size = new System.Drawing.Size(32, 17);
             this.label112.Text = "0x84";
             // File17ParamAF
-            this.File17ParamAF.Location = new System.Drawing.Point(431, 57);
+            this.File17ParamAF.Location = new System.Drawing.Point(443, 57);
             this.File17ParamAF.Name = "File17ParamAF";
             this.File17ParamAF.Size = new System.Drawing.Size(100, 20);
             this.File17ParamAF.TabIndex = 30;
             this.File17ParamAF.TextChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamBF
             this.File17ParamBF.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamBF.Location = new System.Drawing.Point(827, 111);
+            this.File17ParamBF.Location = new System.Drawing.Point(847, 111);
             this.File17ParamBF.Name = "File17ParamBF";
             this.File17ParamBF.Size = new System.Drawing.Size(160, 21);
             this.File17ParamBF.TabIndex = 31;
             this.File17ParamBF.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label120
-            this.label120.Location = new System.Drawing.Point(141, 32);
+            this.label120.Location = new System.Drawing.Point(429, 31);
             this.label120.Name = "label120";
-            this.label120.Size = new System.Drawing.Size(28, 13);
+            this.label120.Size = new System.Drawing.Size(32, 17);
             this.label120.Text = "0x78";
             // label148
-            this.label148.Location = new System.Drawing.Point(3, 32);
+            this.label148.Location = new System.Drawing.Point(287, 31);
             this.label148.Name = "label148";
-            this.label148.Size = new System.Drawing.Size(28, 13);
+            this.label148.Size = new System.Drawing.Size(32, 17);
             this.label148.Text = "0x6C";
             // File17ParamB8
             this.File17ParamB8.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB8.Location = new System.Drawing.Point(1025, 84);
+            this.File17ParamB8.Location = new System.Drawing.Point(1049, 84);
             this.File17ParamB8.Name = "File17ParamB8";
             this.File17ParamB8.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB8.TabIndex = 32;
             this.File17ParamB8.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamB5
             this.File17ParamB5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB5.Location = new System.Drawing.Point(431, 84);
+            this.File17ParamB5.Location = new System.Drawing.Point(443, 84);
             this.File17ParamB5.Name = "File17ParamB5";
             this.File17ParamB5.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB5.TabIndex = 33;
             this.File17ParamB5.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17ParamB2
             this.File17ParamB2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17ParamB2.Location = new System.Drawing.Point(1025, 57);
+            this.File17ParamB2.Location = new System.Drawing.Point(1049, 57);
             this.File17ParamB2.Name = "File17ParamB2";
             this.File17ParamB2.Size = new System.Drawing.Size(160, 21);
             this.File17ParamB2.TabIndex = 34;
@@ -8623,18 +8649,18 @@
             "252", "253", "254", "255"});
             this.File17ParamB2.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label104
-            this.label104.Location = new System.Drawing.Point(969, 6);
+            this.label104.Location = new System.Drawing.Point(145, 31);
             this.label104.Name = "label104";
-            this.label104.Size = new System.Drawing.Size(28, 13);
+            this.label104.Size = new System.Drawing.Size(32, 17);
             this.label104.Text = "0x60";
             // tabControl1
             this.tabControl1.Controls.Add(this.tabPage58);
             this.tabControl1.Controls.Add(this.tabPage59);
             this.tabControl1.Controls.Add(this.tabPage61);
             this.tabControl1.Controls.Add(this.tabPage62);
-            this.tabControl1.Location = new System.Drawing.Point(3, 76);
+            this.tabControl1.Location = new System.Drawing.Point(270, 3);
             this.tabControl1.Name = "tabControl1";
-            this.tabControl1.Size = new System.Drawing.Size(1176, 289);
+            this.tabControl1.Size = new System.Drawing.Size(960, 316);
             this.tabControl1.TabIndex = 0;
             // tabPage58
             this.tabPage58.Controls.Add(this.groupBox17);
@@ -8657,76 +8683,76 @@
             this.tabPage58.Controls.Add(this.label485);
             this.tabPage58.Controls.Add(this.label178);
             this.tabPage58.Name = "tabPage58";
-            this.tabPage58.Size = new System.Drawing.Size(1168, 263);
+            this.tabPage58.Size = new System.Drawing.Size(952, 290);
             this.tabPage58.Text = "Flags / Lists";
             // Blast2_Byte1B4
-            this.Blast2_Byte1B4.Location = new System.Drawing.Point(113, 81);
+            this.Blast2_Byte1B4.Location = new System.Drawing.Point(829, 81);
             this.Blast2_Byte1B4.Name = "Blast2_Byte1B4";
             this.Blast2_Byte1B4.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1B4.TabIndex = 0;
             this.Blast2_Byte1B4.TextChanged += new System.EventHandler(this.UpdateValue);
             // label3943
-            this.label3943.Location = new System.Drawing.Point(831, 6);
+            this.label3943.Location = new System.Drawing.Point(3, 31);
             this.label3943.Name = "label3943";
-            this.label3943.Size = new System.Drawing.Size(28, 13);
+            this.label3943.Size = new System.Drawing.Size(32, 17);
             this.label3943.Text = "0x54";
             // Blast2_Byte1A8
-            this.Blast2_Byte1A8.Location = new System.Drawing.Point(977, 55);
+            this.Blast2_Byte1A8.Location = new System.Drawing.Point(596, 81);
             this.Blast2_Byte1A8.Name = "Blast2_Byte1A8";
             this.Blast2_Byte1A8.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1A8.TabIndex = 1;
             this.Blast2_Byte1A8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label178
-            this.label178.Location = new System.Drawing.Point(711, 242);
+            this.label178.Location = new System.Drawing.Point(447, 268);
             this.label178.Name = "label178";
-            this.label178.Size = new System.Drawing.Size(112, 13);
+            this.label178.Size = new System.Drawing.Size(130, 17);
             this.label178.Text = "0x220";
             // label184
-            this.label184.Location = new System.Drawing.Point(567, 215);
+            this.label184.Location = new System.Drawing.Point(3, 241);
             this.label184.Name = "label184";
-            this.label184.Size = new System.Drawing.Size(112, 13);
+            this.label184.Size = new System.Drawing.Size(130, 17);
             this.label184.Text = "Blast 2 Byte 208 S";
             // Blast2_Byte184
-            this.Blast2_Byte184.Location = new System.Drawing.Point(329, 55);
+            this.Blast2_Byte184.Location = new System.Drawing.Point(829, 55);
             this.Blast2_Byte184.Name = "Blast2_Byte184";
             this.Blast2_Byte184.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte184.TabIndex = 2;
             this.Blast2_Byte184.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte190
-            this.Blast2_Byte190.Location = new System.Drawing.Point(545, 55);
+            this.Blast2_Byte190.Location = new System.Drawing.Point(130, 81);
             this.Blast2_Byte190.Name = "Blast2_Byte190";
             this.Blast2_Byte190.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte190.TabIndex = 3;
             this.Blast2_Byte190.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte19C
-            this.Blast2_Byte19C.Location = new System.Drawing.Point(761, 55);
+            this.Blast2_Byte19C.Location = new System.Drawing.Point(363, 81);
             this.Blast2_Byte19C.Name = "Blast2_Byte19C";
             this.Blast2_Byte19C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte19C.TabIndex = 4;
             this.Blast2_Byte19C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label185
-            this.label185.Location = new System.Drawing.Point(285, 215);
+            this.label185.Location = new System.Drawing.Point(603, 214);
             this.label185.Name = "label185";
-            this.label185.Size = new System.Drawing.Size(112, 13);
+            this.label185.Size = new System.Drawing.Size(130, 17);
             this.label185.Text = "0x208";
             // label186
-            this.label186.Location = new System.Drawing.Point(3, 215);
+            this.label186.Location = new System.Drawing.Point(303, 214);
             this.label186.Name = "label186";
-            this.label186.Size = new System.Drawing.Size(112, 13);
+            this.label186.Size = new System.Drawing.Size(130, 17);
             this.label186.Text = "0x159";
             // label171
-            this.label171.Location = new System.Drawing.Point(219, 110);
+            this.label171.Location = new System.Drawing.Point(236, 135);
             this.label171.Name = "label171";
-            this.label171.Size = new System.Drawing.Size(106, 13);
+            this.label171.Size = new System.Drawing.Size(123, 17);
             this.label171.Text = "0x1FC";
             // label174
-            this.label174.Location = new System.Drawing.Point(889, 6);
+            this.label174.Location = new System.Drawing.Point(3, 214);
             this.label174.Name = "label174";
-            this.label174.Size = new System.Drawing.Size(112, 13);
+            this.label174.Size = new System.Drawing.Size(130, 17);
             this.label174.Text = "0x14D";
             // Blast2_Byte13E
             this.Blast2_Byte13E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte13E.Location = new System.Drawing.Point(723, 3);
+            this.Blast2_Byte13E.Location = new System.Drawing.Point(741, 3);
             this.Blast2_Byte13E.Name = "Blast2_Byte13E";
             this.Blast2_Byte13E.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte13E.TabIndex = 0;
@@ -9282,77 +9308,77 @@
             this.tabPage59.Controls.Add(this.label221);
             this.tabPage59.Controls.Add(this.label225);
             this.tabPage59.Name = "tabPage59";
-            this.tabPage59.Size = new System.Drawing.Size(1168, 263);
+            this.tabPage59.Size = new System.Drawing.Size(952, 290);
             this.tabPage59.Text = "0x00-0xFF";
             // Blast2_Byte84
-            this.Blast2_Byte84.Location = new System.Drawing.Point(311, 29);
+            this.Blast2_Byte84.Location = new System.Drawing.Point(607, 29);
             this.Blast2_Byte84.Name = "Blast2_Byte84";
             this.Blast2_Byte84.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte84.TabIndex = 0;
             this.Blast2_Byte84.TextChanged += new System.EventHandler(this.UpdateValue);
             // label182
-            this.label182.Location = new System.Drawing.Point(279, 6);
+            this.label182.Location = new System.Drawing.Point(287, 5);
             this.label182.Name = "label182";
-            this.label182.Size = new System.Drawing.Size(28, 13);
+            this.label182.Size = new System.Drawing.Size(32, 17);
             this.label182.Text = "0x24";
             // Blast2_Byte78
-            this.Blast2_Byte78.Location = new System.Drawing.Point(173, 29);
+            this.Blast2_Byte78.Location = new System.Drawing.Point(465, 29);
             this.Blast2_Byte78.Name = "Blast2_Byte78";
             this.Blast2_Byte78.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte78.TabIndex = 1;
             this.Blast2_Byte78.TextChanged += new System.EventHandler(this.UpdateValue);
             // label181
-            this.label181.Location = new System.Drawing.Point(867, 110);
+            this.label181.Location = new System.Drawing.Point(3, 161);
             this.label181.Name = "label181";
-            this.label181.Size = new System.Drawing.Size(106, 13);
+            this.label181.Size = new System.Drawing.Size(123, 17);
             this.label181.Text = "0x238";
             // label169
-            this.label169.Location = new System.Drawing.Point(651, 110);
+            this.label169.Location = new System.Drawing.Point(702, 135);
             this.label169.Name = "label169";
-            this.label169.Size = new System.Drawing.Size(106, 13);
+            this.label169.Size = new System.Drawing.Size(123, 17);
             this.label169.Text = "0x22C";
             // label168
-            this.label168.Location = new System.Drawing.Point(435, 110);
+            this.label168.Location = new System.Drawing.Point(469, 135);
             this.label168.Name = "label168";
-            this.label168.Size = new System.Drawing.Size(106, 13);
+            this.label168.Size = new System.Drawing.Size(123, 17);
             this.label168.Text = "0x214";
             // Blast2_Byte6C
-            this.Blast2_Byte6C.Location = new System.Drawing.Point(35, 29);
+            this.Blast2_Byte6C.Location = new System.Drawing.Point(323, 29);
             this.Blast2_Byte6C.Name = "Blast2_Byte6C";
             this.Blast2_Byte6C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte6C.TabIndex = 2;
             this.Blast2_Byte6C.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte60
-            this.Blast2_Byte60.Location = new System.Drawing.Point(1001, 3);
+            this.Blast2_Byte60.Location = new System.Drawing.Point(181, 29);
             this.Blast2_Byte60.Name = "Blast2_Byte60";
             this.Blast2_Byte60.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte60.TabIndex = 3;
             this.Blast2_Byte60.TextChanged += new System.EventHandler(this.UpdateValue);
             // label166
-            this.label166.Location = new System.Drawing.Point(3, 110);
+            this.label166.Location = new System.Drawing.Point(3, 135);
             this.label166.Name = "label166";
-            this.label166.Size = new System.Drawing.Size(106, 13);
+            this.label166.Size = new System.Drawing.Size(123, 17);
             this.label166.Text = "0x1F0";
             // label167
-            this.label167.Location = new System.Drawing.Point(867, 84);
+            this.label167.Location = new System.Drawing.Point(702, 109);
             this.label167.Name = "label167";
-            this.label167.Size = new System.Drawing.Size(106, 13);
+            this.label167.Size = new System.Drawing.Size(123, 17);
             this.label167.Text = "0x1E4";
             // label170
-            this.label170.Location = new System.Drawing.Point(651, 84);
+            this.label170.Location = new System.Drawing.Point(469, 109);
             this.label170.Name = "label170";
-            this.label170.Size = new System.Drawing.Size(106, 13);
+            this.label170.Size = new System.Drawing.Size(123, 17);
             this.label170.Text = "0x1D8";
             // Blast2_Byte54
-            this.Blast2_Byte54.Location = new System.Drawing.Point(863, 3);
+            this.Blast2_Byte54.Location = new System.Drawing.Point(39, 29);
             this.Blast2_Byte54.Name = "Blast2_Byte54";
             this.Blast2_Byte54.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte54.TabIndex = 4;
             this.Blast2_Byte54.TextChanged += new System.EventHandler(this.UpdateValue);
             // label165
-            this.label165.Location = new System.Drawing.Point(435, 84);
+            this.label165.Location = new System.Drawing.Point(236, 109);
             this.label165.Name = "label165";
-            this.label165.Size = new System.Drawing.Size(106, 13);
+            this.label165.Size = new System.Drawing.Size(123, 17);
             this.label165.Text = "0x1CC";
             // tabPage61
             this.tabPage61.Controls.Add(this.Blast2_Byte90);
@@ -9424,16 +9450,16 @@
             this.tabPage61.Controls.Add(this.label507);
             this.tabPage61.Controls.Add(this.label509);
             this.tabPage61.Name = "tabPage61";
-            this.tabPage61.Size = new System.Drawing.Size(1168, 263);
+            this.tabPage61.Size = new System.Drawing.Size(952, 290);
             this.tabPage61.Text = "Counters";
             // label180
-            this.label180.Location = new System.Drawing.Point(219, 84);
+            this.label180.Location = new System.Drawing.Point(3, 109);
             this.label180.Name = "label180";
-            this.label180.Size = new System.Drawing.Size(106, 13);
+            this.label180.Size = new System.Drawing.Size(123, 17);
             this.label180.Text = "0x1C0";
             // Blast2_Byte220
             this.Blast2_Byte220.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte220.Location = new System.Drawing.Point(827, 239);
+            this.Blast2_Byte220.Location = new System.Drawing.Point(581, 266);
             this.Blast2_Byte220.Name = "Blast2_Byte220";
             this.Blast2_Byte220.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte220.TabIndex = 1;
@@ -9441,19 +9467,19 @@
             "0", "1", "2", "3", "4", "5", "None"});
             this.Blast2_Byte220.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte209
-            this.Blast2_Byte209.Location = new System.Drawing.Point(849, 212);
+            this.Blast2_Byte209.Location = new System.Drawing.Point(303, 239);
             this.Blast2_Byte209.Name = "Blast2_Byte209";
             this.Blast2_Byte209.Size = new System.Drawing.Size(138, 17);
             this.Blast2_Byte209.TabIndex = 2;
             this.Blast2_Byte209.Text = "Blast 2 Byte 209";
             // label187
-            this.label187.Location = new System.Drawing.Point(3, 58);
+            this.label187.Location = new System.Drawing.Point(469, 57);
             this.label187.Name = "label187";
-            this.label187.Size = new System.Drawing.Size(106, 13);
+            this.label187.Size = new System.Drawing.Size(123, 17);
             this.label187.Text = "0x178";
             // Blast2_Byte208_S
             this.Blast2_Byte208_S.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte208_S.Location = new System.Drawing.Point(683, 212);
+            this.Blast2_Byte208_S.Location = new System.Drawing.Point(137, 239);
             this.Blast2_Byte208_S.Name = "Blast2_Byte208_S";
             this.Blast2_Byte208_S.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte208_S.TabIndex = 3;
@@ -9462,24 +9488,24 @@
             "18", "19", "20", "21", "22", "23", "24", "25", "26", "27", "28", "29", "30", "31", "32", "33",
             "34", "35", "36", "37", "38", "39", "40", "41", "42", "43", "44"});
             // label188
-            this.label188.Location = new System.Drawing.Point(867, 32);
+            this.label188.Location = new System.Drawing.Point(236, 57);
             this.label188.Name = "label188";
-            this.label188.Size = new System.Drawing.Size(106, 13);
+            this.label188.Size = new System.Drawing.Size(123, 17);
             this.label188.Text = "0x16C";
             // Blast2_Byte208
             this.Blast2_Byte208.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte208.Location = new System.Drawing.Point(401, 212);
+            this.Blast2_Byte208.Location = new System.Drawing.Point(737, 212);
             this.Blast2_Byte208.Name = "Blast2_Byte208";
             this.Blast2_Byte208.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte208.TabIndex = 4;
             // label183
-            this.label183.Location = new System.Drawing.Point(219, 32);
+            this.label183.Location = new System.Drawing.Point(469, 31);
             this.label183.Name = "label183";
-            this.label183.Size = new System.Drawing.Size(106, 13);
+            this.label183.Size = new System.Drawing.Size(123, 17);
             this.label183.Text = "0x147";
             // Blast2_Byte159
             this.Blast2_Byte159.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte159.Location = new System.Drawing.Point(119, 212);
+            this.Blast2_Byte159.Location = new System.Drawing.Point(437, 212);
             this.Blast2_Byte159.Name = "Blast2_Byte159";
             this.Blast2_Byte159.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte159.TabIndex = 5;
@@ -9487,24 +9513,24 @@
             "0", "1", "2", "3", "4", "Other"});
             this.Blast2_Byte159.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte1FC
-            this.Blast2_Byte1FC.Location = new System.Drawing.Point(329, 107);
+            this.Blast2_Byte1FC.Location = new System.Drawing.Point(363, 133);
             this.Blast2_Byte1FC.Name = "Blast2_Byte1FC";
             this.Blast2_Byte1FC.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1FC.TabIndex = 5;
             this.Blast2_Byte1FC.TextChanged += new System.EventHandler(this.UpdateValue);
             // label285
-            this.label285.Location = new System.Drawing.Point(435, 32);
+            this.label285.Location = new System.Drawing.Point(702, 31);
             this.label285.Name = "label285";
-            this.label285.Size = new System.Drawing.Size(106, 13);
+            this.label285.Size = new System.Drawing.Size(123, 17);
             this.label285.Text = "0x14A";
             // label175
-            this.label175.Location = new System.Drawing.Point(867, 6);
+            this.label175.Location = new System.Drawing.Point(3, 31);
             this.label175.Name = "label175";
-            this.label175.Size = new System.Drawing.Size(106, 13);
+            this.label175.Size = new System.Drawing.Size(123, 17);
             this.label175.Text = "0x141";
             // Blast2_Byte14D
             this.Blast2_Byte14D.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte14D.Location = new System.Drawing.Point(1005, 3);
+            this.Blast2_Byte14D.Location = new System.Drawing.Point(137, 212);
             this.Blast2_Byte14D.Name = "Blast2_Byte14D";
             this.Blast2_Byte14D.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte14D.TabIndex = 6;
@@ -9529,12 +9555,12 @@
             "252", "253", "254", "255"});
             this.Blast2_Byte14D.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label163
-            this.label163.Location = new System.Drawing.Point(3, 32);
+            this.label163.Location = new System.Drawing.Point(236, 31);
             this.label163.Name = "label163";
-            this.label163.Size = new System.Drawing.Size(106, 13);
+            this.label163.Size = new System.Drawing.Size(123, 17);
             this.label163.Text = "0x144";
             // Blast2_Byte24
-            this.Blast2_Byte24.Location = new System.Drawing.Point(311, 3);
+            this.Blast2_Byte24.Location = new System.Drawing.Point(323, 3);
             this.Blast2_Byte24.Name = "Blast2_Byte24";
             this.Blast2_Byte24.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte24.TabIndex = 5;
@@ -9595,457 +9621,457 @@
             this.tabPage62.Controls.Add(this.label472);
             this.tabPage62.Controls.Add(this.label474);
             this.tabPage62.Name = "tabPage62";
-            this.tabPage62.Size = new System.Drawing.Size(1168, 263);
+            this.tabPage62.Size = new System.Drawing.Size(952, 290);
             this.tabPage62.Text = "0x100-";
             // label228
-            this.label228.Location = new System.Drawing.Point(651, 6);
+            this.label228.Location = new System.Drawing.Point(702, 5);
             this.label228.Name = "label228";
-            this.label228.Size = new System.Drawing.Size(106, 13);
+            this.label228.Size = new System.Drawing.Size(123, 17);
             this.label228.Text = "0x128";
             // Blast2_Byte238
-            this.Blast2_Byte238.Location = new System.Drawing.Point(977, 107);
+            this.Blast2_Byte238.Location = new System.Drawing.Point(130, 159);
             this.Blast2_Byte238.Name = "Blast2_Byte238";
             this.Blast2_Byte238.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte238.TabIndex = 6;
             this.Blast2_Byte238.TextChanged += new System.EventHandler(this.UpdateValue);
             // label227
-            this.label227.Location = new System.Drawing.Point(435, 6);
+            this.label227.Location = new System.Drawing.Point(469, 5);
             this.label227.Name = "label227";
-            this.label227.Size = new System.Drawing.Size(106, 13);
+            this.label227.Size = new System.Drawing.Size(123, 17);
             this.label227.Text = "0x11C";
             // Blast2_Byte22C
-            this.Blast2_Byte22C.Location = new System.Drawing.Point(761, 107);
+            this.Blast2_Byte22C.Location = new System.Drawing.Point(829, 133);
             this.Blast2_Byte22C.Name = "Blast2_Byte22C";
             this.Blast2_Byte22C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte22C.TabIndex = 7;
             this.Blast2_Byte22C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label226
-            this.label226.Location = new System.Drawing.Point(219, 6);
+            this.label226.Location = new System.Drawing.Point(236, 5);
             this.label226.Name = "label226";
-            this.label226.Size = new System.Drawing.Size(106, 13);
+            this.label226.Size = new System.Drawing.Size(123, 17);
             this.label226.Text = "0x110";
             // label224
-            this.label224.Location = new System.Drawing.Point(3, 6);
+            this.label224.Location = new System.Drawing.Point(3, 5);
             this.label224.Name = "label224";
-            this.label224.Size = new System.Drawing.Size(106, 13);
+            this.label224.Size = new System.Drawing.Size(123, 17);
             this.label224.Text = "0x104";
             // label225
-            this.label225.Location = new System.Drawing.Point(831, 32);
+            this.label225.Location = new System.Drawing.Point(287, 57);
             this.label225.Name = "label225";
-            this.label225.Size = new System.Drawing.Size(28, 13);
+            this.label225.Size = new System.Drawing.Size(32, 17);
             this.label225.Text = "0xF8";
             // Blast2_Byte214
-            this.Blast2_Byte214.Location = new System.Drawing.Point(545, 107);
+            this.Blast2_Byte214.Location = new System.Drawing.Point(596, 133);
             this.Blast2_Byte214.Name = "Blast2_Byte214";
             this.Blast2_Byte214.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte214.TabIndex = 8;
             this.Blast2_Byte214.TextChanged += new System.EventHandler(this.UpdateValue);
             // label221
-            this.label221.Location = new System.Drawing.Point(693, 32);
+            this.label221.Location = new System.Drawing.Point(145, 57);
             this.label221.Name = "label221";
-            this.label221.Size = new System.Drawing.Size(28, 13);
+            this.label221.Size = new System.Drawing.Size(32, 17);
             this.label221.Text = "0xEC";
             // Blast2_Byte1F0
-            this.Blast2_Byte1F0.Location = new System.Drawing.Point(113, 107);
+            this.Blast2_Byte1F0.Location = new System.Drawing.Point(130, 133);
             this.Blast2_Byte1F0.Name = "Blast2_Byte1F0";
             this.Blast2_Byte1F0.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1F0.TabIndex = 9;
             this.Blast2_Byte1F0.TextChanged += new System.EventHandler(this.UpdateValue);
             // label222
-            this.label222.Location = new System.Drawing.Point(555, 32);
+            this.label222.Location = new System.Drawing.Point(3, 57);
             this.label222.Name = "label222";
-            this.label222.Size = new System.Drawing.Size(28, 13);
+            this.label222.Size = new System.Drawing.Size(32, 17);
             this.label222.Text = "0xE0";
             // Blast2_Byte1E4
-            this.Blast2_Byte1E4.Location = new System.Drawing.Point(977, 81);
+            this.Blast2_Byte1E4.Location = new System.Drawing.Point(829, 107);
             this.Blast2_Byte1E4.Name = "Blast2_Byte1E4";
             this.Blast2_Byte1E4.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1E4.TabIndex = 10;
             this.Blast2_Byte1E4.TextChanged += new System.EventHandler(this.UpdateValue);
             // label219
-            this.label219.Location = new System.Drawing.Point(417, 32);
+            this.label219.Location = new System.Drawing.Point(713, 31);
             this.label219.Name = "label219";
-            this.label219.Size = new System.Drawing.Size(28, 13);
+            this.label219.Size = new System.Drawing.Size(32, 17);
             this.label219.Text = "0xD4";
             // Blast2_Byte1D8
-            this.Blast2_Byte1D8.Location = new System.Drawing.Point(761, 81);
+            this.Blast2_Byte1D8.Location = new System.Drawing.Point(596, 107);
             this.Blast2_Byte1D8.Name = "Blast2_Byte1D8";
             this.Blast2_Byte1D8.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1D8.TabIndex = 11;
             this.Blast2_Byte1D8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label220
-            this.label220.Location = new System.Drawing.Point(417, 6);
+            this.label220.Location = new System.Drawing.Point(429, 5);
             this.label220.Name = "label220";
-            this.label220.Size = new System.Drawing.Size(28, 13);
+            this.label220.Size = new System.Drawing.Size(32, 17);
             this.label220.Text = "0x30";
             // Blast2_Byte1CC
-            this.Blast2_Byte1CC.Location = new System.Drawing.Point(545, 81);
+            this.Blast2_Byte1CC.Location = new System.Drawing.Point(363, 107);
             this.Blast2_Byte1CC.Name = "Blast2_Byte1CC";
             this.Blast2_Byte1CC.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1CC.TabIndex = 12;
             this.Blast2_Byte1CC.TextChanged += new System.EventHandler(this.UpdateValue);
             // label214
-            this.label214.Location = new System.Drawing.Point(3, 6);
+            this.label214.Location = new System.Drawing.Point(3, 5);
             this.label214.Name = "label214";
-            this.label214.Size = new System.Drawing.Size(28, 13);
+            this.label214.Size = new System.Drawing.Size(32, 17);
             this.label214.Text = "0x18";
             // Blast2_Byte1C0
-            this.Blast2_Byte1C0.Location = new System.Drawing.Point(329, 81);
+            this.Blast2_Byte1C0.Location = new System.Drawing.Point(130, 107);
             this.Blast2_Byte1C0.Name = "Blast2_Byte1C0";
             this.Blast2_Byte1C0.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1C0.TabIndex = 13;
             this.Blast2_Byte1C0.TextChanged += new System.EventHandler(this.UpdateValue);
             // label218
-            this.label218.Location = new System.Drawing.Point(693, 6);
+            this.label218.Location = new System.Drawing.Point(713, 5);
             this.label218.Name = "label218";
-            this.label218.Size = new System.Drawing.Size(28, 13);
+            this.label218.Size = new System.Drawing.Size(32, 17);
             this.label218.Text = "0x48";
             // Blast2_Byte178
-            this.Blast2_Byte178.Location = new System.Drawing.Point(113, 55);
+            this.Blast2_Byte178.Location = new System.Drawing.Point(596, 55);
             this.Blast2_Byte178.Name = "Blast2_Byte178";
             this.Blast2_Byte178.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte178.TabIndex = 14;
             this.Blast2_Byte178.TextChanged += new System.EventHandler(this.UpdateValue);
             // label215
-            this.label215.Location = new System.Drawing.Point(141, 6);
+            this.label215.Location = new System.Drawing.Point(145, 5);
             this.label215.Name = "label215";
-            this.label215.Size = new System.Drawing.Size(28, 13);
+            this.label215.Size = new System.Drawing.Size(32, 17);
             this.label215.Text = "0x1E";
             // Blast2_Byte16C
-            this.Blast2_Byte16C.Location = new System.Drawing.Point(977, 29);
+            this.Blast2_Byte16C.Location = new System.Drawing.Point(363, 55);
             this.Blast2_Byte16C.Name = "Blast2_Byte16C";
             this.Blast2_Byte16C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte16C.TabIndex = 15;
             this.Blast2_Byte16C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label216
-            this.label216.Location = new System.Drawing.Point(555, 6);
+            this.label216.Location = new System.Drawing.Point(571, 5);
             this.label216.Name = "label216";
-            this.label216.Size = new System.Drawing.Size(28, 13);
+            this.label216.Size = new System.Drawing.Size(32, 17);
             this.label216.Text = "0x3C";
             // label217
-            this.label217.Location = new System.Drawing.Point(651, 32);
+            this.label217.Location = new System.Drawing.Point(3, 57);
             this.label217.Name = "label217";
-            this.label217.Size = new System.Drawing.Size(106, 13);
+            this.label217.Size = new System.Drawing.Size(123, 17);
             this.label217.Text = "0x168";
             // label212
-            this.label212.Location = new System.Drawing.Point(201, 168);
+            this.label212.Location = new System.Drawing.Point(205, 193);
             this.label212.Name = "label212";
-            this.label212.Size = new System.Drawing.Size(28, 13);
+            this.label212.Size = new System.Drawing.Size(32, 17);
             this.label212.Text = "0x16";
             // label213
-            this.label213.Location = new System.Drawing.Point(3, 168);
+            this.label213.Location = new System.Drawing.Point(3, 193);
             this.label213.Name = "label213";
-            this.label213.Size = new System.Drawing.Size(28, 13);
+            this.label213.Size = new System.Drawing.Size(32, 17);
             this.label213.Text = "0x15";
             // label208
-            this.label208.Location = new System.Drawing.Point(3, 60);
+            this.label208.Location = new System.Drawing.Point(3, 86);
             this.label208.Name = "label208";
-            this.label208.Size = new System.Drawing.Size(28, 13);
+            this.label208.Size = new System.Drawing.Size(32, 17);
             this.label208.Text = "0x2C";
             // label211
-            this.label211.Location = new System.Drawing.Point(597, 6);
+            this.label211.Location = new System.Drawing.Point(609, 5);
             this.label211.Name = "label211";
-            this.label211.Size = new System.Drawing.Size(28, 13);
+            this.label211.Size = new System.Drawing.Size(32, 17);
             this.label211.Text = "0x23";
             // label201
-            this.label201.Location = new System.Drawing.Point(3, 194);
+            this.label201.Location = new System.Drawing.Point(407, 219);
             this.label201.Name = "label201";
-            this.label201.Size = new System.Drawing.Size(28, 13);
+            this.label201.Size = new System.Drawing.Size(32, 17);
             this.label201.Text = "0x1B";
             // label202
-            this.label202.Location = new System.Drawing.Point(795, 6);
+            this.label202.Location = new System.Drawing.Point(3, 32);
             this.label202.Name = "label202";
-            this.label202.Size = new System.Drawing.Size(28, 13);
+            this.label202.Size = new System.Drawing.Size(32, 17);
             this.label202.Text = "0x24";
             // label203
-            this.label203.Location = new System.Drawing.Point(585, 6);
+            this.label203.Location = new System.Drawing.Point(589, 5);
             this.label203.Name = "label203";
-            this.label203.Size = new System.Drawing.Size(28, 13);
+            this.label203.Size = new System.Drawing.Size(32, 17);
             this.label203.Text = "0x06";
             // Blast2_Byte147
-            this.Blast2_Byte147.Location = new System.Drawing.Point(329, 29);
+            this.Blast2_Byte147.Location = new System.Drawing.Point(596, 29);
             this.Blast2_Byte147.Name = "Blast2_Byte147";
             this.Blast2_Byte147.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte147.TabIndex = 16;
             this.Blast2_Byte147.TextChanged += new System.EventHandler(this.UpdateValue);
             // label199
-            this.label199.Location = new System.Drawing.Point(201, 142);
+            this.label199.Location = new System.Drawing.Point(609, 141);
             this.label199.Name = "label199";
-            this.label199.Size = new System.Drawing.Size(28, 13);
+            this.label199.Size = new System.Drawing.Size(32, 17);
             this.label199.Text = "0x0E";
             // label200
-            this.label200.Location = new System.Drawing.Point(3, 142);
+            this.label200.Location = new System.Drawing.Point(407, 141);
             this.label200.Name = "label200";
-            this.label200.Size = new System.Drawing.Size(28, 13);
+            this.label200.Size = new System.Drawing.Size(32, 17);
             this.label200.Text = "0x0C";
             // Blast2_Byte14A
-            this.Blast2_Byte14A.Location = new System.Drawing.Point(545, 29);
+            this.Blast2_Byte14A.Location = new System.Drawing.Point(829, 29);
             this.Blast2_Byte14A.Name = "Blast2_Byte14A";
             this.Blast2_Byte14A.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte14A.TabIndex = 17;
             this.Blast2_Byte14A.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte141
-            this.Blast2_Byte141.Location = new System.Drawing.Point(977, 3);
+            this.Blast2_Byte141.Location = new System.Drawing.Point(130, 29);
             this.Blast2_Byte141.Name = "Blast2_Byte141";
             this.Blast2_Byte141.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte141.TabIndex = 18;
             this.Blast2_Byte141.TextChanged += new System.EventHandler(this.UpdateValue);
             // label197
-            this.label197.Location = new System.Drawing.Point(981, 6);
+            this.label197.Location = new System.Drawing.Point(205, 141);
             this.label197.Name = "label197";
-            this.label197.Size = new System.Drawing.Size(28, 13);
+            this.label197.Size = new System.Drawing.Size(32, 17);
             this.label197.Text = "0x0A";
             // label198
-            this.label198.Location = new System.Drawing.Point(783, 6);
+            this.label198.Location = new System.Drawing.Point(3, 141);
             this.label198.Name = "label198";
-            this.label198.Size = new System.Drawing.Size(28, 13);
+            this.label198.Size = new System.Drawing.Size(32, 17);
             this.label198.Text = "0x08";
             // Blast2_Byte144
-            this.Blast2_Byte144.Location = new System.Drawing.Point(113, 29);
+            this.Blast2_Byte144.Location = new System.Drawing.Point(363, 29);
             this.Blast2_Byte144.Name = "Blast2_Byte144";
             this.Blast2_Byte144.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte144.TabIndex = 19;
             this.Blast2_Byte144.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte128
-            this.Blast2_Byte128.Location = new System.Drawing.Point(761, 3);
+            this.Blast2_Byte128.Location = new System.Drawing.Point(829, 3);
             this.Blast2_Byte128.Name = "Blast2_Byte128";
             this.Blast2_Byte128.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte128.TabIndex = 20;
             this.Blast2_Byte128.TextChanged += new System.EventHandler(this.UpdateValue);
             // label196
-            this.label196.Location = new System.Drawing.Point(387, 6);
+            this.label196.Location = new System.Drawing.Point(387, 5);
             this.label196.Name = "label196";
-            this.label196.Size = new System.Drawing.Size(28, 13);
+            this.label196.Size = new System.Drawing.Size(32, 17);
             this.label196.Text = "0x04";
             // Blast2_Byte11C
-            this.Blast2_Byte11C.Location = new System.Drawing.Point(545, 3);
+            this.Blast2_Byte11C.Location = new System.Drawing.Point(596, 3);
             this.Blast2_Byte11C.Name = "Blast2_Byte11C";
             this.Blast2_Byte11C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte11C.TabIndex = 21;
             this.Blast2_Byte11C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label195
-            this.label195.Location = new System.Drawing.Point(6, 22);
+            this.label195.Location = new System.Drawing.Point(6, 21);
             this.label195.Name = "label195";
-            this.label195.Size = new System.Drawing.Size(28, 13);
+            this.label195.Size = new System.Drawing.Size(32, 17);
             this.label195.Text = "Move";
             // Blast2_Byte110
-            this.Blast2_Byte110.Location = new System.Drawing.Point(329, 3);
+            this.Blast2_Byte110.Location = new System.Drawing.Point(363, 3);
             this.Blast2_Byte110.Name = "Blast2_Byte110";
             this.Blast2_Byte110.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte110.TabIndex = 22;
             this.Blast2_Byte110.TextChanged += new System.EventHandler(this.UpdateValue);
             // label194
-            this.label194.Location = new System.Drawing.Point(636, 74);
+            this.label194.Location = new System.Drawing.Point(232, 99);
             this.label194.Name = "label194";
-            this.label194.Size = new System.Drawing.Size(100, 13);
+            this.label194.Size = new System.Drawing.Size(116, 17);
             this.label194.Text = "Skirt Offset";
             // Blast2_Byte104
-            this.Blast2_Byte104.Location = new System.Drawing.Point(113, 3);
+            this.Blast2_Byte104.Location = new System.Drawing.Point(130, 3);
             this.Blast2_Byte104.Name = "Blast2_Byte104";
             this.Blast2_Byte104.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte104.TabIndex = 23;
             this.Blast2_Byte104.TextChanged += new System.EventHandler(this.UpdateValue);
             // label193
-            this.label193.Location = new System.Drawing.Point(846, 22);
+            this.label193.Location = new System.Drawing.Point(6, 47);
             this.label193.Name = "label193";
-            this.label193.Size = new System.Drawing.Size(100, 13);
+            this.label193.Size = new System.Drawing.Size(116, 17);
             this.label193.Text = "Camara 4pmdl";
             // Blast2_ByteF8
-            this.Blast2_ByteF8.Location = new System.Drawing.Point(863, 29);
+            this.Blast2_ByteF8.Location = new System.Drawing.Point(323, 55);
             this.Blast2_ByteF8.Name = "Blast2_ByteF8";
             this.Blast2_ByteF8.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteF8.TabIndex = 6;
             this.Blast2_ByteF8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label192
-            this.label192.Location = new System.Drawing.Point(636, 22);
+            this.label192.Location = new System.Drawing.Point(684, 21);
             this.label192.Name = "label192";
-            this.label192.Size = new System.Drawing.Size(100, 13);
+            this.label192.Size = new System.Drawing.Size(116, 17);
             this.label192.Text = "Camara 3pmdl";
             // Blast2_ByteEC
-            this.Blast2_ByteEC.Location = new System.Drawing.Point(725, 29);
+            this.Blast2_ByteEC.Location = new System.Drawing.Point(181, 55);
             this.Blast2_ByteEC.Name = "Blast2_ByteEC";
             this.Blast2_ByteEC.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteEC.TabIndex = 7;
             this.Blast2_ByteEC.TextChanged += new System.EventHandler(this.UpdateValue);
             // label179
-            this.label179.Location = new System.Drawing.Point(426, 22);
+            this.label179.Location = new System.Drawing.Point(458, 21);
             this.label179.Name = "label179";
-            this.label179.Size = new System.Drawing.Size(100, 13);
+            this.label179.Size = new System.Drawing.Size(116, 17);
             this.label179.Text = "Camara 2pmdl";
             // Blast2_ByteE0
-            this.Blast2_ByteE0.Location = new System.Drawing.Point(587, 29);
+            this.Blast2_ByteE0.Location = new System.Drawing.Point(39, 55);
             this.Blast2_ByteE0.Name = "Blast2_ByteE0";
             this.Blast2_ByteE0.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteE0.TabIndex = 8;
             this.Blast2_ByteE0.TextChanged += new System.EventHandler(this.UpdateValue);
             // label161
-            this.label161.Location = new System.Drawing.Point(6, 22);
+            this.label161.Location = new System.Drawing.Point(6, 21);
             this.label161.Name = "label161";
-            this.label161.Size = new System.Drawing.Size(100, 13);
+            this.label161.Size = new System.Drawing.Size(116, 17);
             this.label161.Text = "Bones";
             // Blast2_ByteD4
-            this.Blast2_ByteD4.Location = new System.Drawing.Point(449, 29);
+            this.Blast2_ByteD4.Location = new System.Drawing.Point(749, 29);
             this.Blast2_ByteD4.Name = "Blast2_ByteD4";
             this.Blast2_ByteD4.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteD4.TabIndex = 9;
             this.Blast2_ByteD4.TextChanged += new System.EventHandler(this.UpdateValue);
             // label191
-            this.label191.Location = new System.Drawing.Point(216, 22);
+            this.label191.Location = new System.Drawing.Point(232, 21);
             this.label191.Name = "label191";
-            this.label191.Size = new System.Drawing.Size(100, 13);
+            this.label191.Size = new System.Drawing.Size(116, 17);
             this.label191.Text = "Camara 1pmdl";
             // label189
-            this.label189.Location = new System.Drawing.Point(6, 74);
+            this.label189.Location = new System.Drawing.Point(458, 73);
             this.label189.Name = "label189";
-            this.label189.Size = new System.Drawing.Size(100, 13);
+            this.label189.Size = new System.Drawing.Size(116, 17);
             this.label189.Text = "Sumatoria Total";
             // label190
-            this.label190.Location = new System.Drawing.Point(846, 48);
+            this.label190.Location = new System.Drawing.Point(232, 73);
             this.label190.Name = "label190";
-            this.label190.Size = new System.Drawing.Size(100, 13);
+            this.label190.Size = new System.Drawing.Size(116, 17);
             this.label190.Text = "Sumatoria";
             // label157
-            this.label157.Location = new System.Drawing.Point(636, 48);
+            this.label157.Location = new System.Drawing.Point(6, 73);
             this.label157.Name = "label157";
-            this.label157.Size = new System.Drawing.Size(100, 13);
+            this.label157.Size = new System.Drawing.Size(116, 17);
             this.label157.Text = "Cant Paletas";
             // label158
-            this.label158.Location = new System.Drawing.Point(426, 48);
+            this.label158.Location = new System.Drawing.Point(684, 47);
             this.label158.Name = "label158";
-            this.label158.Size = new System.Drawing.Size(100, 13);
+            this.label158.Size = new System.Drawing.Size(116, 17);
             this.label158.Text = "Cant Brillos";
             // label159
-            this.label159.Location = new System.Drawing.Point(216, 48);
+            this.label159.Location = new System.Drawing.Point(458, 47);
             this.label159.Name = "label159";
-            this.label159.Size = new System.Drawing.Size(100, 13);
+            this.label159.Size = new System.Drawing.Size(116, 17);
             this.label159.Text = "Cant Sombreados";
             // label160
-            this.label160.Location = new System.Drawing.Point(6, 48);
+            this.label160.Location = new System.Drawing.Point(232, 47);
             this.label160.Name = "label160";
-            this.label160.Size = new System.Drawing.Size(100, 13);
+            this.label160.Size = new System.Drawing.Size(116, 17);
             this.label160.Text = "Cant Texturas";
             // label156
-            this.label156.Location = new System.Drawing.Point(216, 74);
+            this.label156.Location = new System.Drawing.Point(684, 73);
             this.label156.Name = "label156";
-            this.label156.Size = new System.Drawing.Size(100, 13);
+            this.label156.Size = new System.Drawing.Size(116, 17);
             this.label156.Text = "Blink Texture ID";
             // label155
-            this.label155.Location = new System.Drawing.Point(212, 22);
+            this.label155.Location = new System.Drawing.Point(212, 21);
             this.label155.Name = "label155";
-            this.label155.Size = new System.Drawing.Size(88, 13);
+            this.label155.Size = new System.Drawing.Size(102, 17);
             this.label155.Text = "Texture ID";
             // label154
-            this.label154.Location = new System.Drawing.Point(410, 22);
+            this.label154.Location = new System.Drawing.Point(424, 21);
             this.label154.Name = "label154";
-            this.label154.Size = new System.Drawing.Size(88, 13);
+            this.label154.Size = new System.Drawing.Size(102, 17);
             this.label154.Text = "Shader ID";
             // label153
-            this.label153.Location = new System.Drawing.Point(232, 22);
+            this.label153.Location = new System.Drawing.Point(232, 21);
             this.label153.Name = "label153";
-            this.label153.Size = new System.Drawing.Size(64, 13);
+            this.label153.Size = new System.Drawing.Size(74, 17);
             this.label153.Text = "Texture ID";
             // label152
-            this.label152.Location = new System.Drawing.Point(6, 22);
+            this.label152.Location = new System.Drawing.Point(6, 21);
             this.label152.Name = "label152";
-            this.label152.Size = new System.Drawing.Size(34, 13);
+            this.label152.Size = new System.Drawing.Size(39, 17);
             this.label152.Text = "ID";
             // label151
-            this.label151.Location = new System.Drawing.Point(150, 22);
+            this.label151.Location = new System.Drawing.Point(155, 21);
             this.label151.Name = "label151";
-            this.label151.Size = new System.Drawing.Size(34, 13);
+            this.label151.Size = new System.Drawing.Size(39, 17);
             this.label151.Text = "Union";
             // label143
-            this.label143.Location = new System.Drawing.Point(3, 32);
+            this.label143.Location = new System.Drawing.Point(236, 31);
             this.label143.Name = "label143";
-            this.label143.Size = new System.Drawing.Size(106, 13);
+            this.label143.Size = new System.Drawing.Size(123, 17);
             this.label143.Text = "0x9E";
             // label142
-            this.label142.Location = new System.Drawing.Point(555, 6);
+            this.label142.Location = new System.Drawing.Point(571, 5);
             this.label142.Name = "label142";
-            this.label142.Size = new System.Drawing.Size(28, 13);
+            this.label142.Size = new System.Drawing.Size(32, 17);
             this.label142.Text = "0x6C";
             // label132
-            this.label132.Location = new System.Drawing.Point(141, 6);
+            this.label132.Location = new System.Drawing.Point(145, 5);
             this.label132.Name = "label132";
-            this.label132.Size = new System.Drawing.Size(28, 13);
+            this.label132.Size = new System.Drawing.Size(32, 17);
             this.label132.Text = "0x62";
             // label129
-            this.label129.Location = new System.Drawing.Point(3, 6);
+            this.label129.Location = new System.Drawing.Point(3, 5);
             this.label129.Name = "label129";
-            this.label129.Size = new System.Drawing.Size(28, 13);
+            this.label129.Size = new System.Drawing.Size(32, 17);
             this.label129.Text = "0x60";
             // label130
-            this.label130.Location = new System.Drawing.Point(831, 58);
+            this.label130.Location = new System.Drawing.Point(145, 83);
             this.label130.Name = "label130";
-            this.label130.Size = new System.Drawing.Size(28, 13);
+            this.label130.Size = new System.Drawing.Size(32, 17);
             this.label130.Text = "0x5E";
             // label131
-            this.label131.Location = new System.Drawing.Point(693, 58);
+            this.label131.Location = new System.Drawing.Point(3, 83);
             this.label131.Name = "label131";
-            this.label131.Size = new System.Drawing.Size(28, 13);
+            this.label131.Size = new System.Drawing.Size(32, 17);
             this.label131.Text = "0x5C";
             // Blast2_Byte30
-            this.Blast2_Byte30.Location = new System.Drawing.Point(449, 3);
+            this.Blast2_Byte30.Location = new System.Drawing.Point(465, 3);
             this.Blast2_Byte30.Name = "Blast2_Byte30";
             this.Blast2_Byte30.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte30.TabIndex = 10;
             this.Blast2_Byte30.TextChanged += new System.EventHandler(this.UpdateValue);
             // label128
-            this.label128.Location = new System.Drawing.Point(555, 58);
+            this.label128.Location = new System.Drawing.Point(855, 57);
             this.label128.Name = "label128";
-            this.label128.Size = new System.Drawing.Size(28, 13);
+            this.label128.Size = new System.Drawing.Size(32, 17);
             this.label128.Text = "0x5A";
             // label173
-            this.label173.Location = new System.Drawing.Point(969, 32);
+            this.label173.Location = new System.Drawing.Point(145, 57);
             this.label173.Name = "label173";
-            this.label173.Size = new System.Drawing.Size(28, 13);
+            this.label173.Size = new System.Drawing.Size(32, 17);
             this.label173.Text = "0x50";
             // label172
-            this.label172.Location = new System.Drawing.Point(3, 58);
+            this.label172.Location = new System.Drawing.Point(287, 57);
             this.label172.Name = "label172";
-            this.label172.Size = new System.Drawing.Size(28, 13);
+            this.label172.Size = new System.Drawing.Size(32, 17);
             this.label172.Text = "0x52";
             // Blast2_Byte18
-            this.Blast2_Byte18.Location = new System.Drawing.Point(35, 3);
+            this.Blast2_Byte18.Location = new System.Drawing.Point(39, 3);
             this.Blast2_Byte18.Name = "Blast2_Byte18";
             this.Blast2_Byte18.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte18.TabIndex = 11;
             // label177
-            this.label177.Location = new System.Drawing.Point(693, 32);
+            this.label177.Location = new System.Drawing.Point(855, 31);
             this.label177.Name = "label177";
-            this.label177.Size = new System.Drawing.Size(28, 13);
+            this.label177.Size = new System.Drawing.Size(32, 17);
             this.label177.Text = "0x4C";
             // label176
-            this.label176.Location = new System.Drawing.Point(831, 32);
+            this.label176.Location = new System.Drawing.Point(3, 57);
             this.label176.Name = "label176";
-            this.label176.Size = new System.Drawing.Size(28, 13);
+            this.label176.Size = new System.Drawing.Size(32, 17);
             this.label176.Text = "0x4E";
             // label164
-            this.label164.Location = new System.Drawing.Point(417, 32);
+            this.label164.Location = new System.Drawing.Point(571, 31);
             this.label164.Name = "label164";
-            this.label164.Size = new System.Drawing.Size(28, 13);
+            this.label164.Size = new System.Drawing.Size(32, 17);
             this.label164.Text = "0x48";
             // Blast2_Byte48
-            this.Blast2_Byte48.Location = new System.Drawing.Point(725, 3);
+            this.Blast2_Byte48.Location = new System.Drawing.Point(749, 3);
             this.Blast2_Byte48.Name = "Blast2_Byte48";
             this.Blast2_Byte48.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte48.TabIndex = 12;
             this.Blast2_Byte48.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte1E
-            this.Blast2_Byte1E.Location = new System.Drawing.Point(173, 3);
+            this.Blast2_Byte1E.Location = new System.Drawing.Point(181, 3);
             this.Blast2_Byte1E.Name = "Blast2_Byte1E";
             this.Blast2_Byte1E.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1E.TabIndex = 13;
             // Blast2_Byte3C
-            this.Blast2_Byte3C.Location = new System.Drawing.Point(587, 3);
+            this.Blast2_Byte3C.Location = new System.Drawing.Point(607, 3);
             this.Blast2_Byte3C.Name = "Blast2_Byte3C";
             this.Blast2_Byte3C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte3C.TabIndex = 14;
             this.Blast2_Byte3C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label162
-            this.label162.Location = new System.Drawing.Point(279, 32);
+            this.label162.Location = new System.Drawing.Point(429, 31);
             this.label162.Name = "label162";
-            this.label162.Size = new System.Drawing.Size(28, 13);
+            this.label162.Size = new System.Drawing.Size(32, 17);
             this.label162.Text = "0x46";
             // groupBox16
             this.groupBox16.Controls.Add(this.Tecnica1Btn);
@@ -10081,24 +10107,28 @@
             this.super1Menu,
             this.super2Menu,
             this.super3Menu});
+            this.importSuperAttackMenu.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.importSuperAttackMenu.Enabled = false;
             this.importSuperAttackMenu.Visible = false;
             this.importSuperAttackMenu.Name = "importSuperAttackMenu";
             this.importSuperAttackMenu.Text = "Import Super Attack";
             // super1Menu
+            this.super1Menu.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.super1Menu.Name = "super1Menu";
             this.super1Menu.Text = "Super 1";
             this.super1Menu.Click += new System.EventHandler(this.ImportNewSuper);
             // super2Menu
+            this.super2Menu.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.super2Menu.Name = "super2Menu";
             this.super2Menu.Text = "Super 2";
             this.super2Menu.Click += new System.EventHandler(this.ImportNewSuper);
             // super3Menu
+            this.super3Menu.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.super3Menu.Name = "super3Menu";
             this.super3Menu.Text = "Super 3";
             this.super3Menu.Click += new System.EventHandler(this.ImportNewSuper);
             // Blast2_Byte168
-            this.Blast2_Byte168.Location = new System.Drawing.Point(761, 29);
+            this.Blast2_Byte168.Location = new System.Drawing.Point(130, 55);
             this.Blast2_Byte168.Name = "Blast2_Byte168";
             this.Blast2_Byte168.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte168.TabIndex = 24;
@@ -10106,9 +10136,9 @@
             // tabControl10
             this.tabControl10.Controls.Add(this.tabPage63);
             this.tabControl10.Controls.Add(this.tabPage65);
-            this.tabControl10.Location = new System.Drawing.Point(3, 55);
+            this.tabControl10.Location = new System.Drawing.Point(257, 3);
             this.tabControl10.Name = "tabControl10";
-            this.tabControl10.Size = new System.Drawing.Size(1196, 241);
+            this.tabControl10.Size = new System.Drawing.Size(816, 294);
             this.tabControl10.TabIndex = 0;
             // tabPage63
             this.tabPage63.Controls.Add(this.MeleeByte_00);
@@ -10158,38 +10188,38 @@
             this.tabPage63.Controls.Add(this.label461);
             this.tabPage63.Controls.Add(this.label88);
             this.tabPage63.Name = "tabPage63";
-            this.tabPage63.Size = new System.Drawing.Size(1188, 215);
+            this.tabPage63.Size = new System.Drawing.Size(808, 268);
             this.tabPage63.Text = "0x00-0x1F";
             // label282
-            this.label282.Location = new System.Drawing.Point(141, 32);
+            this.label282.Location = new System.Drawing.Point(287, 31);
             this.label282.Name = "label282";
-            this.label282.Size = new System.Drawing.Size(28, 13);
+            this.label282.Size = new System.Drawing.Size(32, 17);
             this.label282.Text = "0x44";
             // MeleeByte_16
-            this.MeleeByte_16.Location = new System.Drawing.Point(233, 165);
+            this.MeleeByte_16.Location = new System.Drawing.Point(241, 191);
             this.MeleeByte_16.Name = "MeleeByte_16";
             this.MeleeByte_16.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_16.TabIndex = 0;
             this.MeleeByte_16.TextChanged += new System.EventHandler(this.UpdateValue);
             // label283
-            this.label283.Location = new System.Drawing.Point(969, 6);
+            this.label283.Location = new System.Drawing.Point(3, 31);
             this.label283.Name = "label283";
-            this.label283.Size = new System.Drawing.Size(28, 13);
+            this.label283.Size = new System.Drawing.Size(32, 17);
             this.label283.Text = "0x3E";
             // MeleeByte_15
-            this.MeleeByte_15.Location = new System.Drawing.Point(35, 165);
+            this.MeleeByte_15.Location = new System.Drawing.Point(39, 191);
             this.MeleeByte_15.Name = "MeleeByte_15";
             this.MeleeByte_15.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_15.TabIndex = 1;
             this.MeleeByte_15.TextChanged += new System.EventHandler(this.UpdateValue);
             // label281
-            this.label281.Location = new System.Drawing.Point(555, 32);
+            this.label281.Location = new System.Drawing.Point(713, 31);
             this.label281.Name = "label281";
-            this.label281.Size = new System.Drawing.Size(28, 13);
+            this.label281.Size = new System.Drawing.Size(32, 17);
             this.label281.Text = "0x4A";
             // MeleeByte_2C
             this.MeleeByte_2C.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_2C.Location = new System.Drawing.Point(35, 57);
+            this.MeleeByte_2C.Location = new System.Drawing.Point(39, 84);
             this.MeleeByte_2C.Name = "MeleeByte_2C";
             this.MeleeByte_2C.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_2C.TabIndex = 0;
@@ -10214,13 +10244,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_2C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label280
-            this.label280.Location = new System.Drawing.Point(555, 6);
+            this.label280.Location = new System.Drawing.Point(571, 5);
             this.label280.Name = "label280";
-            this.label280.Size = new System.Drawing.Size(28, 13);
+            this.label280.Size = new System.Drawing.Size(32, 17);
             this.label280.Text = "0x28";
             // MeleeByte_23
             this.MeleeByte_23.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_23.Location = new System.Drawing.Point(629, 3);
+            this.MeleeByte_23.Location = new System.Drawing.Point(645, 3);
             this.MeleeByte_23.Name = "MeleeByte_23";
             this.MeleeByte_23.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_23.TabIndex = 1;
@@ -10245,13 +10275,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_23.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label279
-            this.label279.Location = new System.Drawing.Point(141, 6);
+            this.label279.Location = new System.Drawing.Point(145, 5);
             this.label279.Name = "label279";
-            this.label279.Size = new System.Drawing.Size(28, 13);
+            this.label279.Size = new System.Drawing.Size(32, 17);
             this.label279.Text = "0x14";
             // MeleeByte_1B
             this.MeleeByte_1B.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1B.Location = new System.Drawing.Point(35, 191);
+            this.MeleeByte_1B.Location = new System.Drawing.Point(443, 217);
             this.MeleeByte_1B.Name = "MeleeByte_1B";
             this.MeleeByte_1B.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1B.TabIndex = 2;
@@ -10276,13 +10306,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1B.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label278
-            this.label278.Location = new System.Drawing.Point(279, 6);
+            this.label278.Location = new System.Drawing.Point(287, 5);
             this.label278.Name = "label278";
-            this.label278.Size = new System.Drawing.Size(28, 13);
+            this.label278.Size = new System.Drawing.Size(32, 17);
             this.label278.Text = "0x18";
             // MeleeByte_24
             this.MeleeByte_24.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_24.Location = new System.Drawing.Point(827, 3);
+            this.MeleeByte_24.Location = new System.Drawing.Point(39, 30);
             this.MeleeByte_24.Name = "MeleeByte_24";
             this.MeleeByte_24.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_24.TabIndex = 2;
@@ -10307,82 +10337,82 @@
             "252", "253", "254", "255"});
             this.MeleeByte_24.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label277
-            this.label277.Location = new System.Drawing.Point(831, 6);
+            this.label277.Location = new System.Drawing.Point(855, 5);
             this.label277.Name = "label277";
-            this.label277.Size = new System.Drawing.Size(28, 13);
+            this.label277.Size = new System.Drawing.Size(32, 17);
             this.label277.Text = "0x38";
             // MeleeByte_06
-            this.MeleeByte_06.Location = new System.Drawing.Point(617, 3);
+            this.MeleeByte_06.Location = new System.Drawing.Point(625, 3);
             this.MeleeByte_06.Name = "MeleeByte_06";
             this.MeleeByte_06.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_06.TabIndex = 3;
             this.MeleeByte_06.TextChanged += new System.EventHandler(this.UpdateValue);
             // label276
-            this.label276.Location = new System.Drawing.Point(3, 6);
+            this.label276.Location = new System.Drawing.Point(3, 5);
             this.label276.Name = "label276";
-            this.label276.Size = new System.Drawing.Size(106, 13);
+            this.label276.Size = new System.Drawing.Size(123, 17);
             this.label276.Text = "0x94";
             // MeleeByte_0E
-            this.MeleeByte_0E.Location = new System.Drawing.Point(233, 139);
+            this.MeleeByte_0E.Location = new System.Drawing.Point(645, 139);
             this.MeleeByte_0E.Name = "MeleeByte_0E";
             this.MeleeByte_0E.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_0E.TabIndex = 4;
             this.MeleeByte_0E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label250
-            this.label250.Location = new System.Drawing.Point(3, 215);
+            this.label250.Location = new System.Drawing.Point(205, 214);
             this.label250.Name = "label250";
-            this.label250.Size = new System.Drawing.Size(28, 13);
+            this.label250.Size = new System.Drawing.Size(32, 17);
             this.label250.Text = "0x64";
             // MeleeByte_0C
-            this.MeleeByte_0C.Location = new System.Drawing.Point(35, 139);
+            this.MeleeByte_0C.Location = new System.Drawing.Point(443, 139);
             this.MeleeByte_0C.Name = "MeleeByte_0C";
             this.MeleeByte_0C.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_0C.TabIndex = 5;
             this.MeleeByte_0C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label247
-            this.label247.Location = new System.Drawing.Point(141, 58);
+            this.label247.Location = new System.Drawing.Point(429, 57);
             this.label247.Name = "label247";
-            this.label247.Size = new System.Drawing.Size(28, 13);
+            this.label247.Size = new System.Drawing.Size(32, 17);
             this.label247.Text = "0x54";
             // MeleeByte_0A
-            this.MeleeByte_0A.Location = new System.Drawing.Point(1013, 3);
+            this.MeleeByte_0A.Location = new System.Drawing.Point(241, 139);
             this.MeleeByte_0A.Name = "MeleeByte_0A";
             this.MeleeByte_0A.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_0A.TabIndex = 6;
             this.MeleeByte_0A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label246
-            this.label246.Location = new System.Drawing.Point(417, 58);
+            this.label246.Location = new System.Drawing.Point(713, 57);
             this.label246.Name = "label246";
-            this.label246.Size = new System.Drawing.Size(28, 13);
+            this.label246.Size = new System.Drawing.Size(32, 17);
             this.label246.Text = "0x58";
             // MeleeByte_08
-            this.MeleeByte_08.Location = new System.Drawing.Point(815, 3);
+            this.MeleeByte_08.Location = new System.Drawing.Point(39, 139);
             this.MeleeByte_08.Name = "MeleeByte_08";
             this.MeleeByte_08.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_08.TabIndex = 7;
             this.MeleeByte_08.TextChanged += new System.EventHandler(this.UpdateValue);
             // label245
-            this.label245.Location = new System.Drawing.Point(279, 58);
+            this.label245.Location = new System.Drawing.Point(571, 57);
             this.label245.Name = "label245";
-            this.label245.Size = new System.Drawing.Size(28, 13);
+            this.label245.Size = new System.Drawing.Size(32, 17);
             this.label245.Text = "0x56";
             // MeleeByte_04
-            this.MeleeByte_04.Location = new System.Drawing.Point(419, 3);
+            this.MeleeByte_04.Location = new System.Drawing.Point(423, 3);
             this.MeleeByte_04.Name = "MeleeByte_04";
             this.MeleeByte_04.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_04.TabIndex = 8;
             this.MeleeByte_04.TextChanged += new System.EventHandler(this.UpdateValue);
             // ListaMelee
             this.ListaMelee.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.ListaMelee.Location = new System.Drawing.Point(38, 19);
+            this.ListaMelee.Location = new System.Drawing.Point(42, 19);
             this.ListaMelee.Name = "ListaMelee";
             this.ListaMelee.Size = new System.Drawing.Size(200, 21);
             this.ListaMelee.TabIndex = 0;
             this.ListaMelee.SelectedIndexChanged += new System.EventHandler(this.SelectMelee);
             // label286
-            this.label286.Location = new System.Drawing.Point(693, 6);
+            this.label286.Location = new System.Drawing.Point(713, 5);
             this.label286.Name = "label286";
-            this.label286.Size = new System.Drawing.Size(28, 13);
+            this.label286.Size = new System.Drawing.Size(32, 17);
             this.label286.Text = "0x30";
             // groupBox18
             this.groupBox18.Controls.Add(this.BonesBox);
@@ -10413,49 +10443,49 @@
             this.groupBox18.Controls.Add(this.label156);
             this.groupBox18.Controls.Add(this.label284);
             this.groupBox18.Controls.Add(this.label194);
-            this.groupBox18.Location = new System.Drawing.Point(3, 534);
+            this.groupBox18.Location = new System.Drawing.Point(3, 3);
             this.groupBox18.Name = "groupBox18";
-            this.groupBox18.Size = new System.Drawing.Size(1056, 97);
+            this.groupBox18.Size = new System.Drawing.Size(910, 123);
             this.groupBox18.Text = "Header";
             // ExportSelMdlBtn
-            this.ExportSelMdlBtn.Location = new System.Drawing.Point(396, 19);
+            this.ExportSelMdlBtn.Location = new System.Drawing.Point(406, 19);
             this.ExportSelMdlBtn.Name = "ExportSelMdlBtn";
             this.ExportSelMdlBtn.Size = new System.Drawing.Size(93, 23);
             this.ExportSelMdlBtn.TabIndex = 0;
             this.ExportSelMdlBtn.Text = "Export Part";
             this.ExportSelMdlBtn.Click += new System.EventHandler(this.ExportSingleMdl);
             // ExportAllPartsBtn
-            this.ExportAllPartsBtn.Location = new System.Drawing.Point(495, 19);
+            this.ExportAllPartsBtn.Location = new System.Drawing.Point(505, 19);
             this.ExportAllPartsBtn.Name = "ExportAllPartsBtn";
             this.ExportAllPartsBtn.Size = new System.Drawing.Size(128, 23);
             this.ExportAllPartsBtn.TabIndex = 1;
             this.ExportAllPartsBtn.Text = "Export All Parts";
             this.ExportAllPartsBtn.Click += new System.EventHandler(this.ExportarPartes);
             // FaldaOffsetText
-            this.FaldaOffsetText.Location = new System.Drawing.Point(740, 71);
+            this.FaldaOffsetText.Location = new System.Drawing.Point(352, 97);
             this.FaldaOffsetText.Name = "FaldaOffsetText";
             this.FaldaOffsetText.Size = new System.Drawing.Size(100, 20);
             this.FaldaOffsetText.TabIndex = 0;
             this.FaldaOffsetText.TextChanged += new System.EventHandler(this.UpdateValue);
             // label229
-            this.label229.Location = new System.Drawing.Point(3, 6);
+            this.label229.Location = new System.Drawing.Point(3, 5);
             this.label229.Name = "label229";
-            this.label229.Size = new System.Drawing.Size(28, 13);
+            this.label229.Size = new System.Drawing.Size(32, 17);
             this.label229.Text = "0x10";
             // Camara4pmdl
-            this.Camara4pmdl.Location = new System.Drawing.Point(950, 19);
+            this.Camara4pmdl.Location = new System.Drawing.Point(126, 45);
             this.Camara4pmdl.Name = "Camara4pmdl";
             this.Camara4pmdl.Size = new System.Drawing.Size(100, 20);
             this.Camara4pmdl.TabIndex = 1;
             this.Camara4pmdl.TextChanged += new System.EventHandler(this.UpdateValue);
             // Camara3pmdl
-            this.Camara3pmdl.Location = new System.Drawing.Point(740, 19);
+            this.Camara3pmdl.Location = new System.Drawing.Point(804, 19);
             this.Camara3pmdl.Name = "Camara3pmdl";
             this.Camara3pmdl.Size = new System.Drawing.Size(100, 20);
             this.Camara3pmdl.TabIndex = 2;
             this.Camara3pmdl.TextChanged += new System.EventHandler(this.UpdateValue);
             // Camara2pmdl
-            this.Camara2pmdl.Location = new System.Drawing.Point(530, 19);
+            this.Camara2pmdl.Location = new System.Drawing.Point(578, 19);
             this.Camara2pmdl.Name = "Camara2pmdl";
             this.Camara2pmdl.Size = new System.Drawing.Size(100, 20);
             this.Camara2pmdl.TabIndex = 3;
@@ -10468,26 +10498,26 @@
             this.PMDL_Byte0F_1.Text = "0x0F.1";
             this.PMDL_Byte0F_1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // BonesBox
-            this.BonesBox.Location = new System.Drawing.Point(110, 19);
+            this.BonesBox.Location = new System.Drawing.Point(126, 19);
             this.BonesBox.Name = "BonesBox";
             this.BonesBox.Size = new System.Drawing.Size(100, 20);
             this.BonesBox.TabIndex = 4;
             this.BonesBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label238
-            this.label238.Location = new System.Drawing.Point(201, 215);
+            this.label238.Location = new System.Drawing.Point(407, 214);
             this.label238.Name = "label238";
-            this.label238.Size = new System.Drawing.Size(28, 13);
+            this.label238.Size = new System.Drawing.Size(32, 17);
             this.label238.Text = "0x66";
             // Camara1pmdl
-            this.Camara1pmdl.Location = new System.Drawing.Point(320, 19);
+            this.Camara1pmdl.Location = new System.Drawing.Point(352, 19);
             this.Camara1pmdl.Name = "Camara1pmdl";
             this.Camara1pmdl.Size = new System.Drawing.Size(100, 20);
             this.Camara1pmdl.TabIndex = 5;
             this.Camara1pmdl.TextChanged += new System.EventHandler(this.UpdateValue);
             // label239
-            this.label239.Location = new System.Drawing.Point(651, 32);
+            this.label239.Location = new System.Drawing.Point(3, 57);
             this.label239.Name = "label239";
-            this.label239.Size = new System.Drawing.Size(106, 13);
+            this.label239.Size = new System.Drawing.Size(123, 17);
             this.label239.Text = "0xB0";
             // PMDL_Byte0C_1
             this.PMDL_Byte0C_1.Location = new System.Drawing.Point(6, 19);
@@ -10497,132 +10527,132 @@
             this.PMDL_Byte0C_1.Text = "0x0C.1";
             this.PMDL_Byte0C_1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // SumatoriaTotalBox
-            this.SumatoriaTotalBox.Location = new System.Drawing.Point(110, 71);
+            this.SumatoriaTotalBox.Location = new System.Drawing.Point(578, 71);
             this.SumatoriaTotalBox.Name = "SumatoriaTotalBox";
             this.SumatoriaTotalBox.Size = new System.Drawing.Size(100, 20);
             this.SumatoriaTotalBox.TabIndex = 6;
             this.SumatoriaTotalBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label231
-            this.label231.Location = new System.Drawing.Point(435, 32);
+            this.label231.Location = new System.Drawing.Point(702, 31);
             this.label231.Name = "label231";
-            this.label231.Size = new System.Drawing.Size(106, 13);
+            this.label231.Size = new System.Drawing.Size(123, 17);
             this.label231.Text = "0xA8";
             // SumatoriaBox
-            this.SumatoriaBox.Location = new System.Drawing.Point(950, 45);
+            this.SumatoriaBox.Location = new System.Drawing.Point(352, 71);
             this.SumatoriaBox.Name = "SumatoriaBox";
             this.SumatoriaBox.Size = new System.Drawing.Size(100, 20);
             this.SumatoriaBox.TabIndex = 7;
             this.SumatoriaBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label232
-            this.label232.Location = new System.Drawing.Point(867, 6);
+            this.label232.Location = new System.Drawing.Point(3, 31);
             this.label232.Name = "label232";
-            this.label232.Size = new System.Drawing.Size(106, 13);
+            this.label232.Size = new System.Drawing.Size(123, 17);
             this.label232.Text = "0x9C";
             // CantPaletasBox
-            this.CantPaletasBox.Location = new System.Drawing.Point(740, 45);
+            this.CantPaletasBox.Location = new System.Drawing.Point(126, 71);
             this.CantPaletasBox.Name = "CantPaletasBox";
             this.CantPaletasBox.Size = new System.Drawing.Size(100, 20);
             this.CantPaletasBox.TabIndex = 8;
             this.CantPaletasBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label233
-            this.label233.Location = new System.Drawing.Point(435, 6);
+            this.label233.Location = new System.Drawing.Point(469, 5);
             this.label233.Name = "label233";
-            this.label233.Size = new System.Drawing.Size(106, 13);
+            this.label233.Size = new System.Drawing.Size(123, 17);
             this.label233.Text = "0x98";
             // CantBrillosBox
-            this.CantBrillosBox.Location = new System.Drawing.Point(530, 45);
+            this.CantBrillosBox.Location = new System.Drawing.Point(804, 45);
             this.CantBrillosBox.Name = "CantBrillosBox";
             this.CantBrillosBox.Size = new System.Drawing.Size(100, 20);
             this.CantBrillosBox.TabIndex = 9;
             this.CantBrillosBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label234
-            this.label234.Location = new System.Drawing.Point(651, 6);
+            this.label234.Location = new System.Drawing.Point(702, 5);
             this.label234.Name = "label234";
-            this.label234.Size = new System.Drawing.Size(106, 13);
+            this.label234.Size = new System.Drawing.Size(123, 17);
             this.label234.Text = "0x9A";
             // CantSombreadosBox
-            this.CantSombreadosBox.Location = new System.Drawing.Point(320, 45);
+            this.CantSombreadosBox.Location = new System.Drawing.Point(578, 45);
             this.CantSombreadosBox.Name = "CantSombreadosBox";
             this.CantSombreadosBox.Size = new System.Drawing.Size(100, 20);
             this.CantSombreadosBox.TabIndex = 10;
             this.CantSombreadosBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label235
-            this.label235.Location = new System.Drawing.Point(219, 6);
+            this.label235.Location = new System.Drawing.Point(236, 5);
             this.label235.Name = "label235";
-            this.label235.Size = new System.Drawing.Size(106, 13);
+            this.label235.Size = new System.Drawing.Size(123, 17);
             this.label235.Text = "0x96";
             // CantTexturasBox
-            this.CantTexturasBox.Location = new System.Drawing.Point(110, 45);
+            this.CantTexturasBox.Location = new System.Drawing.Point(352, 45);
             this.CantTexturasBox.Name = "CantTexturasBox";
             this.CantTexturasBox.Size = new System.Drawing.Size(100, 20);
             this.CantTexturasBox.TabIndex = 11;
             this.CantTexturasBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label236
-            this.label236.Location = new System.Drawing.Point(417, 6);
+            this.label236.Location = new System.Drawing.Point(429, 5);
             this.label236.Name = "label236";
-            this.label236.Size = new System.Drawing.Size(28, 13);
+            this.label236.Size = new System.Drawing.Size(32, 17);
             this.label236.Text = "0x20";
             // IDTexParpadeo
-            this.IDTexParpadeo.Location = new System.Drawing.Point(320, 71);
+            this.IDTexParpadeo.Location = new System.Drawing.Point(804, 71);
             this.IDTexParpadeo.Name = "IDTexParpadeo";
             this.IDTexParpadeo.Size = new System.Drawing.Size(100, 20);
             this.IDTexParpadeo.TabIndex = 12;
             this.IDTexParpadeo.TextChanged += new System.EventHandler(this.UpdateValue);
             // label237
-            this.label237.Location = new System.Drawing.Point(219, 32);
+            this.label237.Location = new System.Drawing.Point(469, 31);
             this.label237.Name = "label237";
-            this.label237.Size = new System.Drawing.Size(106, 13);
+            this.label237.Size = new System.Drawing.Size(123, 17);
             this.label237.Text = "0xA0";
             // ExportFaldaBtn
-            this.ExportFaldaBtn.Location = new System.Drawing.Point(462, 225);
+            this.ExportFaldaBtn.Location = new System.Drawing.Point(6, 254);
             this.ExportFaldaBtn.Name = "ExportFaldaBtn";
             this.ExportFaldaBtn.Size = new System.Drawing.Size(100, 23);
             this.ExportFaldaBtn.TabIndex = 0;
             this.ExportFaldaBtn.Text = "Export Skirt";
             this.ExportFaldaBtn.Click += new System.EventHandler(this.ExportSkirtMdl);
             // IDShadeSkirtToAllBtn
-            this.IDShadeSkirtToAllBtn.Location = new System.Drawing.Point(147, 225);
+            this.IDShadeSkirtToAllBtn.Location = new System.Drawing.Point(571, 225);
             this.IDShadeSkirtToAllBtn.Name = "IDShadeSkirtToAllBtn";
             this.IDShadeSkirtToAllBtn.Size = new System.Drawing.Size(107, 23);
             this.IDShadeSkirtToAllBtn.TabIndex = 1;
             this.IDShadeSkirtToAllBtn.Text = "Shader to All";
             this.IDShadeSkirtToAllBtn.Click += new System.EventHandler(this.ChangeAllIDSombraFalda);
             // IDTexSkirtToAllBtn
-            this.IDTexSkirtToAllBtn.Location = new System.Drawing.Point(6, 225);
+            this.IDTexSkirtToAllBtn.Location = new System.Drawing.Point(430, 225);
             this.IDTexSkirtToAllBtn.Name = "IDTexSkirtToAllBtn";
             this.IDTexSkirtToAllBtn.Size = new System.Drawing.Size(135, 23);
             this.IDTexSkirtToAllBtn.TabIndex = 2;
             this.IDTexSkirtToAllBtn.Text = "Texture ID to All";
             this.IDTexSkirtToAllBtn.Click += new System.EventHandler(this.ChangeAllIDTexFalda);
             // IDTexFaldaBox
-            this.IDTexFaldaBox.Location = new System.Drawing.Point(304, 19);
+            this.IDTexFaldaBox.Location = new System.Drawing.Point(318, 19);
             this.IDTexFaldaBox.Name = "IDTexFaldaBox";
             this.IDTexFaldaBox.Size = new System.Drawing.Size(100, 20);
             this.IDTexFaldaBox.TabIndex = 3;
             // label248
-            this.label248.Location = new System.Drawing.Point(969, 6);
+            this.label248.Location = new System.Drawing.Point(3, 31);
             this.label248.Name = "label248";
-            this.label248.Size = new System.Drawing.Size(28, 13);
+            this.label248.Size = new System.Drawing.Size(32, 17);
             this.label248.Text = "0x8C";
             // label249
-            this.label249.Location = new System.Drawing.Point(831, 6);
+            this.label249.Location = new System.Drawing.Point(855, 5);
             this.label249.Name = "label249";
-            this.label249.Size = new System.Drawing.Size(28, 13);
+            this.label249.Size = new System.Drawing.Size(32, 17);
             this.label249.Text = "0x84";
             // AñadirFaldaBtn
-            this.AñadirFaldaBtn.Location = new System.Drawing.Point(260, 225);
+            this.AñadirFaldaBtn.Location = new System.Drawing.Point(684, 225);
             this.AñadirFaldaBtn.Name = "AñadirFaldaBtn";
             this.AñadirFaldaBtn.Size = new System.Drawing.Size(90, 23);
             this.AñadirFaldaBtn.TabIndex = 4;
             this.AñadirFaldaBtn.Text = "Add Skirt";
             this.AñadirFaldaBtn.Click += new System.EventHandler(this.AñadirFalda);
             // IDSombraFaldaBox
-            this.IDSombraFaldaBox.Location = new System.Drawing.Point(502, 19);
+            this.IDSombraFaldaBox.Location = new System.Drawing.Point(530, 19);
             this.IDSombraFaldaBox.Name = "IDSombraFaldaBox";
             this.IDSombraFaldaBox.Size = new System.Drawing.Size(100, 20);
             this.IDSombraFaldaBox.TabIndex = 5;
             // EliminarFaldaBtn
-            this.EliminarFaldaBtn.Location = new System.Drawing.Point(356, 225);
+            this.EliminarFaldaBtn.Location = new System.Drawing.Point(780, 225);
             this.EliminarFaldaBtn.Name = "EliminarFaldaBtn";
             this.EliminarFaldaBtn.Size = new System.Drawing.Size(100, 23);
             this.EliminarFaldaBtn.TabIndex = 6;
@@ -10649,7 +10679,7 @@
             this.GrupoFalda.Controls.Add(this.label430);
             this.GrupoFalda.Location = new System.Drawing.Point(3, 3);
             this.GrupoFalda.Name = "GrupoFalda";
-            this.GrupoFalda.Size = new System.Drawing.Size(1202, 254);
+            this.GrupoFalda.Size = new System.Drawing.Size(886, 283);
             this.GrupoFalda.Text = "Skirt";
             // ListaFalda
             this.ListaFalda.Location = new System.Drawing.Point(6, 19);
@@ -10739,67 +10769,67 @@
             this.MeshGroup.Controls.Add(this.label398);
             this.MeshGroup.Location = new System.Drawing.Point(3, 3);
             this.MeshGroup.Name = "MeshGroup";
-            this.MeshGroup.Size = new System.Drawing.Size(1117, 403);
+            this.MeshGroup.Size = new System.Drawing.Size(852, 403);
             this.MeshGroup.Text = "Meshes";
             // ExportIndivBtn
-            this.ExportIndivBtn.Location = new System.Drawing.Point(739, 345);
+            this.ExportIndivBtn.Location = new System.Drawing.Point(175, 374);
             this.ExportIndivBtn.Name = "ExportIndivBtn";
             this.ExportIndivBtn.Size = new System.Drawing.Size(149, 23);
             this.ExportIndivBtn.TabIndex = 0;
             this.ExportIndivBtn.Text = "Export Checked .msh";
             this.ExportIndivBtn.Click += new System.EventHandler(this.ExportarIndividual);
             // IDSombraAllbtn
-            this.IDSombraAllbtn.Location = new System.Drawing.Point(457, 345);
+            this.IDSombraAllbtn.Location = new System.Drawing.Point(739, 345);
             this.IDSombraAllbtn.Name = "IDSombraAllbtn";
             this.IDSombraAllbtn.Size = new System.Drawing.Size(107, 23);
             this.IDSombraAllbtn.TabIndex = 1;
             this.IDSombraAllbtn.Text = "Shader to All";
             this.IDSombraAllbtn.Click += new System.EventHandler(this.ChangeAllIDSombra);
             // IDTexAllbtn
-            this.IDTexAllbtn.Location = new System.Drawing.Point(175, 345);
+            this.IDTexAllbtn.Location = new System.Drawing.Point(457, 345);
             this.IDTexAllbtn.Name = "IDTexAllbtn";
             this.IDTexAllbtn.Size = new System.Drawing.Size(135, 23);
             this.IDTexAllbtn.TabIndex = 2;
             this.IDTexAllbtn.Text = "Texture ID to All";
             this.IDTexAllbtn.Click += new System.EventHandler(this.ChangeAllIDTex);
             // AddMshAll
-            this.AddMshAll.Location = new System.Drawing.Point(990, 345);
+            this.AddMshAll.Location = new System.Drawing.Point(426, 374);
             this.AddMshAll.Name = "AddMshAll";
             this.AddMshAll.Size = new System.Drawing.Size(121, 23);
             this.AddMshAll.TabIndex = 3;
             this.AddMshAll.Text = "Add .msh Folder";
             this.AddMshAll.Click += new System.EventHandler(this.AddMshAll_Click);
             // ObjToMsh
-            this.ObjToMsh.Location = new System.Drawing.Point(6, 374);
+            this.ObjToMsh.Location = new System.Drawing.Point(553, 374);
             this.ObjToMsh.Name = "ObjToMsh";
             this.ObjToMsh.Size = new System.Drawing.Size(142, 23);
             this.ObjToMsh.TabIndex = 4;
             this.ObjToMsh.Text = "OBJ Folder to .msh";
             this.ObjToMsh.Click += new System.EventHandler(this.ObjToMsh_Click);
             // IDTextura3DBox
-            this.IDTextura3DBox.Location = new System.Drawing.Point(300, 19);
+            this.IDTextura3DBox.Location = new System.Drawing.Point(310, 19);
             this.IDTextura3DBox.Name = "IDTextura3DBox";
             this.IDTextura3DBox.Size = new System.Drawing.Size(100, 20);
             this.IDTextura3DBox.TabIndex = 5;
             // label241
-            this.label241.Location = new System.Drawing.Point(417, 6);
+            this.label241.Location = new System.Drawing.Point(429, 5);
             this.label241.Name = "label241";
-            this.label241.Size = new System.Drawing.Size(28, 13);
+            this.label241.Size = new System.Drawing.Size(32, 17);
             this.label241.Text = "0x6A";
             // EliminarIndvBtn
-            this.EliminarIndvBtn.Location = new System.Drawing.Point(154, 374);
+            this.EliminarIndvBtn.Location = new System.Drawing.Point(701, 374);
             this.EliminarIndvBtn.Name = "EliminarIndvBtn";
             this.EliminarIndvBtn.Size = new System.Drawing.Size(114, 23);
             this.EliminarIndvBtn.TabIndex = 6;
             this.EliminarIndvBtn.Text = "Delete Checked";
             this.EliminarIndvBtn.Click += new System.EventHandler(this.DeleteMesh_Click);
             // label243
-            this.label243.Location = new System.Drawing.Point(279, 6);
+            this.label243.Location = new System.Drawing.Point(287, 5);
             this.label243.Name = "label243";
-            this.label243.Size = new System.Drawing.Size(28, 13);
+            this.label243.Size = new System.Drawing.Size(32, 17);
             this.label243.Text = "0x68";
             // BrilloIndividualCheckBox
-            this.BrilloIndividualCheckBox.Location = new System.Drawing.Point(700, 19);
+            this.BrilloIndividualCheckBox.Location = new System.Drawing.Point(720, 19);
             this.BrilloIndividualCheckBox.Name = "BrilloIndividualCheckBox";
             this.BrilloIndividualCheckBox.Size = new System.Drawing.Size(96, 17);
             this.BrilloIndividualCheckBox.TabIndex = 7;
@@ -10821,83 +10851,83 @@
             this.groupBox19.Controls.Add(this.ImportBneBtn);
             this.groupBox19.Controls.Add(this.label152);
             this.groupBox19.Controls.Add(this.label151);
-            this.groupBox19.Location = new System.Drawing.Point(3, 1078);
+            this.groupBox19.Location = new System.Drawing.Point(3, 132);
             this.groupBox19.Name = "groupBox19";
-            this.groupBox19.Size = new System.Drawing.Size(1198, 77);
+            this.groupBox19.Size = new System.Drawing.Size(841, 77);
             this.groupBox19.Text = "Part";
             // label244
-            this.label244.Location = new System.Drawing.Point(3, 32);
+            this.label244.Location = new System.Drawing.Point(145, 31);
             this.label244.Name = "label244";
-            this.label244.Size = new System.Drawing.Size(28, 13);
+            this.label244.Size = new System.Drawing.Size(32, 17);
             this.label244.Text = "0x42";
             // IDBox
-            this.IDBox.Location = new System.Drawing.Point(44, 19);
+            this.IDBox.Location = new System.Drawing.Point(49, 19);
             this.IDBox.Name = "IDBox";
             this.IDBox.Size = new System.Drawing.Size(100, 20);
             this.IDBox.TabIndex = 2;
             this.IDBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // BrilloParte3DCheckBox
-            this.BrilloParte3DCheckBox.Location = new System.Drawing.Point(294, 19);
+            this.BrilloParte3DCheckBox.Location = new System.Drawing.Point(304, 19);
             this.BrilloParte3DCheckBox.Name = "BrilloParte3DCheckBox";
             this.BrilloParte3DCheckBox.Size = new System.Drawing.Size(96, 17);
             this.BrilloParte3DCheckBox.TabIndex = 3;
             this.BrilloParte3DCheckBox.Text = "Reflective";
             this.BrilloParte3DCheckBox.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label240
-            this.label240.Location = new System.Drawing.Point(693, 6);
+            this.label240.Location = new System.Drawing.Point(713, 5);
             this.label240.Name = "label240";
-            this.label240.Size = new System.Drawing.Size(28, 13);
+            this.label240.Size = new System.Drawing.Size(32, 17);
             this.label240.Text = "0x74";
             // IDAnclajeBox
-            this.IDAnclajeBox.Location = new System.Drawing.Point(188, 19);
+            this.IDAnclajeBox.Location = new System.Drawing.Point(198, 19);
             this.IDAnclajeBox.Name = "IDAnclajeBox";
             this.IDAnclajeBox.Size = new System.Drawing.Size(100, 20);
             this.IDAnclajeBox.TabIndex = 4;
             this.IDAnclajeBox.Leave += new System.EventHandler(this.ModifyUnion);
             // ExportAllBneBtn
-            this.ExportAllBneBtn.Location = new System.Drawing.Point(112, 48);
+            this.ExportAllBneBtn.Location = new System.Drawing.Point(479, 48);
             this.ExportAllBneBtn.Name = "ExportAllBneBtn";
             this.ExportAllBneBtn.Size = new System.Drawing.Size(128, 23);
             this.ExportAllBneBtn.TabIndex = 5;
             this.ExportAllBneBtn.Text = "Export All Bones";
             this.ExportAllBneBtn.Click += new System.EventHandler(this.ExportAllBones);
             // ExportSelBneBtn
-            this.ExportSelBneBtn.Location = new System.Drawing.Point(6, 48);
+            this.ExportSelBneBtn.Location = new System.Drawing.Point(373, 48);
             this.ExportSelBneBtn.Name = "ExportSelBneBtn";
             this.ExportSelBneBtn.Size = new System.Drawing.Size(100, 23);
             this.ExportSelBneBtn.TabIndex = 6;
             this.ExportSelBneBtn.Text = "Export Bones";
             this.ExportSelBneBtn.Click += new System.EventHandler(this.ExportSingleBne);
             // ImportBneBtn
-            this.ImportBneBtn.Location = new System.Drawing.Point(246, 48);
+            this.ImportBneBtn.Location = new System.Drawing.Point(613, 48);
             this.ImportBneBtn.Name = "ImportBneBtn";
             this.ImportBneBtn.Size = new System.Drawing.Size(100, 23);
             this.ImportBneBtn.TabIndex = 7;
             this.ImportBneBtn.Text = "Import Bones";
             this.ImportBneBtn.Click += new System.EventHandler(this.ImportarHuesos);
             // FlipUVs
-            this.FlipUVs.Location = new System.Drawing.Point(1099, 19);
+            this.FlipUVs.Location = new System.Drawing.Point(274, 48);
             this.FlipUVs.Name = "FlipUVs";
             this.FlipUVs.Size = new System.Drawing.Size(93, 23);
             this.FlipUVs.TabIndex = 8;
             this.FlipUVs.Text = "Mirror Part";
             this.FlipUVs.Click += new System.EventHandler(this.FlipUVs_Click);
             // DeleteSelMdlBtn
-            this.DeleteSelMdlBtn.Location = new System.Drawing.Point(1000, 19);
+            this.DeleteSelMdlBtn.Location = new System.Drawing.Point(175, 48);
             this.DeleteSelMdlBtn.Name = "DeleteSelMdlBtn";
             this.DeleteSelMdlBtn.Size = new System.Drawing.Size(93, 23);
             this.DeleteSelMdlBtn.TabIndex = 9;
             this.DeleteSelMdlBtn.Text = "Delete Part";
             this.DeleteSelMdlBtn.Click += new System.EventHandler(this.EliminarParte);
             // ImportMdlBtn
-            this.ImportMdlBtn.Location = new System.Drawing.Point(629, 19);
+            this.ImportMdlBtn.Location = new System.Drawing.Point(639, 19);
             this.ImportMdlBtn.Name = "ImportMdlBtn";
             this.ImportMdlBtn.Size = new System.Drawing.Size(100, 23);
             this.ImportMdlBtn.TabIndex = 10;
             this.ImportMdlBtn.Text = "Replace Part";
             this.ImportMdlBtn.Click += new System.EventHandler(this.ImportarParte);
             // AddNewMdlBtn
-            this.AddNewMdlBtn.Location = new System.Drawing.Point(735, 19);
+            this.AddNewMdlBtn.Location = new System.Drawing.Point(745, 19);
             this.AddNewMdlBtn.Name = "AddNewMdlBtn";
             this.AddNewMdlBtn.Size = new System.Drawing.Size(90, 23);
             this.AddNewMdlBtn.TabIndex = 11;
@@ -10905,18 +10935,18 @@
             this.AddNewMdlBtn.Click += new System.EventHandler(this.AñadirParte);
             // progressBar1
             this.progressBar1.Visible = false;
-            this.progressBar1.Location = new System.Drawing.Point(607, 1161);
+            this.progressBar1.Location = new System.Drawing.Point(3, 773);
             this.progressBar1.Name = "progressBar1";
             this.progressBar1.Size = new System.Drawing.Size(300, 20);
             // ImportSkirtObjBtn
-            this.ImportSkirtObjBtn.Location = new System.Drawing.Point(702, 225);
+            this.ImportSkirtObjBtn.Location = new System.Drawing.Point(246, 254);
             this.ImportSkirtObjBtn.Name = "ImportSkirtObjBtn";
             this.ImportSkirtObjBtn.Size = new System.Drawing.Size(128, 23);
             this.ImportSkirtObjBtn.TabIndex = 8;
             this.ImportSkirtObjBtn.Text = "Import Skirt OBJ";
             this.ImportSkirtObjBtn.Click += new System.EventHandler(this.ImportSkirtObj);
             // ExportSkirtObjBtn
-            this.ExportSkirtObjBtn.Location = new System.Drawing.Point(568, 225);
+            this.ExportSkirtObjBtn.Location = new System.Drawing.Point(112, 254);
             this.ExportSkirtObjBtn.Name = "ExportSkirtObjBtn";
             this.ExportSkirtObjBtn.Size = new System.Drawing.Size(128, 23);
             this.ExportSkirtObjBtn.TabIndex = 9;
@@ -10925,7 +10955,7 @@
             // ImportMapObjBtn
             this.ImportMapObjBtn.Enabled = false;
             this.ImportMapObjBtn.Visible = false;
-            this.ImportMapObjBtn.Location = new System.Drawing.Point(102, 445);
+            this.ImportMapObjBtn.Location = new System.Drawing.Point(307, 445);
             this.ImportMapObjBtn.Name = "ImportMapObjBtn";
             this.ImportMapObjBtn.Size = new System.Drawing.Size(90, 23);
             this.ImportMapObjBtn.TabIndex = 4;
@@ -10934,7 +10964,7 @@
             // ExportMapObjBtn
             this.ExportMapObjBtn.Enabled = false;
             this.ExportMapObjBtn.Visible = false;
-            this.ExportMapObjBtn.Location = new System.Drawing.Point(6, 445);
+            this.ExportMapObjBtn.Location = new System.Drawing.Point(211, 445);
             this.ExportMapObjBtn.Name = "ExportMapObjBtn";
             this.ExportMapObjBtn.Size = new System.Drawing.Size(90, 23);
             this.ExportMapObjBtn.TabIndex = 5;
@@ -10942,18 +10972,20 @@
             this.ExportMapObjBtn.Click += new System.EventHandler(this.ExportMapObj);
             // progressBar2
             this.progressBar2.Visible = false;
-            this.progressBar2.Location = new System.Drawing.Point(689, 445);
+            this.progressBar2.Location = new System.Drawing.Point(894, 445);
             this.progressBar2.Name = "progressBar2";
             this.progressBar2.Size = new System.Drawing.Size(220, 20);
             // importSkillMenu
             this.importSkillMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.importSkill1Btn,
             this.importSkill2Btn});
+            this.importSkillMenu.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.importSkillMenu.Enabled = false;
             this.importSkillMenu.Visible = false;
             this.importSkillMenu.Name = "importSkillMenu";
             this.importSkillMenu.Text = "Import Skill";
             // importSkill1Btn
+            this.importSkill1Btn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.importSkill1Btn.Name = "importSkill1Btn";
             this.importSkill1Btn.Text = "Skill 1";
             this.importSkill1Btn.Click += new System.EventHandler(this.ImportNewSkill);
@@ -10964,6 +10996,7 @@
             this.TabPage_Blast1.Name = "TabPage_Blast1";
             this.TabPage_Blast1.Text = "Tab Page Blast 1";
             // importSkill2Btn
+            this.importSkill2Btn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.importSkill2Btn.Name = "importSkill2Btn";
             this.importSkill2Btn.Text = "Skill 2";
             this.importSkill2Btn.Click += new System.EventHandler(this.ImportNewSkill);
@@ -10972,9 +11005,9 @@
             this.tabControl2.Controls.Add(this.tabPage69);
             this.tabControl2.Controls.Add(this.tabPage67);
             this.tabControl2.Controls.Add(this.tabPage68);
-            this.tabControl2.Location = new System.Drawing.Point(3, 76);
+            this.tabControl2.Location = new System.Drawing.Point(189, 3);
             this.tabControl2.Name = "tabControl2";
-            this.tabControl2.Size = new System.Drawing.Size(1206, 262);
+            this.tabControl2.Size = new System.Drawing.Size(1016, 262);
             this.tabControl2.TabIndex = 0;
             // tabPage69
             this.tabPage69.Controls.Add(this.Blast1_Byte10);
@@ -11024,236 +11057,236 @@
             this.tabPage69.Controls.Add(this.label131);
             this.tabPage69.Controls.Add(this.label130);
             this.tabPage69.Name = "tabPage69";
-            this.tabPage69.Size = new System.Drawing.Size(1198, 236);
+            this.tabPage69.Size = new System.Drawing.Size(1008, 236);
             this.tabPage69.Text = "0x00-0x5F";
             // label297
-            this.label297.Location = new System.Drawing.Point(399, 33);
+            this.label297.Location = new System.Drawing.Point(3, 59);
             this.label297.Name = "label297";
-            this.label297.Size = new System.Drawing.Size(28, 13);
+            this.label297.Size = new System.Drawing.Size(32, 17);
             this.label297.Text = "0x31";
             // Blast1_Byte9E
-            this.Blast1_Byte9E.Location = new System.Drawing.Point(113, 29);
+            this.Blast1_Byte9E.Location = new System.Drawing.Point(363, 29);
             this.Blast1_Byte9E.Name = "Blast1_Byte9E";
             this.Blast1_Byte9E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte9E.TabIndex = 0;
             this.Blast1_Byte9E.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte6C
-            this.Blast1_Byte6C.Location = new System.Drawing.Point(587, 3);
+            this.Blast1_Byte6C.Location = new System.Drawing.Point(607, 3);
             this.Blast1_Byte6C.Name = "Blast1_Byte6C";
             this.Blast1_Byte6C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte6C.TabIndex = 0;
             this.Blast1_Byte6C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label301
-            this.label301.Location = new System.Drawing.Point(201, 33);
+            this.label301.Location = new System.Drawing.Point(609, 32);
             this.label301.Name = "label301";
-            this.label301.Size = new System.Drawing.Size(28, 13);
+            this.label301.Size = new System.Drawing.Size(32, 17);
             this.label301.Text = "0x30";
             // Blast1_Byte62
-            this.Blast1_Byte62.Location = new System.Drawing.Point(173, 3);
+            this.Blast1_Byte62.Location = new System.Drawing.Point(181, 3);
             this.Blast1_Byte62.Name = "Blast1_Byte62";
             this.Blast1_Byte62.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte62.TabIndex = 1;
             this.Blast1_Byte62.TextChanged += new System.EventHandler(this.UpdateValue);
             // label302
-            this.label302.Location = new System.Drawing.Point(993, 6);
+            this.label302.Location = new System.Drawing.Point(205, 32);
             this.label302.Name = "label302";
-            this.label302.Size = new System.Drawing.Size(28, 13);
+            this.label302.Size = new System.Drawing.Size(32, 17);
             this.label302.Text = "0x28";
             // Blast1_Byte60
-            this.Blast1_Byte60.Location = new System.Drawing.Point(35, 3);
+            this.Blast1_Byte60.Location = new System.Drawing.Point(39, 3);
             this.Blast1_Byte60.Name = "Blast1_Byte60";
             this.Blast1_Byte60.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte60.TabIndex = 2;
             this.Blast1_Byte60.TextChanged += new System.EventHandler(this.UpdateValue);
             // label303
-            this.label303.Location = new System.Drawing.Point(993, 77);
+            this.label303.Location = new System.Drawing.Point(609, 102);
             this.label303.Name = "label303";
-            this.label303.Size = new System.Drawing.Size(28, 13);
+            this.label303.Size = new System.Drawing.Size(32, 17);
             this.label303.Text = "0x1C";
             // Blast1_Byte5E
-            this.Blast1_Byte5E.Location = new System.Drawing.Point(863, 55);
+            this.Blast1_Byte5E.Location = new System.Drawing.Point(181, 81);
             this.Blast1_Byte5E.Name = "Blast1_Byte5E";
             this.Blast1_Byte5E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte5E.TabIndex = 0;
             this.Blast1_Byte5E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label304
-            this.label304.Location = new System.Drawing.Point(795, 77);
+            this.label304.Location = new System.Drawing.Point(407, 102);
             this.label304.Name = "label304";
-            this.label304.Size = new System.Drawing.Size(28, 13);
+            this.label304.Size = new System.Drawing.Size(32, 17);
             this.label304.Text = "0x18";
             // Blast1_Byte5C
-            this.Blast1_Byte5C.Location = new System.Drawing.Point(725, 55);
+            this.Blast1_Byte5C.Location = new System.Drawing.Point(39, 81);
             this.Blast1_Byte5C.Name = "Blast1_Byte5C";
             this.Blast1_Byte5C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte5C.TabIndex = 1;
             this.Blast1_Byte5C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label305
-            this.label305.Location = new System.Drawing.Point(597, 77);
+            this.label305.Location = new System.Drawing.Point(205, 102);
             this.label305.Name = "label305";
-            this.label305.Size = new System.Drawing.Size(28, 13);
+            this.label305.Size = new System.Drawing.Size(32, 17);
             this.label305.Text = "0x14";
             // Blast1_Byte5A
-            this.Blast1_Byte5A.Location = new System.Drawing.Point(587, 55);
+            this.Blast1_Byte5A.Location = new System.Drawing.Point(891, 55);
             this.Blast1_Byte5A.Name = "Blast1_Byte5A";
             this.Blast1_Byte5A.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte5A.TabIndex = 2;
             this.Blast1_Byte5A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label306
-            this.label306.Location = new System.Drawing.Point(399, 77);
+            this.label306.Location = new System.Drawing.Point(3, 102);
             this.label306.Name = "label306";
-            this.label306.Size = new System.Drawing.Size(28, 13);
+            this.label306.Size = new System.Drawing.Size(32, 17);
             this.label306.Text = "0x10";
             // Blast1_Byte50
-            this.Blast1_Byte50.Location = new System.Drawing.Point(1001, 29);
+            this.Blast1_Byte50.Location = new System.Drawing.Point(181, 55);
             this.Blast1_Byte50.Name = "Blast1_Byte50";
             this.Blast1_Byte50.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte50.TabIndex = 3;
             this.Blast1_Byte50.TextChanged += new System.EventHandler(this.UpdateValue);
             // label317
-            this.label317.Location = new System.Drawing.Point(201, 77);
+            this.label317.Location = new System.Drawing.Point(609, 76);
             this.label317.Name = "label317";
-            this.label317.Size = new System.Drawing.Size(28, 13);
+            this.label317.Size = new System.Drawing.Size(32, 17);
             this.label317.Text = "0x0C";
             // label318
-            this.label318.Location = new System.Drawing.Point(607, 6);
+            this.label318.Location = new System.Drawing.Point(607, 5);
             this.label318.Name = "label318";
-            this.label318.Size = new System.Drawing.Size(28, 13);
+            this.label318.Size = new System.Drawing.Size(32, 17);
             this.label318.Text = "0x02";
             // Blast1_Byte52
-            this.Blast1_Byte52.Location = new System.Drawing.Point(35, 55);
+            this.Blast1_Byte52.Location = new System.Drawing.Point(323, 55);
             this.Blast1_Byte52.Name = "Blast1_Byte52";
             this.Blast1_Byte52.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte52.TabIndex = 4;
             this.Blast1_Byte52.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte4C
-            this.Blast1_Byte4C.Location = new System.Drawing.Point(725, 29);
+            this.Blast1_Byte4C.Location = new System.Drawing.Point(891, 29);
             this.Blast1_Byte4C.Name = "Blast1_Byte4C";
             this.Blast1_Byte4C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte4C.TabIndex = 5;
             this.Blast1_Byte4C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label319
-            this.label319.Location = new System.Drawing.Point(201, 6);
+            this.label319.Location = new System.Drawing.Point(205, 5);
             this.label319.Name = "label319";
-            this.label319.Size = new System.Drawing.Size(28, 13);
+            this.label319.Size = new System.Drawing.Size(32, 17);
             this.label319.Text = "0x24";
             // label320
-            this.label320.Location = new System.Drawing.Point(795, 33);
+            this.label320.Location = new System.Drawing.Point(407, 59);
             this.label320.Name = "label320";
-            this.label320.Size = new System.Drawing.Size(28, 13);
+            this.label320.Size = new System.Drawing.Size(32, 17);
             this.label320.Text = "0x33";
             // Blast1_Byte4E
-            this.Blast1_Byte4E.Location = new System.Drawing.Point(863, 29);
+            this.Blast1_Byte4E.Location = new System.Drawing.Point(39, 55);
             this.Blast1_Byte4E.Name = "Blast1_Byte4E";
             this.Blast1_Byte4E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte4E.TabIndex = 6;
             this.Blast1_Byte4E.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte48
-            this.Blast1_Byte48.Location = new System.Drawing.Point(449, 29);
+            this.Blast1_Byte48.Location = new System.Drawing.Point(607, 29);
             this.Blast1_Byte48.Name = "Blast1_Byte48";
             this.Blast1_Byte48.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte48.TabIndex = 7;
             this.Blast1_Byte48.TextChanged += new System.EventHandler(this.UpdateValue);
             // label321
-            this.label321.Location = new System.Drawing.Point(597, 33);
+            this.label321.Location = new System.Drawing.Point(205, 59);
             this.label321.Name = "label321";
-            this.label321.Size = new System.Drawing.Size(28, 13);
+            this.label321.Size = new System.Drawing.Size(32, 17);
             this.label321.Text = "0x32";
             // Blast1_Byte46
-            this.Blast1_Byte46.Location = new System.Drawing.Point(311, 29);
+            this.Blast1_Byte46.Location = new System.Drawing.Point(465, 29);
             this.Blast1_Byte46.Name = "Blast1_Byte46";
             this.Blast1_Byte46.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte46.TabIndex = 8;
             this.Blast1_Byte46.TextChanged += new System.EventHandler(this.UpdateValue);
             // label322
-            this.label322.Location = new System.Drawing.Point(3, 33);
+            this.label322.Location = new System.Drawing.Point(407, 32);
             this.label322.Name = "label322";
-            this.label322.Size = new System.Drawing.Size(28, 13);
+            this.label322.Size = new System.Drawing.Size(32, 17);
             this.label322.Text = "0x2C";
             // Blast1_Byte44
-            this.Blast1_Byte44.Location = new System.Drawing.Point(173, 29);
+            this.Blast1_Byte44.Location = new System.Drawing.Point(323, 29);
             this.Blast1_Byte44.Name = "Blast1_Byte44";
             this.Blast1_Byte44.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte44.TabIndex = 9;
             this.Blast1_Byte44.TextChanged += new System.EventHandler(this.UpdateValue);
             // label323
-            this.label323.Location = new System.Drawing.Point(3, 6);
+            this.label323.Location = new System.Drawing.Point(3, 5);
             this.label323.Name = "label323";
-            this.label323.Size = new System.Drawing.Size(28, 13);
+            this.label323.Size = new System.Drawing.Size(32, 17);
             this.label323.Text = "0x20";
             // Blast1_Byte3E
-            this.Blast1_Byte3E.Location = new System.Drawing.Point(1001, 3);
+            this.Blast1_Byte3E.Location = new System.Drawing.Point(39, 29);
             this.Blast1_Byte3E.Name = "Blast1_Byte3E";
             this.Blast1_Byte3E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte3E.TabIndex = 10;
             this.Blast1_Byte3E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label326
-            this.label326.Location = new System.Drawing.Point(3, 77);
+            this.label326.Location = new System.Drawing.Point(407, 76);
             this.label326.Name = "label326";
-            this.label326.Size = new System.Drawing.Size(28, 13);
+            this.label326.Size = new System.Drawing.Size(32, 17);
             this.label326.Text = "0x08";
             // label327
-            this.label327.Location = new System.Drawing.Point(805, 6);
+            this.label327.Location = new System.Drawing.Point(3, 76);
             this.label327.Name = "label327";
-            this.label327.Size = new System.Drawing.Size(28, 13);
+            this.label327.Size = new System.Drawing.Size(32, 17);
             this.label327.Text = "0x03";
             // Blast1_Byte4A
-            this.Blast1_Byte4A.Location = new System.Drawing.Point(587, 29);
+            this.Blast1_Byte4A.Location = new System.Drawing.Point(749, 29);
             this.Blast1_Byte4A.Name = "Blast1_Byte4A";
             this.Blast1_Byte4A.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte4A.TabIndex = 11;
             this.Blast1_Byte4A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label328
-            this.label328.Location = new System.Drawing.Point(3, 6);
+            this.label328.Location = new System.Drawing.Point(3, 5);
             this.label328.Name = "label328";
-            this.label328.Size = new System.Drawing.Size(52, 13);
+            this.label328.Size = new System.Drawing.Size(60, 17);
             this.label328.Text = "Ki Blast";
             // Blast1_Byte28
-            this.Blast1_Byte28.Location = new System.Drawing.Point(587, 3);
+            this.Blast1_Byte28.Location = new System.Drawing.Point(607, 3);
             this.Blast1_Byte28.Name = "Blast1_Byte28";
             this.Blast1_Byte28.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte28.TabIndex = 12;
             this.Blast1_Byte28.TextChanged += new System.EventHandler(this.UpdateValue);
             // label347
-            this.label347.Location = new System.Drawing.Point(1003, 6);
+            this.label347.Location = new System.Drawing.Point(205, 76);
             this.label347.Name = "label347";
-            this.label347.Size = new System.Drawing.Size(28, 13);
+            this.label347.Size = new System.Drawing.Size(32, 17);
             this.label347.Text = "0x04";
             // Blast1_Byte14
-            this.Blast1_Byte14.Location = new System.Drawing.Point(173, 3);
+            this.Blast1_Byte14.Location = new System.Drawing.Point(181, 3);
             this.Blast1_Byte14.Name = "Blast1_Byte14";
             this.Blast1_Byte14.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte14.TabIndex = 13;
             // label350
-            this.label350.Location = new System.Drawing.Point(6, 22);
+            this.label350.Location = new System.Drawing.Point(6, 21);
             this.label350.Name = "label350";
-            this.label350.Size = new System.Drawing.Size(88, 13);
+            this.label350.Size = new System.Drawing.Size(102, 17);
             this.label350.Text = "Camera in File";
             // label351
-            this.label351.Location = new System.Drawing.Point(558, 48);
+            this.label351.Location = new System.Drawing.Point(716, 47);
             this.label351.Name = "label351";
-            this.label351.Size = new System.Drawing.Size(28, 13);
+            this.label351.Size = new System.Drawing.Size(32, 17);
             this.label351.Text = "0x22";
             // label352
-            this.label352.Location = new System.Drawing.Point(420, 48);
+            this.label352.Location = new System.Drawing.Point(574, 47);
             this.label352.Name = "label352";
-            this.label352.Size = new System.Drawing.Size(28, 13);
+            this.label352.Size = new System.Drawing.Size(32, 17);
             this.label352.Text = "0x20";
             // Blast1_Byte18
-            this.Blast1_Byte18.Location = new System.Drawing.Point(311, 3);
+            this.Blast1_Byte18.Location = new System.Drawing.Point(323, 3);
             this.Blast1_Byte18.Name = "Blast1_Byte18";
             this.Blast1_Byte18.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte18.TabIndex = 14;
             this.Blast1_Byte18.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte38
-            this.Blast1_Byte38.Location = new System.Drawing.Point(863, 3);
+            this.Blast1_Byte38.Location = new System.Drawing.Point(891, 3);
             this.Blast1_Byte38.Name = "Blast1_Byte38";
             this.Blast1_Byte38.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte38.TabIndex = 15;
             this.Blast1_Byte38.TextChanged += new System.EventHandler(this.UpdateValue);
             // label353
-            this.label353.Location = new System.Drawing.Point(282, 48);
+            this.label353.Location = new System.Drawing.Point(432, 47);
             this.label353.Name = "label353";
-            this.label353.Size = new System.Drawing.Size(28, 13);
+            this.label353.Size = new System.Drawing.Size(32, 17);
             this.label353.Text = "0x1C";
             // groupBox22
             this.groupBox22.Controls.Add(this.Skill1Btn);
@@ -11289,22 +11322,22 @@
             this.tabPage66.Controls.Add(this.label250);
             this.tabPage66.Controls.Add(this.label238);
             this.tabPage66.Name = "tabPage66";
-            this.tabPage66.Size = new System.Drawing.Size(1198, 236);
+            this.tabPage66.Size = new System.Drawing.Size(1008, 236);
             this.tabPage66.Text = "Flags / Lists";
             // Blast1_Byte94
-            this.Blast1_Byte94.Location = new System.Drawing.Point(113, 3);
+            this.Blast1_Byte94.Location = new System.Drawing.Point(130, 3);
             this.Blast1_Byte94.Name = "Blast1_Byte94";
             this.Blast1_Byte94.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte94.TabIndex = 1;
             this.Blast1_Byte94.TextChanged += new System.EventHandler(this.UpdateValue);
             // label271
-            this.label271.Location = new System.Drawing.Point(420, 22);
+            this.label271.Location = new System.Drawing.Point(432, 21);
             this.label271.Name = "label271";
-            this.label271.Size = new System.Drawing.Size(28, 13);
+            this.label271.Size = new System.Drawing.Size(32, 17);
             this.label271.Text = "0x03";
             // Blast1_Byte64
             this.Blast1_Byte64.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast1_Byte64.Location = new System.Drawing.Point(35, 212);
+            this.Blast1_Byte64.Location = new System.Drawing.Point(241, 212);
             this.Blast1_Byte64.Name = "Blast1_Byte64";
             this.Blast1_Byte64.Size = new System.Drawing.Size(160, 21);
             this.Blast1_Byte64.TabIndex = 0;
@@ -11312,63 +11345,63 @@
             "0", "1", "2", "Other"});
             this.Blast1_Byte64.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label332
-            this.label332.Location = new System.Drawing.Point(282, 22);
+            this.label332.Location = new System.Drawing.Point(290, 21);
             this.label332.Name = "label332";
-            this.label332.Size = new System.Drawing.Size(28, 13);
+            this.label332.Size = new System.Drawing.Size(32, 17);
             this.label332.Text = "0x02";
             // Blast1_Byte54
-            this.Blast1_Byte54.Location = new System.Drawing.Point(173, 55);
+            this.Blast1_Byte54.Location = new System.Drawing.Point(465, 55);
             this.Blast1_Byte54.Name = "Blast1_Byte54";
             this.Blast1_Byte54.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte54.TabIndex = 16;
             this.Blast1_Byte54.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte58
-            this.Blast1_Byte58.Location = new System.Drawing.Point(449, 55);
+            this.Blast1_Byte58.Location = new System.Drawing.Point(749, 55);
             this.Blast1_Byte58.Name = "Blast1_Byte58";
             this.Blast1_Byte58.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte58.TabIndex = 17;
             this.Blast1_Byte58.TextChanged += new System.EventHandler(this.UpdateValue);
             // label307
-            this.label307.Location = new System.Drawing.Point(144, 22);
+            this.label307.Location = new System.Drawing.Point(148, 21);
             this.label307.Name = "label307";
-            this.label307.Size = new System.Drawing.Size(28, 13);
+            this.label307.Size = new System.Drawing.Size(32, 17);
             this.label307.Text = "0x01";
             // Blast1_Byte56
-            this.Blast1_Byte56.Location = new System.Drawing.Point(311, 55);
+            this.Blast1_Byte56.Location = new System.Drawing.Point(607, 55);
             this.Blast1_Byte56.Name = "Blast1_Byte56";
             this.Blast1_Byte56.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte56.TabIndex = 18;
             this.Blast1_Byte56.TextChanged += new System.EventHandler(this.UpdateValue);
             // label308
-            this.label308.Location = new System.Drawing.Point(6, 22);
+            this.label308.Location = new System.Drawing.Point(6, 21);
             this.label308.Name = "label308";
-            this.label308.Size = new System.Drawing.Size(28, 13);
+            this.label308.Size = new System.Drawing.Size(32, 17);
             this.label308.Text = "0x00";
             // label309
-            this.label309.Location = new System.Drawing.Point(144, 48);
+            this.label309.Location = new System.Drawing.Point(290, 47);
             this.label309.Name = "label309";
-            this.label309.Size = new System.Drawing.Size(28, 13);
+            this.label309.Size = new System.Drawing.Size(32, 17);
             this.label309.Text = "0x18";
             // label253
-            this.label253.Location = new System.Drawing.Point(6, 48);
+            this.label253.Location = new System.Drawing.Point(148, 47);
             this.label253.Name = "label253";
-            this.label253.Size = new System.Drawing.Size(28, 13);
+            this.label253.Size = new System.Drawing.Size(32, 17);
             this.label253.Text = "0x14";
             // Blast1_Byte30
-            this.Blast1_Byte30.Location = new System.Drawing.Point(725, 3);
+            this.Blast1_Byte30.Location = new System.Drawing.Point(749, 3);
             this.Blast1_Byte30.Name = "Blast1_Byte30";
             this.Blast1_Byte30.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte30.TabIndex = 19;
             this.Blast1_Byte30.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte10
-            this.Blast1_Byte10.Location = new System.Drawing.Point(35, 3);
+            this.Blast1_Byte10.Location = new System.Drawing.Point(39, 3);
             this.Blast1_Byte10.Name = "Blast1_Byte10";
             this.Blast1_Byte10.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte10.TabIndex = 20;
             // label251
-            this.label251.Location = new System.Drawing.Point(972, 22);
+            this.label251.Location = new System.Drawing.Point(6, 47);
             this.label251.Name = "label251";
-            this.label251.Size = new System.Drawing.Size(28, 13);
+            this.label251.Size = new System.Drawing.Size(32, 17);
             this.label251.Text = "0x10";
             // groupBox23
             this.groupBox23.Controls.Add(this.Blast1_Byte00_1);
@@ -11681,11 +11714,11 @@
             this.tabPage67.Controls.Add(this.label249);
             this.tabPage67.Controls.Add(this.label248);
             this.tabPage67.Name = "tabPage67";
-            this.tabPage67.Size = new System.Drawing.Size(1198, 236);
+            this.tabPage67.Size = new System.Drawing.Size(1008, 236);
             this.tabPage67.Text = "0x60-0x8F";
             // Blast1_Byte66
             this.Blast1_Byte66.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast1_Byte66.Location = new System.Drawing.Point(233, 212);
+            this.Blast1_Byte66.Location = new System.Drawing.Point(443, 212);
             this.Blast1_Byte66.Name = "Blast1_Byte66";
             this.Blast1_Byte66.Size = new System.Drawing.Size(160, 21);
             this.Blast1_Byte66.TabIndex = 1;
@@ -11693,83 +11726,83 @@
             "0", "1", "2", "3", "4", "Other"});
             this.Blast1_Byte66.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label331
-            this.label331.Location = new System.Drawing.Point(834, 22);
+            this.label331.Location = new System.Drawing.Point(858, 21);
             this.label331.Name = "label331";
-            this.label331.Size = new System.Drawing.Size(28, 13);
+            this.label331.Size = new System.Drawing.Size(32, 17);
             this.label331.Text = "0x0C";
             // Blast1_ByteB0
-            this.Blast1_ByteB0.Location = new System.Drawing.Point(761, 29);
+            this.Blast1_ByteB0.Location = new System.Drawing.Point(130, 55);
             this.Blast1_ByteB0.Name = "Blast1_ByteB0";
             this.Blast1_ByteB0.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteB0.TabIndex = 2;
             this.Blast1_ByteB0.TextChanged += new System.EventHandler(this.UpdateValue);
             // label288
-            this.label288.Location = new System.Drawing.Point(696, 22);
+            this.label288.Location = new System.Drawing.Point(716, 21);
             this.label288.Name = "label288";
-            this.label288.Size = new System.Drawing.Size(28, 13);
+            this.label288.Size = new System.Drawing.Size(32, 17);
             this.label288.Text = "0x08";
             // Blast1_ByteA8
-            this.Blast1_ByteA8.Location = new System.Drawing.Point(545, 29);
+            this.Blast1_ByteA8.Location = new System.Drawing.Point(829, 29);
             this.Blast1_ByteA8.Name = "Blast1_ByteA8";
             this.Blast1_ByteA8.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteA8.TabIndex = 3;
             this.Blast1_ByteA8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label287
-            this.label287.Location = new System.Drawing.Point(558, 22);
+            this.label287.Location = new System.Drawing.Point(574, 21);
             this.label287.Name = "label287";
-            this.label287.Size = new System.Drawing.Size(28, 13);
+            this.label287.Size = new System.Drawing.Size(32, 17);
             this.label287.Text = "0x04";
             // label272
-            this.label272.Location = new System.Drawing.Point(6, 22);
+            this.label272.Location = new System.Drawing.Point(6, 21);
             this.label272.Name = "label272";
-            this.label272.Size = new System.Drawing.Size(40, 13);
+            this.label272.Size = new System.Drawing.Size(46, 17);
             this.label272.Text = "Camera";
             // Blast1_Byte9C
-            this.Blast1_Byte9C.Location = new System.Drawing.Point(977, 3);
+            this.Blast1_Byte9C.Location = new System.Drawing.Point(130, 29);
             this.Blast1_Byte9C.Name = "Blast1_Byte9C";
             this.Blast1_Byte9C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte9C.TabIndex = 4;
             this.Blast1_Byte9C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label273
-            this.label273.Location = new System.Drawing.Point(706, 51);
+            this.label273.Location = new System.Drawing.Point(712, 50);
             this.label273.Name = "label273";
-            this.label273.Size = new System.Drawing.Size(40, 13);
+            this.label273.Size = new System.Drawing.Size(46, 17);
             this.label273.Text = "Amount";
             // Blast1_Byte98
-            this.Blast1_Byte98.Location = new System.Drawing.Point(545, 3);
+            this.Blast1_Byte98.Location = new System.Drawing.Point(596, 3);
             this.Blast1_Byte98.Name = "Blast1_Byte98";
             this.Blast1_Byte98.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte98.TabIndex = 5;
             this.Blast1_Byte98.TextChanged += new System.EventHandler(this.UpdateValue);
             // label274
-            this.label274.Location = new System.Drawing.Point(556, 51);
+            this.label274.Location = new System.Drawing.Point(556, 50);
             this.label274.Name = "label274";
-            this.label274.Size = new System.Drawing.Size(40, 13);
+            this.label274.Size = new System.Drawing.Size(46, 17);
             this.label274.Text = "Frame";
             // Blast1_Byte9A
-            this.Blast1_Byte9A.Location = new System.Drawing.Point(761, 3);
+            this.Blast1_Byte9A.Location = new System.Drawing.Point(829, 3);
             this.Blast1_Byte9A.Name = "Blast1_Byte9A";
             this.Blast1_Byte9A.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte9A.TabIndex = 6;
             this.Blast1_Byte9A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label275
-            this.label275.Location = new System.Drawing.Point(6, 22);
+            this.label275.Location = new System.Drawing.Point(6, 21);
             this.label275.Name = "label275";
-            this.label275.Size = new System.Drawing.Size(40, 13);
+            this.label275.Size = new System.Drawing.Size(46, 17);
             this.label275.Text = "Value";
             // Blast1_Byte96
-            this.Blast1_Byte96.Location = new System.Drawing.Point(329, 3);
+            this.Blast1_Byte96.Location = new System.Drawing.Point(363, 3);
             this.Blast1_Byte96.Name = "Blast1_Byte96";
             this.Blast1_Byte96.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte96.TabIndex = 7;
             this.Blast1_Byte96.TextChanged += new System.EventHandler(this.UpdateValue);
             // label252
-            this.label252.Location = new System.Drawing.Point(828, 22);
+            this.label252.Location = new System.Drawing.Point(867, 21);
             this.label252.Name = "label252";
-            this.label252.Size = new System.Drawing.Size(82, 13);
+            this.label252.Size = new System.Drawing.Size(95, 17);
             this.label252.Text = "Palette ID";
             // Blast1_Byte20
-            this.Blast1_Byte20.Location = new System.Drawing.Point(449, 3);
+            this.Blast1_Byte20.Location = new System.Drawing.Point(465, 3);
             this.Blast1_Byte20.Name = "Blast1_Byte20";
             this.Blast1_Byte20.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte20.TabIndex = 21;
@@ -11802,91 +11835,92 @@
             this.tabPage68.Controls.Add(this.label473);
             this.tabPage68.Controls.Add(this.label478);
             this.tabPage68.Name = "tabPage68";
-            this.tabPage68.Size = new System.Drawing.Size(1198, 236);
+            this.tabPage68.Size = new System.Drawing.Size(1008, 236);
             this.tabPage68.Text = "0x90-";
             // label284
-            this.label284.Location = new System.Drawing.Point(426, 74);
+            this.label284.Location = new System.Drawing.Point(6, 99);
             this.label284.Name = "label284";
-            this.label284.Size = new System.Drawing.Size(100, 13);
+            this.label284.Size = new System.Drawing.Size(116, 17);
             this.label284.Text = "Alpha Texture ID";
             // Blast1_ByteA0
-            this.Blast1_ByteA0.Location = new System.Drawing.Point(329, 29);
+            this.Blast1_ByteA0.Location = new System.Drawing.Point(596, 29);
             this.Blast1_ByteA0.Name = "Blast1_ByteA0";
             this.Blast1_ByteA0.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteA0.TabIndex = 8;
             this.Blast1_ByteA0.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte8C
-            this.Blast1_Byte8C.Location = new System.Drawing.Point(1001, 3);
+            this.Blast1_Byte8C.Location = new System.Drawing.Point(39, 29);
             this.Blast1_Byte8C.Name = "Blast1_Byte8C";
             this.Blast1_Byte8C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte8C.TabIndex = 3;
             this.Blast1_Byte8C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label270
-            this.label270.Location = new System.Drawing.Point(6, 22);
+            this.label270.Location = new System.Drawing.Point(6, 21);
             this.label270.Name = "label270";
-            this.label270.Size = new System.Drawing.Size(58, 13);
+            this.label270.Size = new System.Drawing.Size(67, 17);
             this.label270.Text = "Frequency";
             // Blast1_Byte84
-            this.Blast1_Byte84.Location = new System.Drawing.Point(863, 3);
+            this.Blast1_Byte84.Location = new System.Drawing.Point(891, 3);
             this.Blast1_Byte84.Name = "Blast1_Byte84";
             this.Blast1_Byte84.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte84.TabIndex = 4;
             this.Blast1_Byte84.TextChanged += new System.EventHandler(this.UpdateValue);
             // label257
-            this.label257.Location = new System.Drawing.Point(174, 22);
+            this.label257.Location = new System.Drawing.Point(183, 21);
             this.label257.Name = "label257";
-            this.label257.Size = new System.Drawing.Size(58, 13);
+            this.label257.Size = new System.Drawing.Size(67, 17);
             this.label257.Text = "Length";
             // Blast1_Byte6A
-            this.Blast1_Byte6A.Location = new System.Drawing.Point(449, 3);
+            this.Blast1_Byte6A.Location = new System.Drawing.Point(465, 3);
             this.Blast1_Byte6A.Name = "Blast1_Byte6A";
             this.Blast1_Byte6A.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte6A.TabIndex = 5;
             this.Blast1_Byte6A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label256
-            this.label256.Location = new System.Drawing.Point(471, 35);
+            this.label256.Location = new System.Drawing.Point(491, 34);
             this.label256.Name = "label256";
-            this.label256.Size = new System.Drawing.Size(64, 13);
+            this.label256.Size = new System.Drawing.Size(74, 17);
             this.label256.Text = "Map Slot 5";
             // Blast1_Byte68
-            this.Blast1_Byte68.Location = new System.Drawing.Point(311, 3);
+            this.Blast1_Byte68.Location = new System.Drawing.Point(323, 3);
             this.Blast1_Byte68.Name = "Blast1_Byte68";
             this.Blast1_Byte68.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte68.TabIndex = 6;
             this.Blast1_Byte68.TextChanged += new System.EventHandler(this.UpdateValue);
             // label255
-            this.label255.Location = new System.Drawing.Point(237, 35);
+            this.label255.Location = new System.Drawing.Point(247, 34);
             this.label255.Name = "label255";
-            this.label255.Size = new System.Drawing.Size(64, 13);
+            this.label255.Size = new System.Drawing.Size(74, 17);
             this.label255.Text = "Map Slot 4";
             // Blast1_Byte42
-            this.Blast1_Byte42.Location = new System.Drawing.Point(35, 29);
+            this.Blast1_Byte42.Location = new System.Drawing.Point(181, 29);
             this.Blast1_Byte42.Name = "Blast1_Byte42";
             this.Blast1_Byte42.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte42.TabIndex = 22;
             this.Blast1_Byte42.TextChanged += new System.EventHandler(this.UpdateValue);
             // label324
-            this.label324.Location = new System.Drawing.Point(3, 35);
+            this.label324.Location = new System.Drawing.Point(3, 34);
             this.label324.Name = "label324";
-            this.label324.Size = new System.Drawing.Size(64, 13);
+            this.label324.Size = new System.Drawing.Size(74, 17);
             this.label324.Text = "Map Slot 3";
             // label325
-            this.label325.Location = new System.Drawing.Point(825, 6);
+            this.label325.Location = new System.Drawing.Point(855, 5);
             this.label325.Name = "label325";
-            this.label325.Size = new System.Drawing.Size(64, 13);
+            this.label325.Size = new System.Drawing.Size(74, 17);
             this.label325.Text = "Map Slot 2";
             // label290
-            this.label290.Location = new System.Drawing.Point(591, 6);
+            this.label290.Location = new System.Drawing.Point(611, 5);
             this.label290.Name = "label290";
-            this.label290.Size = new System.Drawing.Size(64, 13);
+            this.label290.Size = new System.Drawing.Size(74, 17);
             this.label290.Text = "Map Slot 1";
             // Blast1_Byte74
-            this.Blast1_Byte74.Location = new System.Drawing.Point(725, 3);
+            this.Blast1_Byte74.Location = new System.Drawing.Point(749, 3);
             this.Blast1_Byte74.Name = "Blast1_Byte74";
             this.Blast1_Byte74.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte74.TabIndex = 7;
             this.Blast1_Byte74.TextChanged += new System.EventHandler(this.UpdateValue);
             // SettingsMenuItem
+            this.SettingsMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.SettingsMenuItem.Name = "SettingsMenuItem";
             this.SettingsMenuItem.Text = "Settings";
             this.SettingsMenuItem.Click += new System.EventHandler(this.ChangeAssets);
@@ -11901,9 +11935,9 @@
             // tabControl3
             this.tabControl3.Controls.Add(this.tabPage70);
             this.tabControl3.Controls.Add(this.tabPage71);
-            this.tabControl3.Location = new System.Drawing.Point(3, 32);
+            this.tabControl3.Location = new System.Drawing.Point(360, 3);
             this.tabControl3.Name = "tabControl3";
-            this.tabControl3.Size = new System.Drawing.Size(1206, 123);
+            this.tabControl3.Size = new System.Drawing.Size(816, 149);
             this.tabControl3.TabIndex = 0;
             // tabPage70
             this.tabPage70.Controls.Add(this.groupBox36);
@@ -11926,26 +11960,26 @@
             this.tabPage70.Controls.Add(this.label304);
             this.tabPage70.Controls.Add(this.label303);
             this.tabPage70.Name = "tabPage70";
-            this.tabPage70.Size = new System.Drawing.Size(1198, 97);
+            this.tabPage70.Size = new System.Drawing.Size(808, 123);
             this.tabPage70.Text = "0x00-0x1F";
             // label339
-            this.label339.Location = new System.Drawing.Point(3, 6);
+            this.label339.Location = new System.Drawing.Point(3, 5);
             this.label339.Name = "label339";
-            this.label339.Size = new System.Drawing.Size(64, 13);
+            this.label339.Size = new System.Drawing.Size(74, 17);
             this.label339.Text = "Row";
             // label338
-            this.label338.Location = new System.Drawing.Point(237, 6);
+            this.label338.Location = new System.Drawing.Point(247, 5);
             this.label338.Name = "label338";
-            this.label338.Size = new System.Drawing.Size(64, 13);
+            this.label338.Size = new System.Drawing.Size(74, 17);
             this.label338.Text = "Maps";
             // label335
-            this.label335.Location = new System.Drawing.Point(705, 35);
+            this.label335.Location = new System.Drawing.Point(735, 34);
             this.label335.Name = "label335";
-            this.label335.Size = new System.Drawing.Size(64, 13);
+            this.label335.Size = new System.Drawing.Size(74, 17);
             this.label335.Text = "Map Slot 6";
             // KiBlast_Byte31
             this.KiBlast_Byte31.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte31.Location = new System.Drawing.Point(431, 30);
+            this.KiBlast_Byte31.Location = new System.Drawing.Point(39, 57);
             this.KiBlast_Byte31.Name = "KiBlast_Byte31";
             this.KiBlast_Byte31.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte31.TabIndex = 0;
@@ -11953,90 +11987,90 @@
             "0", "1", "2", "3", "4", "5", "Other"});
             this.KiBlast_Byte31.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // KiBlast_Byte30
-            this.KiBlast_Byte30.Location = new System.Drawing.Point(233, 30);
+            this.KiBlast_Byte30.Location = new System.Drawing.Point(645, 30);
             this.KiBlast_Byte30.Name = "KiBlast_Byte30";
             this.KiBlast_Byte30.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte30.TabIndex = 1;
             this.KiBlast_Byte30.TextChanged += new System.EventHandler(this.UpdateValue);
             // label334
-            this.label334.Location = new System.Drawing.Point(312, 22);
+            this.label334.Location = new System.Drawing.Point(312, 21);
             this.label334.Name = "label334";
-            this.label334.Size = new System.Drawing.Size(34, 13);
+            this.label334.Size = new System.Drawing.Size(39, 17);
             this.label334.Text = "Song";
             // label293
-            this.label293.Location = new System.Drawing.Point(516, 22);
+            this.label293.Location = new System.Drawing.Point(521, 21);
             this.label293.Name = "label293";
-            this.label293.Size = new System.Drawing.Size(34, 13);
+            this.label293.Size = new System.Drawing.Size(39, 17);
             this.label293.Text = "Songs";
             // KiBlast_Byte28
-            this.KiBlast_Byte28.Location = new System.Drawing.Point(1025, 3);
+            this.KiBlast_Byte28.Location = new System.Drawing.Point(241, 30);
             this.KiBlast_Byte28.Name = "KiBlast_Byte28";
             this.KiBlast_Byte28.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte28.TabIndex = 2;
             this.KiBlast_Byte28.TextChanged += new System.EventHandler(this.UpdateValue);
             // label314
-            this.label314.Location = new System.Drawing.Point(6, 22);
+            this.label314.Location = new System.Drawing.Point(6, 21);
             this.label314.Name = "label314";
-            this.label314.Size = new System.Drawing.Size(28, 13);
+            this.label314.Size = new System.Drawing.Size(32, 17);
             this.label314.Text = "0x00";
             // KiBlast_Byte1C
-            this.KiBlast_Byte1C.Location = new System.Drawing.Point(1025, 74);
+            this.KiBlast_Byte1C.Location = new System.Drawing.Point(645, 100);
             this.KiBlast_Byte1C.Name = "KiBlast_Byte1C";
             this.KiBlast_Byte1C.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte1C.TabIndex = 0;
             this.KiBlast_Byte1C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label312
-            this.label312.Location = new System.Drawing.Point(144, 22);
+            this.label312.Location = new System.Drawing.Point(148, 21);
             this.label312.Name = "label312";
-            this.label312.Size = new System.Drawing.Size(28, 13);
+            this.label312.Size = new System.Drawing.Size(32, 17);
             this.label312.Text = "0x04";
             // KiBlast_Byte18
-            this.KiBlast_Byte18.Location = new System.Drawing.Point(827, 74);
+            this.KiBlast_Byte18.Location = new System.Drawing.Point(443, 100);
             this.KiBlast_Byte18.Name = "KiBlast_Byte18";
             this.KiBlast_Byte18.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte18.TabIndex = 1;
             this.KiBlast_Byte18.TextChanged += new System.EventHandler(this.UpdateValue);
             // label311
-            this.label311.Location = new System.Drawing.Point(282, 22);
+            this.label311.Location = new System.Drawing.Point(290, 21);
             this.label311.Name = "label311";
-            this.label311.Size = new System.Drawing.Size(28, 13);
+            this.label311.Size = new System.Drawing.Size(32, 17);
             this.label311.Text = "0x08";
             // KiBlast_Byte14
-            this.KiBlast_Byte14.Location = new System.Drawing.Point(629, 74);
+            this.KiBlast_Byte14.Location = new System.Drawing.Point(241, 100);
             this.KiBlast_Byte14.Name = "KiBlast_Byte14";
             this.KiBlast_Byte14.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte14.TabIndex = 2;
             this.KiBlast_Byte14.TextChanged += new System.EventHandler(this.UpdateValue);
             // label310
-            this.label310.Location = new System.Drawing.Point(420, 22);
+            this.label310.Location = new System.Drawing.Point(432, 21);
             this.label310.Name = "label310";
-            this.label310.Size = new System.Drawing.Size(28, 13);
+            this.label310.Size = new System.Drawing.Size(32, 17);
             this.label310.Text = "0x0C";
             // KiBlast_Byte10
-            this.KiBlast_Byte10.Location = new System.Drawing.Point(431, 74);
+            this.KiBlast_Byte10.Location = new System.Drawing.Point(39, 100);
             this.KiBlast_Byte10.Name = "KiBlast_Byte10";
             this.KiBlast_Byte10.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte10.TabIndex = 3;
             this.KiBlast_Byte10.TextChanged += new System.EventHandler(this.UpdateValue);
             // label300
-            this.label300.Location = new System.Drawing.Point(558, 22);
+            this.label300.Location = new System.Drawing.Point(574, 21);
             this.label300.Name = "label300";
-            this.label300.Size = new System.Drawing.Size(28, 13);
+            this.label300.Size = new System.Drawing.Size(32, 17);
             this.label300.Text = "0x10";
             // KiBlast_Byte0C
-            this.KiBlast_Byte0C.Location = new System.Drawing.Point(233, 74);
+            this.KiBlast_Byte0C.Location = new System.Drawing.Point(645, 74);
             this.KiBlast_Byte0C.Name = "KiBlast_Byte0C";
             this.KiBlast_Byte0C.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte0C.TabIndex = 4;
             this.KiBlast_Byte0C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label296
-            this.label296.Location = new System.Drawing.Point(696, 22);
+            this.label296.Location = new System.Drawing.Point(716, 21);
             this.label296.Name = "label296";
-            this.label296.Size = new System.Drawing.Size(28, 13);
+            this.label296.Size = new System.Drawing.Size(32, 17);
             this.label296.Text = "0x14";
             // KiBlast_Byte02
             this.KiBlast_Byte02.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte02.Location = new System.Drawing.Point(639, 3);
+            this.KiBlast_Byte02.Location = new System.Drawing.Point(643, 3);
             this.KiBlast_Byte02.Name = "KiBlast_Byte02";
             this.KiBlast_Byte02.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte02.TabIndex = 5;
@@ -12044,13 +12078,13 @@
             "0", "1", "2", "3", "4", "5", "6"});
             this.KiBlast_Byte02.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label295
-            this.label295.Location = new System.Drawing.Point(834, 22);
+            this.label295.Location = new System.Drawing.Point(858, 21);
             this.label295.Name = "label295";
-            this.label295.Size = new System.Drawing.Size(28, 13);
+            this.label295.Size = new System.Drawing.Size(32, 17);
             this.label295.Text = "0x18";
             // KiBlast_Byte24
             this.KiBlast_Byte24.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte24.Location = new System.Drawing.Point(233, 3);
+            this.KiBlast_Byte24.Location = new System.Drawing.Point(241, 3);
             this.KiBlast_Byte24.Name = "KiBlast_Byte24";
             this.KiBlast_Byte24.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte24.TabIndex = 3;
@@ -12098,77 +12132,77 @@
             this.tabPage71.Controls.Add(this.label321);
             this.tabPage71.Controls.Add(this.label320);
             this.tabPage71.Name = "tabPage71";
-            this.tabPage71.Size = new System.Drawing.Size(1198, 97);
+            this.tabPage71.Size = new System.Drawing.Size(808, 123);
             this.tabPage71.Text = "0x20-";
             // label336
-            this.label336.Location = new System.Drawing.Point(972, 22);
+            this.label336.Location = new System.Drawing.Point(1000, 21);
             this.label336.Name = "label336";
-            this.label336.Size = new System.Drawing.Size(28, 13);
+            this.label336.Size = new System.Drawing.Size(32, 17);
             this.label336.Text = "0x1C";
             // KiBlast_Byte33
-            this.KiBlast_Byte33.Location = new System.Drawing.Point(827, 30);
+            this.KiBlast_Byte33.Location = new System.Drawing.Point(443, 57);
             this.KiBlast_Byte33.Name = "KiBlast_Byte33";
             this.KiBlast_Byte33.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte33.TabIndex = 4;
             this.KiBlast_Byte33.TextChanged += new System.EventHandler(this.UpdateValue);
             // label337
-            this.label337.Location = new System.Drawing.Point(6, 48);
+            this.label337.Location = new System.Drawing.Point(6, 47);
             this.label337.Name = "label337";
-            this.label337.Size = new System.Drawing.Size(28, 13);
+            this.label337.Size = new System.Drawing.Size(32, 17);
             this.label337.Text = "0x20";
             // KiBlast_Byte32
-            this.KiBlast_Byte32.Location = new System.Drawing.Point(629, 30);
+            this.KiBlast_Byte32.Location = new System.Drawing.Point(241, 57);
             this.KiBlast_Byte32.Name = "KiBlast_Byte32";
             this.KiBlast_Byte32.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte32.TabIndex = 5;
             this.KiBlast_Byte32.TextChanged += new System.EventHandler(this.UpdateValue);
             // label333
-            this.label333.Location = new System.Drawing.Point(144, 48);
+            this.label333.Location = new System.Drawing.Point(148, 47);
             this.label333.Name = "label333";
-            this.label333.Size = new System.Drawing.Size(28, 13);
+            this.label333.Size = new System.Drawing.Size(32, 17);
             this.label333.Text = "0x24";
             // KiBlast_Byte2C
-            this.KiBlast_Byte2C.Location = new System.Drawing.Point(35, 30);
+            this.KiBlast_Byte2C.Location = new System.Drawing.Point(443, 30);
             this.KiBlast_Byte2C.Name = "KiBlast_Byte2C";
             this.KiBlast_Byte2C.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte2C.TabIndex = 6;
             this.KiBlast_Byte2C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label315
-            this.label315.Location = new System.Drawing.Point(6, 74);
+            this.label315.Location = new System.Drawing.Point(6, 73);
             this.label315.Name = "label315";
-            this.label315.Size = new System.Drawing.Size(28, 13);
+            this.label315.Size = new System.Drawing.Size(32, 17);
             this.label315.Text = "0x40";
             // KiBlast_Byte20
-            this.KiBlast_Byte20.Location = new System.Drawing.Point(35, 3);
+            this.KiBlast_Byte20.Location = new System.Drawing.Point(39, 3);
             this.KiBlast_Byte20.Name = "KiBlast_Byte20";
             this.KiBlast_Byte20.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte20.TabIndex = 7;
             this.KiBlast_Byte20.TextChanged += new System.EventHandler(this.UpdateValue);
             // label299
-            this.label299.Location = new System.Drawing.Point(144, 74);
+            this.label299.Location = new System.Drawing.Point(148, 73);
             this.label299.Name = "label299";
-            this.label299.Size = new System.Drawing.Size(28, 13);
+            this.label299.Size = new System.Drawing.Size(32, 17);
             this.label299.Text = "0x44";
             // KiBlast_Byte08
-            this.KiBlast_Byte08.Location = new System.Drawing.Point(35, 74);
+            this.KiBlast_Byte08.Location = new System.Drawing.Point(443, 74);
             this.KiBlast_Byte08.Name = "KiBlast_Byte08";
             this.KiBlast_Byte08.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte08.TabIndex = 6;
             this.KiBlast_Byte08.TextChanged += new System.EventHandler(this.UpdateValue);
             // KiBlast_Byte03
-            this.KiBlast_Byte03.Location = new System.Drawing.Point(837, 3);
+            this.KiBlast_Byte03.Location = new System.Drawing.Point(39, 74);
             this.KiBlast_Byte03.Name = "KiBlast_Byte03";
             this.KiBlast_Byte03.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte03.TabIndex = 7;
             this.KiBlast_Byte03.TextChanged += new System.EventHandler(this.UpdateValue);
             // label294
-            this.label294.Location = new System.Drawing.Point(420, 74);
+            this.label294.Location = new System.Drawing.Point(432, 73);
             this.label294.Name = "label294";
-            this.label294.Size = new System.Drawing.Size(28, 13);
+            this.label294.Size = new System.Drawing.Size(32, 17);
             this.label294.Text = "0x4C";
             // KiBlastSelectorBox
             this.KiBlastSelectorBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlastSelectorBox.Location = new System.Drawing.Point(59, 3);
+            this.KiBlastSelectorBox.Location = new System.Drawing.Point(67, 3);
             this.KiBlastSelectorBox.Name = "KiBlastSelectorBox";
             this.KiBlastSelectorBox.Size = new System.Drawing.Size(160, 21);
             this.KiBlastSelectorBox.TabIndex = 1;
@@ -12176,17 +12210,17 @@
             "Ki Blast 1", "Ki Blast 2"});
             this.KiBlastSelectorBox.SelectedIndexChanged += new System.EventHandler(this.SetKiBlast);
             // label313
-            this.label313.Location = new System.Drawing.Point(558, 74);
+            this.label313.Location = new System.Drawing.Point(574, 73);
             this.label313.Name = "label313";
-            this.label313.Size = new System.Drawing.Size(28, 13);
+            this.label313.Size = new System.Drawing.Size(32, 17);
             this.label313.Text = "0x50";
             // label298
-            this.label298.Location = new System.Drawing.Point(696, 74);
+            this.label298.Location = new System.Drawing.Point(716, 73);
             this.label298.Name = "label298";
-            this.label298.Size = new System.Drawing.Size(28, 13);
+            this.label298.Size = new System.Drawing.Size(32, 17);
             this.label298.Text = "0x54";
             // KiBlast_Byte04
-            this.KiBlast_Byte04.Location = new System.Drawing.Point(1035, 3);
+            this.KiBlast_Byte04.Location = new System.Drawing.Point(241, 74);
             this.KiBlast_Byte04.Name = "KiBlast_Byte04";
             this.KiBlast_Byte04.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte04.TabIndex = 8;
@@ -12195,25 +12229,25 @@
             this.groupBox25.Controls.Add(this.CamEdit_ReplaceSelect);
             this.groupBox25.Controls.Add(this.CamEdit_ReplaceBtn);
             this.groupBox25.Controls.Add(this.label350);
-            this.groupBox25.Location = new System.Drawing.Point(3, 132);
+            this.groupBox25.Location = new System.Drawing.Point(3, 80);
             this.groupBox25.Name = "groupBox25";
-            this.groupBox25.Size = new System.Drawing.Size(360, 48);
+            this.groupBox25.Size = new System.Drawing.Size(374, 48);
             this.groupBox25.Text = "Replace from File";
             // CamEdit_ReplaceBtn
-            this.CamEdit_ReplaceBtn.Location = new System.Drawing.Point(264, 19);
+            this.CamEdit_ReplaceBtn.Location = new System.Drawing.Point(278, 19);
             this.CamEdit_ReplaceBtn.Name = "CamEdit_ReplaceBtn";
             this.CamEdit_ReplaceBtn.Size = new System.Drawing.Size(90, 23);
             this.CamEdit_ReplaceBtn.TabIndex = 0;
             this.CamEdit_ReplaceBtn.Text = "Replace";
             this.CamEdit_ReplaceBtn.Click += new System.EventHandler(this.ImportCamera);
             // label343
-            this.label343.Location = new System.Drawing.Point(972, 126);
+            this.label343.Location = new System.Drawing.Point(1000, 125);
             this.label343.Name = "label343";
-            this.label343.Size = new System.Drawing.Size(28, 13);
+            this.label343.Size = new System.Drawing.Size(32, 17);
             this.label343.Text = "0x9C";
             // CamEdit_ReplaceSelect
             this.CamEdit_ReplaceSelect.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.CamEdit_ReplaceSelect.Location = new System.Drawing.Point(98, 19);
+            this.CamEdit_ReplaceSelect.Location = new System.Drawing.Point(112, 19);
             this.CamEdit_ReplaceSelect.Name = "CamEdit_ReplaceSelect";
             this.CamEdit_ReplaceSelect.Size = new System.Drawing.Size(160, 21);
             this.CamEdit_ReplaceSelect.TabIndex = 1;
@@ -12247,159 +12281,159 @@
             this.groupBox24.Controls.Add(this.label353);
             this.groupBox24.Controls.Add(this.label352);
             this.groupBox24.Controls.Add(this.label351);
-            this.groupBox24.Location = new System.Drawing.Point(3, 55);
+            this.groupBox24.Location = new System.Drawing.Point(231, 3);
             this.groupBox24.Name = "groupBox24";
-            this.groupBox24.Size = new System.Drawing.Size(1110, 71);
+            this.groupBox24.Size = new System.Drawing.Size(1000, 71);
             this.groupBox24.Text = "Camera";
             // label361
-            this.label361.Location = new System.Drawing.Point(834, 126);
+            this.label361.Location = new System.Drawing.Point(858, 125);
             this.label361.Name = "label361";
-            this.label361.Size = new System.Drawing.Size(28, 13);
+            this.label361.Size = new System.Drawing.Size(32, 17);
             this.label361.Text = "0x98";
             // CamEdit_Byte22
-            this.CamEdit_Byte22.Location = new System.Drawing.Point(590, 45);
+            this.CamEdit_Byte22.Location = new System.Drawing.Point(752, 45);
             this.CamEdit_Byte22.Name = "CamEdit_Byte22";
             this.CamEdit_Byte22.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte22.TabIndex = 0;
             // label360
-            this.label360.Location = new System.Drawing.Point(696, 126);
+            this.label360.Location = new System.Drawing.Point(716, 125);
             this.label360.Name = "label360";
-            this.label360.Size = new System.Drawing.Size(28, 13);
+            this.label360.Size = new System.Drawing.Size(32, 17);
             this.label360.Text = "0x94";
             // CamEdit_Byte20
-            this.CamEdit_Byte20.Location = new System.Drawing.Point(452, 45);
+            this.CamEdit_Byte20.Location = new System.Drawing.Point(610, 45);
             this.CamEdit_Byte20.Name = "CamEdit_Byte20";
             this.CamEdit_Byte20.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte20.TabIndex = 1;
             // label359
-            this.label359.Location = new System.Drawing.Point(558, 126);
+            this.label359.Location = new System.Drawing.Point(574, 125);
             this.label359.Name = "label359";
-            this.label359.Size = new System.Drawing.Size(28, 13);
+            this.label359.Size = new System.Drawing.Size(32, 17);
             this.label359.Text = "0x90";
             // CamEdit_Byte1C
-            this.CamEdit_Byte1C.Location = new System.Drawing.Point(314, 45);
+            this.CamEdit_Byte1C.Location = new System.Drawing.Point(468, 45);
             this.CamEdit_Byte1C.Name = "CamEdit_Byte1C";
             this.CamEdit_Byte1C.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte1C.TabIndex = 2;
             this.CamEdit_Byte1C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label358
-            this.label358.Location = new System.Drawing.Point(420, 126);
+            this.label358.Location = new System.Drawing.Point(432, 125);
             this.label358.Name = "label358";
-            this.label358.Size = new System.Drawing.Size(28, 13);
+            this.label358.Size = new System.Drawing.Size(32, 17);
             this.label358.Text = "0x8C";
             // label357
-            this.label357.Location = new System.Drawing.Point(282, 126);
+            this.label357.Location = new System.Drawing.Point(290, 125);
             this.label357.Name = "label357";
-            this.label357.Size = new System.Drawing.Size(28, 13);
+            this.label357.Size = new System.Drawing.Size(32, 17);
             this.label357.Text = "0x88";
             // label356
-            this.label356.Location = new System.Drawing.Point(144, 126);
+            this.label356.Location = new System.Drawing.Point(148, 125);
             this.label356.Name = "label356";
-            this.label356.Size = new System.Drawing.Size(28, 13);
+            this.label356.Size = new System.Drawing.Size(32, 17);
             this.label356.Text = "0x84";
             // label355
-            this.label355.Location = new System.Drawing.Point(6, 126);
+            this.label355.Location = new System.Drawing.Point(6, 125);
             this.label355.Name = "label355";
-            this.label355.Size = new System.Drawing.Size(28, 13);
+            this.label355.Size = new System.Drawing.Size(32, 17);
             this.label355.Text = "0x80";
             // CamEdit_Byte03
-            this.CamEdit_Byte03.Location = new System.Drawing.Point(452, 19);
+            this.CamEdit_Byte03.Location = new System.Drawing.Point(468, 19);
             this.CamEdit_Byte03.Name = "CamEdit_Byte03";
             this.CamEdit_Byte03.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte03.TabIndex = 3;
             this.CamEdit_Byte03.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte02
-            this.CamEdit_Byte02.Location = new System.Drawing.Point(314, 19);
+            this.CamEdit_Byte02.Location = new System.Drawing.Point(326, 19);
             this.CamEdit_Byte02.Name = "CamEdit_Byte02";
             this.CamEdit_Byte02.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte02.TabIndex = 4;
             this.CamEdit_Byte02.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte01
-            this.CamEdit_Byte01.Location = new System.Drawing.Point(176, 19);
+            this.CamEdit_Byte01.Location = new System.Drawing.Point(184, 19);
             this.CamEdit_Byte01.Name = "CamEdit_Byte01";
             this.CamEdit_Byte01.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte01.TabIndex = 5;
             this.CamEdit_Byte01.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte00
-            this.CamEdit_Byte00.Location = new System.Drawing.Point(38, 19);
+            this.CamEdit_Byte00.Location = new System.Drawing.Point(42, 19);
             this.CamEdit_Byte00.Name = "CamEdit_Byte00";
             this.CamEdit_Byte00.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte00.TabIndex = 6;
             this.CamEdit_Byte00.TextChanged += new System.EventHandler(this.UpdateValue);
             // label349
-            this.label349.Location = new System.Drawing.Point(972, 100);
+            this.label349.Location = new System.Drawing.Point(1000, 99);
             this.label349.Name = "label349";
-            this.label349.Size = new System.Drawing.Size(28, 13);
+            this.label349.Size = new System.Drawing.Size(32, 17);
             this.label349.Text = "0x7C";
             // label354
-            this.label354.Location = new System.Drawing.Point(834, 100);
+            this.label354.Location = new System.Drawing.Point(858, 99);
             this.label354.Name = "label354";
-            this.label354.Size = new System.Drawing.Size(28, 13);
+            this.label354.Size = new System.Drawing.Size(32, 17);
             this.label354.Text = "0x78";
             // label346
-            this.label346.Location = new System.Drawing.Point(696, 100);
+            this.label346.Location = new System.Drawing.Point(716, 99);
             this.label346.Name = "label346";
-            this.label346.Size = new System.Drawing.Size(28, 13);
+            this.label346.Size = new System.Drawing.Size(32, 17);
             this.label346.Text = "0x74";
             // label348
-            this.label348.Location = new System.Drawing.Point(558, 100);
+            this.label348.Location = new System.Drawing.Point(574, 99);
             this.label348.Name = "label348";
-            this.label348.Size = new System.Drawing.Size(28, 13);
+            this.label348.Size = new System.Drawing.Size(32, 17);
             this.label348.Text = "0x70";
             // label345
-            this.label345.Location = new System.Drawing.Point(420, 100);
+            this.label345.Location = new System.Drawing.Point(432, 99);
             this.label345.Name = "label345";
-            this.label345.Size = new System.Drawing.Size(28, 13);
+            this.label345.Size = new System.Drawing.Size(32, 17);
             this.label345.Text = "0x6C";
             // label344
-            this.label344.Location = new System.Drawing.Point(282, 100);
+            this.label344.Location = new System.Drawing.Point(290, 99);
             this.label344.Name = "label344";
-            this.label344.Size = new System.Drawing.Size(28, 13);
+            this.label344.Size = new System.Drawing.Size(32, 17);
             this.label344.Text = "0x68";
             // CamEdit_Byte18
-            this.CamEdit_Byte18.Location = new System.Drawing.Point(176, 45);
+            this.CamEdit_Byte18.Location = new System.Drawing.Point(326, 45);
             this.CamEdit_Byte18.Name = "CamEdit_Byte18";
             this.CamEdit_Byte18.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte18.TabIndex = 7;
             this.CamEdit_Byte18.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte14
-            this.CamEdit_Byte14.Location = new System.Drawing.Point(38, 45);
+            this.CamEdit_Byte14.Location = new System.Drawing.Point(184, 45);
             this.CamEdit_Byte14.Name = "CamEdit_Byte14";
             this.CamEdit_Byte14.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte14.TabIndex = 8;
             this.CamEdit_Byte14.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte10
-            this.CamEdit_Byte10.Location = new System.Drawing.Point(1004, 19);
+            this.CamEdit_Byte10.Location = new System.Drawing.Point(42, 45);
             this.CamEdit_Byte10.Name = "CamEdit_Byte10";
             this.CamEdit_Byte10.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte10.TabIndex = 9;
             this.CamEdit_Byte10.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte0C
-            this.CamEdit_Byte0C.Location = new System.Drawing.Point(866, 19);
+            this.CamEdit_Byte0C.Location = new System.Drawing.Point(894, 19);
             this.CamEdit_Byte0C.Name = "CamEdit_Byte0C";
             this.CamEdit_Byte0C.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte0C.TabIndex = 10;
             this.CamEdit_Byte0C.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte08
-            this.CamEdit_Byte08.Location = new System.Drawing.Point(728, 19);
+            this.CamEdit_Byte08.Location = new System.Drawing.Point(752, 19);
             this.CamEdit_Byte08.Name = "CamEdit_Byte08";
             this.CamEdit_Byte08.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte08.TabIndex = 11;
             this.CamEdit_Byte08.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte04
-            this.CamEdit_Byte04.Location = new System.Drawing.Point(590, 19);
+            this.CamEdit_Byte04.Location = new System.Drawing.Point(610, 19);
             this.CamEdit_Byte04.Name = "CamEdit_Byte04";
             this.CamEdit_Byte04.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte04.TabIndex = 12;
             this.CamEdit_Byte04.TextChanged += new System.EventHandler(this.UpdateValue);
             // label342
-            this.label342.Location = new System.Drawing.Point(144, 100);
+            this.label342.Location = new System.Drawing.Point(148, 99);
             this.label342.Name = "label342";
-            this.label342.Size = new System.Drawing.Size(28, 13);
+            this.label342.Size = new System.Drawing.Size(32, 17);
             this.label342.Text = "0x64";
             // CamEdit_MainSelect
             this.CamEdit_MainSelect.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.CamEdit_MainSelect.Location = new System.Drawing.Point(50, 19);
+            this.CamEdit_MainSelect.Location = new System.Drawing.Point(56, 19);
             this.CamEdit_MainSelect.Name = "CamEdit_MainSelect";
             this.CamEdit_MainSelect.Size = new System.Drawing.Size(160, 21);
             this.CamEdit_MainSelect.TabIndex = 0;
@@ -12408,23 +12442,24 @@
             "Camera 9", "Camera 10"});
             this.CamEdit_MainSelect.SelectedIndexChanged += new System.EventHandler(this.ReadCamera);
             // label363
-            this.label363.Location = new System.Drawing.Point(6, 100);
+            this.label363.Location = new System.Drawing.Point(6, 99);
             this.label363.Name = "label363";
-            this.label363.Size = new System.Drawing.Size(28, 13);
+            this.label363.Size = new System.Drawing.Size(32, 17);
             this.label363.Text = "0x60";
             // label362
-            this.label362.Location = new System.Drawing.Point(972, 74);
+            this.label362.Location = new System.Drawing.Point(1000, 73);
             this.label362.Name = "label362";
-            this.label362.Size = new System.Drawing.Size(28, 13);
+            this.label362.Size = new System.Drawing.Size(32, 17);
             this.label362.Text = "0x5C";
             // button2
-            this.button2.Location = new System.Drawing.Point(6, 345);
+            this.button2.Location = new System.Drawing.Point(288, 345);
             this.button2.Name = "button2";
             this.button2.Size = new System.Drawing.Size(163, 23);
             this.button2.TabIndex = 8;
             this.button2.Text = "Texture ID to Checked";
             this.button2.Click += new System.EventHandler(this.ChangeSelectedIDTex);
             // addTailAnimToolStripMenuItem
+            this.addTailAnimToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.addTailAnimToolStripMenuItem.Name = "addTailAnimToolStripMenuItem";
             this.addTailAnimToolStripMenuItem.Text = "Add Tail Anim";
             this.addTailAnimToolStripMenuItem.Click += new System.EventHandler(this.ANMTailEdit);
@@ -12433,14 +12468,14 @@
             this.tabControl4.Controls.Add(this.tabPage73);
             this.tabControl4.Controls.Add(this.tabPage75);
             this.tabControl4.Controls.Add(this.tabPage64);
-            this.tabControl4.Location = new System.Drawing.Point(3, 637);
+            this.tabControl4.Location = new System.Drawing.Point(3, 332);
             this.tabControl4.Name = "tabControl4";
-            this.tabControl4.Size = new System.Drawing.Size(1216, 435);
+            this.tabControl4.Size = new System.Drawing.Size(944, 435);
             this.tabControl4.TabIndex = 0;
             // tabPage72
             this.tabPage72.Controls.Add(this.MeshGroup);
             this.tabPage72.Name = "tabPage72";
-            this.tabPage72.Size = new System.Drawing.Size(1208, 409);
+            this.tabPage72.Size = new System.Drawing.Size(936, 409);
             this.tabPage72.Text = "Meshes";
             // ListaIndividuales
             this.ListaIndividuales.CheckOnClick = true;
@@ -12454,7 +12489,7 @@
             this.tabPage73.Controls.Add(this.groupBox47);
             this.tabPage73.Controls.Add(this.groupBox50);
             this.tabPage73.Name = "tabPage73";
-            this.tabPage73.Size = new System.Drawing.Size(1208, 409);
+            this.tabPage73.Size = new System.Drawing.Size(936, 409);
             this.tabPage73.Text = "OBJ / XPS / DAE";
             // button4
             this.button4.Location = new System.Drawing.Point(102, 19);
@@ -12478,74 +12513,74 @@
             this.TabPage_Anims.Name = "TabPage_Anims";
             this.TabPage_Anims.Text = "Tab Page Anims";
             // label369
-            this.label369.Location = new System.Drawing.Point(834, 74);
+            this.label369.Location = new System.Drawing.Point(858, 73);
             this.label369.Name = "label369";
-            this.label369.Size = new System.Drawing.Size(28, 13);
+            this.label369.Size = new System.Drawing.Size(32, 17);
             this.label369.Text = "0x58";
             // Anm_FrAmount
-            this.Anm_FrAmount.Location = new System.Drawing.Point(750, 48);
+            this.Anm_FrAmount.Location = new System.Drawing.Point(762, 48);
             this.Anm_FrAmount.Name = "Anm_FrAmount";
             this.Anm_FrAmount.Size = new System.Drawing.Size(100, 20);
             this.Anm_FrAmount.TabIndex = 0;
             // Anm_Import
-            this.Anm_Import.Location = new System.Drawing.Point(856, 48);
+            this.Anm_Import.Location = new System.Drawing.Point(868, 48);
             this.Anm_Import.Name = "Anm_Import";
             this.Anm_Import.Size = new System.Drawing.Size(107, 23);
             this.Anm_Import.TabIndex = 1;
             this.Anm_Import.Text = "Import Frames";
             this.Anm_Import.Click += new System.EventHandler(this.ImportFrames);
             // label367
-            this.label367.Location = new System.Drawing.Point(282, 74);
+            this.label367.Location = new System.Drawing.Point(290, 73);
             this.label367.Name = "label367";
-            this.label367.Size = new System.Drawing.Size(28, 13);
+            this.label367.Size = new System.Drawing.Size(32, 17);
             this.label367.Text = "0x48";
             // label368
-            this.label368.Location = new System.Drawing.Point(972, 48);
+            this.label368.Location = new System.Drawing.Point(1000, 47);
             this.label368.Name = "label368";
-            this.label368.Size = new System.Drawing.Size(28, 13);
+            this.label368.Size = new System.Drawing.Size(32, 17);
             this.label368.Text = "0x3C";
             // Anm_FrNumber
-            this.Anm_FrNumber.Location = new System.Drawing.Point(600, 48);
+            this.Anm_FrNumber.Location = new System.Drawing.Point(606, 48);
             this.Anm_FrNumber.Name = "Anm_FrNumber";
             this.Anm_FrNumber.Size = new System.Drawing.Size(100, 20);
             this.Anm_FrNumber.TabIndex = 2;
             // Anm_ApplyHeight
-            this.Anm_ApplyHeight.Location = new System.Drawing.Point(156, 19);
+            this.Anm_ApplyHeight.Location = new System.Drawing.Point(162, 19);
             this.Anm_ApplyHeight.Name = "Anm_ApplyHeight";
             this.Anm_ApplyHeight.Size = new System.Drawing.Size(90, 23);
             this.Anm_ApplyHeight.TabIndex = 3;
             this.Anm_ApplyHeight.Text = "Height";
             this.Anm_ApplyHeight.Click += new System.EventHandler(this.MultiplyHeight);
             // label364
-            this.label364.Location = new System.Drawing.Point(834, 48);
+            this.label364.Location = new System.Drawing.Point(858, 47);
             this.label364.Name = "label364";
-            this.label364.Size = new System.Drawing.Size(28, 13);
+            this.label364.Size = new System.Drawing.Size(32, 17);
             this.label364.Text = "0x38";
             // label365
-            this.label365.Location = new System.Drawing.Point(696, 48);
+            this.label365.Location = new System.Drawing.Point(716, 47);
             this.label365.Name = "label365";
-            this.label365.Size = new System.Drawing.Size(28, 13);
+            this.label365.Size = new System.Drawing.Size(32, 17);
             this.label365.Text = "0x34";
             // Anm_YPosition
-            this.Anm_YPosition.Location = new System.Drawing.Point(50, 19);
+            this.Anm_YPosition.Location = new System.Drawing.Point(56, 19);
             this.Anm_YPosition.Name = "Anm_YPosition";
             this.Anm_YPosition.Size = new System.Drawing.Size(100, 20);
             this.Anm_YPosition.TabIndex = 4;
             // DBT_NumberBox
-            this.DBT_NumberBox.Location = new System.Drawing.Point(914, 19);
+            this.DBT_NumberBox.Location = new System.Drawing.Point(966, 19);
             this.DBT_NumberBox.Name = "DBT_NumberBox";
             this.DBT_NumberBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_NumberBox.TabIndex = 6;
             this.DBT_NumberBox.TextChanged += new System.EventHandler(this.changeNumberID);
             // label371
-            this.label371.Location = new System.Drawing.Point(558, 48);
+            this.label371.Location = new System.Drawing.Point(574, 47);
             this.label371.Name = "label371";
-            this.label371.Size = new System.Drawing.Size(28, 13);
+            this.label371.Size = new System.Drawing.Size(32, 17);
             this.label371.Text = "0x30";
             // label370
-            this.label370.Location = new System.Drawing.Point(420, 48);
+            this.label370.Location = new System.Drawing.Point(432, 47);
             this.label370.Name = "label370";
-            this.label370.Size = new System.Drawing.Size(28, 13);
+            this.label370.Size = new System.Drawing.Size(32, 17);
             this.label370.Text = "0x2C";
             // ListaIDs
             this.ListaIDs.HideSelection = false;
@@ -12555,32 +12590,32 @@
             this.ListaIDs.TabIndex = 0;
             this.ListaIDs.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.SeleccionarID);
             // button6
-            this.button6.Location = new System.Drawing.Point(894, 345);
+            this.button6.Location = new System.Drawing.Point(330, 374);
             this.button6.Name = "button6";
             this.button6.Size = new System.Drawing.Size(90, 23);
             this.button6.TabIndex = 10;
             this.button6.Text = "Add .msh";
             this.button6.Click += new System.EventHandler(this.AñadirIndividual);
             // button5
-            this.button5.Location = new System.Drawing.Point(971, 19);
+            this.button5.Location = new System.Drawing.Point(175, 345);
             this.button5.Name = "button5";
             this.button5.Size = new System.Drawing.Size(107, 23);
             this.button5.TabIndex = 11;
             this.button5.Text = "Invert Checks";
             this.button5.Click += new System.EventHandler(this.InvertSelection);
             // AlphaTexID
-            this.AlphaTexID.Location = new System.Drawing.Point(530, 71);
+            this.AlphaTexID.Location = new System.Drawing.Point(126, 97);
             this.AlphaTexID.Name = "AlphaTexID";
             this.AlphaTexID.Size = new System.Drawing.Size(100, 20);
             this.AlphaTexID.TabIndex = 13;
             this.AlphaTexID.TextChanged += new System.EventHandler(this.UpdateValue);
             // label372
-            this.label372.Location = new System.Drawing.Point(282, 48);
+            this.label372.Location = new System.Drawing.Point(290, 47);
             this.label372.Name = "label372";
-            this.label372.Size = new System.Drawing.Size(28, 13);
+            this.label372.Size = new System.Drawing.Size(32, 17);
             this.label372.Text = "0x28";
             // Anm_ApplyAllBtn
-            this.Anm_ApplyAllBtn.Location = new System.Drawing.Point(252, 19);
+            this.Anm_ApplyAllBtn.Location = new System.Drawing.Point(258, 19);
             this.Anm_ApplyAllBtn.Name = "Anm_ApplyAllBtn";
             this.Anm_ApplyAllBtn.Size = new System.Drawing.Size(107, 23);
             this.Anm_ApplyAllBtn.TabIndex = 5;
@@ -12604,52 +12639,52 @@
             this.groupBox26.Controls.Add(this.button28);
             this.groupBox26.Controls.Add(this.label270);
             this.groupBox26.Controls.Add(this.label257);
-            this.groupBox26.Location = new System.Drawing.Point(6, 625);
+            this.groupBox26.Location = new System.Drawing.Point(312, 19);
             this.groupBox26.Name = "groupBox26";
-            this.groupBox26.Size = new System.Drawing.Size(1077, 48);
+            this.groupBox26.Size = new System.Drawing.Size(903, 77);
             this.groupBox26.Text = "Sound";
             // button11
-            this.button11.Location = new System.Drawing.Point(690, 19);
+            this.button11.Location = new System.Drawing.Point(708, 19);
             this.button11.Name = "button11";
             this.button11.Size = new System.Drawing.Size(93, 23);
             this.button11.TabIndex = 0;
             this.button11.Text = "Extract All";
             this.button11.Click += new System.EventHandler(this.ExtractAllAudios);
             // button10
-            this.button10.Location = new System.Drawing.Point(789, 19);
+            this.button10.Location = new System.Drawing.Point(807, 19);
             this.button10.Name = "button10";
             this.button10.Size = new System.Drawing.Size(90, 23);
             this.button10.TabIndex = 1;
             this.button10.Text = "Import";
             this.button10.Click += new System.EventHandler(this.ImportAudio);
             // button9
-            this.button9.Location = new System.Drawing.Point(594, 19);
+            this.button9.Location = new System.Drawing.Point(612, 19);
             this.button9.Name = "button9";
             this.button9.Size = new System.Drawing.Size(90, 23);
             this.button9.TabIndex = 2;
             this.button9.Text = "Extract";
             this.button9.Click += new System.EventHandler(this.ExtractAudio);
             // AudioLoop
-            this.AudioLoop.Location = new System.Drawing.Point(342, 19);
+            this.AudioLoop.Location = new System.Drawing.Point(360, 19);
             this.AudioLoop.Name = "AudioLoop";
             this.AudioLoop.Size = new System.Drawing.Size(54, 17);
             this.AudioLoop.TabIndex = 3;
             this.AudioLoop.Text = "Loop";
             this.AudioLoop.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label373
-            this.label373.Location = new System.Drawing.Point(6, 22);
+            this.label373.Location = new System.Drawing.Point(6, 21);
             this.label373.Name = "label373";
-            this.label373.Size = new System.Drawing.Size(64, 13);
+            this.label373.Size = new System.Drawing.Size(74, 17);
             this.label373.Text = "Multiplier";
             // button8
-            this.button8.Location = new System.Drawing.Point(402, 19);
+            this.button8.Location = new System.Drawing.Point(420, 19);
             this.button8.Name = "button8";
             this.button8.Size = new System.Drawing.Size(90, 23);
             this.button8.TabIndex = 4;
             this.button8.Text = "Play";
             this.button8.Click += new System.EventHandler(this.LoadAudioPlayer);
             // AudioFQBox
-            this.AudioFQBox.Location = new System.Drawing.Point(68, 19);
+            this.AudioFQBox.Location = new System.Drawing.Point(77, 19);
             this.AudioFQBox.Name = "AudioFQBox";
             this.AudioFQBox.Size = new System.Drawing.Size(100, 20);
             this.AudioFQBox.TabIndex = 5;
@@ -12694,7 +12729,7 @@
             this.groupBox27.Controls.Add(this.label293);
             this.groupBox27.Location = new System.Drawing.Point(3, 3);
             this.groupBox27.Name = "groupBox27";
-            this.groupBox27.Size = new System.Drawing.Size(847, 525);
+            this.groupBox27.Size = new System.Drawing.Size(857, 525);
             this.groupBox27.Text = "Songs";
             // AudioSelector
             this.AudioSelector.Location = new System.Drawing.Point(6, 19);
@@ -12707,203 +12742,206 @@
             this.VAGEditor_FileOpened.Controls.Add(this.groupBox26);
             this.VAGEditor_FileOpened.Location = new System.Drawing.Point(3, 3);
             this.VAGEditor_FileOpened.Name = "VAGEditor_FileOpened";
-            this.VAGEditor_FileOpened.Size = new System.Drawing.Size(1089, 679);
+            this.VAGEditor_FileOpened.Size = new System.Drawing.Size(1221, 625);
             this.VAGEditor_FileOpened.Text = "";
             // AudioLengthBox
-            this.AudioLengthBox.Location = new System.Drawing.Point(236, 19);
+            this.AudioLengthBox.Location = new System.Drawing.Point(254, 19);
             this.AudioLengthBox.Name = "AudioLengthBox";
             this.AudioLengthBox.Size = new System.Drawing.Size(100, 20);
             this.AudioLengthBox.TabIndex = 6;
             // label374
-            this.label374.Location = new System.Drawing.Point(993, 33);
+            this.label374.Location = new System.Drawing.Point(1013, 32);
             this.label374.Name = "label374";
-            this.label374.Size = new System.Drawing.Size(28, 13);
+            this.label374.Size = new System.Drawing.Size(32, 17);
             this.label374.Text = "0x8D";
             // MapImage5
             this.MapImage5.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.MapImage5.Location = new System.Drawing.Point(3, 102);
+            this.MapImage5.Location = new System.Drawing.Point(73, 102);
             this.MapImage5.Name = "MapImage5";
             this.MapImage5.Size = new System.Drawing.Size(64, 64);
             // MapImage4
             this.MapImage4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.MapImage4.Location = new System.Drawing.Point(1149, 32);
+            this.MapImage4.Location = new System.Drawing.Point(3, 102);
             this.MapImage4.Name = "MapImage4";
             this.MapImage4.Size = new System.Drawing.Size(64, 64);
             // MapImage3
             this.MapImage3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.MapImage3.Location = new System.Drawing.Point(1079, 32);
+            this.MapImage3.Location = new System.Drawing.Point(1119, 32);
             this.MapImage3.Name = "MapImage3";
             this.MapImage3.Size = new System.Drawing.Size(64, 64);
             // MapImage2
             this.MapImage2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.MapImage2.Location = new System.Drawing.Point(1009, 32);
+            this.MapImage2.Location = new System.Drawing.Point(1049, 32);
             this.MapImage2.Name = "MapImage2";
             this.MapImage2.Size = new System.Drawing.Size(64, 64);
             // MapImage1
             this.MapImage1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.MapImage1.Location = new System.Drawing.Point(939, 32);
+            this.MapImage1.Location = new System.Drawing.Point(979, 32);
             this.MapImage1.Name = "MapImage1";
             this.MapImage1.Size = new System.Drawing.Size(64, 64);
             // MapSlot5
             this.MapSlot5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MapSlot5.Location = new System.Drawing.Point(539, 32);
+            this.MapSlot5.Location = new System.Drawing.Point(569, 32);
             this.MapSlot5.Name = "MapSlot5";
             this.MapSlot5.Size = new System.Drawing.Size(160, 21);
             this.MapSlot5.TabIndex = 0;
             this.MapSlot5.SelectedIndexChanged += new System.EventHandler(this.UpdateMaps);
             // MapSlot4
             this.MapSlot4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MapSlot4.Location = new System.Drawing.Point(305, 32);
+            this.MapSlot4.Location = new System.Drawing.Point(325, 32);
             this.MapSlot4.Name = "MapSlot4";
             this.MapSlot4.Size = new System.Drawing.Size(160, 21);
             this.MapSlot4.TabIndex = 1;
             this.MapSlot4.SelectedIndexChanged += new System.EventHandler(this.UpdateMaps);
             // MapSlot3
             this.MapSlot3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MapSlot3.Location = new System.Drawing.Point(71, 32);
+            this.MapSlot3.Location = new System.Drawing.Point(81, 32);
             this.MapSlot3.Name = "MapSlot3";
             this.MapSlot3.Size = new System.Drawing.Size(160, 21);
             this.MapSlot3.TabIndex = 2;
             this.MapSlot3.SelectedIndexChanged += new System.EventHandler(this.UpdateMaps);
             // MapSlot2
             this.MapSlot2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MapSlot2.Location = new System.Drawing.Point(893, 3);
+            this.MapSlot2.Location = new System.Drawing.Point(933, 3);
             this.MapSlot2.Name = "MapSlot2";
             this.MapSlot2.Size = new System.Drawing.Size(160, 21);
             this.MapSlot2.TabIndex = 3;
             this.MapSlot2.SelectedIndexChanged += new System.EventHandler(this.UpdateMaps);
             // label381
-            this.label381.Location = new System.Drawing.Point(6, 22);
+            this.label381.Location = new System.Drawing.Point(6, 21);
             this.label381.Name = "label381";
-            this.label381.Size = new System.Drawing.Size(58, 13);
+            this.label381.Size = new System.Drawing.Size(67, 17);
             this.label381.Text = "Character";
             // MapSlot1
             this.MapSlot1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MapSlot1.Location = new System.Drawing.Point(659, 3);
+            this.MapSlot1.Location = new System.Drawing.Point(689, 3);
             this.MapSlot1.Name = "MapSlot1";
             this.MapSlot1.Size = new System.Drawing.Size(160, 21);
             this.MapSlot1.TabIndex = 4;
             this.MapSlot1.SelectedIndexChanged += new System.EventHandler(this.UpdateMaps);
             // button12
-            this.button12.Location = new System.Drawing.Point(471, 3);
+            this.button12.Location = new System.Drawing.Point(491, 3);
             this.button12.Name = "button12";
             this.button12.Size = new System.Drawing.Size(114, 23);
             this.button12.TabIndex = 5;
             this.button12.Text = "Set Map Amount";
             this.button12.Click += new System.EventHandler(this.GenerateRows);
             // label375
-            this.label375.Location = new System.Drawing.Point(675, 84);
+            this.label375.Location = new System.Drawing.Point(180, 109);
             this.label375.Name = "label375";
-            this.label375.Size = new System.Drawing.Size(58, 13);
+            this.label375.Size = new System.Drawing.Size(67, 17);
             this.label375.Text = "0x7C";
             // MapRowSelector
             this.MapRowSelector.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MapRowSelector.Location = new System.Drawing.Point(71, 3);
+            this.MapRowSelector.Location = new System.Drawing.Point(81, 3);
             this.MapRowSelector.Name = "MapRowSelector";
             this.MapRowSelector.Size = new System.Drawing.Size(160, 21);
             this.MapRowSelector.TabIndex = 6;
             this.MapRowSelector.SelectedIndexChanged += new System.EventHandler(this.GetMapRosterData);
             // MapsAmount
-            this.MapsAmount.Location = new System.Drawing.Point(305, 3);
+            this.MapsAmount.Location = new System.Drawing.Point(325, 3);
             this.MapsAmount.Name = "MapsAmount";
             this.MapsAmount.Size = new System.Drawing.Size(100, 20);
             this.MapsAmount.TabIndex = 7;
             // label376
-            this.label376.Location = new System.Drawing.Point(339, 84);
+            this.label376.Location = new System.Drawing.Point(888, 83);
             this.label376.Name = "label376";
-            this.label376.Size = new System.Drawing.Size(58, 13);
+            this.label376.Size = new System.Drawing.Size(67, 17);
             this.label376.Text = "0x74";
             // label382
-            this.label382.Location = new System.Drawing.Point(843, 32);
+            this.label382.Location = new System.Drawing.Point(3, 57);
             this.label382.Name = "label382";
-            this.label382.Size = new System.Drawing.Size(58, 13);
+            this.label382.Size = new System.Drawing.Size(67, 17);
             this.label382.Text = "0x48";
             // label380
-            this.label380.Location = new System.Drawing.Point(675, 58);
+            this.label380.Location = new System.Drawing.Point(3, 83);
             this.label380.Name = "label380";
-            this.label380.Size = new System.Drawing.Size(58, 13);
+            this.label380.Size = new System.Drawing.Size(67, 17);
             this.label380.Text = "0x64";
             // label379
-            this.label379.Location = new System.Drawing.Point(507, 58);
+            this.label379.Location = new System.Drawing.Point(888, 57);
             this.label379.Name = "label379";
-            this.label379.Size = new System.Drawing.Size(58, 13);
+            this.label379.Size = new System.Drawing.Size(67, 17);
             this.label379.Text = "0x60";
             // label378
-            this.label378.Location = new System.Drawing.Point(171, 58);
+            this.label378.Location = new System.Drawing.Point(534, 57);
             this.label378.Name = "label378";
-            this.label378.Size = new System.Drawing.Size(58, 13);
+            this.label378.Size = new System.Drawing.Size(67, 17);
             this.label378.Text = "0x54";
             // label377
-            this.label377.Location = new System.Drawing.Point(3, 58);
+            this.label377.Location = new System.Drawing.Point(357, 57);
             this.label377.Name = "label377";
-            this.label377.Size = new System.Drawing.Size(58, 13);
+            this.label377.Size = new System.Drawing.Size(67, 17);
             this.label377.Text = "0x50";
             // MapImage6
             this.MapImage6.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.MapImage6.Location = new System.Drawing.Point(73, 102);
+            this.MapImage6.Location = new System.Drawing.Point(143, 102);
             this.MapImage6.Name = "MapImage6";
             this.MapImage6.Size = new System.Drawing.Size(64, 64);
             // MapSlot6
             this.MapSlot6.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MapSlot6.Location = new System.Drawing.Point(773, 32);
+            this.MapSlot6.Location = new System.Drawing.Point(813, 32);
             this.MapSlot6.Name = "MapSlot6";
             this.MapSlot6.Size = new System.Drawing.Size(160, 21);
             this.MapSlot6.TabIndex = 8;
             this.MapSlot6.SelectedIndexChanged += new System.EventHandler(this.UpdateMaps);
             // Anm_EffectAllBtn
-            this.Anm_EffectAllBtn.Location = new System.Drawing.Point(478, 19);
+            this.Anm_EffectAllBtn.Location = new System.Drawing.Point(484, 19);
             this.Anm_EffectAllBtn.Name = "Anm_EffectAllBtn";
             this.Anm_EffectAllBtn.Size = new System.Drawing.Size(156, 23);
             this.Anm_EffectAllBtn.TabIndex = 6;
             this.Anm_EffectAllBtn.Text = "Height Effect Folder";
             this.Anm_EffectAllBtn.Click += new System.EventHandler(this.HeightAllAnims);
             // Anm_ApplyHeightEffect
-            this.Anm_ApplyHeightEffect.Location = new System.Drawing.Point(365, 19);
+            this.Anm_ApplyHeightEffect.Location = new System.Drawing.Point(371, 19);
             this.Anm_ApplyHeightEffect.Name = "Anm_ApplyHeightEffect";
             this.Anm_ApplyHeightEffect.Size = new System.Drawing.Size(107, 23);
             this.Anm_ApplyHeightEffect.TabIndex = 7;
             this.Anm_ApplyHeightEffect.Text = "Height Effect";
             this.Anm_ApplyHeightEffect.Click += new System.EventHandler(this.MultiplyHeight);
             // label383
-            this.label383.Location = new System.Drawing.Point(1011, 32);
+            this.label383.Location = new System.Drawing.Point(180, 57);
             this.label383.Name = "label383";
-            this.label383.Size = new System.Drawing.Size(58, 13);
+            this.label383.Size = new System.Drawing.Size(67, 17);
             this.label383.Text = "0x4C";
             // SongsSlot
             this.SongsSlot.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SongsSlot.Location = new System.Drawing.Point(350, 19);
+            this.SongsSlot.Location = new System.Drawing.Point(355, 19);
             this.SongsSlot.Name = "SongsSlot";
             this.SongsSlot.Size = new System.Drawing.Size(160, 21);
             this.SongsSlot.TabIndex = 0;
             this.SongsSlot.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Song_ChangeAmount
-            this.Song_ChangeAmount.Location = new System.Drawing.Point(720, 19);
+            this.Song_ChangeAmount.Location = new System.Drawing.Point(730, 19);
             this.Song_ChangeAmount.Name = "Song_ChangeAmount";
             this.Song_ChangeAmount.Size = new System.Drawing.Size(121, 23);
             this.Song_ChangeAmount.TabIndex = 1;
             this.Song_ChangeAmount.Text = "Set Song Amount";
             this.Song_ChangeAmount.Click += new System.EventHandler(this.UpdateSongAmount);
             // SongsTotal
-            this.SongsTotal.Location = new System.Drawing.Point(554, 19);
+            this.SongsTotal.Location = new System.Drawing.Point(564, 19);
             this.SongsTotal.Name = "SongsTotal";
             this.SongsTotal.Size = new System.Drawing.Size(100, 20);
             this.SongsTotal.TabIndex = 2;
             // label386
-            this.label386.Location = new System.Drawing.Point(675, 32);
+            this.label386.Location = new System.Drawing.Point(888, 31);
             this.label386.Name = "label386";
-            this.label386.Size = new System.Drawing.Size(58, 13);
+            this.label386.Size = new System.Drawing.Size(67, 17);
             this.label386.Text = "0x44";
             // renderingOBJToolStripMenuItem
             this.renderingOBJToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.exportOBJToolStripMenuItem,
             this.importOBJToolStripMenuItem});
+            this.renderingOBJToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.renderingOBJToolStripMenuItem.Name = "renderingOBJToolStripMenuItem";
             this.renderingOBJToolStripMenuItem.Text = "Rendering OBJ";
             // exportOBJToolStripMenuItem
+            this.exportOBJToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.exportOBJToolStripMenuItem.Name = "exportOBJToolStripMenuItem";
             this.exportOBJToolStripMenuItem.Text = "Export OBJ";
             this.exportOBJToolStripMenuItem.Click += new System.EventHandler(this.ConvertRendering2Obj);
             // importOBJToolStripMenuItem
+            this.importOBJToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.importOBJToolStripMenuItem.Name = "importOBJToolStripMenuItem";
             this.importOBJToolStripMenuItem.Text = "Import OBJ";
             this.importOBJToolStripMenuItem.Click += new System.EventHandler(this.ConvertRendering2Mdl);
@@ -12922,28 +12960,28 @@
             this.Anm_ScaleEffApply.Text = "Scale Effect";
             this.Anm_ScaleEffApply.Click += new System.EventHandler(this.ScaleAnim);
             // label388
-            this.label388.Location = new System.Drawing.Point(339, 32);
+            this.label388.Location = new System.Drawing.Point(534, 31);
             this.label388.Name = "label388";
-            this.label388.Size = new System.Drawing.Size(58, 13);
+            this.label388.Size = new System.Drawing.Size(67, 17);
             this.label388.Text = "0x3C";
             // Anm_ScaleApplyAll
-            this.Anm_ScaleApplyAll.Location = new System.Drawing.Point(1039, 19);
+            this.Anm_ScaleApplyAll.Location = new System.Drawing.Point(1045, 19);
             this.Anm_ScaleApplyAll.Name = "Anm_ScaleApplyAll";
             this.Anm_ScaleApplyAll.Size = new System.Drawing.Size(100, 23);
             this.Anm_ScaleApplyAll.TabIndex = 10;
             this.Anm_ScaleApplyAll.Text = "Scale Folder";
             this.Anm_ScaleApplyAll.Click += new System.EventHandler(this.ScaleAllAnims);
             // Anm_ScaleApply
-            this.Anm_ScaleApply.Location = new System.Drawing.Point(943, 19);
+            this.Anm_ScaleApply.Location = new System.Drawing.Point(949, 19);
             this.Anm_ScaleApply.Name = "Anm_ScaleApply";
             this.Anm_ScaleApply.Size = new System.Drawing.Size(90, 23);
             this.Anm_ScaleApply.TabIndex = 11;
             this.Anm_ScaleApply.Text = "Scale";
             this.Anm_ScaleApply.Click += new System.EventHandler(this.ScaleAnim);
             // label366
-            this.label366.Location = new System.Drawing.Point(171, 32);
+            this.label366.Location = new System.Drawing.Point(357, 31);
             this.label366.Name = "label366";
-            this.label366.Size = new System.Drawing.Size(58, 13);
+            this.label366.Size = new System.Drawing.Size(67, 17);
             this.label366.Text = "0x38";
             // Anm_ScaleOppApplyAll
             this.Anm_ScaleOppApplyAll.Location = new System.Drawing.Point(387, 48);
@@ -12960,33 +12998,33 @@
             this.Anm_ScaleOppApply.Text = "Scale Opponent";
             this.Anm_ScaleOppApply.Click += new System.EventHandler(this.ScaleAnim);
             // label390
-            this.label390.Location = new System.Drawing.Point(3, 32);
+            this.label390.Location = new System.Drawing.Point(180, 31);
             this.label390.Name = "label390";
-            this.label390.Size = new System.Drawing.Size(58, 13);
+            this.label390.Size = new System.Drawing.Size(67, 17);
             this.label390.Text = "0x34";
             // Anm_ApplyHeightOppAll
-            this.Anm_ApplyHeightOppAll.Location = new System.Drawing.Point(767, 19);
+            this.Anm_ApplyHeightOppAll.Location = new System.Drawing.Point(773, 19);
             this.Anm_ApplyHeightOppAll.Name = "Anm_ApplyHeightOppAll";
             this.Anm_ApplyHeightOppAll.Size = new System.Drawing.Size(170, 23);
             this.Anm_ApplyHeightOppAll.TabIndex = 14;
             this.Anm_ApplyHeightOppAll.Text = "Height Opponent Folder";
             this.Anm_ApplyHeightOppAll.Click += new System.EventHandler(this.HeightAllAnims);
             // Anm_ApplyHeightOpp
-            this.Anm_ApplyHeightOpp.Location = new System.Drawing.Point(640, 19);
+            this.Anm_ApplyHeightOpp.Location = new System.Drawing.Point(646, 19);
             this.Anm_ApplyHeightOpp.Name = "Anm_ApplyHeightOpp";
             this.Anm_ApplyHeightOpp.Size = new System.Drawing.Size(121, 23);
             this.Anm_ApplyHeightOpp.TabIndex = 15;
             this.Anm_ApplyHeightOpp.Text = "Height Opponent";
             this.Anm_ApplyHeightOpp.Click += new System.EventHandler(this.MultiplyHeight);
             // label384
-            this.label384.Location = new System.Drawing.Point(1011, 6);
+            this.label384.Location = new System.Drawing.Point(3, 31);
             this.label384.Name = "label384";
-            this.label384.Size = new System.Drawing.Size(58, 13);
+            this.label384.Size = new System.Drawing.Size(67, 17);
             this.label384.Text = "0x30";
             // ImportColBtn
             this.ImportColBtn.Enabled = false;
             this.ImportColBtn.Visible = false;
-            this.ImportColBtn.Location = new System.Drawing.Point(294, 445);
+            this.ImportColBtn.Location = new System.Drawing.Point(499, 445);
             this.ImportColBtn.Name = "ImportColBtn";
             this.ImportColBtn.Size = new System.Drawing.Size(135, 23);
             this.ImportColBtn.TabIndex = 7;
@@ -13080,450 +13118,450 @@
             this.groupBox28.Controls.Add(this.label343);
             this.groupBox28.Location = new System.Drawing.Point(3, 3);
             this.groupBox28.Name = "groupBox28";
-            this.groupBox28.Size = new System.Drawing.Size(1110, 149);
+            this.groupBox28.Size = new System.Drawing.Size(1142, 149);
             this.groupBox28.Text = "Movement";
             // Movement_Byte00
-            this.Movement_Byte00.Location = new System.Drawing.Point(38, 19);
+            this.Movement_Byte00.Location = new System.Drawing.Point(42, 19);
             this.Movement_Byte00.Name = "Movement_Byte00";
             this.Movement_Byte00.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte00.TabIndex = 0;
             this.Movement_Byte00.TextChanged += new System.EventHandler(this.UpdateValue);
             // label387
-            this.label387.Location = new System.Drawing.Point(597, 6);
+            this.label387.Location = new System.Drawing.Point(609, 5);
             this.label387.Name = "label387";
-            this.label387.Size = new System.Drawing.Size(28, 13);
+            this.label387.Size = new System.Drawing.Size(32, 17);
             this.label387.Text = "0x2C";
             // Movement_Byte04
-            this.Movement_Byte04.Location = new System.Drawing.Point(176, 19);
+            this.Movement_Byte04.Location = new System.Drawing.Point(184, 19);
             this.Movement_Byte04.Name = "Movement_Byte04";
             this.Movement_Byte04.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte04.TabIndex = 1;
             this.Movement_Byte04.TextChanged += new System.EventHandler(this.UpdateValue);
             // label389
-            this.label389.Location = new System.Drawing.Point(399, 6);
+            this.label389.Location = new System.Drawing.Point(407, 5);
             this.label389.Name = "label389";
-            this.label389.Size = new System.Drawing.Size(28, 13);
+            this.label389.Size = new System.Drawing.Size(32, 17);
             this.label389.Text = "0x28";
             // Movement_Byte08
-            this.Movement_Byte08.Location = new System.Drawing.Point(314, 19);
+            this.Movement_Byte08.Location = new System.Drawing.Point(326, 19);
             this.Movement_Byte08.Name = "Movement_Byte08";
             this.Movement_Byte08.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte08.TabIndex = 2;
             this.Movement_Byte08.TextChanged += new System.EventHandler(this.UpdateValue);
             // label392
-            this.label392.Location = new System.Drawing.Point(795, 141);
+            this.label392.Location = new System.Drawing.Point(811, 140);
             this.label392.Name = "label392";
-            this.label392.Size = new System.Drawing.Size(28, 13);
+            this.label392.Size = new System.Drawing.Size(32, 17);
             this.label392.Text = "0xC7";
             // Movement_Byte0C
-            this.Movement_Byte0C.Location = new System.Drawing.Point(452, 19);
+            this.Movement_Byte0C.Location = new System.Drawing.Point(468, 19);
             this.Movement_Byte0C.Name = "Movement_Byte0C";
             this.Movement_Byte0C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte0C.TabIndex = 3;
             this.Movement_Byte0C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label391
-            this.label391.Location = new System.Drawing.Point(507, 32);
+            this.label391.Location = new System.Drawing.Point(711, 31);
             this.label391.Name = "label391";
-            this.label391.Size = new System.Drawing.Size(58, 13);
+            this.label391.Size = new System.Drawing.Size(67, 17);
             this.label391.Text = "0x40";
             // Movement_Byte10
-            this.Movement_Byte10.Location = new System.Drawing.Point(590, 19);
+            this.Movement_Byte10.Location = new System.Drawing.Point(610, 19);
             this.Movement_Byte10.Name = "Movement_Byte10";
             this.Movement_Byte10.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte10.TabIndex = 4;
             this.Movement_Byte10.TextChanged += new System.EventHandler(this.UpdateValue);
             // label394
-            this.label394.Location = new System.Drawing.Point(339, 6);
+            this.label394.Location = new System.Drawing.Point(357, 5);
             this.label394.Name = "label394";
-            this.label394.Size = new System.Drawing.Size(58, 13);
+            this.label394.Size = new System.Drawing.Size(67, 17);
             this.label394.Text = "0x0C";
             // Movement_Byte14
-            this.Movement_Byte14.Location = new System.Drawing.Point(728, 19);
+            this.Movement_Byte14.Location = new System.Drawing.Point(752, 19);
             this.Movement_Byte14.Name = "Movement_Byte14";
             this.Movement_Byte14.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte14.TabIndex = 5;
             this.Movement_Byte14.TextChanged += new System.EventHandler(this.UpdateValue);
             // label393
-            this.label393.Location = new System.Drawing.Point(171, 6);
+            this.label393.Location = new System.Drawing.Point(180, 5);
             this.label393.Name = "label393";
-            this.label393.Size = new System.Drawing.Size(58, 13);
+            this.label393.Size = new System.Drawing.Size(67, 17);
             this.label393.Text = "0x08";
             // Movement_Byte18
-            this.Movement_Byte18.Location = new System.Drawing.Point(866, 19);
+            this.Movement_Byte18.Location = new System.Drawing.Point(894, 19);
             this.Movement_Byte18.Name = "Movement_Byte18";
             this.Movement_Byte18.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte18.TabIndex = 6;
             this.Movement_Byte18.TextChanged += new System.EventHandler(this.UpdateValue);
             // label396
-            this.label396.Location = new System.Drawing.Point(3, 6);
+            this.label396.Location = new System.Drawing.Point(3, 5);
             this.label396.Name = "label396";
-            this.label396.Size = new System.Drawing.Size(58, 13);
+            this.label396.Size = new System.Drawing.Size(67, 17);
             this.label396.Text = "Collision";
             // Movement_Byte1C
-            this.Movement_Byte1C.Location = new System.Drawing.Point(1004, 19);
+            this.Movement_Byte1C.Location = new System.Drawing.Point(1036, 19);
             this.Movement_Byte1C.Name = "Movement_Byte1C";
             this.Movement_Byte1C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte1C.TabIndex = 7;
             this.Movement_Byte1C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label395
-            this.label395.Location = new System.Drawing.Point(564, 22);
+            this.label395.Location = new System.Drawing.Point(600, 21);
             this.label395.Name = "label395";
-            this.label395.Size = new System.Drawing.Size(76, 13);
+            this.label395.Size = new System.Drawing.Size(88, 17);
             this.label395.Text = "Replace With";
             // Movement_Byte20
-            this.Movement_Byte20.Location = new System.Drawing.Point(38, 45);
+            this.Movement_Byte20.Location = new System.Drawing.Point(42, 45);
             this.Movement_Byte20.Name = "Movement_Byte20";
             this.Movement_Byte20.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte20.TabIndex = 8;
             this.Movement_Byte20.TextChanged += new System.EventHandler(this.UpdateValue);
             // label397
-            this.label397.Location = new System.Drawing.Point(378, 22);
+            this.label397.Location = new System.Drawing.Point(402, 21);
             this.label397.Name = "label397";
-            this.label397.Size = new System.Drawing.Size(76, 13);
+            this.label397.Size = new System.Drawing.Size(88, 17);
             this.label397.Text = "Find";
             // Movement_Byte24
-            this.Movement_Byte24.Location = new System.Drawing.Point(176, 45);
+            this.Movement_Byte24.Location = new System.Drawing.Point(184, 45);
             this.Movement_Byte24.Name = "Movement_Byte24";
             this.Movement_Byte24.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte24.TabIndex = 9;
             this.Movement_Byte24.TextChanged += new System.EventHandler(this.UpdateValue);
             // label398
-            this.label398.Location = new System.Drawing.Point(466, 22);
+            this.label398.Location = new System.Drawing.Point(476, 21);
             this.label398.Name = "label398";
-            this.label398.Size = new System.Drawing.Size(64, 13);
+            this.label398.Size = new System.Drawing.Size(74, 17);
             this.label398.Text = "Shader";
             // Movement_Byte40
-            this.Movement_Byte40.Location = new System.Drawing.Point(38, 71);
+            this.Movement_Byte40.Location = new System.Drawing.Point(42, 71);
             this.Movement_Byte40.Name = "Movement_Byte40";
             this.Movement_Byte40.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte40.TabIndex = 10;
             this.Movement_Byte40.TextChanged += new System.EventHandler(this.UpdateValue);
             // label405
-            this.label405.Location = new System.Drawing.Point(6, 22);
+            this.label405.Location = new System.Drawing.Point(6, 21);
             this.label405.Name = "label405";
-            this.label405.Size = new System.Drawing.Size(100, 13);
+            this.label405.Size = new System.Drawing.Size(116, 17);
             this.label405.Text = "Difficulty";
             // Movement_Byte44
-            this.Movement_Byte44.Location = new System.Drawing.Point(176, 71);
+            this.Movement_Byte44.Location = new System.Drawing.Point(184, 71);
             this.Movement_Byte44.Name = "Movement_Byte44";
             this.Movement_Byte44.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte44.TabIndex = 11;
             this.Movement_Byte44.TextChanged += new System.EventHandler(this.UpdateValue);
             // label406
-            this.label406.Location = new System.Drawing.Point(816, 22);
+            this.label406.Location = new System.Drawing.Point(864, 21);
             this.label406.Name = "label406";
-            this.label406.Size = new System.Drawing.Size(100, 13);
+            this.label406.Size = new System.Drawing.Size(116, 17);
             this.label406.Text = "Tour Op Item 1";
             // Movement_Byte4C
-            this.Movement_Byte4C.Location = new System.Drawing.Point(452, 71);
+            this.Movement_Byte4C.Location = new System.Drawing.Point(468, 71);
             this.Movement_Byte4C.Name = "Movement_Byte4C";
             this.Movement_Byte4C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte4C.TabIndex = 12;
             this.Movement_Byte4C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label408
-            this.label408.Location = new System.Drawing.Point(6, 49);
+            this.label408.Location = new System.Drawing.Point(6, 48);
             this.label408.Name = "label408";
-            this.label408.Size = new System.Drawing.Size(100, 13);
+            this.label408.Size = new System.Drawing.Size(116, 17);
             this.label408.Text = "Tour Op Item 2";
             // Movement_Byte50
-            this.Movement_Byte50.Location = new System.Drawing.Point(590, 71);
+            this.Movement_Byte50.Location = new System.Drawing.Point(610, 71);
             this.Movement_Byte50.Name = "Movement_Byte50";
             this.Movement_Byte50.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte50.TabIndex = 13;
             this.Movement_Byte50.TextChanged += new System.EventHandler(this.UpdateValue);
             // label409
-            this.label409.Location = new System.Drawing.Point(276, 22);
+            this.label409.Location = new System.Drawing.Point(292, 21);
             this.label409.Name = "label409";
-            this.label409.Size = new System.Drawing.Size(100, 13);
+            this.label409.Size = new System.Drawing.Size(116, 17);
             this.label409.Text = "Battle";
             // Movement_Byte54
-            this.Movement_Byte54.Location = new System.Drawing.Point(728, 71);
+            this.Movement_Byte54.Location = new System.Drawing.Point(752, 71);
             this.Movement_Byte54.Name = "Movement_Byte54";
             this.Movement_Byte54.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte54.TabIndex = 14;
             this.Movement_Byte54.TextChanged += new System.EventHandler(this.UpdateValue);
             // label410
-            this.label410.Location = new System.Drawing.Point(276, 49);
+            this.label410.Location = new System.Drawing.Point(292, 48);
             this.label410.Name = "label410";
-            this.label410.Size = new System.Drawing.Size(100, 13);
+            this.label410.Size = new System.Drawing.Size(116, 17);
             this.label410.Text = "Tour Op Item 3";
             // label427
-            this.label427.Location = new System.Drawing.Point(546, 49);
+            this.label427.Location = new System.Drawing.Point(578, 48);
             this.label427.Name = "label427";
-            this.label427.Size = new System.Drawing.Size(100, 13);
+            this.label427.Size = new System.Drawing.Size(116, 17);
             this.label427.Text = "Tour Op Item 4";
             // Movement_Byte9C
-            this.Movement_Byte9C.Location = new System.Drawing.Point(1004, 123);
+            this.Movement_Byte9C.Location = new System.Drawing.Point(1036, 123);
             this.Movement_Byte9C.Name = "Movement_Byte9C";
             this.Movement_Byte9C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte9C.TabIndex = 15;
             this.Movement_Byte9C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label428
-            this.label428.Location = new System.Drawing.Point(816, 49);
+            this.label428.Location = new System.Drawing.Point(864, 48);
             this.label428.Name = "label428";
-            this.label428.Size = new System.Drawing.Size(100, 13);
+            this.label428.Size = new System.Drawing.Size(116, 17);
             this.label428.Text = "Tour Op Item 5";
             // Movement_Byte98
-            this.Movement_Byte98.Location = new System.Drawing.Point(866, 123);
+            this.Movement_Byte98.Location = new System.Drawing.Point(894, 123);
             this.Movement_Byte98.Name = "Movement_Byte98";
             this.Movement_Byte98.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte98.TabIndex = 16;
             this.Movement_Byte98.TextChanged += new System.EventHandler(this.UpdateValue);
             // label424
-            this.label424.Location = new System.Drawing.Point(6, 76);
+            this.label424.Location = new System.Drawing.Point(6, 75);
             this.label424.Name = "label424";
-            this.label424.Size = new System.Drawing.Size(100, 13);
+            this.label424.Size = new System.Drawing.Size(116, 17);
             this.label424.Text = "Tour Op Item 6";
             // Movement_Byte94
-            this.Movement_Byte94.Location = new System.Drawing.Point(728, 123);
+            this.Movement_Byte94.Location = new System.Drawing.Point(752, 123);
             this.Movement_Byte94.Name = "Movement_Byte94";
             this.Movement_Byte94.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte94.TabIndex = 17;
             this.Movement_Byte94.TextChanged += new System.EventHandler(this.UpdateValue);
             // label425
-            this.label425.Location = new System.Drawing.Point(276, 76);
+            this.label425.Location = new System.Drawing.Point(292, 75);
             this.label425.Name = "label425";
-            this.label425.Size = new System.Drawing.Size(100, 13);
+            this.label425.Size = new System.Drawing.Size(116, 17);
             this.label425.Text = "Tour Op Item 7";
             // Movement_Byte90
-            this.Movement_Byte90.Location = new System.Drawing.Point(590, 123);
+            this.Movement_Byte90.Location = new System.Drawing.Point(610, 123);
             this.Movement_Byte90.Name = "Movement_Byte90";
             this.Movement_Byte90.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte90.TabIndex = 18;
             this.Movement_Byte90.TextChanged += new System.EventHandler(this.UpdateValue);
             // label426
-            this.label426.Location = new System.Drawing.Point(546, 76);
+            this.label426.Location = new System.Drawing.Point(578, 75);
             this.label426.Name = "label426";
-            this.label426.Size = new System.Drawing.Size(100, 13);
+            this.label426.Size = new System.Drawing.Size(116, 17);
             this.label426.Text = "Tour Op Item 8";
             // Movement_Byte8C
-            this.Movement_Byte8C.Location = new System.Drawing.Point(452, 123);
+            this.Movement_Byte8C.Location = new System.Drawing.Point(468, 123);
             this.Movement_Byte8C.Name = "Movement_Byte8C";
             this.Movement_Byte8C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte8C.TabIndex = 19;
             this.Movement_Byte8C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label421
-            this.label421.Location = new System.Drawing.Point(546, 22);
+            this.label421.Location = new System.Drawing.Point(578, 21);
             this.label421.Name = "label421";
-            this.label421.Size = new System.Drawing.Size(100, 13);
+            this.label421.Size = new System.Drawing.Size(116, 17);
             this.label421.Text = "Difficulty Value";
             // Movement_Byte88
-            this.Movement_Byte88.Location = new System.Drawing.Point(314, 123);
+            this.Movement_Byte88.Location = new System.Drawing.Point(326, 123);
             this.Movement_Byte88.Name = "Movement_Byte88";
             this.Movement_Byte88.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte88.TabIndex = 20;
             this.Movement_Byte88.TextChanged += new System.EventHandler(this.UpdateValue);
             // label422
-            this.label422.Location = new System.Drawing.Point(6, 49);
+            this.label422.Location = new System.Drawing.Point(6, 48);
             this.label422.Name = "label422";
-            this.label422.Size = new System.Drawing.Size(64, 13);
+            this.label422.Size = new System.Drawing.Size(74, 17);
             this.label422.Text = "0x0C";
             // Movement_Byte84
-            this.Movement_Byte84.Location = new System.Drawing.Point(176, 123);
+            this.Movement_Byte84.Location = new System.Drawing.Point(184, 123);
             this.Movement_Byte84.Name = "Movement_Byte84";
             this.Movement_Byte84.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte84.TabIndex = 21;
             this.Movement_Byte84.TextChanged += new System.EventHandler(this.UpdateValue);
             // label423
-            this.label423.Location = new System.Drawing.Point(942, 22);
+            this.label423.Location = new System.Drawing.Point(982, 21);
             this.label423.Name = "label423";
-            this.label423.Size = new System.Drawing.Size(64, 13);
+            this.label423.Size = new System.Drawing.Size(74, 17);
             this.label423.Text = "0x08";
             // Movement_Byte80
-            this.Movement_Byte80.Location = new System.Drawing.Point(38, 123);
+            this.Movement_Byte80.Location = new System.Drawing.Point(42, 123);
             this.Movement_Byte80.Name = "Movement_Byte80";
             this.Movement_Byte80.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte80.TabIndex = 22;
             this.Movement_Byte80.TextChanged += new System.EventHandler(this.UpdateValue);
             // label420
-            this.label420.Location = new System.Drawing.Point(708, 22);
+            this.label420.Location = new System.Drawing.Point(738, 21);
             this.label420.Name = "label420";
-            this.label420.Size = new System.Drawing.Size(64, 13);
+            this.label420.Size = new System.Drawing.Size(74, 17);
             this.label420.Text = "0x04";
             // Movement_Byte7C
-            this.Movement_Byte7C.Location = new System.Drawing.Point(1004, 97);
+            this.Movement_Byte7C.Location = new System.Drawing.Point(1036, 97);
             this.Movement_Byte7C.Name = "Movement_Byte7C";
             this.Movement_Byte7C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte7C.TabIndex = 23;
             this.Movement_Byte7C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label419
-            this.label419.Location = new System.Drawing.Point(474, 22);
+            this.label419.Location = new System.Drawing.Point(494, 21);
             this.label419.Name = "label419";
-            this.label419.Size = new System.Drawing.Size(64, 13);
+            this.label419.Size = new System.Drawing.Size(74, 17);
             this.label419.Text = "0x00";
             // Movement_Byte78
-            this.Movement_Byte78.Location = new System.Drawing.Point(866, 97);
+            this.Movement_Byte78.Location = new System.Drawing.Point(894, 97);
             this.Movement_Byte78.Name = "Movement_Byte78";
             this.Movement_Byte78.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte78.TabIndex = 24;
             this.Movement_Byte78.TextChanged += new System.EventHandler(this.UpdateValue);
             // label418
-            this.label418.Location = new System.Drawing.Point(474, 49);
+            this.label418.Location = new System.Drawing.Point(494, 48);
             this.label418.Name = "label418";
-            this.label418.Size = new System.Drawing.Size(64, 13);
+            this.label418.Size = new System.Drawing.Size(74, 17);
             this.label418.Text = "0x1C";
             // Movement_Byte74
-            this.Movement_Byte74.Location = new System.Drawing.Point(728, 97);
+            this.Movement_Byte74.Location = new System.Drawing.Point(752, 97);
             this.Movement_Byte74.Name = "Movement_Byte74";
             this.Movement_Byte74.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte74.TabIndex = 25;
             this.Movement_Byte74.TextChanged += new System.EventHandler(this.UpdateValue);
             // label417
-            this.label417.Location = new System.Drawing.Point(6, 22);
+            this.label417.Location = new System.Drawing.Point(6, 21);
             this.label417.Name = "label417";
-            this.label417.Size = new System.Drawing.Size(64, 13);
+            this.label417.Size = new System.Drawing.Size(74, 17);
             this.label417.Text = "Tournament";
             // Movement_Byte70
-            this.Movement_Byte70.Location = new System.Drawing.Point(590, 97);
+            this.Movement_Byte70.Location = new System.Drawing.Point(610, 97);
             this.Movement_Byte70.Name = "Movement_Byte70";
             this.Movement_Byte70.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte70.TabIndex = 26;
             this.Movement_Byte70.TextChanged += new System.EventHandler(this.UpdateValue);
             // label416
-            this.label416.Location = new System.Drawing.Point(942, 49);
+            this.label416.Location = new System.Drawing.Point(982, 48);
             this.label416.Name = "label416";
-            this.label416.Size = new System.Drawing.Size(64, 13);
+            this.label416.Size = new System.Drawing.Size(74, 17);
             this.label416.Text = "0x34";
             // Movement_Byte6C
-            this.Movement_Byte6C.Location = new System.Drawing.Point(452, 97);
+            this.Movement_Byte6C.Location = new System.Drawing.Point(468, 97);
             this.Movement_Byte6C.Name = "Movement_Byte6C";
             this.Movement_Byte6C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte6C.TabIndex = 27;
             this.Movement_Byte6C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label415
-            this.label415.Location = new System.Drawing.Point(6, 76);
+            this.label415.Location = new System.Drawing.Point(6, 75);
             this.label415.Name = "label415";
-            this.label415.Size = new System.Drawing.Size(64, 13);
+            this.label415.Size = new System.Drawing.Size(74, 17);
             this.label415.Text = "0x40";
             // Movement_Byte68
-            this.Movement_Byte68.Location = new System.Drawing.Point(314, 97);
+            this.Movement_Byte68.Location = new System.Drawing.Point(326, 97);
             this.Movement_Byte68.Name = "Movement_Byte68";
             this.Movement_Byte68.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte68.TabIndex = 28;
             this.Movement_Byte68.TextChanged += new System.EventHandler(this.UpdateValue);
             // label414
-            this.label414.Location = new System.Drawing.Point(240, 22);
+            this.label414.Location = new System.Drawing.Point(250, 21);
             this.label414.Name = "label414";
-            this.label414.Size = new System.Drawing.Size(64, 13);
+            this.label414.Size = new System.Drawing.Size(74, 17);
             this.label414.Text = "Difficulty";
             // Movement_Byte64
-            this.Movement_Byte64.Location = new System.Drawing.Point(176, 97);
+            this.Movement_Byte64.Location = new System.Drawing.Point(184, 97);
             this.Movement_Byte64.Name = "Movement_Byte64";
             this.Movement_Byte64.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte64.TabIndex = 29;
             this.Movement_Byte64.TextChanged += new System.EventHandler(this.UpdateValue);
             // label413
-            this.label413.Location = new System.Drawing.Point(240, 76);
+            this.label413.Location = new System.Drawing.Point(250, 75);
             this.label413.Name = "label413";
-            this.label413.Size = new System.Drawing.Size(64, 13);
+            this.label413.Size = new System.Drawing.Size(74, 17);
             this.label413.Text = "0x4C";
             // Movement_Byte60
-            this.Movement_Byte60.Location = new System.Drawing.Point(38, 97);
+            this.Movement_Byte60.Location = new System.Drawing.Point(42, 97);
             this.Movement_Byte60.Name = "Movement_Byte60";
             this.Movement_Byte60.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte60.TabIndex = 30;
             this.Movement_Byte60.TextChanged += new System.EventHandler(this.UpdateValue);
             // label412
-            this.label412.Location = new System.Drawing.Point(474, 76);
+            this.label412.Location = new System.Drawing.Point(494, 75);
             this.label412.Name = "label412";
-            this.label412.Size = new System.Drawing.Size(64, 13);
+            this.label412.Size = new System.Drawing.Size(74, 17);
             this.label412.Text = "0x58";
             // Movement_Byte5C
-            this.Movement_Byte5C.Location = new System.Drawing.Point(1004, 71);
+            this.Movement_Byte5C.Location = new System.Drawing.Point(1036, 71);
             this.Movement_Byte5C.Name = "Movement_Byte5C";
             this.Movement_Byte5C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte5C.TabIndex = 31;
             this.Movement_Byte5C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label411
-            this.label411.Location = new System.Drawing.Point(240, 49);
+            this.label411.Location = new System.Drawing.Point(250, 48);
             this.label411.Name = "label411";
-            this.label411.Size = new System.Drawing.Size(64, 13);
+            this.label411.Size = new System.Drawing.Size(74, 17);
             this.label411.Text = "0x10";
             // Movement_Byte58
-            this.Movement_Byte58.Location = new System.Drawing.Point(866, 71);
+            this.Movement_Byte58.Location = new System.Drawing.Point(894, 71);
             this.Movement_Byte58.Name = "Movement_Byte58";
             this.Movement_Byte58.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte58.TabIndex = 32;
             this.Movement_Byte58.TextChanged += new System.EventHandler(this.UpdateValue);
             // label407
-            this.label407.Location = new System.Drawing.Point(708, 49);
+            this.label407.Location = new System.Drawing.Point(738, 48);
             this.label407.Name = "label407";
-            this.label407.Size = new System.Drawing.Size(64, 13);
+            this.label407.Size = new System.Drawing.Size(74, 17);
             this.label407.Text = "0x28";
             // Movement_Byte48
-            this.Movement_Byte48.Location = new System.Drawing.Point(314, 71);
+            this.Movement_Byte48.Location = new System.Drawing.Point(326, 71);
             this.Movement_Byte48.Name = "Movement_Byte48";
             this.Movement_Byte48.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte48.TabIndex = 33;
             this.Movement_Byte48.TextChanged += new System.EventHandler(this.UpdateValue);
             // label404
-            this.label404.Location = new System.Drawing.Point(792, 22);
+            this.label404.Location = new System.Drawing.Point(814, 21);
             this.label404.Name = "label404";
-            this.label404.Size = new System.Drawing.Size(70, 13);
+            this.label404.Size = new System.Drawing.Size(81, 17);
             this.label404.Text = "Text Amount";
             // Movement_Byte3C
-            this.Movement_Byte3C.Location = new System.Drawing.Point(1004, 45);
+            this.Movement_Byte3C.Location = new System.Drawing.Point(1036, 45);
             this.Movement_Byte3C.Name = "Movement_Byte3C";
             this.Movement_Byte3C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte3C.TabIndex = 34;
             this.Movement_Byte3C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label403
-            this.label403.Location = new System.Drawing.Point(552, 22);
+            this.label403.Location = new System.Drawing.Point(563, 21);
             this.label403.Name = "label403";
-            this.label403.Size = new System.Drawing.Size(70, 13);
+            this.label403.Size = new System.Drawing.Size(81, 17);
             this.label403.Text = "Text ID";
             // Movement_Byte38
-            this.Movement_Byte38.Location = new System.Drawing.Point(866, 45);
+            this.Movement_Byte38.Location = new System.Drawing.Point(894, 45);
             this.Movement_Byte38.Name = "Movement_Byte38";
             this.Movement_Byte38.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte38.TabIndex = 35;
             this.Movement_Byte38.TextChanged += new System.EventHandler(this.UpdateValue);
             // label402
-            this.label402.Location = new System.Drawing.Point(6, 22);
+            this.label402.Location = new System.Drawing.Point(6, 21);
             this.label402.Name = "label402";
-            this.label402.Size = new System.Drawing.Size(46, 13);
+            this.label402.Size = new System.Drawing.Size(53, 17);
             this.label402.Text = "Comment";
             // Movement_Byte34
-            this.Movement_Byte34.Location = new System.Drawing.Point(728, 45);
+            this.Movement_Byte34.Location = new System.Drawing.Point(752, 45);
             this.Movement_Byte34.Name = "Movement_Byte34";
             this.Movement_Byte34.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte34.TabIndex = 36;
             this.Movement_Byte34.TextChanged += new System.EventHandler(this.UpdateValue);
             // label401
-            this.label401.Location = new System.Drawing.Point(259, 6);
+            this.label401.Location = new System.Drawing.Point(266, 5);
             this.label401.Name = "label401";
-            this.label401.Size = new System.Drawing.Size(46, 13);
+            this.label401.Size = new System.Drawing.Size(53, 17);
             this.label401.Text = "Referee";
             // Movement_Byte30
-            this.Movement_Byte30.Location = new System.Drawing.Point(590, 45);
+            this.Movement_Byte30.Location = new System.Drawing.Point(610, 45);
             this.Movement_Byte30.Name = "Movement_Byte30";
             this.Movement_Byte30.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte30.TabIndex = 37;
             this.Movement_Byte30.TextChanged += new System.EventHandler(this.UpdateValue);
             // label400
-            this.label400.Location = new System.Drawing.Point(515, 33);
+            this.label400.Location = new System.Drawing.Point(529, 32);
             this.label400.Name = "label400";
-            this.label400.Size = new System.Drawing.Size(46, 13);
+            this.label400.Size = new System.Drawing.Size(53, 17);
             this.label400.Text = "0x14";
             // Movement_Byte2C
-            this.Movement_Byte2C.Location = new System.Drawing.Point(452, 45);
+            this.Movement_Byte2C.Location = new System.Drawing.Point(468, 45);
             this.Movement_Byte2C.Name = "Movement_Byte2C";
             this.Movement_Byte2C.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte2C.TabIndex = 38;
             this.Movement_Byte2C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label399
-            this.label399.Location = new System.Drawing.Point(536, 22);
+            this.label399.Location = new System.Drawing.Point(554, 21);
             this.label399.Name = "label399";
-            this.label399.Size = new System.Drawing.Size(58, 13);
+            this.label399.Size = new System.Drawing.Size(67, 17);
             this.label399.Text = "Byte 2";
             // Movement_Byte28
-            this.Movement_Byte28.Location = new System.Drawing.Point(314, 45);
+            this.Movement_Byte28.Location = new System.Drawing.Point(326, 45);
             this.Movement_Byte28.Name = "Movement_Byte28";
             this.Movement_Byte28.Size = new System.Drawing.Size(100, 20);
             this.Movement_Byte28.TabIndex = 39;
             this.Movement_Byte28.TextChanged += new System.EventHandler(this.UpdateValue);
             // button13
-            this.button13.Location = new System.Drawing.Point(831, 19);
+            this.button13.Location = new System.Drawing.Point(6, 48);
             this.button13.Name = "button13";
             this.button13.Size = new System.Drawing.Size(163, 23);
             this.button13.TabIndex = 12;
@@ -13619,6 +13657,7 @@
             this.button14.Text = "Swap Files";
             this.button14.Click += new System.EventHandler(this.swapFiles);
             // fullSwapBtn
+            this.fullSwapBtn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.fullSwapBtn.Name = "fullSwapBtn";
             this.fullSwapBtn.Text = "Swap Tool";
             this.fullSwapBtn.Click += new System.EventHandler(this.FullSwap);
@@ -13629,58 +13668,58 @@
             this.GoBackBtn.Text = "Back";
             this.GoBackBtn.Click += new System.EventHandler(this.GoBackToEditor);
             // MeleeByte0ABtn
-            this.MeleeByte0ABtn.Location = new System.Drawing.Point(468, 19);
+            this.MeleeByte0ABtn.Location = new System.Drawing.Point(478, 19);
             this.MeleeByte0ABtn.Name = "MeleeByte0ABtn";
             this.MeleeByte0ABtn.Size = new System.Drawing.Size(90, 23);
             this.MeleeByte0ABtn.TabIndex = 0;
             this.MeleeByte0ABtn.Text = "Byte 0A";
             this.MeleeByte0ABtn.Click += new System.EventHandler(this.MultiplyMelee);
             // MeleeByte08Btn
-            this.MeleeByte08Btn.Location = new System.Drawing.Point(372, 19);
+            this.MeleeByte08Btn.Location = new System.Drawing.Point(382, 19);
             this.MeleeByte08Btn.Name = "MeleeByte08Btn";
             this.MeleeByte08Btn.Size = new System.Drawing.Size(90, 23);
             this.MeleeByte08Btn.TabIndex = 1;
             this.MeleeByte08Btn.Text = "Byte 08";
             this.MeleeByte08Btn.Click += new System.EventHandler(this.MultiplyMelee);
             // MeleeByte06Btn
-            this.MeleeByte06Btn.Location = new System.Drawing.Point(276, 19);
+            this.MeleeByte06Btn.Location = new System.Drawing.Point(286, 19);
             this.MeleeByte06Btn.Name = "MeleeByte06Btn";
             this.MeleeByte06Btn.Size = new System.Drawing.Size(90, 23);
             this.MeleeByte06Btn.TabIndex = 2;
             this.MeleeByte06Btn.Text = "Byte 06";
             this.MeleeByte06Btn.Click += new System.EventHandler(this.MultiplyMelee);
             // MeleeByte04Btn
-            this.MeleeByte04Btn.Location = new System.Drawing.Point(180, 19);
+            this.MeleeByte04Btn.Location = new System.Drawing.Point(190, 19);
             this.MeleeByte04Btn.Name = "MeleeByte04Btn";
             this.MeleeByte04Btn.Size = new System.Drawing.Size(90, 23);
             this.MeleeByte04Btn.TabIndex = 3;
             this.MeleeByte04Btn.Text = "Byte 04";
             this.MeleeByte04Btn.Click += new System.EventHandler(this.MultiplyMelee);
             // label1
-            this.label1.Location = new System.Drawing.Point(234, 22);
+            this.label1.Location = new System.Drawing.Point(243, 21);
             this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(58, 13);
+            this.label1.Size = new System.Drawing.Size(67, 17);
             this.label1.Text = "Byte 0";
             // MeleeMultiplyBox
-            this.MeleeMultiplyBox.Location = new System.Drawing.Point(74, 19);
+            this.MeleeMultiplyBox.Location = new System.Drawing.Point(84, 19);
             this.MeleeMultiplyBox.Name = "MeleeMultiplyBox";
             this.MeleeMultiplyBox.Size = new System.Drawing.Size(100, 20);
             this.MeleeMultiplyBox.TabIndex = 4;
             // button18
-            this.button18.Location = new System.Drawing.Point(570, 345);
+            this.button18.Location = new System.Drawing.Point(6, 374);
             this.button18.Name = "button18";
             this.button18.Size = new System.Drawing.Size(163, 23);
             this.button18.TabIndex = 12;
             this.button18.Text = "Reflective to Checked";
             this.button18.Click += new System.EventHandler(this.ReflectiveAllChanged);
             // label76
-            this.label76.Location = new System.Drawing.Point(507, 84);
+            this.label76.Location = new System.Drawing.Point(3, 109);
             this.label76.Name = "label76";
-            this.label76.Size = new System.Drawing.Size(58, 13);
+            this.label76.Size = new System.Drawing.Size(67, 17);
             this.label76.Text = "0x78";
             // File17Param8D
             this.File17Param8D.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param8D.Location = new System.Drawing.Point(1025, 30);
+            this.File17Param8D.Location = new System.Drawing.Point(1049, 30);
             this.File17Param8D.Name = "File17Param8D";
             this.File17Param8D.Size = new System.Drawing.Size(160, 21);
             this.File17Param8D.TabIndex = 27;
@@ -13708,10 +13747,10 @@
             this.Param017FileGroupBox.Controls.Add(this.tabControl17);
             this.Param017FileGroupBox.Location = new System.Drawing.Point(3, 3);
             this.Param017FileGroupBox.Name = "Param017FileGroupBox";
-            this.Param017FileGroupBox.Size = new System.Drawing.Size(1208, 421);
+            this.Param017FileGroupBox.Size = new System.Drawing.Size(1232, 421);
             this.Param017FileGroupBox.Text = "";
             // button19
-            this.button19.Location = new System.Drawing.Point(225, 3);
+            this.button19.Location = new System.Drawing.Point(233, 3);
             this.button19.Name = "button19";
             this.button19.Size = new System.Drawing.Size(121, 23);
             this.button19.TabIndex = 2;
@@ -13722,14 +13761,14 @@
             this.MvsetFileGroupbox.Controls.Add(this.label195);
             this.MvsetFileGroupbox.Location = new System.Drawing.Point(3, 3);
             this.MvsetFileGroupbox.Name = "MvsetFileGroupbox";
-            this.MvsetFileGroupbox.Size = new System.Drawing.Size(244, 46);
+            this.MvsetFileGroupbox.Size = new System.Drawing.Size(248, 46);
             this.MvsetFileGroupbox.Text = "";
             // MiniCamFileGroupBox
             this.MiniCamFileGroupBox.Controls.Add(this.CamEdit_MainSelect);
             this.MiniCamFileGroupBox.Controls.Add(this.label272);
             this.MiniCamFileGroupBox.Location = new System.Drawing.Point(3, 3);
             this.MiniCamFileGroupBox.Name = "MiniCamFileGroupBox";
-            this.MiniCamFileGroupBox.Size = new System.Drawing.Size(216, 46);
+            this.MiniCamFileGroupBox.Size = new System.Drawing.Size(222, 46);
             this.MiniCamFileGroupBox.Text = "";
             // Blast1FileGB
             this.Blast1FileGB.Controls.Add(this.groupBox22);
@@ -13759,40 +13798,40 @@
             this.QuotesFileGB.Controls.Add(this.label399);
             this.QuotesFileGB.Location = new System.Drawing.Point(3, 3);
             this.QuotesFileGB.Name = "QuotesFileGB";
-            this.QuotesFileGB.Size = new System.Drawing.Size(838, 46);
+            this.QuotesFileGB.Size = new System.Drawing.Size(865, 46);
             this.QuotesFileGB.Text = "";
             // label431
-            this.label431.Location = new System.Drawing.Point(608, 22);
+            this.label431.Location = new System.Drawing.Point(636, 21);
             this.label431.Name = "label431";
-            this.label431.Size = new System.Drawing.Size(88, 13);
+            this.label431.Size = new System.Drawing.Size(102, 17);
             this.label431.Text = "Skirt Parent 1";
             // QuotesByte_3
-            this.QuotesByte_3.Location = new System.Drawing.Point(764, 19);
+            this.QuotesByte_3.Location = new System.Drawing.Point(791, 19);
             this.QuotesByte_3.Name = "QuotesByte_3";
             this.QuotesByte_3.Size = new System.Drawing.Size(68, 17);
             this.QuotesByte_3.TabIndex = 0;
             this.QuotesByte_3.Text = "Byte 3";
             this.QuotesByte_3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label430
-            this.label430.Location = new System.Drawing.Point(1004, 22);
+            this.label430.Location = new System.Drawing.Point(218, 227);
             this.label430.Name = "label430";
-            this.label430.Size = new System.Drawing.Size(88, 13);
+            this.label430.Size = new System.Drawing.Size(102, 17);
             this.label430.Text = "Skirt Parent 3";
             // QuotesByte_1
-            this.QuotesByte_1.Location = new System.Drawing.Point(462, 19);
+            this.QuotesByte_1.Location = new System.Drawing.Point(480, 19);
             this.QuotesByte_1.Name = "QuotesByte_1";
             this.QuotesByte_1.Size = new System.Drawing.Size(68, 17);
             this.QuotesByte_1.TabIndex = 1;
             this.QuotesByte_1.Text = "Byte 1";
             this.QuotesByte_1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label429
-            this.label429.Location = new System.Drawing.Point(806, 22);
+            this.label429.Location = new System.Drawing.Point(6, 227);
             this.label429.Name = "label429";
-            this.label429.Size = new System.Drawing.Size(88, 13);
+            this.label429.Size = new System.Drawing.Size(102, 17);
             this.label429.Text = "Skirt Parent 2";
             // QuotesChara
             this.QuotesChara.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.QuotesChara.Location = new System.Drawing.Point(68, 19);
+            this.QuotesChara.Location = new System.Drawing.Point(77, 19);
             this.QuotesChara.Name = "QuotesChara";
             this.QuotesChara.Size = new System.Drawing.Size(160, 21);
             this.QuotesChara.TabIndex = 2;
@@ -13875,156 +13914,156 @@
             this.KiBlast_Byte00_E.Text = "0x00.E";
             this.KiBlast_Byte00_E.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label64
-            this.label64.Location = new System.Drawing.Point(6, 22);
+            this.label64.Location = new System.Drawing.Point(6, 21);
             this.label64.Name = "label64";
-            this.label64.Size = new System.Drawing.Size(76, 13);
+            this.label64.Size = new System.Drawing.Size(88, 17);
             this.label64.Text = "Files";
             // File17Param7C
-            this.File17Param7C.Location = new System.Drawing.Point(737, 81);
+            this.File17Param7C.Location = new System.Drawing.Point(251, 107);
             this.File17Param7C.Name = "File17Param7C";
             this.File17Param7C.Size = new System.Drawing.Size(100, 20);
             this.File17Param7C.TabIndex = 8;
             this.File17Param7C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label62
-            this.label62.Location = new System.Drawing.Point(192, 22);
+            this.label62.Location = new System.Drawing.Point(204, 21);
             this.label62.Name = "label62";
-            this.label62.Size = new System.Drawing.Size(76, 13);
+            this.label62.Size = new System.Drawing.Size(88, 17);
             this.label62.Text = "Lines";
             // File17Param74
-            this.File17Param74.Location = new System.Drawing.Point(401, 81);
+            this.File17Param74.Location = new System.Drawing.Point(959, 81);
             this.File17Param74.Name = "File17Param74";
             this.File17Param74.Size = new System.Drawing.Size(100, 20);
             this.File17Param74.TabIndex = 9;
             this.File17Param74.TextChanged += new System.EventHandler(this.UpdateValue);
             // label55
-            this.label55.Location = new System.Drawing.Point(6, 22);
+            this.label55.Location = new System.Drawing.Point(6, 21);
             this.label55.Name = "label55";
-            this.label55.Size = new System.Drawing.Size(76, 13);
+            this.label55.Size = new System.Drawing.Size(88, 17);
             this.label55.Text = "Character";
             // File17Param48
-            this.File17Param48.Location = new System.Drawing.Point(905, 29);
+            this.File17Param48.Location = new System.Drawing.Point(74, 55);
             this.File17Param48.Name = "File17Param48";
             this.File17Param48.Size = new System.Drawing.Size(100, 20);
             this.File17Param48.TabIndex = 10;
             this.File17Param48.TextChanged += new System.EventHandler(this.UpdateValue);
             // label58
-            this.label58.Location = new System.Drawing.Point(6, 156);
+            this.label58.Location = new System.Drawing.Point(6, 155);
             this.label58.Name = "label58";
-            this.label58.Size = new System.Drawing.Size(76, 13);
+            this.label58.Size = new System.Drawing.Size(88, 17);
             this.label58.Text = "Ki Bars";
             // File17Param64
-            this.File17Param64.Location = new System.Drawing.Point(737, 55);
+            this.File17Param64.Location = new System.Drawing.Point(74, 81);
             this.File17Param64.Name = "File17Param64";
             this.File17Param64.Size = new System.Drawing.Size(100, 20);
             this.File17Param64.TabIndex = 11;
             this.File17Param64.TextChanged += new System.EventHandler(this.UpdateValue);
             // label57
-            this.label57.Location = new System.Drawing.Point(386, 22);
+            this.label57.Location = new System.Drawing.Point(398, 21);
             this.label57.Name = "label57";
-            this.label57.Size = new System.Drawing.Size(76, 13);
+            this.label57.Size = new System.Drawing.Size(88, 17);
             this.label57.Text = "Health Bars";
             // File17Param60
-            this.File17Param60.Location = new System.Drawing.Point(569, 55);
+            this.File17Param60.Location = new System.Drawing.Point(959, 55);
             this.File17Param60.Name = "File17Param60";
             this.File17Param60.Size = new System.Drawing.Size(100, 20);
             this.File17Param60.TabIndex = 12;
             this.File17Param60.TextChanged += new System.EventHandler(this.UpdateValue);
             // label50
-            this.label50.Location = new System.Drawing.Point(252, 156);
+            this.label50.Location = new System.Drawing.Point(264, 155);
             this.label50.Name = "label50";
-            this.label50.Size = new System.Drawing.Size(76, 13);
+            this.label50.Size = new System.Drawing.Size(88, 17);
             this.label50.Text = "Z-Item Slots";
             // File17Param54
-            this.File17Param54.Location = new System.Drawing.Point(233, 55);
+            this.File17Param54.Location = new System.Drawing.Point(605, 55);
             this.File17Param54.Name = "File17Param54";
             this.File17Param54.Size = new System.Drawing.Size(100, 20);
             this.File17Param54.TabIndex = 13;
             this.File17Param54.TextChanged += new System.EventHandler(this.UpdateValue);
             // label53
-            this.label53.Location = new System.Drawing.Point(6, 22);
+            this.label53.Location = new System.Drawing.Point(6, 21);
             this.label53.Name = "label53";
-            this.label53.Size = new System.Drawing.Size(46, 13);
+            this.label53.Size = new System.Drawing.Size(53, 17);
             this.label53.Text = "Restr 1";
             // File17Param50
-            this.File17Param50.Location = new System.Drawing.Point(65, 55);
+            this.File17Param50.Location = new System.Drawing.Point(428, 55);
             this.File17Param50.Name = "File17Param50";
             this.File17Param50.Size = new System.Drawing.Size(100, 20);
             this.File17Param50.TabIndex = 14;
             this.File17Param50.TextChanged += new System.EventHandler(this.UpdateValue);
             // label54
-            this.label54.Location = new System.Drawing.Point(292, 22);
+            this.label54.Location = new System.Drawing.Point(299, 21);
             this.label54.Name = "label54";
-            this.label54.Size = new System.Drawing.Size(46, 13);
+            this.label54.Size = new System.Drawing.Size(53, 17);
             this.label54.Text = "Restr 2";
             // File17Param4C
-            this.File17Param4C.Location = new System.Drawing.Point(1073, 29);
+            this.File17Param4C.Location = new System.Drawing.Point(251, 55);
             this.File17Param4C.Name = "File17Param4C";
             this.File17Param4C.Size = new System.Drawing.Size(100, 20);
             this.File17Param4C.TabIndex = 15;
             this.File17Param4C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label46
-            this.label46.Location = new System.Drawing.Point(864, 22);
+            this.label46.Location = new System.Drawing.Point(885, 21);
             this.label46.Name = "label46";
-            this.label46.Size = new System.Drawing.Size(46, 13);
+            this.label46.Size = new System.Drawing.Size(53, 17);
             this.label46.Text = "Restr 4";
             // File17Param44
-            this.File17Param44.Location = new System.Drawing.Point(737, 29);
+            this.File17Param44.Location = new System.Drawing.Point(959, 29);
             this.File17Param44.Name = "File17Param44";
             this.File17Param44.Size = new System.Drawing.Size(100, 20);
             this.File17Param44.TabIndex = 16;
             this.File17Param44.TextChanged += new System.EventHandler(this.UpdateValue);
             // label44
-            this.label44.Location = new System.Drawing.Point(578, 22);
+            this.label44.Location = new System.Drawing.Point(592, 21);
             this.label44.Name = "label44";
-            this.label44.Size = new System.Drawing.Size(46, 13);
+            this.label44.Size = new System.Drawing.Size(53, 17);
             this.label44.Text = "Restr 3";
             // File17Param3C
-            this.File17Param3C.Location = new System.Drawing.Point(401, 29);
+            this.File17Param3C.Location = new System.Drawing.Point(605, 29);
             this.File17Param3C.Name = "File17Param3C";
             this.File17Param3C.Size = new System.Drawing.Size(100, 20);
             this.File17Param3C.TabIndex = 17;
             this.File17Param3C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label43
-            this.label43.Location = new System.Drawing.Point(498, 156);
+            this.label43.Location = new System.Drawing.Point(522, 155);
             this.label43.Name = "label43";
-            this.label43.Size = new System.Drawing.Size(76, 13);
+            this.label43.Size = new System.Drawing.Size(88, 17);
             this.label43.Text = "Costumes";
             // File17Param38
-            this.File17Param38.Location = new System.Drawing.Point(233, 29);
+            this.File17Param38.Location = new System.Drawing.Point(428, 29);
             this.File17Param38.Name = "File17Param38";
             this.File17Param38.Size = new System.Drawing.Size(100, 20);
             this.File17Param38.TabIndex = 18;
             this.File17Param38.TextChanged += new System.EventHandler(this.UpdateValue);
             // label42
-            this.label42.Location = new System.Drawing.Point(795, 33);
+            this.label42.Location = new System.Drawing.Point(811, 32);
             this.label42.Name = "label42";
-            this.label42.Size = new System.Drawing.Size(28, 13);
+            this.label42.Size = new System.Drawing.Size(32, 17);
             this.label42.Text = "0x8C";
             // File17Param34
-            this.File17Param34.Location = new System.Drawing.Point(65, 29);
+            this.File17Param34.Location = new System.Drawing.Point(251, 29);
             this.File17Param34.Name = "File17Param34";
             this.File17Param34.Size = new System.Drawing.Size(100, 20);
             this.File17Param34.TabIndex = 19;
             this.File17Param34.TextChanged += new System.EventHandler(this.UpdateValue);
             // label41
-            this.label41.Location = new System.Drawing.Point(597, 33);
+            this.label41.Location = new System.Drawing.Point(609, 32);
             this.label41.Name = "label41";
-            this.label41.Size = new System.Drawing.Size(28, 13);
+            this.label41.Size = new System.Drawing.Size(32, 17);
             this.label41.Text = "0x8B";
             // File17Param30
-            this.File17Param30.Location = new System.Drawing.Point(1073, 3);
+            this.File17Param30.Location = new System.Drawing.Point(74, 29);
             this.File17Param30.Name = "File17Param30";
             this.File17Param30.Size = new System.Drawing.Size(100, 20);
             this.File17Param30.TabIndex = 20;
             this.File17Param30.TextChanged += new System.EventHandler(this.UpdateValue);
             // label47
-            this.label47.Location = new System.Drawing.Point(993, 33);
+            this.label47.Location = new System.Drawing.Point(609, 59);
             this.label47.Name = "label47";
-            this.label47.Size = new System.Drawing.Size(28, 13);
+            this.label47.Size = new System.Drawing.Size(32, 17);
             this.label47.Text = "0x2B";
             // File17Param2C
             this.File17Param2C.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param2C.Location = new System.Drawing.Point(629, 3);
+            this.File17Param2C.Location = new System.Drawing.Point(645, 3);
             this.File17Param2C.Name = "File17Param2C";
             this.File17Param2C.Size = new System.Drawing.Size(160, 21);
             this.File17Param2C.TabIndex = 2;
@@ -14032,13 +14071,13 @@
             "0", "1", "2", "3", "4", "5", "6", "7", "8", "9"});
             this.File17Param2C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label49
-            this.label49.Location = new System.Drawing.Point(795, 33);
+            this.label49.Location = new System.Drawing.Point(407, 59);
             this.label49.Name = "label49";
-            this.label49.Size = new System.Drawing.Size(28, 13);
+            this.label49.Size = new System.Drawing.Size(32, 17);
             this.label49.Text = "0x2A";
             // File17Param28
             this.File17Param28.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param28.Location = new System.Drawing.Point(431, 3);
+            this.File17Param28.Location = new System.Drawing.Point(443, 3);
             this.File17Param28.Name = "File17Param28";
             this.File17Param28.Size = new System.Drawing.Size(160, 21);
             this.File17Param28.TabIndex = 3;
@@ -14046,56 +14085,56 @@
             "0", "1", "2", "3", "4", "5", "6", "7", "8", "9"});
             this.File17Param28.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label133
-            this.label133.Location = new System.Drawing.Point(399, 33);
+            this.label133.Location = new System.Drawing.Point(3, 59);
             this.label133.Name = "label133";
-            this.label133.Size = new System.Drawing.Size(28, 13);
+            this.label133.Size = new System.Drawing.Size(32, 17);
             this.label133.Text = "0x28";
             // File17ParamC7
-            this.File17ParamC7.Location = new System.Drawing.Point(827, 138);
+            this.File17ParamC7.Location = new System.Drawing.Point(847, 138);
             this.File17ParamC7.Name = "File17ParamC7";
             this.File17ParamC7.Size = new System.Drawing.Size(100, 20);
             this.File17ParamC7.TabIndex = 35;
             this.File17ParamC7.TextChanged += new System.EventHandler(this.UpdateValue);
             // label45
-            this.label45.Location = new System.Drawing.Point(201, 33);
+            this.label45.Location = new System.Drawing.Point(609, 32);
             this.label45.Name = "label45";
-            this.label45.Size = new System.Drawing.Size(28, 13);
+            this.label45.Size = new System.Drawing.Size(32, 17);
             this.label45.Text = "0x27";
             // File17Param40
-            this.File17Param40.Location = new System.Drawing.Point(569, 29);
+            this.File17Param40.Location = new System.Drawing.Point(782, 29);
             this.File17Param40.Name = "File17Param40";
             this.File17Param40.Size = new System.Drawing.Size(100, 20);
             this.File17Param40.TabIndex = 21;
             this.File17Param40.TextChanged += new System.EventHandler(this.UpdateValue);
             // label51
-            this.label51.Location = new System.Drawing.Point(3, 33);
+            this.label51.Location = new System.Drawing.Point(407, 32);
             this.label51.Name = "label51";
-            this.label51.Size = new System.Drawing.Size(28, 13);
+            this.label51.Size = new System.Drawing.Size(32, 17);
             this.label51.Text = "0x26";
             // label48
-            this.label48.Location = new System.Drawing.Point(993, 6);
+            this.label48.Location = new System.Drawing.Point(205, 32);
             this.label48.Name = "label48";
-            this.label48.Size = new System.Drawing.Size(28, 13);
+            this.label48.Size = new System.Drawing.Size(32, 17);
             this.label48.Text = "0x25";
             // File17Param0C
-            this.File17Param0C.Location = new System.Drawing.Point(401, 3);
+            this.File17Param0C.Location = new System.Drawing.Point(428, 3);
             this.File17Param0C.Name = "File17Param0C";
             this.File17Param0C.Size = new System.Drawing.Size(100, 20);
             this.File17Param0C.TabIndex = 22;
             this.File17Param0C.TextChanged += new System.EventHandler(this.UpdateValue);
             // File17Param08
-            this.File17Param08.Location = new System.Drawing.Point(233, 3);
+            this.File17Param08.Location = new System.Drawing.Point(251, 3);
             this.File17Param08.Name = "File17Param08";
             this.File17Param08.Size = new System.Drawing.Size(100, 20);
             this.File17Param08.TabIndex = 23;
             this.File17Param08.TextChanged += new System.EventHandler(this.UpdateValue);
             // TextColision
-            this.TextColision.Location = new System.Drawing.Point(3, 6);
+            this.TextColision.Location = new System.Drawing.Point(3, 5);
             this.TextColision.Name = "TextColision";
-            this.TextColision.Size = new System.Drawing.Size(28, 13);
+            this.TextColision.Size = new System.Drawing.Size(32, 17);
             this.TextColision.Text = "0x20";
             // File17Param04
-            this.File17Param04.Location = new System.Drawing.Point(65, 3);
+            this.File17Param04.Location = new System.Drawing.Point(74, 3);
             this.File17Param04.Name = "File17Param04";
             this.File17Param04.Size = new System.Drawing.Size(100, 20);
             this.File17Param04.TabIndex = 24;
@@ -14127,40 +14166,40 @@
             this.AFLTextBox.Size = new System.Drawing.Size(900, 600);
             this.AFLTextBox.TabIndex = 0;
             // label432
-            this.label432.Location = new System.Drawing.Point(993, 168);
+            this.label432.Location = new System.Drawing.Point(205, 219);
             this.label432.Name = "label432";
-            this.label432.Size = new System.Drawing.Size(28, 13);
+            this.label432.Size = new System.Drawing.Size(32, 17);
             this.label432.Text = "0x1A";
             // AFLReplaceText
-            this.AFLReplaceText.Location = new System.Drawing.Point(644, 19);
+            this.AFLReplaceText.Location = new System.Drawing.Point(692, 19);
             this.AFLReplaceText.Name = "AFLReplaceText";
             this.AFLReplaceText.Size = new System.Drawing.Size(100, 20);
             this.AFLReplaceText.TabIndex = 1;
             // AFLReplaceBtn
-            this.AFLReplaceBtn.Location = new System.Drawing.Point(750, 19);
+            this.AFLReplaceBtn.Location = new System.Drawing.Point(798, 19);
             this.AFLReplaceBtn.Name = "AFLReplaceBtn";
             this.AFLReplaceBtn.Size = new System.Drawing.Size(90, 23);
             this.AFLReplaceBtn.TabIndex = 2;
             this.AFLReplaceBtn.Text = "Replace";
             this.AFLReplaceBtn.Click += new System.EventHandler(this.FindAndReplaceText);
             // label292
-            this.label292.Location = new System.Drawing.Point(795, 168);
+            this.label292.Location = new System.Drawing.Point(3, 219);
             this.label292.Name = "label292";
-            this.label292.Size = new System.Drawing.Size(28, 13);
+            this.label292.Size = new System.Drawing.Size(32, 17);
             this.label292.Text = "0x19";
             // AFLFindText
-            this.AFLFindText.Location = new System.Drawing.Point(458, 19);
+            this.AFLFindText.Location = new System.Drawing.Point(494, 19);
             this.AFLFindText.Name = "AFLFindText";
             this.AFLFindText.Size = new System.Drawing.Size(100, 20);
             this.AFLFindText.TabIndex = 3;
             // IDSombra3DBox
             this.IDSombra3DBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.IDSombra3DBox.Location = new System.Drawing.Point(534, 19);
+            this.IDSombra3DBox.Location = new System.Drawing.Point(554, 19);
             this.IDSombra3DBox.Name = "IDSombra3DBox";
             this.IDSombra3DBox.Size = new System.Drawing.Size(160, 21);
             this.IDSombra3DBox.TabIndex = 13;
             // button21
-            this.button21.Location = new System.Drawing.Point(316, 345);
+            this.button21.Location = new System.Drawing.Point(598, 345);
             this.button21.Name = "button21";
             this.button21.Size = new System.Drawing.Size(135, 23);
             this.button21.TabIndex = 14;
@@ -14169,7 +14208,7 @@
             // tabPage75
             this.tabPage75.Controls.Add(this.GrupoFalda);
             this.tabPage75.Name = "tabPage75";
-            this.tabPage75.Size = new System.Drawing.Size(1208, 409);
+            this.tabPage75.Size = new System.Drawing.Size(936, 409);
             this.tabPage75.Text = "Skirt";
             // groupBox39
             this.groupBox39.Controls.Add(this.PMDL_Byte0C_1);
@@ -14204,7 +14243,7 @@
             this.groupBox39.Controls.Add(this.PMDL_Byte0F_6);
             this.groupBox39.Controls.Add(this.PMDL_Byte0F_7);
             this.groupBox39.Controls.Add(this.PMDL_Byte0F_8);
-            this.groupBox39.Location = new System.Drawing.Point(3, 1161);
+            this.groupBox39.Location = new System.Drawing.Point(3, 215);
             this.groupBox39.Name = "groupBox39";
             this.groupBox39.Size = new System.Drawing.Size(598, 111);
             this.groupBox39.Text = "Header Flags";
@@ -14289,11 +14328,11 @@
             this.TourOpFile.Controls.Add(this.label426);
             this.TourOpFile.Location = new System.Drawing.Point(3, 3);
             this.TourOpFile.Name = "TourOpFile";
-            this.TourOpFile.Size = new System.Drawing.Size(1086, 100);
+            this.TourOpFile.Size = new System.Drawing.Size(1150, 100);
             this.TourOpFile.Text = "";
             // TourDif
             this.TourDif.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourDif.Location = new System.Drawing.Point(110, 19);
+            this.TourDif.Location = new System.Drawing.Point(126, 19);
             this.TourDif.Name = "TourDif";
             this.TourDif.Size = new System.Drawing.Size(160, 21);
             this.TourDif.TabIndex = 0;
@@ -14302,24 +14341,24 @@
             this.TourDif.SelectedIndexChanged += new System.EventHandler(this.SetTourOpValues);
             // TourOpItem1
             this.TourOpItem1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem1.Location = new System.Drawing.Point(920, 19);
+            this.TourOpItem1.Location = new System.Drawing.Point(984, 19);
             this.TourOpItem1.Name = "TourOpItem1";
             this.TourOpItem1.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem1.TabIndex = 1;
             // label433
-            this.label433.Location = new System.Drawing.Point(597, 168);
+            this.label433.Location = new System.Drawing.Point(609, 193);
             this.label433.Name = "label433";
-            this.label433.Size = new System.Drawing.Size(28, 13);
+            this.label433.Size = new System.Drawing.Size(32, 17);
             this.label433.Text = "0x18";
             // TourOpItem2
             this.TourOpItem2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem2.Location = new System.Drawing.Point(110, 46);
+            this.TourOpItem2.Location = new System.Drawing.Point(126, 46);
             this.TourOpItem2.Name = "TourOpItem2";
             this.TourOpItem2.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem2.TabIndex = 2;
             // TourOpBattle
             this.TourOpBattle.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpBattle.Location = new System.Drawing.Point(380, 19);
+            this.TourOpBattle.Location = new System.Drawing.Point(412, 19);
             this.TourOpBattle.Name = "TourOpBattle";
             this.TourOpBattle.Size = new System.Drawing.Size(160, 21);
             this.TourOpBattle.TabIndex = 3;
@@ -14328,95 +14367,95 @@
             this.TourOpBattle.SelectedIndexChanged += new System.EventHandler(this.SetTourOpValues);
             // TourOpItem3
             this.TourOpItem3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem3.Location = new System.Drawing.Point(380, 46);
+            this.TourOpItem3.Location = new System.Drawing.Point(412, 46);
             this.TourOpItem3.Name = "TourOpItem3";
             this.TourOpItem3.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem3.TabIndex = 4;
             // label434
-            this.label434.Location = new System.Drawing.Point(399, 168);
+            this.label434.Location = new System.Drawing.Point(407, 193);
             this.label434.Name = "label434";
-            this.label434.Size = new System.Drawing.Size(28, 13);
+            this.label434.Size = new System.Drawing.Size(32, 17);
             this.label434.Text = "0x17";
             // TourOpItem4
             this.TourOpItem4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem4.Location = new System.Drawing.Point(650, 46);
+            this.TourOpItem4.Location = new System.Drawing.Point(698, 46);
             this.TourOpItem4.Name = "TourOpItem4";
             this.TourOpItem4.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem4.TabIndex = 5;
             // label435
-            this.label435.Location = new System.Drawing.Point(993, 142);
+            this.label435.Location = new System.Drawing.Point(609, 167);
             this.label435.Name = "label435";
-            this.label435.Size = new System.Drawing.Size(28, 13);
+            this.label435.Size = new System.Drawing.Size(32, 17);
             this.label435.Text = "0x14";
             // TourOpItem5
             this.TourOpItem5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem5.Location = new System.Drawing.Point(920, 46);
+            this.TourOpItem5.Location = new System.Drawing.Point(984, 46);
             this.TourOpItem5.Name = "TourOpItem5";
             this.TourOpItem5.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem5.TabIndex = 6;
             // label436
-            this.label436.Location = new System.Drawing.Point(795, 142);
+            this.label436.Location = new System.Drawing.Point(407, 167);
             this.label436.Name = "label436";
-            this.label436.Size = new System.Drawing.Size(28, 13);
+            this.label436.Size = new System.Drawing.Size(32, 17);
             this.label436.Text = "0x13";
             // TourOpItem6
             this.TourOpItem6.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem6.Location = new System.Drawing.Point(110, 73);
+            this.TourOpItem6.Location = new System.Drawing.Point(126, 73);
             this.TourOpItem6.Name = "TourOpItem6";
             this.TourOpItem6.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem6.TabIndex = 7;
             // label437
-            this.label437.Location = new System.Drawing.Point(597, 142);
+            this.label437.Location = new System.Drawing.Point(205, 167);
             this.label437.Name = "label437";
-            this.label437.Size = new System.Drawing.Size(28, 13);
+            this.label437.Size = new System.Drawing.Size(32, 17);
             this.label437.Text = "0x12";
             // TourOpItem7
             this.TourOpItem7.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem7.Location = new System.Drawing.Point(380, 73);
+            this.TourOpItem7.Location = new System.Drawing.Point(412, 73);
             this.TourOpItem7.Name = "TourOpItem7";
             this.TourOpItem7.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem7.TabIndex = 8;
             // label438
-            this.label438.Location = new System.Drawing.Point(399, 142);
+            this.label438.Location = new System.Drawing.Point(3, 167);
             this.label438.Name = "label438";
-            this.label438.Size = new System.Drawing.Size(28, 13);
+            this.label438.Size = new System.Drawing.Size(32, 17);
             this.label438.Text = "0x10";
             // TourOpItem8
             this.TourOpItem8.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.TourOpItem8.Location = new System.Drawing.Point(650, 73);
+            this.TourOpItem8.Location = new System.Drawing.Point(698, 73);
             this.TourOpItem8.Name = "TourOpItem8";
             this.TourOpItem8.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem8.TabIndex = 9;
             // label439
-            this.label439.Location = new System.Drawing.Point(597, 60);
+            this.label439.Location = new System.Drawing.Point(609, 86);
             this.label439.Name = "label439";
-            this.label439.Size = new System.Drawing.Size(28, 13);
+            this.label439.Size = new System.Drawing.Size(32, 17);
             this.label439.Text = "0x2F";
             // TourOpDif
-            this.TourOpDif.Location = new System.Drawing.Point(650, 19);
+            this.TourOpDif.Location = new System.Drawing.Point(698, 19);
             this.TourOpDif.Name = "TourOpDif";
             this.TourOpDif.Size = new System.Drawing.Size(100, 20);
             this.TourOpDif.TabIndex = 10;
             this.TourOpDif.TextChanged += new System.EventHandler(this.UpdateValue);
             // label440
-            this.label440.Location = new System.Drawing.Point(399, 60);
+            this.label440.Location = new System.Drawing.Point(407, 86);
             this.label440.Name = "label440";
-            this.label440.Size = new System.Drawing.Size(28, 13);
+            this.label440.Size = new System.Drawing.Size(32, 17);
             this.label440.Text = "0x2E";
             // label443
-            this.label443.Location = new System.Drawing.Point(201, 60);
+            this.label443.Location = new System.Drawing.Point(205, 86);
             this.label443.Name = "label443";
-            this.label443.Size = new System.Drawing.Size(28, 13);
+            this.label443.Size = new System.Drawing.Size(32, 17);
             this.label443.Text = "0x2D";
             // label441
-            this.label441.Location = new System.Drawing.Point(252, 22);
+            this.label441.Location = new System.Drawing.Point(264, 21);
             this.label441.Name = "label441";
-            this.label441.Size = new System.Drawing.Size(76, 13);
+            this.label441.Size = new System.Drawing.Size(88, 17);
             this.label441.Text = "0x04";
             // label442
-            this.label442.Location = new System.Drawing.Point(6, 22);
+            this.label442.Location = new System.Drawing.Point(6, 21);
             this.label442.Name = "label442";
-            this.label442.Size = new System.Drawing.Size(76, 13);
+            this.label442.Size = new System.Drawing.Size(88, 17);
             this.label442.Text = "0x00";
             // TabPage_TourUnlock
             this.TabPage_TourUnlock.Controls.Add(this.TourUnlockFile);
@@ -14452,66 +14491,66 @@
             this.TourUnlockFile.Controls.Add(this.label412);
             this.TourUnlockFile.Location = new System.Drawing.Point(3, 3);
             this.TourUnlockFile.Name = "TourUnlockFile";
-            this.TourUnlockFile.Size = new System.Drawing.Size(1176, 100);
+            this.TourUnlockFile.Size = new System.Drawing.Size(1226, 100);
             this.TourUnlockFile.Text = "";
             // UnlockItem_Byte0C
-            this.UnlockItem_Byte0C.Location = new System.Drawing.Point(74, 46);
+            this.UnlockItem_Byte0C.Location = new System.Drawing.Point(84, 46);
             this.UnlockItem_Byte0C.Name = "UnlockItem_Byte0C";
             this.UnlockItem_Byte0C.Size = new System.Drawing.Size(100, 20);
             this.UnlockItem_Byte0C.TabIndex = 0;
             this.UnlockItem_Byte0C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label458
-            this.label458.Location = new System.Drawing.Point(201, 33);
+            this.label458.Location = new System.Drawing.Point(205, 32);
             this.label458.Name = "label458";
-            this.label458.Size = new System.Drawing.Size(28, 13);
+            this.label458.Size = new System.Drawing.Size(32, 17);
             this.label458.Text = "0x5B";
             // UnlockItem_Byte08
-            this.UnlockItem_Byte08.Location = new System.Drawing.Point(1010, 19);
+            this.UnlockItem_Byte08.Location = new System.Drawing.Point(1060, 19);
             this.UnlockItem_Byte08.Name = "UnlockItem_Byte08";
             this.UnlockItem_Byte08.Size = new System.Drawing.Size(100, 20);
             this.UnlockItem_Byte08.TabIndex = 1;
             this.UnlockItem_Byte08.TextChanged += new System.EventHandler(this.UpdateValue);
             // label459
-            this.label459.Location = new System.Drawing.Point(3, 33);
+            this.label459.Location = new System.Drawing.Point(3, 32);
             this.label459.Name = "label459";
-            this.label459.Size = new System.Drawing.Size(28, 13);
+            this.label459.Size = new System.Drawing.Size(32, 17);
             this.label459.Text = "0x5A";
             // UnlockItem_Byte04
-            this.UnlockItem_Byte04.Location = new System.Drawing.Point(776, 19);
+            this.UnlockItem_Byte04.Location = new System.Drawing.Point(816, 19);
             this.UnlockItem_Byte04.Name = "UnlockItem_Byte04";
             this.UnlockItem_Byte04.Size = new System.Drawing.Size(100, 20);
             this.UnlockItem_Byte04.TabIndex = 2;
             this.UnlockItem_Byte04.TextChanged += new System.EventHandler(this.UpdateValue);
             // label456
-            this.label456.Location = new System.Drawing.Point(993, 6);
+            this.label456.Location = new System.Drawing.Point(1013, 5);
             this.label456.Name = "label456";
-            this.label456.Size = new System.Drawing.Size(28, 13);
+            this.label456.Size = new System.Drawing.Size(32, 17);
             this.label456.Text = "0x59";
             // UnlockItem_Byte00
-            this.UnlockItem_Byte00.Location = new System.Drawing.Point(542, 19);
+            this.UnlockItem_Byte00.Location = new System.Drawing.Point(572, 19);
             this.UnlockItem_Byte00.Name = "UnlockItem_Byte00";
             this.UnlockItem_Byte00.Size = new System.Drawing.Size(100, 20);
             this.UnlockItem_Byte00.TabIndex = 3;
             this.UnlockItem_Byte00.TextChanged += new System.EventHandler(this.UpdateValue);
             // label457
-            this.label457.Location = new System.Drawing.Point(795, 6);
+            this.label457.Location = new System.Drawing.Point(811, 5);
             this.label457.Name = "label457";
-            this.label457.Size = new System.Drawing.Size(28, 13);
+            this.label457.Size = new System.Drawing.Size(32, 17);
             this.label457.Text = "0x58";
             // UnlockItem_Byte1C
-            this.UnlockItem_Byte1C.Location = new System.Drawing.Point(542, 46);
+            this.UnlockItem_Byte1C.Location = new System.Drawing.Point(572, 46);
             this.UnlockItem_Byte1C.Name = "UnlockItem_Byte1C";
             this.UnlockItem_Byte1C.Size = new System.Drawing.Size(100, 20);
             this.UnlockItem_Byte1C.TabIndex = 4;
             this.UnlockItem_Byte1C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label455
-            this.label455.Location = new System.Drawing.Point(726, 22);
+            this.label455.Location = new System.Drawing.Point(6, 48);
             this.label455.Name = "label455";
-            this.label455.Size = new System.Drawing.Size(70, 13);
+            this.label455.Size = new System.Drawing.Size(81, 17);
             this.label455.Text = "Rotation X";
             // UnlockItemTourSelect
             this.UnlockItemTourSelect.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.UnlockItemTourSelect.Location = new System.Drawing.Point(74, 19);
+            this.UnlockItemTourSelect.Location = new System.Drawing.Point(84, 19);
             this.UnlockItemTourSelect.Name = "UnlockItemTourSelect";
             this.UnlockItemTourSelect.Size = new System.Drawing.Size(160, 21);
             this.UnlockItemTourSelect.TabIndex = 5;
@@ -14520,26 +14559,26 @@
             this.UnlockItemTourSelect.SelectedIndexChanged += new System.EventHandler(this.SetUnlockData);
             // UnlockItem_Byte34
             this.UnlockItem_Byte34.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.UnlockItem_Byte34.Location = new System.Drawing.Point(1010, 46);
+            this.UnlockItem_Byte34.Location = new System.Drawing.Point(1060, 46);
             this.UnlockItem_Byte34.Name = "UnlockItem_Byte34";
             this.UnlockItem_Byte34.Size = new System.Drawing.Size(160, 21);
             this.UnlockItem_Byte34.TabIndex = 6;
             this.UnlockItem_Byte34.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label444
-            this.label444.Location = new System.Drawing.Point(486, 22);
+            this.label444.Location = new System.Drawing.Point(508, 21);
             this.label444.Name = "label444";
-            this.label444.Size = new System.Drawing.Size(70, 13);
+            this.label444.Size = new System.Drawing.Size(81, 17);
             this.label444.Text = "Translation";
             // UnlockItem_Byte40
             this.UnlockItem_Byte40.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.UnlockItem_Byte40.Location = new System.Drawing.Point(74, 73);
+            this.UnlockItem_Byte40.Location = new System.Drawing.Point(84, 73);
             this.UnlockItem_Byte40.Name = "UnlockItem_Byte40";
             this.UnlockItem_Byte40.Size = new System.Drawing.Size(160, 21);
             this.UnlockItem_Byte40.TabIndex = 7;
             this.UnlockItem_Byte40.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // UnlockItemTourDif
             this.UnlockItemTourDif.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.UnlockItemTourDif.Location = new System.Drawing.Point(308, 19);
+            this.UnlockItemTourDif.Location = new System.Drawing.Point(328, 19);
             this.UnlockItemTourDif.Name = "UnlockItemTourDif";
             this.UnlockItemTourDif.Size = new System.Drawing.Size(160, 21);
             this.UnlockItemTourDif.TabIndex = 8;
@@ -14548,53 +14587,53 @@
             this.UnlockItemTourDif.SelectedIndexChanged += new System.EventHandler(this.SetUnlockData);
             // UnlockItem_Byte4C
             this.UnlockItem_Byte4C.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.UnlockItem_Byte4C.Location = new System.Drawing.Point(308, 73);
+            this.UnlockItem_Byte4C.Location = new System.Drawing.Point(328, 73);
             this.UnlockItem_Byte4C.Name = "UnlockItem_Byte4C";
             this.UnlockItem_Byte4C.Size = new System.Drawing.Size(160, 21);
             this.UnlockItem_Byte4C.TabIndex = 9;
             this.UnlockItem_Byte4C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label445
-            this.label445.Location = new System.Drawing.Point(6, 22);
+            this.label445.Location = new System.Drawing.Point(6, 21);
             this.label445.Name = "label445";
-            this.label445.Size = new System.Drawing.Size(70, 13);
+            this.label445.Size = new System.Drawing.Size(81, 17);
             this.label445.Text = "Key Frame";
             // UnlockItem_Byte58
             this.UnlockItem_Byte58.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.UnlockItem_Byte58.Location = new System.Drawing.Point(542, 73);
+            this.UnlockItem_Byte58.Location = new System.Drawing.Point(572, 73);
             this.UnlockItem_Byte58.Name = "UnlockItem_Byte58";
             this.UnlockItem_Byte58.Size = new System.Drawing.Size(160, 21);
             this.UnlockItem_Byte58.TabIndex = 10;
             this.UnlockItem_Byte58.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label450
-            this.label450.Location = new System.Drawing.Point(246, 22);
+            this.label450.Location = new System.Drawing.Point(257, 21);
             this.label450.Name = "label450";
-            this.label450.Size = new System.Drawing.Size(70, 13);
+            this.label450.Size = new System.Drawing.Size(81, 17);
             this.label450.Text = "Frame";
             // UnlockItem_Byte10
-            this.UnlockItem_Byte10.Location = new System.Drawing.Point(308, 46);
+            this.UnlockItem_Byte10.Location = new System.Drawing.Point(328, 46);
             this.UnlockItem_Byte10.Name = "UnlockItem_Byte10";
             this.UnlockItem_Byte10.Size = new System.Drawing.Size(100, 20);
             this.UnlockItem_Byte10.TabIndex = 11;
             this.UnlockItem_Byte10.TextChanged += new System.EventHandler(this.UpdateValue);
             // label451
-            this.label451.Location = new System.Drawing.Point(426, 22);
+            this.label451.Location = new System.Drawing.Point(436, 21);
             this.label451.Name = "label451";
-            this.label451.Size = new System.Drawing.Size(64, 13);
+            this.label451.Size = new System.Drawing.Size(74, 17);
             this.label451.Text = "Key Frames";
             // label452
-            this.label452.Location = new System.Drawing.Point(192, 22);
+            this.label452.Location = new System.Drawing.Point(192, 21);
             this.label452.Name = "label452";
-            this.label452.Size = new System.Drawing.Size(64, 13);
+            this.label452.Size = new System.Drawing.Size(74, 17);
             this.label452.Text = "Type";
             // label453
-            this.label453.Location = new System.Drawing.Point(498, 22);
+            this.label453.Location = new System.Drawing.Point(522, 21);
             this.label453.Name = "label453";
-            this.label453.Size = new System.Drawing.Size(76, 13);
+            this.label453.Size = new System.Drawing.Size(88, 17);
             this.label453.Text = "Action Frame";
             // label454
-            this.label454.Location = new System.Drawing.Point(252, 22);
+            this.label454.Location = new System.Drawing.Point(264, 21);
             this.label454.Name = "label454";
-            this.label454.Size = new System.Drawing.Size(76, 13);
+            this.label454.Size = new System.Drawing.Size(88, 17);
             this.label454.Text = "Event";
             // groupBox42
             this.groupBox42.Controls.Add(this.MisionImgChar3);
@@ -14614,7 +14653,7 @@
             this.groupBox42.Controls.Add(this.label260);
             this.groupBox42.Location = new System.Drawing.Point(3, 274);
             this.groupBox42.Name = "groupBox42";
-            this.groupBox42.Size = new System.Drawing.Size(1128, 116);
+            this.groupBox42.Size = new System.Drawing.Size(1161, 116);
             this.groupBox42.Text = "Opponent 3";
             // groupBox41
             this.groupBox41.Controls.Add(this.MisionImgChar2);
@@ -14634,7 +14673,7 @@
             this.groupBox41.Controls.Add(this.label261);
             this.groupBox41.Location = new System.Drawing.Point(3, 152);
             this.groupBox41.Name = "groupBox41";
-            this.groupBox41.Size = new System.Drawing.Size(1128, 116);
+            this.groupBox41.Size = new System.Drawing.Size(1161, 116);
             this.groupBox41.Text = "Opponent 2";
             // groupBox40
             this.groupBox40.Controls.Add(this.MisionImgChar1);
@@ -14654,16 +14693,16 @@
             this.groupBox40.Controls.Add(this.label262);
             this.groupBox40.Location = new System.Drawing.Point(3, 30);
             this.groupBox40.Name = "groupBox40";
-            this.groupBox40.Size = new System.Drawing.Size(1128, 116);
+            this.groupBox40.Size = new System.Drawing.Size(1161, 116);
             this.groupBox40.Text = "Opponent 1";
             // label446
-            this.label446.Location = new System.Drawing.Point(6, 22);
+            this.label446.Location = new System.Drawing.Point(6, 21);
             this.label446.Name = "label446";
-            this.label446.Size = new System.Drawing.Size(64, 13);
+            this.label446.Size = new System.Drawing.Size(74, 17);
             this.label446.Text = "Loop Frame";
             // UnlockItem_Byte28
             this.UnlockItem_Byte28.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.UnlockItem_Byte28.Location = new System.Drawing.Point(776, 46);
+            this.UnlockItem_Byte28.Location = new System.Drawing.Point(816, 46);
             this.UnlockItem_Byte28.Name = "UnlockItem_Byte28";
             this.UnlockItem_Byte28.Size = new System.Drawing.Size(160, 21);
             this.UnlockItem_Byte28.TabIndex = 12;
@@ -14686,17 +14725,17 @@
             this.groupBox45.Controls.Add(this.label402);
             this.groupBox45.Location = new System.Drawing.Point(3, 3);
             this.groupBox45.Name = "groupBox45";
-            this.groupBox45.Size = new System.Drawing.Size(1015, 153);
+            this.groupBox45.Size = new System.Drawing.Size(1022, 153);
             this.groupBox45.Text = "Comment";
             // CR_TextAmount
-            this.CR_TextAmount.Location = new System.Drawing.Point(866, 19);
+            this.CR_TextAmount.Location = new System.Drawing.Point(899, 19);
             this.CR_TextAmount.Name = "CR_TextAmount";
             this.CR_TextAmount.Size = new System.Drawing.Size(100, 20);
             this.CR_TextAmount.TabIndex = 1;
             this.CR_TextAmount.TextChanged += new System.EventHandler(this.UpdateValue);
             // CR_TextID
             this.CR_TextID.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.CR_TextID.Location = new System.Drawing.Point(626, 19);
+            this.CR_TextID.Location = new System.Drawing.Point(648, 19);
             this.CR_TextID.Name = "CR_TextID";
             this.CR_TextID.Size = new System.Drawing.Size(160, 21);
             this.CR_TextID.TabIndex = 2;
@@ -14730,17 +14769,17 @@
             this.CRF_File.Controls.Add(this.label404);
             this.CRF_File.Location = new System.Drawing.Point(3, 3);
             this.CRF_File.Name = "CRF_File";
-            this.CRF_File.Size = new System.Drawing.Size(1032, 585);
+            this.CRF_File.Size = new System.Drawing.Size(1065, 585);
             this.CRF_File.Text = "";
             // chichi_Picture
             this.chichi_Picture.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.chichi_Picture.Location = new System.Drawing.Point(375, 19);
+            this.chichi_Picture.Location = new System.Drawing.Point(382, 19);
             this.chichi_Picture.Name = "chichi_Picture";
             this.chichi_Picture.Size = new System.Drawing.Size(128, 128);
             // groupBox43
             this.groupBox43.Controls.Add(this.chichi_Normal);
             this.groupBox43.Controls.Add(this.chichi_Angry);
-            this.groupBox43.Location = new System.Drawing.Point(222, 19);
+            this.groupBox43.Location = new System.Drawing.Point(229, 19);
             this.groupBox43.Name = "groupBox43";
             this.groupBox43.Size = new System.Drawing.Size(147, 42);
             this.groupBox43.Text = "Mood";
@@ -14759,18 +14798,18 @@
             this.chichi_Angry.Text = "Angry";
             this.chichi_Angry.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // chichi_TextBox
-            this.chichi_TextBox.Location = new System.Drawing.Point(509, 19);
+            this.chichi_TextBox.Location = new System.Drawing.Point(516, 19);
             this.chichi_TextBox.Name = "chichi_TextBox";
             this.chichi_TextBox.Size = new System.Drawing.Size(500, 100);
             this.chichi_TextBox.TabIndex = 0;
             // label447
-            this.label447.Location = new System.Drawing.Point(246, 49);
+            this.label447.Location = new System.Drawing.Point(6, 74);
             this.label447.Name = "label447";
-            this.label447.Size = new System.Drawing.Size(70, 13);
+            this.label447.Size = new System.Drawing.Size(81, 17);
             this.label447.Text = "Rotation W";
             // chichi_SelectText
             this.chichi_SelectText.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.chichi_SelectText.Location = new System.Drawing.Point(56, 19);
+            this.chichi_SelectText.Location = new System.Drawing.Point(63, 19);
             this.chichi_SelectText.Name = "chichi_SelectText";
             this.chichi_SelectText.Size = new System.Drawing.Size(160, 21);
             this.chichi_SelectText.TabIndex = 1;
@@ -14779,7 +14818,7 @@
             "Comment 8", "Comment 9", "Comment 10"});
             this.chichi_SelectText.SelectedIndexChanged += new System.EventHandler(this.loadChichi);
             // button24
-            this.button24.Location = new System.Drawing.Point(802, 19);
+            this.button24.Location = new System.Drawing.Point(6, 345);
             this.button24.Name = "button24";
             this.button24.Size = new System.Drawing.Size(163, 23);
             this.button24.TabIndex = 15;
@@ -14793,6 +14832,7 @@
             this.deleteToolStripMenuItem,
             this.makeTransparentToolStripMenuItem,
             this.BgImageBtn});
+            this.imageToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.imageToolStripMenuItem.Enabled = false;
             this.imageToolStripMenuItem.Visible = false;
             this.imageToolStripMenuItem.Name = "imageToolStripMenuItem";
@@ -14801,13 +14841,16 @@
             this.exportPNGToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.exportSelectedToolStripMenuItem,
             this.exportAllToolStripMenuItem});
+            this.exportPNGToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.exportPNGToolStripMenuItem.Name = "exportPNGToolStripMenuItem";
             this.exportPNGToolStripMenuItem.Text = "Export PNG";
             // exportSelectedToolStripMenuItem
+            this.exportSelectedToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.exportSelectedToolStripMenuItem.Name = "exportSelectedToolStripMenuItem";
             this.exportSelectedToolStripMenuItem.Text = "Selected";
             this.exportSelectedToolStripMenuItem.Click += new System.EventHandler(this.ExportSingle);
             // exportAllToolStripMenuItem
+            this.exportAllToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.exportAllToolStripMenuItem.Name = "exportAllToolStripMenuItem";
             this.exportAllToolStripMenuItem.Text = "All";
             this.exportAllToolStripMenuItem.Click += new System.EventHandler(this.ExportAll);
@@ -14815,13 +14858,16 @@
             this.toolStripMenuItem1.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.exportSelectedToolStripMenuItem2,
             this.toolStripMenuItem3});
+            this.toolStripMenuItem1.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.toolStripMenuItem1.Name = "toolStripMenuItem1";
             this.toolStripMenuItem1.Text = "Export BMP";
             // exportSelectedToolStripMenuItem2
+            this.exportSelectedToolStripMenuItem2.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.exportSelectedToolStripMenuItem2.Name = "exportSelectedToolStripMenuItem2";
             this.exportSelectedToolStripMenuItem2.Text = "Selected";
             this.exportSelectedToolStripMenuItem2.Click += new System.EventHandler(this.ExportSingle);
             // toolStripMenuItem3
+            this.toolStripMenuItem3.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.toolStripMenuItem3.Name = "toolStripMenuItem3";
             this.toolStripMenuItem3.Text = "All";
             this.toolStripMenuItem3.Click += new System.EventHandler(this.ExportAllBMP);
@@ -14832,29 +14878,36 @@
             this.importAllStripMenuItem2,
             this.paletteToolStripMenuItem,
             this.shaderToolStripMenuItem});
+            this.importToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.importToolStripMenuItem.Name = "importToolStripMenuItem";
             this.importToolStripMenuItem.Text = "Import";
             // addNewImageToolStripMenuItem
+            this.addNewImageToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.addNewImageToolStripMenuItem.Name = "addNewImageToolStripMenuItem";
             this.addNewImageToolStripMenuItem.Text = "Add New Image";
             this.addNewImageToolStripMenuItem.Click += new System.EventHandler(this.ImportarNuevaImagen);
             // imageToolStripMenuItem1
+            this.imageToolStripMenuItem1.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.imageToolStripMenuItem1.Name = "imageToolStripMenuItem1";
             this.imageToolStripMenuItem1.Text = "Image";
             this.imageToolStripMenuItem1.Click += new System.EventHandler(this.ImportarImagen);
             // shaderToolStripMenuItem
+            this.shaderToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.shaderToolStripMenuItem.Name = "shaderToolStripMenuItem";
             this.shaderToolStripMenuItem.Text = "Shader";
             this.shaderToolStripMenuItem.Click += new System.EventHandler(this.ImportShading);
             // paletteToolStripMenuItem
+            this.paletteToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.paletteToolStripMenuItem.Name = "paletteToolStripMenuItem";
             this.paletteToolStripMenuItem.Text = "Palette";
             this.paletteToolStripMenuItem.Click += new System.EventHandler(this.AddNewPalette);
             // deleteToolStripMenuItem
+            this.deleteToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.deleteToolStripMenuItem.Name = "deleteToolStripMenuItem";
             this.deleteToolStripMenuItem.Text = "Delete";
             this.deleteToolStripMenuItem.Click += new System.EventHandler(this.EliminarImagen);
             // makeTransparentToolStripMenuItem
+            this.makeTransparentToolStripMenuItem.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.makeTransparentToolStripMenuItem.Name = "makeTransparentToolStripMenuItem";
             this.makeTransparentToolStripMenuItem.Text = "Make Transparent";
             this.makeTransparentToolStripMenuItem.Click += new System.EventHandler(this.MakeTransparentBtn);
@@ -14876,7 +14929,7 @@
             this.groupBox49.Controls.Add(this.label258);
             this.groupBox49.Location = new System.Drawing.Point(3, 518);
             this.groupBox49.Name = "groupBox49";
-            this.groupBox49.Size = new System.Drawing.Size(1128, 116);
+            this.groupBox49.Size = new System.Drawing.Size(1161, 116);
             this.groupBox49.Text = "Opponent 5";
             // groupBox48
             this.groupBox48.Controls.Add(this.MisionImgChar4);
@@ -14896,11 +14949,11 @@
             this.groupBox48.Controls.Add(this.label259);
             this.groupBox48.Location = new System.Drawing.Point(3, 396);
             this.groupBox48.Name = "groupBox48";
-            this.groupBox48.Size = new System.Drawing.Size(1128, 116);
+            this.groupBox48.Size = new System.Drawing.Size(1161, 116);
             this.groupBox48.Text = "Opponent 4";
             // MisionRefereeBox
             this.MisionRefereeBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionRefereeBox.Location = new System.Drawing.Point(309, 3);
+            this.MisionRefereeBox.Location = new System.Drawing.Point(323, 3);
             this.MisionRefereeBox.Name = "MisionRefereeBox";
             this.MisionRefereeBox.Size = new System.Drawing.Size(160, 21);
             this.MisionRefereeBox.TabIndex = 6;
@@ -14925,33 +14978,33 @@
             "252", "253", "254", "255"});
             this.MisionRefereeBox.SelectedIndexChanged += new System.EventHandler(this.UpdateMainMissionValues);
             // label448
-            this.label448.Location = new System.Drawing.Point(6, 49);
+            this.label448.Location = new System.Drawing.Point(508, 48);
             this.label448.Name = "label448";
-            this.label448.Size = new System.Drawing.Size(70, 13);
+            this.label448.Size = new System.Drawing.Size(81, 17);
             this.label448.Text = "Rotation Z";
             // MisionByte14
-            this.MisionByte14.Location = new System.Drawing.Point(565, 30);
+            this.MisionByte14.Location = new System.Drawing.Point(586, 30);
             this.MisionByte14.Name = "MisionByte14";
             this.MisionByte14.Size = new System.Drawing.Size(100, 20);
             this.MisionByte14.TabIndex = 7;
             // label460
-            this.label460.Location = new System.Drawing.Point(966, 22);
+            this.label460.Location = new System.Drawing.Point(257, 48);
             this.label460.Name = "label460";
-            this.label460.Size = new System.Drawing.Size(70, 13);
+            this.label460.Size = new System.Drawing.Size(81, 17);
             this.label460.Text = "Rotation Y";
             // label449
-            this.label449.Location = new System.Drawing.Point(6, 22);
+            this.label449.Location = new System.Drawing.Point(6, 21);
             this.label449.Name = "label449";
-            this.label449.Size = new System.Drawing.Size(76, 13);
+            this.label449.Size = new System.Drawing.Size(88, 17);
             this.label449.Text = "Events";
             // QuotesByte_2
-            this.QuotesByte_2.Location = new System.Drawing.Point(598, 19);
+            this.QuotesByte_2.Location = new System.Drawing.Point(625, 19);
             this.QuotesByte_2.Name = "QuotesByte_2";
             this.QuotesByte_2.Size = new System.Drawing.Size(100, 20);
             this.QuotesByte_2.TabIndex = 3;
             this.QuotesByte_2.TextChanged += new System.EventHandler(this.UpdateValue);
             // QuotesByte_0
-            this.QuotesByte_0.Location = new System.Drawing.Point(296, 19);
+            this.QuotesByte_0.Location = new System.Drawing.Point(314, 19);
             this.QuotesByte_0.Name = "QuotesByte_0";
             this.QuotesByte_0.Size = new System.Drawing.Size(100, 20);
             this.QuotesByte_0.TabIndex = 4;
@@ -14959,15 +15012,15 @@
             // tabPage64
             this.tabPage64.Controls.Add(this.groupBox33);
             this.tabPage64.Name = "tabPage64";
-            this.tabPage64.Size = new System.Drawing.Size(1208, 409);
+            this.tabPage64.Size = new System.Drawing.Size(936, 409);
             this.tabPage64.Text = "Faces";
             // label88
-            this.label88.Location = new System.Drawing.Point(795, 194);
+            this.label88.Location = new System.Drawing.Point(407, 246);
             this.label88.Name = "label88";
-            this.label88.Size = new System.Drawing.Size(28, 13);
+            this.label88.Size = new System.Drawing.Size(32, 17);
             this.label88.Text = "0x1F";
             // File17Param78
-            this.File17Param78.Location = new System.Drawing.Point(569, 81);
+            this.File17Param78.Location = new System.Drawing.Point(74, 107);
             this.File17Param78.Name = "File17Param78";
             this.File17Param78.Size = new System.Drawing.Size(100, 20);
             this.File17Param78.TabIndex = 25;
@@ -14975,9 +15028,11 @@
             // toolStripMenuItem5
             this.toolStripMenuItem5.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.AboutBtn});
+            this.toolStripMenuItem5.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.toolStripMenuItem5.Name = "toolStripMenuItem5";
             this.toolStripMenuItem5.Text = "Help";
             // AboutBtn
+            this.AboutBtn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.AboutBtn.Name = "AboutBtn";
             this.AboutBtn.Text = "About";
             this.AboutBtn.Click += new System.EventHandler(this.AboutBtn_Click);
@@ -15003,34 +15058,34 @@
             this.PMDL_Byte0C_2.Text = "0x0C.2";
             this.PMDL_Byte0C_2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label461
-            this.label461.Location = new System.Drawing.Point(597, 194);
+            this.label461.Location = new System.Drawing.Point(205, 246);
             this.label461.Name = "label461";
-            this.label461.Size = new System.Drawing.Size(28, 13);
+            this.label461.Size = new System.Drawing.Size(32, 17);
             this.label461.Text = "0x1E";
             // SkirtParentBox1
-            this.SkirtParentBox1.Location = new System.Drawing.Point(700, 19);
+            this.SkirtParentBox1.Location = new System.Drawing.Point(742, 19);
             this.SkirtParentBox1.Name = "SkirtParentBox1";
             this.SkirtParentBox1.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox1.TabIndex = 10;
             this.SkirtParentBox1.Leave += new System.EventHandler(this.ChangeParentBone);
             // label463
-            this.label463.Location = new System.Drawing.Point(399, 194);
+            this.label463.Location = new System.Drawing.Point(3, 246);
             this.label463.Name = "label463";
-            this.label463.Size = new System.Drawing.Size(28, 13);
+            this.label463.Size = new System.Drawing.Size(32, 17);
             this.label463.Text = "0x1D";
             // SkirtParentBox3
-            this.SkirtParentBox3.Location = new System.Drawing.Point(1096, 19);
+            this.SkirtParentBox3.Location = new System.Drawing.Point(324, 225);
             this.SkirtParentBox3.Name = "SkirtParentBox3";
             this.SkirtParentBox3.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox3.TabIndex = 11;
             this.SkirtParentBox3.Leave += new System.EventHandler(this.ChangeParentBone);
             // label462
-            this.label462.Location = new System.Drawing.Point(201, 194);
+            this.label462.Location = new System.Drawing.Point(609, 219);
             this.label462.Name = "label462";
-            this.label462.Size = new System.Drawing.Size(28, 13);
+            this.label462.Size = new System.Drawing.Size(32, 17);
             this.label462.Text = "0x1C";
             // SkirtParentBox2
-            this.SkirtParentBox2.Location = new System.Drawing.Point(898, 19);
+            this.SkirtParentBox2.Location = new System.Drawing.Point(112, 225);
             this.SkirtParentBox2.Name = "SkirtParentBox2";
             this.SkirtParentBox2.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox2.TabIndex = 12;
@@ -15064,7 +15119,7 @@
             // groupBox50
             this.groupBox50.Controls.Add(this.button3);
             this.groupBox50.Controls.Add(this.button4);
-            this.groupBox50.Location = new System.Drawing.Point(924, 57);
+            this.groupBox50.Location = new System.Drawing.Point(3, 111);
             this.groupBox50.Name = "groupBox50";
             this.groupBox50.Size = new System.Drawing.Size(198, 48);
             this.groupBox50.Text = "DAE";
@@ -15082,29 +15137,29 @@
             this.button26.Text = "Export Part XPS";
             this.button26.Click += new System.EventHandler(this.ExportSelectedXPS);
             // AFL_FilesBox
-            this.AFL_FilesBox.Location = new System.Drawing.Point(86, 19);
+            this.AFL_FilesBox.Location = new System.Drawing.Point(98, 19);
             this.AFL_FilesBox.Name = "AFL_FilesBox";
             this.AFL_FilesBox.Size = new System.Drawing.Size(100, 20);
             this.AFL_FilesBox.TabIndex = 4;
             // label468
-            this.label468.Location = new System.Drawing.Point(399, 6);
+            this.label468.Location = new System.Drawing.Point(407, 5);
             this.label468.Name = "label468";
-            this.label468.Size = new System.Drawing.Size(28, 13);
+            this.label468.Size = new System.Drawing.Size(32, 17);
             this.label468.Text = "0x22";
             // label464
-            this.label464.Location = new System.Drawing.Point(201, 6);
+            this.label464.Location = new System.Drawing.Point(205, 5);
             this.label464.Name = "label464";
-            this.label464.Size = new System.Drawing.Size(28, 13);
+            this.label464.Size = new System.Drawing.Size(32, 17);
             this.label464.Text = "0x21";
             // AFL_LinesBox
-            this.AFL_LinesBox.Location = new System.Drawing.Point(272, 19);
+            this.AFL_LinesBox.Location = new System.Drawing.Point(296, 19);
             this.AFL_LinesBox.Name = "AFL_LinesBox";
             this.AFL_LinesBox.Size = new System.Drawing.Size(100, 20);
             this.AFL_LinesBox.TabIndex = 5;
             // ExportMapXPSBtn
             this.ExportMapXPSBtn.Enabled = false;
             this.ExportMapXPSBtn.Visible = false;
-            this.ExportMapXPSBtn.Location = new System.Drawing.Point(198, 445);
+            this.ExportMapXPSBtn.Location = new System.Drawing.Point(403, 445);
             this.ExportMapXPSBtn.Name = "ExportMapXPSBtn";
             this.ExportMapXPSBtn.Size = new System.Drawing.Size(90, 23);
             this.ExportMapXPSBtn.TabIndex = 8;
@@ -15134,96 +15189,96 @@
             this.groupBox53.Controls.Add(this.Progress_0x0B_F);
             this.groupBox53.Controls.Add(this.Progress_0x0B_G);
             this.groupBox53.Controls.Add(this.Progress_0x0B_H);
-            this.groupBox53.Location = new System.Drawing.Point(3, 189);
+            this.groupBox53.Location = new System.Drawing.Point(1071, 3);
             this.groupBox53.Name = "groupBox53";
-            this.groupBox53.Size = new System.Drawing.Size(598, 65);
+            this.groupBox53.Size = new System.Drawing.Size(154, 203);
             this.groupBox53.Text = "Flags";
             // Progress_0x0B_G
-            this.Progress_0x0B_G.Location = new System.Drawing.Point(450, 42);
+            this.Progress_0x0B_G.Location = new System.Drawing.Point(6, 180);
             this.Progress_0x0B_G.Name = "Progress_0x0B_G";
             this.Progress_0x0B_G.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_G.TabIndex = 0;
             this.Progress_0x0B_G.Text = "0x0B.G";
             this.Progress_0x0B_G.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_G
-            this.Progress_0x0A_G.Location = new System.Drawing.Point(450, 19);
+            this.Progress_0x0A_G.Location = new System.Drawing.Point(6, 88);
             this.Progress_0x0A_G.Name = "Progress_0x0A_G";
             this.Progress_0x0A_G.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_G.TabIndex = 1;
             this.Progress_0x0A_G.Text = "0x0A.G";
             this.Progress_0x0A_G.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_H
-            this.Progress_0x0B_H.Location = new System.Drawing.Point(524, 42);
+            this.Progress_0x0B_H.Location = new System.Drawing.Point(80, 180);
             this.Progress_0x0B_H.Name = "Progress_0x0B_H";
             this.Progress_0x0B_H.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_H.TabIndex = 2;
             this.Progress_0x0B_H.Text = "0x0B.H";
             this.Progress_0x0B_H.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_H
-            this.Progress_0x0A_H.Location = new System.Drawing.Point(524, 19);
+            this.Progress_0x0A_H.Location = new System.Drawing.Point(80, 88);
             this.Progress_0x0A_H.Name = "Progress_0x0A_H";
             this.Progress_0x0A_H.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_H.TabIndex = 3;
             this.Progress_0x0A_H.Text = "0x0A.H";
             this.Progress_0x0A_H.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_F
-            this.Progress_0x0B_F.Location = new System.Drawing.Point(376, 42);
+            this.Progress_0x0B_F.Location = new System.Drawing.Point(80, 157);
             this.Progress_0x0B_F.Name = "Progress_0x0B_F";
             this.Progress_0x0B_F.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_F.TabIndex = 4;
             this.Progress_0x0B_F.Text = "0x0B.F";
             this.Progress_0x0B_F.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_F
-            this.Progress_0x0A_F.Location = new System.Drawing.Point(376, 19);
+            this.Progress_0x0A_F.Location = new System.Drawing.Point(80, 65);
             this.Progress_0x0A_F.Name = "Progress_0x0A_F";
             this.Progress_0x0A_F.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_F.TabIndex = 5;
             this.Progress_0x0A_F.Text = "0x0A.F";
             this.Progress_0x0A_F.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_E
-            this.Progress_0x0B_E.Location = new System.Drawing.Point(302, 42);
+            this.Progress_0x0B_E.Location = new System.Drawing.Point(6, 157);
             this.Progress_0x0B_E.Name = "Progress_0x0B_E";
             this.Progress_0x0B_E.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_E.TabIndex = 6;
             this.Progress_0x0B_E.Text = "0x0B.E";
             this.Progress_0x0B_E.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_E
-            this.Progress_0x0A_E.Location = new System.Drawing.Point(302, 19);
+            this.Progress_0x0A_E.Location = new System.Drawing.Point(6, 65);
             this.Progress_0x0A_E.Name = "Progress_0x0A_E";
             this.Progress_0x0A_E.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_E.TabIndex = 7;
             this.Progress_0x0A_E.Text = "0x0A.E";
             this.Progress_0x0A_E.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_D
-            this.Progress_0x0B_D.Location = new System.Drawing.Point(228, 42);
+            this.Progress_0x0B_D.Location = new System.Drawing.Point(80, 134);
             this.Progress_0x0B_D.Name = "Progress_0x0B_D";
             this.Progress_0x0B_D.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_D.TabIndex = 8;
             this.Progress_0x0B_D.Text = "0x0B.D";
             this.Progress_0x0B_D.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_D
-            this.Progress_0x0A_D.Location = new System.Drawing.Point(228, 19);
+            this.Progress_0x0A_D.Location = new System.Drawing.Point(80, 42);
             this.Progress_0x0A_D.Name = "Progress_0x0A_D";
             this.Progress_0x0A_D.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_D.TabIndex = 9;
             this.Progress_0x0A_D.Text = "0x0A.D";
             this.Progress_0x0A_D.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_C
-            this.Progress_0x0B_C.Location = new System.Drawing.Point(154, 42);
+            this.Progress_0x0B_C.Location = new System.Drawing.Point(6, 134);
             this.Progress_0x0B_C.Name = "Progress_0x0B_C";
             this.Progress_0x0B_C.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_C.TabIndex = 10;
             this.Progress_0x0B_C.Text = "0x0B.C";
             this.Progress_0x0B_C.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_C
-            this.Progress_0x0A_C.Location = new System.Drawing.Point(154, 19);
+            this.Progress_0x0A_C.Location = new System.Drawing.Point(6, 42);
             this.Progress_0x0A_C.Name = "Progress_0x0A_C";
             this.Progress_0x0A_C.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_C.TabIndex = 11;
             this.Progress_0x0A_C.Text = "0x0A.C";
             this.Progress_0x0A_C.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_B
-            this.Progress_0x0B_B.Location = new System.Drawing.Point(80, 42);
+            this.Progress_0x0B_B.Location = new System.Drawing.Point(80, 111);
             this.Progress_0x0B_B.Name = "Progress_0x0B_B";
             this.Progress_0x0B_B.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_B.TabIndex = 12;
@@ -15237,7 +15292,7 @@
             this.Progress_0x0A_B.Text = "0x0A.B";
             this.Progress_0x0A_B.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_A
-            this.Progress_0x0B_A.Location = new System.Drawing.Point(6, 42);
+            this.Progress_0x0B_A.Location = new System.Drawing.Point(6, 111);
             this.Progress_0x0B_A.Name = "Progress_0x0B_A";
             this.Progress_0x0B_A.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_A.TabIndex = 14;
@@ -15252,7 +15307,7 @@
             this.Progress_0x0A_A.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_CharaSelect
             this.Progress_CharaSelect.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_CharaSelect.Location = new System.Drawing.Point(86, 19);
+            this.Progress_CharaSelect.Location = new System.Drawing.Point(98, 19);
             this.Progress_CharaSelect.Name = "Progress_CharaSelect";
             this.Progress_CharaSelect.Size = new System.Drawing.Size(160, 21);
             this.Progress_CharaSelect.TabIndex = 0;
@@ -15272,11 +15327,11 @@
             this.groupBox52.Controls.Add(this.label43);
             this.groupBox52.Location = new System.Drawing.Point(3, 3);
             this.groupBox52.Name = "groupBox52";
-            this.groupBox52.Size = new System.Drawing.Size(1038, 180);
+            this.groupBox52.Size = new System.Drawing.Size(1062, 180);
             this.groupBox52.Text = "Character";
             // Progress_KiBars
             this.Progress_KiBars.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_KiBars.Location = new System.Drawing.Point(86, 153);
+            this.Progress_KiBars.Location = new System.Drawing.Point(98, 153);
             this.Progress_KiBars.Name = "Progress_KiBars";
             this.Progress_KiBars.Size = new System.Drawing.Size(160, 21);
             this.Progress_KiBars.TabIndex = 1;
@@ -15285,33 +15340,33 @@
             this.Progress_KiBars.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Progress_HealthImg
             this.Progress_HealthImg.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_HealthImg.Location = new System.Drawing.Point(632, 19);
+            this.Progress_HealthImg.Location = new System.Drawing.Point(656, 19);
             this.Progress_HealthImg.Name = "Progress_HealthImg";
             this.Progress_HealthImg.Size = new System.Drawing.Size(400, 80);
             // label470
-            this.label470.Location = new System.Drawing.Point(597, 33);
+            this.label470.Location = new System.Drawing.Point(205, 59);
             this.label470.Name = "label470";
-            this.label470.Size = new System.Drawing.Size(28, 13);
+            this.label470.Size = new System.Drawing.Size(32, 17);
             this.label470.Text = "0x29";
             // Progress_HealthBox
-            this.Progress_HealthBox.Location = new System.Drawing.Point(466, 19);
+            this.Progress_HealthBox.Location = new System.Drawing.Point(490, 19);
             this.Progress_HealthBox.Name = "Progress_HealthBox";
             this.Progress_HealthBox.Size = new System.Drawing.Size(100, 20);
             this.Progress_HealthBox.TabIndex = 2;
             this.Progress_HealthBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label469
-            this.label469.Location = new System.Drawing.Point(795, 6);
+            this.label469.Location = new System.Drawing.Point(3, 32);
             this.label469.Name = "label469";
-            this.label469.Size = new System.Drawing.Size(28, 13);
+            this.label469.Size = new System.Drawing.Size(32, 17);
             this.label469.Text = "0x27";
             // Progress_CharaImg
             this.Progress_CharaImg.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_CharaImg.Location = new System.Drawing.Point(252, 19);
+            this.Progress_CharaImg.Location = new System.Drawing.Point(264, 19);
             this.Progress_CharaImg.Name = "Progress_CharaImg";
             this.Progress_CharaImg.Size = new System.Drawing.Size(128, 128);
             // Progress_EZSlots
             this.Progress_EZSlots.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_EZSlots.Location = new System.Drawing.Point(332, 153);
+            this.Progress_EZSlots.Location = new System.Drawing.Point(356, 153);
             this.Progress_EZSlots.Name = "Progress_EZSlots";
             this.Progress_EZSlots.Size = new System.Drawing.Size(160, 21);
             this.Progress_EZSlots.TabIndex = 3;
@@ -15336,9 +15391,9 @@
             "252", "253", "254", "255"});
             this.Progress_EZSlots.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label471
-            this.label471.Location = new System.Drawing.Point(597, 6);
+            this.label471.Location = new System.Drawing.Point(609, 5);
             this.label471.Name = "label471";
-            this.label471.Size = new System.Drawing.Size(28, 13);
+            this.label471.Size = new System.Drawing.Size(32, 17);
             this.label471.Text = "0x26";
             // groupBox54
             this.groupBox54.Controls.Add(this.Progress_Restr1);
@@ -15353,81 +15408,81 @@
             this.groupBox54.Controls.Add(this.label54);
             this.groupBox54.Controls.Add(this.label44);
             this.groupBox54.Controls.Add(this.label46);
-            this.groupBox54.Location = new System.Drawing.Point(3, 260);
+            this.groupBox54.Location = new System.Drawing.Point(3, 212);
             this.groupBox54.Name = "groupBox54";
-            this.groupBox54.Size = new System.Drawing.Size(1150, 89);
+            this.groupBox54.Size = new System.Drawing.Size(1178, 89);
             this.groupBox54.Text = "Restrictions";
             // Progress_Restr4Img
             this.Progress_Restr4Img.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_Restr4Img.Location = new System.Drawing.Point(1080, 19);
+            this.Progress_Restr4Img.Location = new System.Drawing.Point(1108, 19);
             this.Progress_Restr4Img.Name = "Progress_Restr4Img";
             this.Progress_Restr4Img.Size = new System.Drawing.Size(64, 64);
             // Progress_Restr3Img
             this.Progress_Restr3Img.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_Restr3Img.Location = new System.Drawing.Point(794, 19);
+            this.Progress_Restr3Img.Location = new System.Drawing.Point(815, 19);
             this.Progress_Restr3Img.Name = "Progress_Restr3Img";
             this.Progress_Restr3Img.Size = new System.Drawing.Size(64, 64);
             // Progress_Restr2Img
             this.Progress_Restr2Img.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_Restr2Img.Location = new System.Drawing.Point(508, 19);
+            this.Progress_Restr2Img.Location = new System.Drawing.Point(522, 19);
             this.Progress_Restr2Img.Name = "Progress_Restr2Img";
             this.Progress_Restr2Img.Size = new System.Drawing.Size(64, 64);
             // Progress_Restr1Img
             this.Progress_Restr1Img.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_Restr1Img.Location = new System.Drawing.Point(222, 19);
+            this.Progress_Restr1Img.Location = new System.Drawing.Point(229, 19);
             this.Progress_Restr1Img.Name = "Progress_Restr1Img";
             this.Progress_Restr1Img.Size = new System.Drawing.Size(64, 64);
             // Progress_Restr1
             this.Progress_Restr1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_Restr1.Location = new System.Drawing.Point(56, 19);
+            this.Progress_Restr1.Location = new System.Drawing.Point(63, 19);
             this.Progress_Restr1.Name = "Progress_Restr1";
             this.Progress_Restr1.Size = new System.Drawing.Size(160, 21);
             this.Progress_Restr1.TabIndex = 0;
             this.Progress_Restr1.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Progress_Restr2
             this.Progress_Restr2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_Restr2.Location = new System.Drawing.Point(342, 19);
+            this.Progress_Restr2.Location = new System.Drawing.Point(356, 19);
             this.Progress_Restr2.Name = "Progress_Restr2";
             this.Progress_Restr2.Size = new System.Drawing.Size(160, 21);
             this.Progress_Restr2.TabIndex = 1;
             this.Progress_Restr2.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label475
-            this.label475.Location = new System.Drawing.Point(399, 6);
+            this.label475.Location = new System.Drawing.Point(407, 5);
             this.label475.Name = "label475";
-            this.label475.Size = new System.Drawing.Size(28, 13);
+            this.label475.Size = new System.Drawing.Size(32, 17);
             this.label475.Text = "0x25";
             // label476
-            this.label476.Location = new System.Drawing.Point(867, 32);
+            this.label476.Location = new System.Drawing.Point(236, 57);
             this.label476.Name = "label476";
-            this.label476.Size = new System.Drawing.Size(106, 13);
+            this.label476.Size = new System.Drawing.Size(123, 17);
             this.label476.Text = "0xB8";
             // label477
-            this.label477.Location = new System.Drawing.Point(3, 58);
+            this.label477.Location = new System.Drawing.Point(469, 57);
             this.label477.Name = "label477";
-            this.label477.Size = new System.Drawing.Size(106, 13);
+            this.label477.Size = new System.Drawing.Size(123, 17);
             this.label477.Text = "0xC0";
             // Progress_Restr4
             this.Progress_Restr4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_Restr4.Location = new System.Drawing.Point(914, 19);
+            this.Progress_Restr4.Location = new System.Drawing.Point(942, 19);
             this.Progress_Restr4.Name = "Progress_Restr4";
             this.Progress_Restr4.Size = new System.Drawing.Size(160, 21);
             this.Progress_Restr4.TabIndex = 2;
             this.Progress_Restr4.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Progress_Restr3
             this.Progress_Restr3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_Restr3.Location = new System.Drawing.Point(628, 19);
+            this.Progress_Restr3.Location = new System.Drawing.Point(649, 19);
             this.Progress_Restr3.Name = "Progress_Restr3";
             this.Progress_Restr3.Size = new System.Drawing.Size(160, 21);
             this.Progress_Restr3.TabIndex = 3;
             this.Progress_Restr3.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label478
-            this.label478.Location = new System.Drawing.Point(435, 58);
+            this.label478.Location = new System.Drawing.Point(3, 83);
             this.label478.Name = "label478";
-            this.label478.Size = new System.Drawing.Size(106, 13);
+            this.label478.Size = new System.Drawing.Size(123, 17);
             this.label478.Text = "Real Guard Damage";
             // Progress_Costumes
             this.Progress_Costumes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_Costumes.Location = new System.Drawing.Point(578, 153);
+            this.Progress_Costumes.Location = new System.Drawing.Point(614, 153);
             this.Progress_Costumes.Name = "Progress_Costumes";
             this.Progress_Costumes.Size = new System.Drawing.Size(160, 21);
             this.Progress_Costumes.TabIndex = 4;
@@ -15452,18 +15507,18 @@
             "252", "253", "254", "255"});
             this.Progress_Costumes.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label473
-            this.label473.Location = new System.Drawing.Point(219, 58);
+            this.label473.Location = new System.Drawing.Point(702, 57);
             this.label473.Name = "label473";
-            this.label473.Size = new System.Drawing.Size(106, 13);
+            this.label473.Size = new System.Drawing.Size(123, 17);
             this.label473.Text = "Real Damage";
             // label474
-            this.label474.Location = new System.Drawing.Point(219, 136);
+            this.label474.Location = new System.Drawing.Point(469, 161);
             this.label474.Name = "label474";
-            this.label474.Size = new System.Drawing.Size(106, 13);
+            this.label474.Size = new System.Drawing.Size(123, 17);
             this.label474.Text = "Real Guard Damage";
             // File17Param8C
             this.File17Param8C.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param8C.Location = new System.Drawing.Point(827, 30);
+            this.File17Param8C.Location = new System.Drawing.Point(847, 30);
             this.File17Param8C.Name = "File17Param8C";
             this.File17Param8C.Size = new System.Drawing.Size(160, 21);
             this.File17Param8C.TabIndex = 28;
@@ -15488,13 +15543,13 @@
             "252", "253", "254", "255"});
             this.File17Param8C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label472
-            this.label472.Location = new System.Drawing.Point(3, 136);
+            this.label472.Location = new System.Drawing.Point(236, 161);
             this.label472.Name = "label472";
-            this.label472.Size = new System.Drawing.Size(106, 13);
+            this.label472.Size = new System.Drawing.Size(123, 17);
             this.label472.Text = "Real Damage";
             // File17Param8B
             this.File17Param8B.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param8B.Location = new System.Drawing.Point(629, 30);
+            this.File17Param8B.Location = new System.Drawing.Point(645, 30);
             this.File17Param8B.Name = "File17Param8B";
             this.File17Param8B.Size = new System.Drawing.Size(160, 21);
             this.File17Param8B.TabIndex = 29;
@@ -15520,42 +15575,43 @@
             this.File17Param8B.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // BT3_RestrictionPic4
             this.BT3_RestrictionPic4.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.BT3_RestrictionPic4.Location = new System.Drawing.Point(258, 229);
+            this.BT3_RestrictionPic4.Location = new System.Drawing.Point(271, 229);
             this.BT3_RestrictionPic4.Name = "BT3_RestrictionPic4";
             this.BT3_RestrictionPic4.Size = new System.Drawing.Size(64, 64);
             this.BT3_RestrictionPic4.Click += new System.EventHandler(this.SelectCharaFromRestriction);
             // BT3_RestrictionPic3
             this.BT3_RestrictionPic3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.BT3_RestrictionPic3.Location = new System.Drawing.Point(258, 159);
+            this.BT3_RestrictionPic3.Location = new System.Drawing.Point(271, 159);
             this.BT3_RestrictionPic3.Name = "BT3_RestrictionPic3";
             this.BT3_RestrictionPic3.Size = new System.Drawing.Size(64, 64);
             this.BT3_RestrictionPic3.Click += new System.EventHandler(this.SelectCharaFromRestriction);
             // BT3_RestrictionPic2
             this.BT3_RestrictionPic2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.BT3_RestrictionPic2.Location = new System.Drawing.Point(258, 89);
+            this.BT3_RestrictionPic2.Location = new System.Drawing.Point(271, 89);
             this.BT3_RestrictionPic2.Name = "BT3_RestrictionPic2";
             this.BT3_RestrictionPic2.Size = new System.Drawing.Size(64, 64);
             this.BT3_RestrictionPic2.Click += new System.EventHandler(this.SelectCharaFromRestriction);
             // BT3_RestrictionPic1
             this.BT3_RestrictionPic1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.BT3_RestrictionPic1.Location = new System.Drawing.Point(258, 19);
+            this.BT3_RestrictionPic1.Location = new System.Drawing.Point(271, 19);
             this.BT3_RestrictionPic1.Name = "BT3_RestrictionPic1";
             this.BT3_RestrictionPic1.Size = new System.Drawing.Size(64, 64);
             this.BT3_RestrictionPic1.Click += new System.EventHandler(this.SelectCharaFromRestriction);
             // BgImageBtn
             this.BgImageBtn.CheckOnClick = true;
+            this.BgImageBtn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.BgImageBtn.Name = "BgImageBtn";
             this.BgImageBtn.Text = "Background";
             this.BgImageBtn.CheckedChanged += new System.EventHandler(this.UpdateBgImage);
             // button30
-            this.button30.Location = new System.Drawing.Point(990, 46);
+            this.button30.Location = new System.Drawing.Point(6, 99);
             this.button30.Name = "button30";
             this.button30.Size = new System.Drawing.Size(93, 23);
             this.button30.TabIndex = 5;
             this.button30.Text = "Copy Camera";
             this.button30.Click += new System.EventHandler(this.CopyCameraBtn_Click);
             // button31
-            this.button31.Location = new System.Drawing.Point(1089, 46);
+            this.button31.Location = new System.Drawing.Point(105, 99);
             this.button31.Name = "button31";
             this.button31.Size = new System.Drawing.Size(100, 23);
             this.button31.TabIndex = 6;
@@ -15624,207 +15680,207 @@
             this.tabPage65.Controls.Add(this.label440);
             this.tabPage65.Controls.Add(this.label439);
             this.tabPage65.Name = "tabPage65";
-            this.tabPage65.Size = new System.Drawing.Size(1188, 215);
+            this.tabPage65.Size = new System.Drawing.Size(808, 268);
             this.tabPage65.Text = "0x20-0x2F";
             // label500
-            this.label500.Location = new System.Drawing.Point(459, 6);
+            this.label500.Location = new System.Drawing.Point(479, 5);
             this.label500.Name = "label500";
-            this.label500.Size = new System.Drawing.Size(34, 13);
+            this.label500.Size = new System.Drawing.Size(39, 17);
             this.label500.Text = "0x9C";
             // MeleeByte_2B
-            this.MeleeByte_2B.Location = new System.Drawing.Point(1025, 30);
+            this.MeleeByte_2B.Location = new System.Drawing.Point(645, 57);
             this.MeleeByte_2B.Name = "MeleeByte_2B";
             this.MeleeByte_2B.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2B.TabIndex = 3;
             this.MeleeByte_2B.TextChanged += new System.EventHandler(this.UpdateValue);
             // label494
-            this.label494.Location = new System.Drawing.Point(231, 6);
+            this.label494.Location = new System.Drawing.Point(241, 5);
             this.label494.Name = "label494";
-            this.label494.Size = new System.Drawing.Size(34, 13);
+            this.label494.Size = new System.Drawing.Size(39, 17);
             this.label494.Text = "0x96";
             // MeleeByte_2A
-            this.MeleeByte_2A.Location = new System.Drawing.Point(827, 30);
+            this.MeleeByte_2A.Location = new System.Drawing.Point(443, 57);
             this.MeleeByte_2A.Name = "MeleeByte_2A";
             this.MeleeByte_2A.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2A.TabIndex = 4;
             this.MeleeByte_2A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label495
-            this.label495.Location = new System.Drawing.Point(117, 6);
+            this.label495.Location = new System.Drawing.Point(122, 5);
             this.label495.Name = "label495";
-            this.label495.Size = new System.Drawing.Size(34, 13);
+            this.label495.Size = new System.Drawing.Size(39, 17);
             this.label495.Text = "0x93";
             // label496
-            this.label496.Location = new System.Drawing.Point(805, 6);
+            this.label496.Location = new System.Drawing.Point(809, 5);
             this.label496.Name = "label496";
-            this.label496.Size = new System.Drawing.Size(28, 13);
+            this.label496.Size = new System.Drawing.Size(32, 17);
             this.label496.Text = "0x3C";
             // MeleeByte_28
-            this.MeleeByte_28.Location = new System.Drawing.Point(431, 30);
+            this.MeleeByte_28.Location = new System.Drawing.Point(39, 57);
             this.MeleeByte_28.Name = "MeleeByte_28";
             this.MeleeByte_28.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_28.TabIndex = 5;
             this.MeleeByte_28.TextChanged += new System.EventHandler(this.UpdateValue);
             // label497
-            this.label497.Location = new System.Drawing.Point(607, 6);
+            this.label497.Location = new System.Drawing.Point(607, 5);
             this.label497.Name = "label497";
-            this.label497.Size = new System.Drawing.Size(28, 13);
+            this.label497.Size = new System.Drawing.Size(32, 17);
             this.label497.Text = "0x3A";
             // MeleeByte_27
-            this.MeleeByte_27.Location = new System.Drawing.Point(233, 30);
+            this.MeleeByte_27.Location = new System.Drawing.Point(645, 30);
             this.MeleeByte_27.Name = "MeleeByte_27";
             this.MeleeByte_27.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_27.TabIndex = 6;
             this.MeleeByte_27.TextChanged += new System.EventHandler(this.UpdateValue);
             // label498
-            this.label498.Location = new System.Drawing.Point(1003, 6);
+            this.label498.Location = new System.Drawing.Point(3, 214);
             this.label498.Name = "label498";
-            this.label498.Size = new System.Drawing.Size(28, 13);
+            this.label498.Size = new System.Drawing.Size(32, 17);
             this.label498.Text = "0x40";
             // MeleeByte_26
-            this.MeleeByte_26.Location = new System.Drawing.Point(35, 30);
+            this.MeleeByte_26.Location = new System.Drawing.Point(443, 30);
             this.MeleeByte_26.Name = "MeleeByte_26";
             this.MeleeByte_26.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_26.TabIndex = 7;
             this.MeleeByte_26.TextChanged += new System.EventHandler(this.UpdateValue);
             // label499
-            this.label499.Location = new System.Drawing.Point(515, 6);
+            this.label499.Location = new System.Drawing.Point(529, 5);
             this.label499.Name = "label499";
-            this.label499.Size = new System.Drawing.Size(46, 13);
+            this.label499.Size = new System.Drawing.Size(53, 17);
             this.label499.Text = "0x04";
             // MeleeByte_25
-            this.MeleeByte_25.Location = new System.Drawing.Point(1025, 3);
+            this.MeleeByte_25.Location = new System.Drawing.Point(241, 30);
             this.MeleeByte_25.Name = "MeleeByte_25";
             this.MeleeByte_25.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_25.TabIndex = 8;
             this.MeleeByte_25.TextChanged += new System.EventHandler(this.UpdateValue);
             // label493
-            this.label493.Location = new System.Drawing.Point(990, 22);
+            this.label493.Location = new System.Drawing.Point(264, 48);
             this.label493.Name = "label493";
-            this.label493.Size = new System.Drawing.Size(76, 13);
+            this.label493.Size = new System.Drawing.Size(88, 17);
             this.label493.Text = "DP";
             // MeleeByte_20
-            this.MeleeByte_20.Location = new System.Drawing.Point(35, 3);
+            this.MeleeByte_20.Location = new System.Drawing.Point(39, 3);
             this.MeleeByte_20.Name = "MeleeByte_20";
             this.MeleeByte_20.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_20.TabIndex = 9;
             this.MeleeByte_20.TextChanged += new System.EventHandler(this.UpdateValue);
             // label486
-            this.label486.Location = new System.Drawing.Point(744, 22);
+            this.label486.Location = new System.Drawing.Point(6, 48);
             this.label486.Name = "label486";
-            this.label486.Size = new System.Drawing.Size(76, 13);
+            this.label486.Size = new System.Drawing.Size(88, 17);
             this.label486.Text = "Costumes";
             // MeleeByte_1A
-            this.MeleeByte_1A.Location = new System.Drawing.Point(1025, 165);
+            this.MeleeByte_1A.Location = new System.Drawing.Point(241, 217);
             this.MeleeByte_1A.Name = "MeleeByte_1A";
             this.MeleeByte_1A.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_1A.TabIndex = 9;
             this.MeleeByte_1A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label483
-            this.label483.Location = new System.Drawing.Point(259, 6);
+            this.label483.Location = new System.Drawing.Point(259, 5);
             this.label483.Name = "label483";
-            this.label483.Size = new System.Drawing.Size(34, 13);
+            this.label483.Size = new System.Drawing.Size(39, 17);
             this.label483.Text = "Value";
             // MeleeByte_19
-            this.MeleeByte_19.Location = new System.Drawing.Point(827, 165);
+            this.MeleeByte_19.Location = new System.Drawing.Point(39, 217);
             this.MeleeByte_19.Name = "MeleeByte_19";
             this.MeleeByte_19.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_19.TabIndex = 10;
             this.MeleeByte_19.TextChanged += new System.EventHandler(this.UpdateValue);
             // label484
-            this.label484.Location = new System.Drawing.Point(3, 242);
+            this.label484.Location = new System.Drawing.Point(447, 241);
             this.label484.Name = "label484";
-            this.label484.Size = new System.Drawing.Size(112, 13);
+            this.label484.Size = new System.Drawing.Size(130, 17);
             this.label484.Text = "0x20E";
             // MeleeByte_18
-            this.MeleeByte_18.Location = new System.Drawing.Point(629, 165);
+            this.MeleeByte_18.Location = new System.Drawing.Point(645, 191);
             this.MeleeByte_18.Name = "MeleeByte_18";
             this.MeleeByte_18.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_18.TabIndex = 11;
             this.MeleeByte_18.TextChanged += new System.EventHandler(this.UpdateValue);
             // label485
-            this.label485.Location = new System.Drawing.Point(285, 242);
+            this.label485.Location = new System.Drawing.Point(3, 268);
             this.label485.Name = "label485";
-            this.label485.Size = new System.Drawing.Size(112, 13);
+            this.label485.Size = new System.Drawing.Size(130, 17);
             this.label485.Text = "Blast 2 Byte 20E S";
             // MeleeByte_17
-            this.MeleeByte_17.Location = new System.Drawing.Point(431, 165);
+            this.MeleeByte_17.Location = new System.Drawing.Point(443, 191);
             this.MeleeByte_17.Name = "MeleeByte_17";
             this.MeleeByte_17.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_17.TabIndex = 12;
             this.MeleeByte_17.TextChanged += new System.EventHandler(this.UpdateValue);
             // label480
-            this.label480.Location = new System.Drawing.Point(117, 58);
+            this.label480.Location = new System.Drawing.Point(598, 57);
             this.label480.Name = "label480";
-            this.label480.Size = new System.Drawing.Size(34, 13);
+            this.label480.Size = new System.Drawing.Size(39, 17);
             this.label480.Text = "0xCF";
             // MeleeByte_14
-            this.MeleeByte_14.Location = new System.Drawing.Point(1025, 139);
+            this.MeleeByte_14.Location = new System.Drawing.Point(645, 165);
             this.MeleeByte_14.Name = "MeleeByte_14";
             this.MeleeByte_14.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_14.TabIndex = 13;
             this.MeleeByte_14.TextChanged += new System.EventHandler(this.UpdateValue);
             // label481
-            this.label481.Location = new System.Drawing.Point(3, 58);
+            this.label481.Location = new System.Drawing.Point(479, 57);
             this.label481.Name = "label481";
-            this.label481.Size = new System.Drawing.Size(34, 13);
+            this.label481.Size = new System.Drawing.Size(39, 17);
             this.label481.Text = "0xCC";
             // MeleeByte_13
-            this.MeleeByte_13.Location = new System.Drawing.Point(827, 139);
+            this.MeleeByte_13.Location = new System.Drawing.Point(443, 165);
             this.MeleeByte_13.Name = "MeleeByte_13";
             this.MeleeByte_13.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_13.TabIndex = 14;
             this.MeleeByte_13.TextChanged += new System.EventHandler(this.UpdateValue);
             // label482
-            this.label482.Location = new System.Drawing.Point(1029, 32);
+            this.label482.Location = new System.Drawing.Point(360, 57);
             this.label482.Name = "label482";
-            this.label482.Size = new System.Drawing.Size(34, 13);
+            this.label482.Size = new System.Drawing.Size(39, 17);
             this.label482.Text = "0xC9";
             // MeleeByte_12
-            this.MeleeByte_12.Location = new System.Drawing.Point(629, 139);
+            this.MeleeByte_12.Location = new System.Drawing.Point(241, 165);
             this.MeleeByte_12.Name = "MeleeByte_12";
             this.MeleeByte_12.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_12.TabIndex = 15;
             this.MeleeByte_12.TextChanged += new System.EventHandler(this.UpdateValue);
             // label479
-            this.label479.Location = new System.Drawing.Point(915, 32);
+            this.label479.Location = new System.Drawing.Point(241, 57);
             this.label479.Name = "label479";
-            this.label479.Size = new System.Drawing.Size(34, 13);
+            this.label479.Size = new System.Drawing.Size(39, 17);
             this.label479.Text = "0xC6";
             // MeleeByte_10
-            this.MeleeByte_10.Location = new System.Drawing.Point(431, 139);
+            this.MeleeByte_10.Location = new System.Drawing.Point(39, 165);
             this.MeleeByte_10.Name = "MeleeByte_10";
             this.MeleeByte_10.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_10.TabIndex = 16;
             this.MeleeByte_10.TextChanged += new System.EventHandler(this.UpdateValue);
             // label501
-            this.label501.Location = new System.Drawing.Point(801, 32);
+            this.label501.Location = new System.Drawing.Point(122, 57);
             this.label501.Name = "label501";
-            this.label501.Size = new System.Drawing.Size(34, 13);
+            this.label501.Size = new System.Drawing.Size(39, 17);
             this.label501.Text = "0xC3";
             // MeleeByte_2F
-            this.MeleeByte_2F.Location = new System.Drawing.Point(629, 57);
+            this.MeleeByte_2F.Location = new System.Drawing.Point(645, 84);
             this.MeleeByte_2F.Name = "MeleeByte_2F";
             this.MeleeByte_2F.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2F.TabIndex = 10;
             this.MeleeByte_2F.TextChanged += new System.EventHandler(this.UpdateValue);
             // label502
-            this.label502.Location = new System.Drawing.Point(687, 32);
+            this.label502.Location = new System.Drawing.Point(3, 57);
             this.label502.Name = "label502";
-            this.label502.Size = new System.Drawing.Size(34, 13);
+            this.label502.Size = new System.Drawing.Size(39, 17);
             this.label502.Text = "0xC0";
             // MeleeByte_2E
-            this.MeleeByte_2E.Location = new System.Drawing.Point(431, 57);
+            this.MeleeByte_2E.Location = new System.Drawing.Point(443, 84);
             this.MeleeByte_2E.Name = "MeleeByte_2E";
             this.MeleeByte_2E.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2E.TabIndex = 11;
             this.MeleeByte_2E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label503
-            this.label503.Location = new System.Drawing.Point(573, 32);
+            this.label503.Location = new System.Drawing.Point(836, 31);
             this.label503.Name = "label503";
-            this.label503.Size = new System.Drawing.Size(34, 13);
+            this.label503.Size = new System.Drawing.Size(39, 17);
             this.label503.Text = "0xBD";
             // MeleeByte_2D
-            this.MeleeByte_2D.Location = new System.Drawing.Point(233, 57);
+            this.MeleeByte_2D.Location = new System.Drawing.Point(241, 84);
             this.MeleeByte_2D.Name = "MeleeByte_2D";
             this.MeleeByte_2D.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2D.TabIndex = 12;
@@ -16054,35 +16110,35 @@
             this.Blast1_Byte00_7.Text = "0x00.7";
             this.Blast1_Byte00_7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // CNF3_04
-            this.CNF3_04.Location = new System.Drawing.Point(332, 19);
+            this.CNF3_04.Location = new System.Drawing.Point(356, 19);
             this.CNF3_04.Name = "CNF3_04";
             this.CNF3_04.Size = new System.Drawing.Size(100, 20);
             this.CNF3_04.TabIndex = 7;
             this.CNF3_04.TextChanged += new System.EventHandler(this.UpdateValue);
             // label289
-            this.label289.Location = new System.Drawing.Point(459, 32);
+            this.label289.Location = new System.Drawing.Point(717, 31);
             this.label289.Name = "label289";
-            this.label289.Size = new System.Drawing.Size(34, 13);
+            this.label289.Size = new System.Drawing.Size(39, 17);
             this.label289.Text = "0xBA";
             // CNF3_00
-            this.CNF3_00.Location = new System.Drawing.Point(86, 19);
+            this.CNF3_00.Location = new System.Drawing.Point(98, 19);
             this.CNF3_00.Name = "CNF3_00";
             this.CNF3_00.Size = new System.Drawing.Size(100, 20);
             this.CNF3_00.TabIndex = 8;
             this.CNF3_00.TextChanged += new System.EventHandler(this.UpdateValue);
             // label508
-            this.label508.Location = new System.Drawing.Point(345, 32);
+            this.label508.Location = new System.Drawing.Point(598, 31);
             this.label508.Name = "label508";
-            this.label508.Size = new System.Drawing.Size(34, 13);
+            this.label508.Size = new System.Drawing.Size(39, 17);
             this.label508.Text = "0xB7";
             // ItemEquipTab
             this.ItemEquipTab.Controls.Add(this.tabPage74);
             this.ItemEquipTab.Controls.Add(this.tabPage76);
             this.ItemEquipTab.Controls.Add(this.tabPage77);
             this.ItemEquipTab.Controls.Add(this.tabPage78);
-            this.ItemEquipTab.Location = new System.Drawing.Point(3, 108);
+            this.ItemEquipTab.Location = new System.Drawing.Point(1130, 3);
             this.ItemEquipTab.Name = "ItemEquipTab";
-            this.ItemEquipTab.Size = new System.Drawing.Size(600, 118);
+            this.ItemEquipTab.Size = new System.Drawing.Size(82, 762);
             this.ItemEquipTab.TabIndex = 1;
             // tabPage74
             this.tabPage74.Controls.Add(this.Item20Param1);
@@ -16118,7 +16174,7 @@
             this.tabPage74.Controls.Add(this.Item23Param7);
             this.tabPage74.Controls.Add(this.Item23Param8);
             this.tabPage74.Name = "tabPage74";
-            this.tabPage74.Size = new System.Drawing.Size(592, 92);
+            this.tabPage74.Size = new System.Drawing.Size(74, 736);
             this.tabPage74.Text = "0x14-0x17";
             // tabPage76
             this.tabPage76.Controls.Add(this.Item24Param1);
@@ -16154,59 +16210,59 @@
             this.tabPage76.Controls.Add(this.Item27Param7);
             this.tabPage76.Controls.Add(this.Item27Param8);
             this.tabPage76.Name = "tabPage76";
-            this.tabPage76.Size = new System.Drawing.Size(592, 92);
+            this.tabPage76.Size = new System.Drawing.Size(74, 736);
             this.tabPage76.Text = "0x18-0x1B";
             // Item21Param7
-            this.Item21Param7.Location = new System.Drawing.Point(447, 26);
+            this.Item21Param7.Location = new System.Drawing.Point(3, 325);
             this.Item21Param7.Name = "Item21Param7";
             this.Item21Param7.Size = new System.Drawing.Size(68, 17);
             this.Item21Param7.TabIndex = 8;
             this.Item21Param7.Text = "0x15.7";
             this.Item21Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param1
-            this.Item21Param1.Location = new System.Drawing.Point(3, 26);
+            this.Item21Param1.Location = new System.Drawing.Point(3, 187);
             this.Item21Param1.Name = "Item21Param1";
             this.Item21Param1.Size = new System.Drawing.Size(68, 17);
             this.Item21Param1.TabIndex = 9;
             this.Item21Param1.Text = "0x15.1";
             this.Item21Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param8
-            this.Item21Param8.Location = new System.Drawing.Point(521, 26);
+            this.Item21Param8.Location = new System.Drawing.Point(3, 348);
             this.Item21Param8.Name = "Item21Param8";
             this.Item21Param8.Size = new System.Drawing.Size(68, 17);
             this.Item21Param8.TabIndex = 10;
             this.Item21Param8.Text = "0x15.8";
             this.Item21Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param2
-            this.Item21Param2.Location = new System.Drawing.Point(77, 26);
+            this.Item21Param2.Location = new System.Drawing.Point(3, 210);
             this.Item21Param2.Name = "Item21Param2";
             this.Item21Param2.Size = new System.Drawing.Size(68, 17);
             this.Item21Param2.TabIndex = 11;
             this.Item21Param2.Text = "0x15.2";
             this.Item21Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param6
-            this.Item21Param6.Location = new System.Drawing.Point(373, 26);
+            this.Item21Param6.Location = new System.Drawing.Point(3, 302);
             this.Item21Param6.Name = "Item21Param6";
             this.Item21Param6.Size = new System.Drawing.Size(68, 17);
             this.Item21Param6.TabIndex = 12;
             this.Item21Param6.Text = "0x15.6";
             this.Item21Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param3
-            this.Item21Param3.Location = new System.Drawing.Point(151, 26);
+            this.Item21Param3.Location = new System.Drawing.Point(3, 233);
             this.Item21Param3.Name = "Item21Param3";
             this.Item21Param3.Size = new System.Drawing.Size(68, 17);
             this.Item21Param3.TabIndex = 13;
             this.Item21Param3.Text = "0x15.3";
             this.Item21Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param5
-            this.Item21Param5.Location = new System.Drawing.Point(299, 26);
+            this.Item21Param5.Location = new System.Drawing.Point(3, 279);
             this.Item21Param5.Name = "Item21Param5";
             this.Item21Param5.Size = new System.Drawing.Size(68, 17);
             this.Item21Param5.TabIndex = 14;
             this.Item21Param5.Text = "0x15.5";
             this.Item21Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param4
-            this.Item21Param4.Location = new System.Drawing.Point(225, 26);
+            this.Item21Param4.Location = new System.Drawing.Point(3, 256);
             this.Item21Param4.Name = "Item21Param4";
             this.Item21Param4.Size = new System.Drawing.Size(68, 17);
             this.Item21Param4.TabIndex = 15;
@@ -16246,59 +16302,59 @@
             this.tabPage77.Controls.Add(this.Item31Param7);
             this.tabPage77.Controls.Add(this.Item31Param8);
             this.tabPage77.Name = "tabPage77";
-            this.tabPage77.Size = new System.Drawing.Size(592, 92);
+            this.tabPage77.Size = new System.Drawing.Size(74, 736);
             this.tabPage77.Text = "0x1C-0x1F";
             // Item22Param7
-            this.Item22Param7.Location = new System.Drawing.Point(447, 49);
+            this.Item22Param7.Location = new System.Drawing.Point(3, 509);
             this.Item22Param7.Name = "Item22Param7";
             this.Item22Param7.Size = new System.Drawing.Size(68, 17);
             this.Item22Param7.TabIndex = 16;
             this.Item22Param7.Text = "0x16.7";
             this.Item22Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param1
-            this.Item22Param1.Location = new System.Drawing.Point(3, 49);
+            this.Item22Param1.Location = new System.Drawing.Point(3, 371);
             this.Item22Param1.Name = "Item22Param1";
             this.Item22Param1.Size = new System.Drawing.Size(68, 17);
             this.Item22Param1.TabIndex = 17;
             this.Item22Param1.Text = "0x16.1";
             this.Item22Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param8
-            this.Item22Param8.Location = new System.Drawing.Point(521, 49);
+            this.Item22Param8.Location = new System.Drawing.Point(3, 532);
             this.Item22Param8.Name = "Item22Param8";
             this.Item22Param8.Size = new System.Drawing.Size(68, 17);
             this.Item22Param8.TabIndex = 18;
             this.Item22Param8.Text = "0x16.8";
             this.Item22Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param2
-            this.Item22Param2.Location = new System.Drawing.Point(77, 49);
+            this.Item22Param2.Location = new System.Drawing.Point(3, 394);
             this.Item22Param2.Name = "Item22Param2";
             this.Item22Param2.Size = new System.Drawing.Size(68, 17);
             this.Item22Param2.TabIndex = 19;
             this.Item22Param2.Text = "0x16.2";
             this.Item22Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param6
-            this.Item22Param6.Location = new System.Drawing.Point(373, 49);
+            this.Item22Param6.Location = new System.Drawing.Point(3, 486);
             this.Item22Param6.Name = "Item22Param6";
             this.Item22Param6.Size = new System.Drawing.Size(68, 17);
             this.Item22Param6.TabIndex = 20;
             this.Item22Param6.Text = "0x16.6";
             this.Item22Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param3
-            this.Item22Param3.Location = new System.Drawing.Point(151, 49);
+            this.Item22Param3.Location = new System.Drawing.Point(3, 417);
             this.Item22Param3.Name = "Item22Param3";
             this.Item22Param3.Size = new System.Drawing.Size(68, 17);
             this.Item22Param3.TabIndex = 21;
             this.Item22Param3.Text = "0x16.3";
             this.Item22Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param5
-            this.Item22Param5.Location = new System.Drawing.Point(299, 49);
+            this.Item22Param5.Location = new System.Drawing.Point(3, 463);
             this.Item22Param5.Name = "Item22Param5";
             this.Item22Param5.Size = new System.Drawing.Size(68, 17);
             this.Item22Param5.TabIndex = 22;
             this.Item22Param5.Text = "0x16.5";
             this.Item22Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param4
-            this.Item22Param4.Location = new System.Drawing.Point(225, 49);
+            this.Item22Param4.Location = new System.Drawing.Point(3, 440);
             this.Item22Param4.Name = "Item22Param4";
             this.Item22Param4.Size = new System.Drawing.Size(68, 17);
             this.Item22Param4.TabIndex = 23;
@@ -16338,59 +16394,59 @@
             this.tabPage78.Controls.Add(this.Item35Param7);
             this.tabPage78.Controls.Add(this.Item35Param8);
             this.tabPage78.Name = "tabPage78";
-            this.tabPage78.Size = new System.Drawing.Size(592, 92);
+            this.tabPage78.Size = new System.Drawing.Size(74, 736);
             this.tabPage78.Text = "0x20-0x23";
             // Item23Param7
-            this.Item23Param7.Location = new System.Drawing.Point(447, 72);
+            this.Item23Param7.Location = new System.Drawing.Point(3, 693);
             this.Item23Param7.Name = "Item23Param7";
             this.Item23Param7.Size = new System.Drawing.Size(68, 17);
             this.Item23Param7.TabIndex = 24;
             this.Item23Param7.Text = "0x17.7";
             this.Item23Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param1
-            this.Item23Param1.Location = new System.Drawing.Point(3, 72);
+            this.Item23Param1.Location = new System.Drawing.Point(3, 555);
             this.Item23Param1.Name = "Item23Param1";
             this.Item23Param1.Size = new System.Drawing.Size(68, 17);
             this.Item23Param1.TabIndex = 25;
             this.Item23Param1.Text = "0x17.1";
             this.Item23Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param8
-            this.Item23Param8.Location = new System.Drawing.Point(521, 72);
+            this.Item23Param8.Location = new System.Drawing.Point(3, 716);
             this.Item23Param8.Name = "Item23Param8";
             this.Item23Param8.Size = new System.Drawing.Size(68, 17);
             this.Item23Param8.TabIndex = 26;
             this.Item23Param8.Text = "0x17.8";
             this.Item23Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param2
-            this.Item23Param2.Location = new System.Drawing.Point(77, 72);
+            this.Item23Param2.Location = new System.Drawing.Point(3, 578);
             this.Item23Param2.Name = "Item23Param2";
             this.Item23Param2.Size = new System.Drawing.Size(68, 17);
             this.Item23Param2.TabIndex = 27;
             this.Item23Param2.Text = "0x17.2";
             this.Item23Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param6
-            this.Item23Param6.Location = new System.Drawing.Point(373, 72);
+            this.Item23Param6.Location = new System.Drawing.Point(3, 670);
             this.Item23Param6.Name = "Item23Param6";
             this.Item23Param6.Size = new System.Drawing.Size(68, 17);
             this.Item23Param6.TabIndex = 28;
             this.Item23Param6.Text = "0x17.6";
             this.Item23Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param3
-            this.Item23Param3.Location = new System.Drawing.Point(151, 72);
+            this.Item23Param3.Location = new System.Drawing.Point(3, 601);
             this.Item23Param3.Name = "Item23Param3";
             this.Item23Param3.Size = new System.Drawing.Size(68, 17);
             this.Item23Param3.TabIndex = 29;
             this.Item23Param3.Text = "0x17.3";
             this.Item23Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param5
-            this.Item23Param5.Location = new System.Drawing.Point(299, 72);
+            this.Item23Param5.Location = new System.Drawing.Point(3, 647);
             this.Item23Param5.Name = "Item23Param5";
             this.Item23Param5.Size = new System.Drawing.Size(68, 17);
             this.Item23Param5.TabIndex = 30;
             this.Item23Param5.Text = "0x17.5";
             this.Item23Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param4
-            this.Item23Param4.Location = new System.Drawing.Point(225, 72);
+            this.Item23Param4.Location = new System.Drawing.Point(3, 624);
             this.Item23Param4.Name = "Item23Param4";
             this.Item23Param4.Size = new System.Drawing.Size(68, 17);
             this.Item23Param4.TabIndex = 31;
@@ -16705,7 +16761,7 @@
             this.File17Param01_1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // File17Param5B
             this.File17Param5B.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param5B.Location = new System.Drawing.Point(233, 30);
+            this.File17Param5B.Location = new System.Drawing.Point(241, 30);
             this.File17Param5B.Name = "File17Param5B";
             this.File17Param5B.Size = new System.Drawing.Size(160, 21);
             this.File17Param5B.TabIndex = 4;
@@ -16731,7 +16787,7 @@
             this.File17Param5B.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17Param5A
             this.File17Param5A.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param5A.Location = new System.Drawing.Point(35, 30);
+            this.File17Param5A.Location = new System.Drawing.Point(39, 30);
             this.File17Param5A.Name = "File17Param5A";
             this.File17Param5A.Size = new System.Drawing.Size(160, 21);
             this.File17Param5A.TabIndex = 5;
@@ -16757,7 +16813,7 @@
             this.File17Param5A.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17Param59
             this.File17Param59.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param59.Location = new System.Drawing.Point(1025, 3);
+            this.File17Param59.Location = new System.Drawing.Point(1049, 3);
             this.File17Param59.Name = "File17Param59";
             this.File17Param59.Size = new System.Drawing.Size(160, 21);
             this.File17Param59.TabIndex = 6;
@@ -16783,7 +16839,7 @@
             this.File17Param59.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // File17Param58
             this.File17Param58.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.File17Param58.Location = new System.Drawing.Point(827, 3);
+            this.File17Param58.Location = new System.Drawing.Point(847, 3);
             this.File17Param58.Name = "File17Param58";
             this.File17Param58.Size = new System.Drawing.Size(160, 21);
             this.File17Param58.TabIndex = 7;
@@ -16827,9 +16883,9 @@
             this.groupBox56.Controls.Add(this.label275);
             this.groupBox56.Controls.Add(this.label274);
             this.groupBox56.Controls.Add(this.label273);
-            this.groupBox56.Location = new System.Drawing.Point(3, 498);
+            this.groupBox56.Location = new System.Drawing.Point(3, 470);
             this.groupBox56.Name = "groupBox56";
-            this.groupBox56.Size = new System.Drawing.Size(1145, 77);
+            this.groupBox56.Size = new System.Drawing.Size(1151, 77);
             this.groupBox56.Text = "Height / Scale / Frames";
             // AnimationFileName
             this.AnimationFileName.Controls.Add(this.AnimLoopFrameBox);
@@ -16837,25 +16893,25 @@
             this.AnimationFileName.Controls.Add(this.label446);
             this.AnimationFileName.Location = new System.Drawing.Point(3, 3);
             this.AnimationFileName.Name = "AnimationFileName";
-            this.AnimationFileName.Size = new System.Drawing.Size(279, 48);
+            this.AnimationFileName.Size = new System.Drawing.Size(289, 48);
             this.AnimationFileName.Text = "";
             // tabControl5
             this.tabControl5.Controls.Add(this.tabPage79);
             this.tabControl5.Controls.Add(this.tabPage80);
-            this.tabControl5.Location = new System.Drawing.Point(3, 57);
+            this.tabControl5.Location = new System.Drawing.Point(298, 3);
             this.tabControl5.Name = "tabControl5";
-            this.tabControl5.Size = new System.Drawing.Size(1220, 435);
+            this.tabControl5.Size = new System.Drawing.Size(794, 461);
             this.tabControl5.TabIndex = 0;
             // tabPage79
             this.tabPage79.Controls.Add(this.groupBox57);
             this.tabPage79.Controls.Add(this.groupBox59);
             this.tabPage79.Name = "tabPage79";
-            this.tabPage79.Size = new System.Drawing.Size(1212, 409);
+            this.tabPage79.Size = new System.Drawing.Size(786, 435);
             this.tabPage79.Text = "Bones";
             // tabPage80
             this.tabPage80.Controls.Add(this.groupBox58);
             this.tabPage80.Name = "tabPage80";
-            this.tabPage80.Size = new System.Drawing.Size(1212, 409);
+            this.tabPage80.Size = new System.Drawing.Size(786, 435);
             this.tabPage80.Text = "Events";
             // groupBox57
             this.groupBox57.Controls.Add(this.AnimBoneList);
@@ -16865,7 +16921,7 @@
             this.groupBox57.Controls.Add(this.label451);
             this.groupBox57.Location = new System.Drawing.Point(3, 3);
             this.groupBox57.Name = "groupBox57";
-            this.groupBox57.Size = new System.Drawing.Size(660, 325);
+            this.groupBox57.Size = new System.Drawing.Size(680, 325);
             this.groupBox57.Text = "Bone";
             // AnimBoneList
             this.AnimBoneList.Location = new System.Drawing.Point(6, 19);
@@ -16883,7 +16939,7 @@
             "Bone 63", "Bone 64", "Bone 65", "Bone 66", "Bone 67", "Bone 68", "Bone 69", "Bone 70"});
             this.AnimBoneList.SelectedIndexChanged += new System.EventHandler(this.Anim_SetBoneData);
             // AnimTestButton1
-            this.AnimTestButton1.Location = new System.Drawing.Point(180, 19);
+            this.AnimTestButton1.Location = new System.Drawing.Point(190, 19);
             this.AnimTestButton1.Name = "AnimTestButton1";
             this.AnimTestButton1.Size = new System.Drawing.Size(93, 23);
             this.AnimTestButton1.TabIndex = 0;
@@ -16906,72 +16962,72 @@
             this.groupBox59.Controls.Add(this.label447);
             this.groupBox59.Location = new System.Drawing.Point(3, 334);
             this.groupBox59.Name = "groupBox59";
-            this.groupBox59.Size = new System.Drawing.Size(1206, 72);
+            this.groupBox59.Size = new System.Drawing.Size(759, 98);
             this.groupBox59.Text = "Key Frame";
             // AnimFrameRData1Box
-            this.AnimFrameRData1Box.Location = new System.Drawing.Point(800, 19);
+            this.AnimFrameRData1Box.Location = new System.Drawing.Point(91, 46);
             this.AnimFrameRData1Box.Name = "AnimFrameRData1Box";
             this.AnimFrameRData1Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData1Box.TabIndex = 0;
             // label506
-            this.label506.Location = new System.Drawing.Point(231, 32);
+            this.label506.Location = new System.Drawing.Point(479, 31);
             this.label506.Name = "label506";
-            this.label506.Size = new System.Drawing.Size(34, 13);
+            this.label506.Size = new System.Drawing.Size(39, 17);
             this.label506.Text = "0xB4";
             // AnimFrameTDataBox
-            this.AnimFrameTDataBox.Location = new System.Drawing.Point(560, 19);
+            this.AnimFrameTDataBox.Location = new System.Drawing.Point(593, 19);
             this.AnimFrameTDataBox.Name = "AnimFrameTDataBox";
             this.AnimFrameTDataBox.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameTDataBox.TabIndex = 1;
             // label505
-            this.label505.Location = new System.Drawing.Point(117, 32);
+            this.label505.Location = new System.Drawing.Point(360, 31);
             this.label505.Name = "label505";
-            this.label505.Size = new System.Drawing.Size(34, 13);
+            this.label505.Size = new System.Drawing.Size(39, 17);
             this.label505.Text = "0xB1";
             // AnimBoneSelectFrameBox
             this.AnimBoneSelectFrameBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.AnimBoneSelectFrameBox.Location = new System.Drawing.Point(80, 19);
+            this.AnimBoneSelectFrameBox.Location = new System.Drawing.Point(91, 19);
             this.AnimBoneSelectFrameBox.Name = "AnimBoneSelectFrameBox";
             this.AnimBoneSelectFrameBox.Size = new System.Drawing.Size(160, 21);
             this.AnimBoneSelectFrameBox.TabIndex = 2;
             this.AnimBoneSelectFrameBox.SelectedIndexChanged += new System.EventHandler(this.Anim_SelectFrame);
             // label504
-            this.label504.Location = new System.Drawing.Point(3, 32);
+            this.label504.Location = new System.Drawing.Point(241, 31);
             this.label504.Name = "label504";
-            this.label504.Size = new System.Drawing.Size(34, 13);
+            this.label504.Size = new System.Drawing.Size(39, 17);
             this.label504.Text = "0xAE";
             // AnimFrameIndexBox
-            this.AnimFrameIndexBox.Location = new System.Drawing.Point(320, 19);
+            this.AnimFrameIndexBox.Location = new System.Drawing.Point(342, 19);
             this.AnimFrameIndexBox.Name = "AnimFrameIndexBox";
             this.AnimFrameIndexBox.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameIndexBox.TabIndex = 3;
             // label467
-            this.label467.Location = new System.Drawing.Point(1029, 6);
+            this.label467.Location = new System.Drawing.Point(122, 31);
             this.label467.Name = "label467";
-            this.label467.Size = new System.Drawing.Size(34, 13);
+            this.label467.Size = new System.Drawing.Size(39, 17);
             this.label467.Text = "0xAB";
             // label466
-            this.label466.Location = new System.Drawing.Point(915, 6);
+            this.label466.Location = new System.Drawing.Point(3, 31);
             this.label466.Name = "label466";
-            this.label466.Size = new System.Drawing.Size(34, 13);
+            this.label466.Size = new System.Drawing.Size(39, 17);
             this.label466.Text = "0xA8";
             // AnimBoneFrameCountBox
-            this.AnimBoneFrameCountBox.Location = new System.Drawing.Point(494, 19);
+            this.AnimBoneFrameCountBox.Location = new System.Drawing.Point(514, 19);
             this.AnimBoneFrameCountBox.Name = "AnimBoneFrameCountBox";
             this.AnimBoneFrameCountBox.Size = new System.Drawing.Size(100, 20);
             this.AnimBoneFrameCountBox.TabIndex = 1;
             // AnimBoneTypeBox
             this.AnimBoneTypeBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.AnimBoneTypeBox.Location = new System.Drawing.Point(260, 19);
+            this.AnimBoneTypeBox.Location = new System.Drawing.Point(270, 19);
             this.AnimBoneTypeBox.Name = "AnimBoneTypeBox";
             this.AnimBoneTypeBox.Size = new System.Drawing.Size(160, 21);
             this.AnimBoneTypeBox.TabIndex = 2;
             this.AnimBoneTypeBox.Items.AddRange(new object[] {
             "Translation + Rotation", "Rotation"});
             // label465
-            this.label465.Location = new System.Drawing.Point(345, 6);
+            this.label465.Location = new System.Drawing.Point(360, 5);
             this.label465.Name = "label465";
-            this.label465.Size = new System.Drawing.Size(34, 13);
+            this.label465.Size = new System.Drawing.Size(39, 17);
             this.label465.Text = "0x99";
             // groupBox58
             this.groupBox58.Controls.Add(this.AnimEventCountBox);
@@ -16983,7 +17039,7 @@
             this.groupBox58.Controls.Add(this.label453);
             this.groupBox58.Location = new System.Drawing.Point(3, 3);
             this.groupBox58.Name = "groupBox58";
-            this.groupBox58.Size = new System.Drawing.Size(914, 187);
+            this.groupBox58.Size = new System.Drawing.Size(780, 214);
             this.groupBox58.Text = "Events";
             // AnimEventFlagTabControl
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage81);
@@ -16998,7 +17054,7 @@
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage83);
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage84);
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage92);
-            this.AnimEventFlagTabControl.Location = new System.Drawing.Point(744, 19);
+            this.AnimEventFlagTabControl.Location = new System.Drawing.Point(6, 46);
             this.AnimEventFlagTabControl.Name = "AnimEventFlagTabControl";
             this.AnimEventFlagTabControl.Size = new System.Drawing.Size(164, 162);
             this.AnimEventFlagTabControl.TabIndex = 0;
@@ -17052,42 +17108,42 @@
             this.tabPage91.Size = new System.Drawing.Size(156, 136);
             this.tabPage91.Text = "Set 2 Byte 4";
             // label341
-            this.label341.Location = new System.Drawing.Point(3, 6);
+            this.label341.Location = new System.Drawing.Point(3, 5);
             this.label341.Name = "label341";
-            this.label341.Size = new System.Drawing.Size(34, 13);
+            this.label341.Size = new System.Drawing.Size(39, 17);
             this.label341.Text = "0x90";
             // AnimEventActionFrameBox
-            this.AnimEventActionFrameBox.Location = new System.Drawing.Point(578, 19);
+            this.AnimEventActionFrameBox.Location = new System.Drawing.Point(614, 19);
             this.AnimEventActionFrameBox.Name = "AnimEventActionFrameBox";
             this.AnimEventActionFrameBox.Size = new System.Drawing.Size(100, 20);
             this.AnimEventActionFrameBox.TabIndex = 1;
             this.AnimEventActionFrameBox.Leave += new System.EventHandler(this.Anim_WriteEventFrame);
             // AnimEventSelectBox
             this.AnimEventSelectBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.AnimEventSelectBox.Location = new System.Drawing.Point(332, 19);
+            this.AnimEventSelectBox.Location = new System.Drawing.Point(356, 19);
             this.AnimEventSelectBox.Name = "AnimEventSelectBox";
             this.AnimEventSelectBox.Size = new System.Drawing.Size(160, 21);
             this.AnimEventSelectBox.TabIndex = 2;
             this.AnimEventSelectBox.SelectedIndexChanged += new System.EventHandler(this.Anim_SelectEvent);
             // label135
-            this.label135.Location = new System.Drawing.Point(801, 6);
+            this.label135.Location = new System.Drawing.Point(836, 5);
             this.label135.Name = "label135";
-            this.label135.Size = new System.Drawing.Size(34, 13);
+            this.label135.Size = new System.Drawing.Size(39, 17);
             this.label135.Text = "0xA5";
             // label340
-            this.label340.Location = new System.Drawing.Point(687, 6);
+            this.label340.Location = new System.Drawing.Point(717, 5);
             this.label340.Name = "label340";
-            this.label340.Size = new System.Drawing.Size(34, 13);
+            this.label340.Size = new System.Drawing.Size(39, 17);
             this.label340.Text = "0xA2";
             // AnimLoopFrameBox
-            this.AnimLoopFrameBox.Location = new System.Drawing.Point(74, 19);
+            this.AnimLoopFrameBox.Location = new System.Drawing.Point(84, 19);
             this.AnimLoopFrameBox.Name = "AnimLoopFrameBox";
             this.AnimLoopFrameBox.Size = new System.Drawing.Size(100, 20);
             this.AnimLoopFrameBox.TabIndex = 1;
             // label137
-            this.label137.Location = new System.Drawing.Point(573, 6);
+            this.label137.Location = new System.Drawing.Point(598, 5);
             this.label137.Name = "label137";
-            this.label137.Size = new System.Drawing.Size(34, 13);
+            this.label137.Size = new System.Drawing.Size(39, 17);
             this.label137.Text = "0x9F";
             // AnimEventFlags2
             this.AnimEventFlags2.CheckOnClick = true;
@@ -17153,34 +17209,34 @@
             "Bit 0", "Bit 1", "Bit 2", "Bit 3", "Bit 4", "Bit 5", "Bit 6", "Bit 7"});
             this.AnimEventFlags8.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.Anim_WriteFlags);
             // AnimFrameRData4Box
-            this.AnimFrameRData4Box.Location = new System.Drawing.Point(320, 46);
+            this.AnimFrameRData4Box.Location = new System.Drawing.Point(91, 72);
             this.AnimFrameRData4Box.Name = "AnimFrameRData4Box";
             this.AnimFrameRData4Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData4Box.TabIndex = 4;
             // label510
-            this.label510.Location = new System.Drawing.Point(211, 22);
+            this.label510.Location = new System.Drawing.Point(211, 21);
             this.label510.Name = "label510";
-            this.label510.Size = new System.Drawing.Size(70, 13);
+            this.label510.Size = new System.Drawing.Size(81, 17);
             this.label510.Text = "Import From";
             // AnimFrameRData3Box
-            this.AnimFrameRData3Box.Location = new System.Drawing.Point(80, 46);
+            this.AnimFrameRData3Box.Location = new System.Drawing.Point(593, 46);
             this.AnimFrameRData3Box.Name = "AnimFrameRData3Box";
             this.AnimFrameRData3Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData3Box.TabIndex = 5;
             // label509
-            this.label509.Location = new System.Drawing.Point(345, 84);
+            this.label509.Location = new System.Drawing.Point(122, 109);
             this.label509.Name = "label509";
-            this.label509.Size = new System.Drawing.Size(34, 13);
+            this.label509.Size = new System.Drawing.Size(39, 17);
             this.label509.Text = "0x229";
             // AnimFrameRData2Box
-            this.AnimFrameRData2Box.Location = new System.Drawing.Point(1040, 19);
+            this.AnimFrameRData2Box.Location = new System.Drawing.Point(342, 46);
             this.AnimFrameRData2Box.Name = "AnimFrameRData2Box";
             this.AnimFrameRData2Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData2Box.TabIndex = 6;
             // label507
-            this.label507.Location = new System.Drawing.Point(231, 84);
+            this.label507.Location = new System.Drawing.Point(3, 109);
             this.label507.Name = "label507";
-            this.label507.Size = new System.Drawing.Size(34, 13);
+            this.label507.Size = new System.Drawing.Size(39, 17);
             this.label507.Text = "0x226";
             // tabPage82
             this.tabPage82.Controls.Add(this.AnimEventFlags9);
@@ -17240,19 +17296,19 @@
             this.AnimEventFlags12.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.Anim_WriteFlags);
             // AnimEventCountBox
             this.AnimEventCountBox.Maximum = new decimal(new int[] {65535, 0, 0, 0});
-            this.AnimEventCountBox.Location = new System.Drawing.Point(86, 19);
+            this.AnimEventCountBox.Location = new System.Drawing.Point(98, 19);
             this.AnimEventCountBox.Name = "AnimEventCountBox";
             this.AnimEventCountBox.Size = new System.Drawing.Size(70, 20);
             this.AnimEventCountBox.TabIndex = 3;
             this.AnimEventCountBox.ValueChanged += new System.EventHandler(this.Anim_SetEvents);
             // label514
-            this.label514.Location = new System.Drawing.Point(117, 84);
+            this.label514.Location = new System.Drawing.Point(836, 83);
             this.label514.Name = "label514";
-            this.label514.Size = new System.Drawing.Size(34, 13);
+            this.label514.Size = new System.Drawing.Size(39, 17);
             this.label514.Text = "0x223";
             // MeleeByte_1F
             this.MeleeByte_1F.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1F.Location = new System.Drawing.Point(827, 191);
+            this.MeleeByte_1F.Location = new System.Drawing.Point(443, 244);
             this.MeleeByte_1F.Name = "MeleeByte_1F";
             this.MeleeByte_1F.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1F.TabIndex = 17;
@@ -17277,13 +17333,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1F.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label513
-            this.label513.Location = new System.Drawing.Point(3, 84);
+            this.label513.Location = new System.Drawing.Point(717, 83);
             this.label513.Name = "label513";
-            this.label513.Size = new System.Drawing.Size(34, 13);
+            this.label513.Size = new System.Drawing.Size(39, 17);
             this.label513.Text = "0x165";
             // MeleeByte_1E
             this.MeleeByte_1E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1E.Location = new System.Drawing.Point(629, 191);
+            this.MeleeByte_1E.Location = new System.Drawing.Point(241, 244);
             this.MeleeByte_1E.Name = "MeleeByte_1E";
             this.MeleeByte_1E.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1E.TabIndex = 18;
@@ -17308,13 +17364,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1E.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label512
-            this.label512.Location = new System.Drawing.Point(1029, 58);
+            this.label512.Location = new System.Drawing.Point(598, 83);
             this.label512.Name = "label512";
-            this.label512.Size = new System.Drawing.Size(34, 13);
+            this.label512.Size = new System.Drawing.Size(39, 17);
             this.label512.Text = "0x162";
             // MeleeByte_1D
             this.MeleeByte_1D.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1D.Location = new System.Drawing.Point(431, 191);
+            this.MeleeByte_1D.Location = new System.Drawing.Point(39, 244);
             this.MeleeByte_1D.Name = "MeleeByte_1D";
             this.MeleeByte_1D.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1D.TabIndex = 19;
@@ -17339,13 +17395,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1D.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label511
-            this.label511.Location = new System.Drawing.Point(915, 58);
+            this.label511.Location = new System.Drawing.Point(479, 83);
             this.label511.Name = "label511";
-            this.label511.Size = new System.Drawing.Size(34, 13);
+            this.label511.Size = new System.Drawing.Size(39, 17);
             this.label511.Text = "0x15F";
             // MeleeByte_1C
             this.MeleeByte_1C.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1C.Location = new System.Drawing.Point(233, 191);
+            this.MeleeByte_1C.Location = new System.Drawing.Point(645, 217);
             this.MeleeByte_1C.Name = "MeleeByte_1C";
             this.MeleeByte_1C.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1C.TabIndex = 20;
@@ -17370,13 +17426,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label487
-            this.label487.Location = new System.Drawing.Point(801, 58);
+            this.label487.Location = new System.Drawing.Point(360, 83);
             this.label487.Name = "label487";
-            this.label487.Size = new System.Drawing.Size(34, 13);
+            this.label487.Size = new System.Drawing.Size(39, 17);
             this.label487.Text = "0x15C";
             // MeleeByte_22
             this.MeleeByte_22.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_22.Location = new System.Drawing.Point(431, 3);
+            this.MeleeByte_22.Location = new System.Drawing.Point(443, 3);
             this.MeleeByte_22.Name = "MeleeByte_22";
             this.MeleeByte_22.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_22.TabIndex = 13;
@@ -17401,13 +17457,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_22.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label488
-            this.label488.Location = new System.Drawing.Point(687, 58);
+            this.label488.Location = new System.Drawing.Point(241, 83);
             this.label488.Name = "label488";
-            this.label488.Size = new System.Drawing.Size(34, 13);
+            this.label488.Size = new System.Drawing.Size(39, 17);
             this.label488.Text = "0x156";
             // MeleeByte_21
             this.MeleeByte_21.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_21.Location = new System.Drawing.Point(233, 3);
+            this.MeleeByte_21.Location = new System.Drawing.Point(241, 3);
             this.MeleeByte_21.Name = "MeleeByte_21";
             this.MeleeByte_21.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_21.TabIndex = 14;
@@ -17438,9 +17494,9 @@
             this.groupBox61.Controls.Add(this.MeleeByte08Btn);
             this.groupBox61.Controls.Add(this.MeleeByte0ABtn);
             this.groupBox61.Controls.Add(this.label373);
-            this.groupBox61.Location = new System.Drawing.Point(3, 302);
+            this.groupBox61.Location = new System.Drawing.Point(3, 303);
             this.groupBox61.Name = "groupBox61";
-            this.groupBox61.Size = new System.Drawing.Size(564, 48);
+            this.groupBox61.Size = new System.Drawing.Size(574, 48);
             this.groupBox61.Text = "Multiply for All Moves";
             // MeleeByte_03
             this.MeleeByte_03.CheckOnClick = true;
@@ -17476,7 +17532,7 @@
             "Bit 0", "Bit 1", "Bit 2", "Bit 3", "Bit 4", "Bit 5", "Bit 6", "Bit 7"});
             // MeleeByte_29
             this.MeleeByte_29.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_29.Location = new System.Drawing.Point(629, 30);
+            this.MeleeByte_29.Location = new System.Drawing.Point(241, 57);
             this.MeleeByte_29.Name = "MeleeByte_29";
             this.MeleeByte_29.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_29.TabIndex = 15;
@@ -17508,13 +17564,13 @@
             this.Swap_AllLPS_JP.Text = "JP Voices";
             this.Swap_AllLPS_JP.Click += new System.EventHandler(this.swapInvertSelect);
             // label141
-            this.label141.Location = new System.Drawing.Point(573, 58);
+            this.label141.Location = new System.Drawing.Point(122, 83);
             this.label141.Name = "label141";
-            this.label141.Size = new System.Drawing.Size(34, 13);
+            this.label141.Size = new System.Drawing.Size(39, 17);
             this.label141.Text = "0x153";
             // KiBlast_Byte27
             this.KiBlast_Byte27.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte27.Location = new System.Drawing.Point(827, 3);
+            this.KiBlast_Byte27.Location = new System.Drawing.Point(39, 30);
             this.KiBlast_Byte27.Name = "KiBlast_Byte27";
             this.KiBlast_Byte27.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte27.TabIndex = 8;
@@ -17539,13 +17595,13 @@
             "252", "253", "254", "255"});
             this.KiBlast_Byte27.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label75
-            this.label75.Location = new System.Drawing.Point(459, 58);
+            this.label75.Location = new System.Drawing.Point(3, 83);
             this.label75.Name = "label75";
-            this.label75.Size = new System.Drawing.Size(34, 13);
+            this.label75.Size = new System.Drawing.Size(39, 17);
             this.label75.Text = "0x150";
             // KiBlast_Byte26
             this.KiBlast_Byte26.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte26.Location = new System.Drawing.Point(629, 3);
+            this.KiBlast_Byte26.Location = new System.Drawing.Point(645, 3);
             this.KiBlast_Byte26.Name = "KiBlast_Byte26";
             this.KiBlast_Byte26.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte26.TabIndex = 9;
@@ -17570,13 +17626,13 @@
             "252", "253", "254", "255"});
             this.KiBlast_Byte26.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label74
-            this.label74.Location = new System.Drawing.Point(345, 58);
+            this.label74.Location = new System.Drawing.Point(836, 57);
             this.label74.Name = "label74";
-            this.label74.Size = new System.Drawing.Size(34, 13);
+            this.label74.Size = new System.Drawing.Size(39, 17);
             this.label74.Text = "0x13B";
             // KiBlast_Byte25
             this.KiBlast_Byte25.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte25.Location = new System.Drawing.Point(431, 3);
+            this.KiBlast_Byte25.Location = new System.Drawing.Point(443, 3);
             this.KiBlast_Byte25.Name = "KiBlast_Byte25";
             this.KiBlast_Byte25.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte25.TabIndex = 10;
@@ -17657,44 +17713,44 @@
             this.KiBlast_Byte01_E.Text = "0x01.E";
             this.KiBlast_Byte01_E.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label291
-            this.label291.Location = new System.Drawing.Point(231, 58);
+            this.label291.Location = new System.Drawing.Point(717, 57);
             this.label291.Name = "label291";
-            this.label291.Size = new System.Drawing.Size(34, 13);
+            this.label291.Size = new System.Drawing.Size(39, 17);
             this.label291.Text = "0x138";
             // Blast1_ByteB8
-            this.Blast1_ByteB8.Location = new System.Drawing.Point(977, 29);
+            this.Blast1_ByteB8.Location = new System.Drawing.Point(363, 55);
             this.Blast1_ByteB8.Name = "Blast1_ByteB8";
             this.Blast1_ByteB8.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteB8.TabIndex = 9;
             this.Blast1_ByteB8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label316
-            this.label316.Location = new System.Drawing.Point(1020, 22);
+            this.label316.Location = new System.Drawing.Point(6, 447);
             this.label316.Name = "label316";
-            this.label316.Size = new System.Drawing.Size(82, 13);
+            this.label316.Size = new System.Drawing.Size(95, 17);
             this.label316.Text = "Base Image ID";
             // Blast1_ByteC0
-            this.Blast1_ByteC0.Location = new System.Drawing.Point(113, 55);
+            this.Blast1_ByteC0.Location = new System.Drawing.Point(596, 55);
             this.Blast1_ByteC0.Name = "Blast1_ByteC0";
             this.Blast1_ByteC0.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteC0.TabIndex = 10;
             this.Blast1_ByteC0.TextChanged += new System.EventHandler(this.UpdateValue);
             // BLAST1_RealDMGGuard
-            this.BLAST1_RealDMGGuard.Location = new System.Drawing.Point(545, 55);
+            this.BLAST1_RealDMGGuard.Location = new System.Drawing.Point(130, 81);
             this.BLAST1_RealDMGGuard.Name = "BLAST1_RealDMGGuard";
             this.BLAST1_RealDMGGuard.Size = new System.Drawing.Size(100, 20);
             this.BLAST1_RealDMGGuard.TabIndex = 11;
             // BLAST1_RealDMG
-            this.BLAST1_RealDMG.Location = new System.Drawing.Point(329, 55);
+            this.BLAST1_RealDMG.Location = new System.Drawing.Point(829, 55);
             this.BLAST1_RealDMG.Name = "BLAST1_RealDMG";
             this.BLAST1_RealDMG.Size = new System.Drawing.Size(100, 20);
             this.BLAST1_RealDMG.TabIndex = 12;
             // BLAST2_RealDMGGuard
-            this.BLAST2_RealDMGGuard.Location = new System.Drawing.Point(329, 133);
+            this.BLAST2_RealDMGGuard.Location = new System.Drawing.Point(596, 159);
             this.BLAST2_RealDMGGuard.Name = "BLAST2_RealDMGGuard";
             this.BLAST2_RealDMGGuard.Size = new System.Drawing.Size(100, 20);
             this.BLAST2_RealDMGGuard.TabIndex = 25;
             // BLAST2_RealDMG
-            this.BLAST2_RealDMG.Location = new System.Drawing.Point(113, 133);
+            this.BLAST2_RealDMG.Location = new System.Drawing.Point(363, 159);
             this.BLAST2_RealDMG.Name = "BLAST2_RealDMG";
             this.BLAST2_RealDMG.Size = new System.Drawing.Size(100, 20);
             this.BLAST2_RealDMG.TabIndex = 26;
@@ -17702,7 +17758,7 @@
             this.Blast2_Byte9C.Maximum = new decimal(new int[] {256, 0, 0, 0});
             this.Blast2_Byte9C.Minimum = new decimal(new int[] {1, 0, 0, 0});
             this.Blast2_Byte9C.Value = new decimal(new int[] {1, 0, 0, 0});
-            this.Blast2_Byte9C.Location = new System.Drawing.Point(497, 3);
+            this.Blast2_Byte9C.Location = new System.Drawing.Point(522, 3);
             this.Blast2_Byte9C.Name = "Blast2_Byte9C";
             this.Blast2_Byte9C.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte9C.TabIndex = 0;
@@ -17711,7 +17767,7 @@
             this.Blast2_Byte96.Maximum = new decimal(new int[] {256, 0, 0, 0});
             this.Blast2_Byte96.Minimum = new decimal(new int[] {1, 0, 0, 0});
             this.Blast2_Byte96.Value = new decimal(new int[] {1, 0, 0, 0});
-            this.Blast2_Byte96.Location = new System.Drawing.Point(269, 3);
+            this.Blast2_Byte96.Location = new System.Drawing.Point(284, 3);
             this.Blast2_Byte96.Name = "Blast2_Byte96";
             this.Blast2_Byte96.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte96.TabIndex = 1;
@@ -17720,7 +17776,7 @@
             this.Blast2_Byte93.Maximum = new decimal(new int[] {256, 0, 0, 0});
             this.Blast2_Byte93.Minimum = new decimal(new int[] {1, 0, 0, 0});
             this.Blast2_Byte93.Value = new decimal(new int[] {1, 0, 0, 0});
-            this.Blast2_Byte93.Location = new System.Drawing.Point(155, 3);
+            this.Blast2_Byte93.Location = new System.Drawing.Point(165, 3);
             this.Blast2_Byte93.Name = "Blast2_Byte93";
             this.Blast2_Byte93.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte93.TabIndex = 2;
@@ -17729,7 +17785,7 @@
             this.Blast1_Byte3C.Maximum = new decimal(new int[] {256, 0, 0, 0});
             this.Blast1_Byte3C.Minimum = new decimal(new int[] {1, 0, 0, 0});
             this.Blast1_Byte3C.Value = new decimal(new int[] {1, 0, 0, 0});
-            this.Blast1_Byte3C.Location = new System.Drawing.Point(837, 3);
+            this.Blast1_Byte3C.Location = new System.Drawing.Point(845, 3);
             this.Blast1_Byte3C.Name = "Blast1_Byte3C";
             this.Blast1_Byte3C.Size = new System.Drawing.Size(70, 20);
             this.Blast1_Byte3C.TabIndex = 2;
@@ -17738,7 +17794,7 @@
             this.Blast1_Byte3A.Maximum = new decimal(new int[] {256, 0, 0, 0});
             this.Blast1_Byte3A.Minimum = new decimal(new int[] {1, 0, 0, 0});
             this.Blast1_Byte3A.Value = new decimal(new int[] {1, 0, 0, 0});
-            this.Blast1_Byte3A.Location = new System.Drawing.Point(639, 3);
+            this.Blast1_Byte3A.Location = new System.Drawing.Point(643, 3);
             this.Blast1_Byte3A.Name = "Blast1_Byte3A";
             this.Blast1_Byte3A.Size = new System.Drawing.Size(70, 20);
             this.Blast1_Byte3A.TabIndex = 3;
@@ -17747,14 +17803,14 @@
             this.Blast1_Byte40.Maximum = new decimal(new int[] {256, 0, 0, 0});
             this.Blast1_Byte40.Minimum = new decimal(new int[] {1, 0, 0, 0});
             this.Blast1_Byte40.Value = new decimal(new int[] {1, 0, 0, 0});
-            this.Blast1_Byte40.Location = new System.Drawing.Point(1035, 3);
+            this.Blast1_Byte40.Location = new System.Drawing.Point(39, 212);
             this.Blast1_Byte40.Name = "Blast1_Byte40";
             this.Blast1_Byte40.Size = new System.Drawing.Size(70, 20);
             this.Blast1_Byte40.TabIndex = 4;
             this.Blast1_Byte40.ValueChanged += new System.EventHandler(this.UpdateValue);
             // MisionByte04
             this.MisionByte04.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MisionByte04.Location = new System.Drawing.Point(565, 3);
+            this.MisionByte04.Location = new System.Drawing.Point(586, 3);
             this.MisionByte04.Name = "MisionByte04";
             this.MisionByte04.Size = new System.Drawing.Size(160, 21);
             this.MisionByte04.TabIndex = 8;
@@ -17786,20 +17842,21 @@
             this.Swap_AllLPS_US.Text = "US Voices";
             this.Swap_AllLPS_US.Click += new System.EventHandler(this.swapInvertSelect);
             // importAllStripMenuItem2
+            this.importAllStripMenuItem2.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.importAllStripMenuItem2.Name = "importAllStripMenuItem2";
             this.importAllStripMenuItem2.Text = "All";
             this.importAllStripMenuItem2.Click += new System.EventHandler(this.ImportAllImages);
             // ImportMapRen
             this.ImportMapRen.Enabled = false;
             this.ImportMapRen.Visible = false;
-            this.ImportMapRen.Location = new System.Drawing.Point(435, 445);
+            this.ImportMapRen.Location = new System.Drawing.Point(640, 445);
             this.ImportMapRen.Name = "ImportMapRen";
             this.ImportMapRen.Size = new System.Drawing.Size(135, 23);
             this.ImportMapRen.TabIndex = 9;
             this.ImportMapRen.Text = "Replace Rendering";
             this.ImportMapRen.Click += new System.EventHandler(this.GenerateRenderingFile);
             // button15
-            this.button15.Location = new System.Drawing.Point(576, 445);
+            this.button15.Location = new System.Drawing.Point(781, 445);
             this.button15.Name = "button15";
             this.button15.Size = new System.Drawing.Size(107, 23);
             this.button15.TabIndex = 10;
@@ -17807,13 +17864,13 @@
             this.button15.Click += new System.EventHandler(this.FixBT1Water);
             // DPText_0C
             this.DPText_0C.Maximum = new decimal(new int[] {65535, 0, 0, 0});
-            this.DPText_0C.Location = new System.Drawing.Point(1070, 19);
+            this.DPText_0C.Location = new System.Drawing.Point(356, 46);
             this.DPText_0C.Name = "DPText_0C";
             this.DPText_0C.Size = new System.Drawing.Size(70, 20);
             this.DPText_0C.TabIndex = 9;
             // CostumeBox_0A
             this.CostumeBox_0A.Maximum = new decimal(new int[] {65535, 0, 0, 0});
-            this.CostumeBox_0A.Location = new System.Drawing.Point(824, 19);
+            this.CostumeBox_0A.Location = new System.Drawing.Point(98, 46);
             this.CostumeBox_0A.Name = "CostumeBox_0A";
             this.CostumeBox_0A.Size = new System.Drawing.Size(70, 20);
             this.CostumeBox_0A.TabIndex = 10;
@@ -17900,7 +17957,7 @@
             this.FOD_Table_5_ItemList.TabIndex = 0;
             this.FOD_Table_5_ItemList.SelectedIndexChanged += new System.EventHandler(this.GetFOD_Data);
             // FOD_Table_1_Item_Value
-            this.FOD_Table_1_Item_Value.Location = new System.Drawing.Point(297, 3);
+            this.FOD_Table_1_Item_Value.Location = new System.Drawing.Point(302, 3);
             this.FOD_Table_1_Item_Value.Name = "FOD_Table_1_Item_Value";
             this.FOD_Table_1_Item_Value.Size = new System.Drawing.Size(100, 20);
             this.FOD_Table_1_Item_Value.TabIndex = 1;
@@ -17915,34 +17972,34 @@
             this.FOD_Table_3_Item_Data.Size = new System.Drawing.Size(500, 400);
             this.FOD_Table_3_Item_Data.TabIndex = 1;
             // button17
-            this.button17.Location = new System.Drawing.Point(885, 19);
+            this.button17.Location = new System.Drawing.Point(6, 48);
             this.button17.Name = "button17";
             this.button17.Size = new System.Drawing.Size(90, 23);
             this.button17.TabIndex = 7;
             this.button17.Text = "Import All";
             this.button17.Click += new System.EventHandler(this.ImportAllAudios);
             // button28
-            this.button28.Location = new System.Drawing.Point(981, 19);
+            this.button28.Location = new System.Drawing.Point(102, 48);
             this.button28.Name = "button28";
             this.button28.Size = new System.Drawing.Size(90, 23);
             this.button28.TabIndex = 8;
             this.button28.Text = "All to WAV";
             this.button28.Click += new System.EventHandler(this.ConvertAll2Wav);
             // Blast2_Byte20F
-            this.Blast2_Byte20F.Location = new System.Drawing.Point(567, 239);
+            this.Blast2_Byte20F.Location = new System.Drawing.Point(303, 266);
             this.Blast2_Byte20F.Name = "Blast2_Byte20F";
             this.Blast2_Byte20F.Size = new System.Drawing.Size(138, 17);
             this.Blast2_Byte20F.TabIndex = 7;
             this.Blast2_Byte20F.Text = "Blast 2 Byte 20F";
             // Blast2_Byte20E
             this.Blast2_Byte20E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte20E.Location = new System.Drawing.Point(119, 239);
+            this.Blast2_Byte20E.Location = new System.Drawing.Point(581, 239);
             this.Blast2_Byte20E.Name = "Blast2_Byte20E";
             this.Blast2_Byte20E.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte20E.TabIndex = 8;
             // Blast2_Byte20E_S
             this.Blast2_Byte20E_S.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte20E_S.Location = new System.Drawing.Point(401, 239);
+            this.Blast2_Byte20E_S.Location = new System.Drawing.Point(137, 266);
             this.Blast2_Byte20E_S.Name = "Blast2_Byte20E_S";
             this.Blast2_Byte20E_S.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte20E_S.TabIndex = 9;
@@ -17962,145 +18019,146 @@
             this.FOD_Table_5_Item_Data.TabIndex = 1;
             // Blast2_ByteCF
             this.Blast2_ByteCF.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteCF.Location = new System.Drawing.Point(155, 55);
+            this.Blast2_ByteCF.Location = new System.Drawing.Point(641, 55);
             this.Blast2_ByteCF.Name = "Blast2_ByteCF";
             this.Blast2_ByteCF.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteCF.TabIndex = 3;
             this.Blast2_ByteCF.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteCC
             this.Blast2_ByteCC.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteCC.Location = new System.Drawing.Point(41, 55);
+            this.Blast2_ByteCC.Location = new System.Drawing.Point(522, 55);
             this.Blast2_ByteCC.Name = "Blast2_ByteCC";
             this.Blast2_ByteCC.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteCC.TabIndex = 4;
             this.Blast2_ByteCC.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC9
             this.Blast2_ByteC9.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC9.Location = new System.Drawing.Point(1067, 29);
+            this.Blast2_ByteC9.Location = new System.Drawing.Point(403, 55);
             this.Blast2_ByteC9.Name = "Blast2_ByteC9";
             this.Blast2_ByteC9.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC9.TabIndex = 5;
             this.Blast2_ByteC9.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC6
             this.Blast2_ByteC6.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC6.Location = new System.Drawing.Point(953, 29);
+            this.Blast2_ByteC6.Location = new System.Drawing.Point(284, 55);
             this.Blast2_ByteC6.Name = "Blast2_ByteC6";
             this.Blast2_ByteC6.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC6.TabIndex = 6;
             this.Blast2_ByteC6.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC3
             this.Blast2_ByteC3.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC3.Location = new System.Drawing.Point(839, 29);
+            this.Blast2_ByteC3.Location = new System.Drawing.Point(165, 55);
             this.Blast2_ByteC3.Name = "Blast2_ByteC3";
             this.Blast2_ByteC3.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC3.TabIndex = 7;
             this.Blast2_ByteC3.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC0
             this.Blast2_ByteC0.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC0.Location = new System.Drawing.Point(725, 29);
+            this.Blast2_ByteC0.Location = new System.Drawing.Point(46, 55);
             this.Blast2_ByteC0.Name = "Blast2_ByteC0";
             this.Blast2_ByteC0.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC0.TabIndex = 8;
             this.Blast2_ByteC0.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteBD
             this.Blast2_ByteBD.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteBD.Location = new System.Drawing.Point(611, 29);
+            this.Blast2_ByteBD.Location = new System.Drawing.Point(879, 29);
             this.Blast2_ByteBD.Name = "Blast2_ByteBD";
             this.Blast2_ByteBD.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteBD.TabIndex = 9;
             this.Blast2_ByteBD.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteBA
             this.Blast2_ByteBA.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteBA.Location = new System.Drawing.Point(497, 29);
+            this.Blast2_ByteBA.Location = new System.Drawing.Point(760, 29);
             this.Blast2_ByteBA.Name = "Blast2_ByteBA";
             this.Blast2_ByteBA.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteBA.TabIndex = 10;
             this.Blast2_ByteBA.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteB7
             this.Blast2_ByteB7.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteB7.Location = new System.Drawing.Point(383, 29);
+            this.Blast2_ByteB7.Location = new System.Drawing.Point(641, 29);
             this.Blast2_ByteB7.Name = "Blast2_ByteB7";
             this.Blast2_ByteB7.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteB7.TabIndex = 11;
             this.Blast2_ByteB7.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteB4
             this.Blast2_ByteB4.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteB4.Location = new System.Drawing.Point(269, 29);
+            this.Blast2_ByteB4.Location = new System.Drawing.Point(522, 29);
             this.Blast2_ByteB4.Name = "Blast2_ByteB4";
             this.Blast2_ByteB4.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteB4.TabIndex = 12;
             this.Blast2_ByteB4.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteB1
             this.Blast2_ByteB1.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteB1.Location = new System.Drawing.Point(155, 29);
+            this.Blast2_ByteB1.Location = new System.Drawing.Point(403, 29);
             this.Blast2_ByteB1.Name = "Blast2_ByteB1";
             this.Blast2_ByteB1.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteB1.TabIndex = 13;
             this.Blast2_ByteB1.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteAE
             this.Blast2_ByteAE.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteAE.Location = new System.Drawing.Point(41, 29);
+            this.Blast2_ByteAE.Location = new System.Drawing.Point(284, 29);
             this.Blast2_ByteAE.Name = "Blast2_ByteAE";
             this.Blast2_ByteAE.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteAE.TabIndex = 14;
             this.Blast2_ByteAE.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteAB
             this.Blast2_ByteAB.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteAB.Location = new System.Drawing.Point(1067, 3);
+            this.Blast2_ByteAB.Location = new System.Drawing.Point(165, 29);
             this.Blast2_ByteAB.Name = "Blast2_ByteAB";
             this.Blast2_ByteAB.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteAB.TabIndex = 15;
             this.Blast2_ByteAB.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteA8
             this.Blast2_ByteA8.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteA8.Location = new System.Drawing.Point(953, 3);
+            this.Blast2_ByteA8.Location = new System.Drawing.Point(46, 29);
             this.Blast2_ByteA8.Name = "Blast2_ByteA8";
             this.Blast2_ByteA8.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteA8.TabIndex = 16;
             this.Blast2_ByteA8.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte99
             this.Blast2_Byte99.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte99.Location = new System.Drawing.Point(383, 3);
+            this.Blast2_Byte99.Location = new System.Drawing.Point(403, 3);
             this.Blast2_Byte99.Name = "Blast2_Byte99";
             this.Blast2_Byte99.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte99.TabIndex = 17;
             this.Blast2_Byte99.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte90
             this.Blast2_Byte90.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte90.Location = new System.Drawing.Point(41, 3);
+            this.Blast2_Byte90.Location = new System.Drawing.Point(46, 3);
             this.Blast2_Byte90.Name = "Blast2_Byte90";
             this.Blast2_Byte90.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte90.TabIndex = 18;
             this.Blast2_Byte90.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteA5
             this.Blast2_ByteA5.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteA5.Location = new System.Drawing.Point(839, 3);
+            this.Blast2_ByteA5.Location = new System.Drawing.Point(879, 3);
             this.Blast2_ByteA5.Name = "Blast2_ByteA5";
             this.Blast2_ByteA5.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteA5.TabIndex = 19;
             this.Blast2_ByteA5.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteA2
             this.Blast2_ByteA2.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteA2.Location = new System.Drawing.Point(725, 3);
+            this.Blast2_ByteA2.Location = new System.Drawing.Point(760, 3);
             this.Blast2_ByteA2.Name = "Blast2_ByteA2";
             this.Blast2_ByteA2.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteA2.TabIndex = 20;
             this.Blast2_ByteA2.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte9F
             this.Blast2_Byte9F.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte9F.Location = new System.Drawing.Point(611, 3);
+            this.Blast2_Byte9F.Location = new System.Drawing.Point(641, 3);
             this.Blast2_Byte9F.Name = "Blast2_Byte9F";
             this.Blast2_Byte9F.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte9F.TabIndex = 21;
             this.Blast2_Byte9F.ValueChanged += new System.EventHandler(this.UpdateValue);
             // TESTToolStripBtn
+            this.TESTToolStripBtn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.TESTToolStripBtn.Enabled = false;
             this.TESTToolStripBtn.Visible = false;
             this.TESTToolStripBtn.Name = "TESTToolStripBtn";
             this.TESTToolStripBtn.Text = "Semi Damaged List";
             this.TESTToolStripBtn.Click += new System.EventHandler(this.GetSemiDamagedList);
             // CharInfoImportBtn
-            this.CharInfoImportBtn.Location = new System.Drawing.Point(451, 19);
+            this.CharInfoImportBtn.Location = new System.Drawing.Point(462, 19);
             this.CharInfoImportBtn.Name = "CharInfoImportBtn";
             this.CharInfoImportBtn.Size = new System.Drawing.Size(107, 23);
             this.CharInfoImportBtn.TabIndex = 2;
@@ -18108,16 +18166,17 @@
             this.CharInfoImportBtn.Click += new System.EventHandler(this.ImportCharInfo);
             // CharInfoImportBox
             this.CharInfoImportBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.CharInfoImportBox.Location = new System.Drawing.Point(285, 19);
+            this.CharInfoImportBox.Location = new System.Drawing.Point(296, 19);
             this.CharInfoImportBox.Name = "CharInfoImportBox";
             this.CharInfoImportBox.Size = new System.Drawing.Size(160, 21);
             this.CharInfoImportBox.TabIndex = 3;
             // toolStripMenuItem2
+            this.toolStripMenuItem2.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.toolStripMenuItem2.Name = "toolStripMenuItem2";
             this.toolStripMenuItem2.Text = "Convert BT3 Paks to BT4";
             this.toolStripMenuItem2.Click += new System.EventHandler(this.ConvertBT3toBT4Paks);
             // button34
-            this.button34.Location = new System.Drawing.Point(498, 19);
+            this.button34.Location = new System.Drawing.Point(516, 19);
             this.button34.Name = "button34";
             this.button34.Size = new System.Drawing.Size(90, 23);
             this.button34.TabIndex = 9;
@@ -18125,90 +18184,90 @@
             this.button34.Click += new System.EventHandler(this.PlayAudio);
             // Blast2_Byte229
             this.Blast2_Byte229.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte229.Location = new System.Drawing.Point(383, 81);
+            this.Blast2_Byte229.Location = new System.Drawing.Point(165, 107);
             this.Blast2_Byte229.Name = "Blast2_Byte229";
             this.Blast2_Byte229.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte229.TabIndex = 22;
             this.Blast2_Byte229.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte226
             this.Blast2_Byte226.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte226.Location = new System.Drawing.Point(269, 81);
+            this.Blast2_Byte226.Location = new System.Drawing.Point(46, 107);
             this.Blast2_Byte226.Name = "Blast2_Byte226";
             this.Blast2_Byte226.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte226.TabIndex = 23;
             this.Blast2_Byte226.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte223
             this.Blast2_Byte223.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte223.Location = new System.Drawing.Point(155, 81);
+            this.Blast2_Byte223.Location = new System.Drawing.Point(879, 81);
             this.Blast2_Byte223.Name = "Blast2_Byte223";
             this.Blast2_Byte223.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte223.TabIndex = 24;
             this.Blast2_Byte223.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte165
             this.Blast2_Byte165.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte165.Location = new System.Drawing.Point(41, 81);
+            this.Blast2_Byte165.Location = new System.Drawing.Point(760, 81);
             this.Blast2_Byte165.Name = "Blast2_Byte165";
             this.Blast2_Byte165.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte165.TabIndex = 25;
             this.Blast2_Byte165.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte162
             this.Blast2_Byte162.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte162.Location = new System.Drawing.Point(1067, 55);
+            this.Blast2_Byte162.Location = new System.Drawing.Point(641, 81);
             this.Blast2_Byte162.Name = "Blast2_Byte162";
             this.Blast2_Byte162.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte162.TabIndex = 26;
             this.Blast2_Byte162.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte15F
             this.Blast2_Byte15F.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte15F.Location = new System.Drawing.Point(953, 55);
+            this.Blast2_Byte15F.Location = new System.Drawing.Point(522, 81);
             this.Blast2_Byte15F.Name = "Blast2_Byte15F";
             this.Blast2_Byte15F.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte15F.TabIndex = 27;
             this.Blast2_Byte15F.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte15C
             this.Blast2_Byte15C.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte15C.Location = new System.Drawing.Point(839, 55);
+            this.Blast2_Byte15C.Location = new System.Drawing.Point(403, 81);
             this.Blast2_Byte15C.Name = "Blast2_Byte15C";
             this.Blast2_Byte15C.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte15C.TabIndex = 28;
             this.Blast2_Byte15C.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte156
             this.Blast2_Byte156.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte156.Location = new System.Drawing.Point(725, 55);
+            this.Blast2_Byte156.Location = new System.Drawing.Point(284, 81);
             this.Blast2_Byte156.Name = "Blast2_Byte156";
             this.Blast2_Byte156.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte156.TabIndex = 29;
             this.Blast2_Byte156.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte153
             this.Blast2_Byte153.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte153.Location = new System.Drawing.Point(611, 55);
+            this.Blast2_Byte153.Location = new System.Drawing.Point(165, 81);
             this.Blast2_Byte153.Name = "Blast2_Byte153";
             this.Blast2_Byte153.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte153.TabIndex = 30;
             this.Blast2_Byte153.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte150
             this.Blast2_Byte150.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte150.Location = new System.Drawing.Point(497, 55);
+            this.Blast2_Byte150.Location = new System.Drawing.Point(46, 81);
             this.Blast2_Byte150.Name = "Blast2_Byte150";
             this.Blast2_Byte150.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte150.TabIndex = 31;
             this.Blast2_Byte150.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte13B
             this.Blast2_Byte13B.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte13B.Location = new System.Drawing.Point(383, 55);
+            this.Blast2_Byte13B.Location = new System.Drawing.Point(879, 55);
             this.Blast2_Byte13B.Name = "Blast2_Byte13B";
             this.Blast2_Byte13B.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte13B.TabIndex = 32;
             this.Blast2_Byte13B.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte138
             this.Blast2_Byte138.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte138.Location = new System.Drawing.Point(269, 55);
+            this.Blast2_Byte138.Location = new System.Drawing.Point(760, 55);
             this.Blast2_Byte138.Name = "Blast2_Byte138";
             this.Blast2_Byte138.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte138.TabIndex = 33;
             this.Blast2_Byte138.ValueChanged += new System.EventHandler(this.UpdateValue);
             // DBT_BaseImageID
-            this.DBT_BaseImageID.Location = new System.Drawing.Point(1106, 19);
+            this.DBT_BaseImageID.Location = new System.Drawing.Point(105, 445);
             this.DBT_BaseImageID.Name = "DBT_BaseImageID";
             this.DBT_BaseImageID.Size = new System.Drawing.Size(100, 20);
             this.DBT_BaseImageID.TabIndex = 11;
@@ -18221,6 +18280,7 @@
             this.SwapFoldersBtn.Text = "Swap Folders";
             this.SwapFoldersBtn.Click += new System.EventHandler(this.swapFolders);
             // DBTCreateBtn
+            this.DBTCreateBtn.ForeColor = System.Drawing.SystemColors.ControlLight;
             this.DBTCreateBtn.Name = "DBTCreateBtn";
             this.DBTCreateBtn.Text = "Create DBT from PNGs";
             this.DBTCreateBtn.Click += new System.EventHandler(this.DBTCreate);
@@ -18228,8 +18288,8 @@
             // MainCode
             // 
             this.AllowDrop = true;
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.ClientSize = new System.Drawing.Size(1264, 938);
             this.Controls.Add(this.TabControlManager);
             this.Controls.Add(this.toolStrip1);
