@@ -9875,7 +9875,7 @@
             this.label193.Location = new System.Drawing.Point(6, 47);
             this.label193.Name = "label193";
             this.label193.Size = new System.Drawing.Size(116, 17);
-            this.label193.Text = "Camara 4pmdl";
+            this.label193.Text = "Camera 4";
             // Blast2_ByteF8
             this.Blast2_ByteF8.Location = new System.Drawing.Point(323, 55);
             this.Blast2_ByteF8.Name = "Blast2_ByteF8";
@@ -9886,7 +9886,7 @@
             this.label192.Location = new System.Drawing.Point(684, 21);
             this.label192.Name = "label192";
             this.label192.Size = new System.Drawing.Size(116, 17);
-            this.label192.Text = "Camara 3pmdl";
+            this.label192.Text = "Camera 3";
             // Blast2_ByteEC
             this.Blast2_ByteEC.Location = new System.Drawing.Point(181, 55);
             this.Blast2_ByteEC.Name = "Blast2_ByteEC";
@@ -9897,7 +9897,7 @@
             this.label179.Location = new System.Drawing.Point(458, 21);
             this.label179.Name = "label179";
             this.label179.Size = new System.Drawing.Size(116, 17);
-            this.label179.Text = "Camara 2pmdl";
+            this.label179.Text = "Camera 2";
             // Blast2_ByteE0
             this.Blast2_ByteE0.Location = new System.Drawing.Point(39, 55);
             this.Blast2_ByteE0.Name = "Blast2_ByteE0";
@@ -9919,37 +9919,37 @@
             this.label191.Location = new System.Drawing.Point(232, 21);
             this.label191.Name = "label191";
             this.label191.Size = new System.Drawing.Size(116, 17);
-            this.label191.Text = "Camara 1pmdl";
+            this.label191.Text = "Camera 1";
             // label189
             this.label189.Location = new System.Drawing.Point(458, 73);
             this.label189.Name = "label189";
             this.label189.Size = new System.Drawing.Size(116, 17);
-            this.label189.Text = "Sumatoria Total";
+            this.label189.Text = "Total Sum";
             // label190
             this.label190.Location = new System.Drawing.Point(232, 73);
             this.label190.Name = "label190";
             this.label190.Size = new System.Drawing.Size(116, 17);
-            this.label190.Text = "Sumatoria";
+            this.label190.Text = "Sum";
             // label157
             this.label157.Location = new System.Drawing.Point(6, 73);
             this.label157.Name = "label157";
             this.label157.Size = new System.Drawing.Size(116, 17);
-            this.label157.Text = "Cant Paletas";
+            this.label157.Text = "Palettes";
             // label158
             this.label158.Location = new System.Drawing.Point(684, 47);
             this.label158.Name = "label158";
             this.label158.Size = new System.Drawing.Size(116, 17);
-            this.label158.Text = "Cant Brillos";
+            this.label158.Text = "Reflections";
             // label159
             this.label159.Location = new System.Drawing.Point(458, 47);
             this.label159.Name = "label159";
             this.label159.Size = new System.Drawing.Size(116, 17);
-            this.label159.Text = "Cant Sombreados";
+            this.label159.Text = "Shaders";
             // label160
             this.label160.Location = new System.Drawing.Point(232, 47);
             this.label160.Name = "label160";
             this.label160.Size = new System.Drawing.Size(116, 17);
-            this.label160.Text = "Cant Texturas";
+            this.label160.Text = "Textures";
             // label156
             this.label156.Location = new System.Drawing.Point(684, 73);
             this.label156.Name = "label156";
@@ -9958,12 +9958,12 @@
             // label155
             this.label155.Location = new System.Drawing.Point(212, 21);
             this.label155.Name = "label155";
-            this.label155.Size = new System.Drawing.Size(102, 17);
+            this.label155.Size = new System.Drawing.Size(95, 17);
             this.label155.Text = "Texture ID";
             // label154
-            this.label154.Location = new System.Drawing.Point(424, 21);
+            this.label154.Location = new System.Drawing.Point(417, 21);
             this.label154.Name = "label154";
-            this.label154.Size = new System.Drawing.Size(102, 17);
+            this.label154.Size = new System.Drawing.Size(95, 17);
             this.label154.Text = "Shader ID";
             // label153
             this.label153.Location = new System.Drawing.Point(232, 21);
@@ -10611,21 +10611,21 @@
             this.ExportFaldaBtn.Text = "Export Skirt";
             this.ExportFaldaBtn.Click += new System.EventHandler(this.ExportSkirtMdl);
             // IDShadeSkirtToAllBtn
-            this.IDShadeSkirtToAllBtn.Location = new System.Drawing.Point(571, 225);
+            this.IDShadeSkirtToAllBtn.Location = new System.Drawing.Point(557, 225);
             this.IDShadeSkirtToAllBtn.Name = "IDShadeSkirtToAllBtn";
             this.IDShadeSkirtToAllBtn.Size = new System.Drawing.Size(107, 23);
             this.IDShadeSkirtToAllBtn.TabIndex = 1;
             this.IDShadeSkirtToAllBtn.Text = "Shader to All";
             this.IDShadeSkirtToAllBtn.Click += new System.EventHandler(this.ChangeAllIDSombraFalda);
             // IDTexSkirtToAllBtn
-            this.IDTexSkirtToAllBtn.Location = new System.Drawing.Point(430, 225);
+            this.IDTexSkirtToAllBtn.Location = new System.Drawing.Point(416, 225);
             this.IDTexSkirtToAllBtn.Name = "IDTexSkirtToAllBtn";
             this.IDTexSkirtToAllBtn.Size = new System.Drawing.Size(135, 23);
             this.IDTexSkirtToAllBtn.TabIndex = 2;
             this.IDTexSkirtToAllBtn.Text = "Texture ID to All";
             this.IDTexSkirtToAllBtn.Click += new System.EventHandler(this.ChangeAllIDTexFalda);
             // IDTexFaldaBox
-            this.IDTexFaldaBox.Location = new System.Drawing.Point(318, 19);
+            this.IDTexFaldaBox.Location = new System.Drawing.Point(311, 19);
             this.IDTexFaldaBox.Name = "IDTexFaldaBox";
             this.IDTexFaldaBox.Size = new System.Drawing.Size(100, 20);
             this.IDTexFaldaBox.TabIndex = 3;
@@ -10640,19 +10640,19 @@
             this.label249.Size = new System.Drawing.Size(32, 17);
             this.label249.Text = "0x84";
             // AñadirFaldaBtn
-            this.AñadirFaldaBtn.Location = new System.Drawing.Point(684, 225);
+            this.AñadirFaldaBtn.Location = new System.Drawing.Point(670, 225);
             this.AñadirFaldaBtn.Name = "AñadirFaldaBtn";
             this.AñadirFaldaBtn.Size = new System.Drawing.Size(90, 23);
             this.AñadirFaldaBtn.TabIndex = 4;
             this.AñadirFaldaBtn.Text = "Add Skirt";
             this.AñadirFaldaBtn.Click += new System.EventHandler(this.AñadirFalda);
             // IDSombraFaldaBox
-            this.IDSombraFaldaBox.Location = new System.Drawing.Point(530, 19);
+            this.IDSombraFaldaBox.Location = new System.Drawing.Point(516, 19);
             this.IDSombraFaldaBox.Name = "IDSombraFaldaBox";
             this.IDSombraFaldaBox.Size = new System.Drawing.Size(100, 20);
             this.IDSombraFaldaBox.TabIndex = 5;
             // EliminarFaldaBtn
-            this.EliminarFaldaBtn.Location = new System.Drawing.Point(780, 225);
+            this.EliminarFaldaBtn.Location = new System.Drawing.Point(766, 225);
             this.EliminarFaldaBtn.Name = "EliminarFaldaBtn";
             this.EliminarFaldaBtn.Size = new System.Drawing.Size(100, 23);
             this.EliminarFaldaBtn.TabIndex = 6;
@@ -10679,7 +10679,7 @@
             this.GrupoFalda.Controls.Add(this.label430);
             this.GrupoFalda.Location = new System.Drawing.Point(3, 3);
             this.GrupoFalda.Name = "GrupoFalda";
-            this.GrupoFalda.Size = new System.Drawing.Size(886, 283);
+            this.GrupoFalda.Size = new System.Drawing.Size(872, 283);
             this.GrupoFalda.Text = "Skirt";
             // ListaFalda
             this.ListaFalda.Location = new System.Drawing.Point(6, 19);
@@ -13801,10 +13801,10 @@
             this.QuotesFileGB.Size = new System.Drawing.Size(865, 46);
             this.QuotesFileGB.Text = "";
             // label431
-            this.label431.Location = new System.Drawing.Point(636, 21);
+            this.label431.Location = new System.Drawing.Point(622, 21);
             this.label431.Name = "label431";
-            this.label431.Size = new System.Drawing.Size(102, 17);
-            this.label431.Text = "Skirt Parent 1";
+            this.label431.Size = new System.Drawing.Size(95, 17);
+            this.label431.Text = "Parent Bone 1";
             // QuotesByte_3
             this.QuotesByte_3.Location = new System.Drawing.Point(791, 19);
             this.QuotesByte_3.Name = "QuotesByte_3";
@@ -13813,10 +13813,10 @@
             this.QuotesByte_3.Text = "Byte 3";
             this.QuotesByte_3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label430
-            this.label430.Location = new System.Drawing.Point(218, 227);
+            this.label430.Location = new System.Drawing.Point(211, 227);
             this.label430.Name = "label430";
-            this.label430.Size = new System.Drawing.Size(102, 17);
-            this.label430.Text = "Skirt Parent 3";
+            this.label430.Size = new System.Drawing.Size(95, 17);
+            this.label430.Text = "Parent Bone 3";
             // QuotesByte_1
             this.QuotesByte_1.Location = new System.Drawing.Point(480, 19);
             this.QuotesByte_1.Name = "QuotesByte_1";
@@ -13827,8 +13827,8 @@
             // label429
             this.label429.Location = new System.Drawing.Point(6, 227);
             this.label429.Name = "label429";
-            this.label429.Size = new System.Drawing.Size(102, 17);
-            this.label429.Text = "Skirt Parent 2";
+            this.label429.Size = new System.Drawing.Size(95, 17);
+            this.label429.Text = "Parent Bone 2";
             // QuotesChara
             this.QuotesChara.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.QuotesChara.Location = new System.Drawing.Point(77, 19);
@@ -15063,7 +15063,7 @@
             this.label461.Size = new System.Drawing.Size(32, 17);
             this.label461.Text = "0x1E";
             // SkirtParentBox1
-            this.SkirtParentBox1.Location = new System.Drawing.Point(742, 19);
+            this.SkirtParentBox1.Location = new System.Drawing.Point(721, 19);
             this.SkirtParentBox1.Name = "SkirtParentBox1";
             this.SkirtParentBox1.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox1.TabIndex = 10;
@@ -15074,7 +15074,7 @@
             this.label463.Size = new System.Drawing.Size(32, 17);
             this.label463.Text = "0x1D";
             // SkirtParentBox3
-            this.SkirtParentBox3.Location = new System.Drawing.Point(324, 225);
+            this.SkirtParentBox3.Location = new System.Drawing.Point(310, 225);
             this.SkirtParentBox3.Name = "SkirtParentBox3";
             this.SkirtParentBox3.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox3.TabIndex = 11;
@@ -15085,7 +15085,7 @@
             this.label462.Size = new System.Drawing.Size(32, 17);
             this.label462.Text = "0x1C";
             // SkirtParentBox2
-            this.SkirtParentBox2.Location = new System.Drawing.Point(112, 225);
+            this.SkirtParentBox2.Location = new System.Drawing.Point(105, 225);
             this.SkirtParentBox2.Name = "SkirtParentBox2";
             this.SkirtParentBox2.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox2.TabIndex = 12;
