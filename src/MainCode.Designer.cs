@@ -1832,9 +1832,7 @@
             this.label289 = new System.Windows.Forms.Label();
             this.CNF3_00 = new System.Windows.Forms.TextBox();
             this.label508 = new System.Windows.Forms.Label();
-            this.ItemEquipTab = new System.Windows.Forms.TabControl();
             this.tabPage74 = new System.Windows.Forms.TabPage();
-            this.tabPage76 = new System.Windows.Forms.TabPage();
             this.Item21Param7 = new System.Windows.Forms.CheckBox();
             this.Item21Param1 = new System.Windows.Forms.CheckBox();
             this.Item21Param8 = new System.Windows.Forms.CheckBox();
@@ -1843,7 +1841,6 @@
             this.Item21Param3 = new System.Windows.Forms.CheckBox();
             this.Item21Param5 = new System.Windows.Forms.CheckBox();
             this.Item21Param4 = new System.Windows.Forms.CheckBox();
-            this.tabPage77 = new System.Windows.Forms.TabPage();
             this.Item22Param7 = new System.Windows.Forms.CheckBox();
             this.Item22Param1 = new System.Windows.Forms.CheckBox();
             this.Item22Param8 = new System.Windows.Forms.CheckBox();
@@ -1852,7 +1849,6 @@
             this.Item22Param3 = new System.Windows.Forms.CheckBox();
             this.Item22Param5 = new System.Windows.Forms.CheckBox();
             this.Item22Param4 = new System.Windows.Forms.CheckBox();
-            this.tabPage78 = new System.Windows.Forms.TabPage();
             this.Item23Param7 = new System.Windows.Forms.CheckBox();
             this.Item23Param1 = new System.Windows.Forms.CheckBox();
             this.Item23Param8 = new System.Windows.Forms.CheckBox();
@@ -2253,11 +2249,7 @@
             this.groupBox52.SuspendLayout();
             this.groupBox54.SuspendLayout();
             this.tabPage65.SuspendLayout();
-            this.ItemEquipTab.SuspendLayout();
             this.tabPage74.SuspendLayout();
-            this.tabPage76.SuspendLayout();
-            this.tabPage77.SuspendLayout();
-            this.tabPage78.SuspendLayout();
             this.groupBox56.SuspendLayout();
             this.AnimationFileName.SuspendLayout();
             this.tabControl5.SuspendLayout();
@@ -2580,7 +2572,7 @@
             this.groupBox1.Controls.Add(this.label316);
             this.groupBox1.Location = new System.Drawing.Point(3, 3);
             this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(1120, 474);
+            this.groupBox1.Size = new System.Drawing.Size(252, 775);
             this.groupBox1.Text = "Images";
             // ImageList
             this.ImageList.Location = new System.Drawing.Point(6, 19);
@@ -2602,7 +2594,7 @@
             // PictureDBT
             this.PictureDBT.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
             this.PictureDBT.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.PictureDBT.Location = new System.Drawing.Point(1320, 120);
+            this.PictureDBT.Location = new System.Drawing.Point(452, 120);
             this.PictureDBT.Name = "PictureDBT";
             this.PictureDBT.Size = new System.Drawing.Size(256, 256);
             // panel1
@@ -2611,34 +2603,34 @@
             this.panel1.Controls.Add(this.groupBox39);
             this.panel1.Controls.Add(this.tabControl4);
             this.panel1.Controls.Add(this.progressBar1);
-            this.panel1.Location = new System.Drawing.Point(281, 3);
+            this.panel1.Location = new System.Drawing.Point(3, 534);
             this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(950, 796);
+            this.panel1.Size = new System.Drawing.Size(1214, 770);
             this.panel1.TabIndex = 0;
             // DBT_UnionBox
-            this.DBT_UnionBox.Location = new System.Drawing.Point(761, 19);
+            this.DBT_UnionBox.Location = new System.Drawing.Point(105, 497);
             this.DBT_UnionBox.Name = "DBT_UnionBox";
             this.DBT_UnionBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_UnionBox.TabIndex = 1;
             this.DBT_UnionBox.TextChanged += new System.EventHandler(this.changeUnion);
             // label3
-            this.label3.Location = new System.Drawing.Point(662, 21);
+            this.label3.Location = new System.Drawing.Point(6, 499);
             this.label3.Name = "label3";
             this.label3.Size = new System.Drawing.Size(95, 17);
             this.label3.Text = "Union";
             // DBT_GlowBox
-            this.DBT_GlowBox.Location = new System.Drawing.Point(556, 19);
+            this.DBT_GlowBox.Location = new System.Drawing.Point(105, 471);
             this.DBT_GlowBox.Name = "DBT_GlowBox";
             this.DBT_GlowBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_GlowBox.TabIndex = 2;
             this.DBT_GlowBox.TextChanged += new System.EventHandler(this.changeGlow);
             // label2
-            this.label2.Location = new System.Drawing.Point(457, 21);
+            this.label2.Location = new System.Drawing.Point(6, 473);
             this.label2.Name = "label2";
             this.label2.Size = new System.Drawing.Size(95, 17);
             this.label2.Text = "Glow";
             // DBT_IDBox
-            this.DBT_IDBox.Location = new System.Drawing.Point(351, 19);
+            this.DBT_IDBox.Location = new System.Drawing.Point(105, 445);
             this.DBT_IDBox.Name = "DBT_IDBox";
             this.DBT_IDBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_IDBox.TabIndex = 3;
@@ -2658,7 +2650,6 @@
             this.TabPage_HKBParam.Text = "Tab Page HKB Param";
             // TabPage_ZITems
             this.TabPage_ZITems.Controls.Add(this.groupBox2);
-            this.TabPage_ZITems.Controls.Add(this.ItemEquipTab);
             this.TabPage_ZITems.Controls.Add(this.ZITemsTab);
             this.TabPage_ZITems.AutoScroll = true;
             this.TabPage_ZITems.Name = "TabPage_ZITems";
@@ -2793,7 +2784,7 @@
             this.HealthBars.TabIndex = 0;
             this.HealthBars.TextChanged += new System.EventHandler(this.UpdateValue);
             // label36
-            this.label36.Location = new System.Drawing.Point(252, 21);
+            this.label36.Location = new System.Drawing.Point(6, 447);
             this.label36.Name = "label36";
             this.label36.Size = new System.Drawing.Size(95, 17);
             this.label36.Text = "Material";
@@ -2848,35 +2839,35 @@
             this.label24.Size = new System.Drawing.Size(88, 17);
             this.label24.Text = "Character";
             // label23
-            this.label23.Location = new System.Drawing.Point(522, 75);
+            this.label23.Location = new System.Drawing.Point(6, 75);
             this.label23.Name = "label23";
             this.label23.Size = new System.Drawing.Size(88, 17);
             this.label23.Text = "Camera 3";
             // CameraBox3
-            this.CameraBox3.Location = new System.Drawing.Point(614, 73);
+            this.CameraBox3.Location = new System.Drawing.Point(98, 73);
             this.CameraBox3.Name = "CameraBox3";
             this.CameraBox3.Size = new System.Drawing.Size(100, 20);
             this.CameraBox3.TabIndex = 0;
             this.CameraBox3.TextChanged += new System.EventHandler(this.UpdateValue);
             // CameraBox2
-            this.CameraBox2.Location = new System.Drawing.Point(356, 73);
+            this.CameraBox2.Location = new System.Drawing.Point(872, 46);
             this.CameraBox2.Name = "CameraBox2";
             this.CameraBox2.Size = new System.Drawing.Size(100, 20);
             this.CameraBox2.TabIndex = 1;
             this.CameraBox2.TextChanged += new System.EventHandler(this.UpdateValue);
             // label20
-            this.label20.Location = new System.Drawing.Point(264, 75);
+            this.label20.Location = new System.Drawing.Point(780, 48);
             this.label20.Name = "label20";
             this.label20.Size = new System.Drawing.Size(88, 17);
             this.label20.Text = "Camera 2";
             // CameraBox1
-            this.CameraBox1.Location = new System.Drawing.Point(98, 73);
+            this.CameraBox1.Location = new System.Drawing.Point(614, 46);
             this.CameraBox1.Name = "CameraBox1";
             this.CameraBox1.Size = new System.Drawing.Size(100, 20);
             this.CameraBox1.TabIndex = 2;
             this.CameraBox1.TextChanged += new System.EventHandler(this.UpdateValue);
             // label18
-            this.label18.Location = new System.Drawing.Point(6, 75);
+            this.label18.Location = new System.Drawing.Point(522, 48);
             this.label18.Name = "label18";
             this.label18.Size = new System.Drawing.Size(88, 17);
             this.label18.Text = "Camera 1";
@@ -3005,14 +2996,14 @@
             this.label5.Text = "Price EZ1";
             // EZSpacesBox_0E
             this.EZSpacesBox_0E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.EZSpacesBox_0E.Location = new System.Drawing.Point(614, 46);
+            this.EZSpacesBox_0E.Location = new System.Drawing.Point(356, 46);
             this.EZSpacesBox_0E.Name = "EZSpacesBox_0E";
             this.EZSpacesBox_0E.Size = new System.Drawing.Size(160, 21);
             this.EZSpacesBox_0E.TabIndex = 3;
             this.EZSpacesBox_0E.Items.AddRange(new object[] {
             "0", "1", "2", "3", "4", "5", "6", "7"});
             // label4
-            this.label4.Location = new System.Drawing.Point(522, 48);
+            this.label4.Location = new System.Drawing.Point(264, 48);
             this.label4.Name = "label4";
             this.label4.Size = new System.Drawing.Size(88, 17);
             this.label4.Text = "Z-Item Slots";
@@ -3074,7 +3065,7 @@
             this.groupBox6.Controls.Add(this.CharInfoImportBox);
             this.groupBox6.Controls.Add(this.CharInfoImportBtn);
             this.groupBox6.Controls.Add(this.label510);
-            this.groupBox6.Location = new System.Drawing.Point(350, 214);
+            this.groupBox6.Location = new System.Drawing.Point(350, 322);
             this.groupBox6.Name = "groupBox6";
             this.groupBox6.Size = new System.Drawing.Size(575, 48);
             this.groupBox6.Text = "Record";
@@ -3091,7 +3082,7 @@
             this.groupBox5.Controls.Add(this.label15);
             this.groupBox5.Controls.Add(this.label16);
             this.groupBox5.Controls.Add(this.label17);
-            this.groupBox5.Location = new System.Drawing.Point(3, 214);
+            this.groupBox5.Location = new System.Drawing.Point(3, 322);
             this.groupBox5.Name = "groupBox5";
             this.groupBox5.Size = new System.Drawing.Size(341, 299);
             this.groupBox5.Text = "Restrictions";
@@ -3110,7 +3101,7 @@
             this.groupBox4.Controls.Add(this.label11);
             this.groupBox4.Controls.Add(this.label12);
             this.groupBox4.Controls.Add(this.label13);
-            this.groupBox4.Location = new System.Drawing.Point(3, 137);
+            this.groupBox4.Location = new System.Drawing.Point(3, 245);
             this.groupBox4.Name = "groupBox4";
             this.groupBox4.Size = new System.Drawing.Size(1068, 71);
             this.groupBox4.Text = "Z-Item Prices";
@@ -3135,54 +3126,54 @@
             this.groupBox3.Controls.Add(this.label18);
             this.groupBox3.Controls.Add(this.label20);
             this.groupBox3.Controls.Add(this.label23);
-            this.groupBox3.Location = new System.Drawing.Point(374, 3);
+            this.groupBox3.Location = new System.Drawing.Point(3, 137);
             this.groupBox3.Name = "groupBox3";
-            this.groupBox3.Size = new System.Drawing.Size(780, 128);
+            this.groupBox3.Size = new System.Drawing.Size(1038, 102);
             this.groupBox3.Text = "Character";
             // Item20Param7
-            this.Item20Param7.Location = new System.Drawing.Point(3, 141);
+            this.Item20Param7.Location = new System.Drawing.Point(447, 3);
             this.Item20Param7.Name = "Item20Param7";
             this.Item20Param7.Size = new System.Drawing.Size(68, 17);
             this.Item20Param7.TabIndex = 0;
             this.Item20Param7.Text = "0x14.7";
             this.Item20Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param8
-            this.Item20Param8.Location = new System.Drawing.Point(3, 164);
+            this.Item20Param8.Location = new System.Drawing.Point(521, 3);
             this.Item20Param8.Name = "Item20Param8";
             this.Item20Param8.Size = new System.Drawing.Size(68, 17);
             this.Item20Param8.TabIndex = 1;
             this.Item20Param8.Text = "0x14.8";
             this.Item20Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param6
-            this.Item20Param6.Location = new System.Drawing.Point(3, 118);
+            this.Item20Param6.Location = new System.Drawing.Point(373, 3);
             this.Item20Param6.Name = "Item20Param6";
             this.Item20Param6.Size = new System.Drawing.Size(68, 17);
             this.Item20Param6.TabIndex = 2;
             this.Item20Param6.Text = "0x14.6";
             this.Item20Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param5
-            this.Item20Param5.Location = new System.Drawing.Point(3, 95);
+            this.Item20Param5.Location = new System.Drawing.Point(299, 3);
             this.Item20Param5.Name = "Item20Param5";
             this.Item20Param5.Size = new System.Drawing.Size(68, 17);
             this.Item20Param5.TabIndex = 3;
             this.Item20Param5.Text = "0x14.5";
             this.Item20Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param4
-            this.Item20Param4.Location = new System.Drawing.Point(3, 72);
+            this.Item20Param4.Location = new System.Drawing.Point(225, 3);
             this.Item20Param4.Name = "Item20Param4";
             this.Item20Param4.Size = new System.Drawing.Size(68, 17);
             this.Item20Param4.TabIndex = 4;
             this.Item20Param4.Text = "0x14.4";
             this.Item20Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param3
-            this.Item20Param3.Location = new System.Drawing.Point(3, 49);
+            this.Item20Param3.Location = new System.Drawing.Point(151, 3);
             this.Item20Param3.Name = "Item20Param3";
             this.Item20Param3.Size = new System.Drawing.Size(68, 17);
             this.Item20Param3.TabIndex = 5;
             this.Item20Param3.Text = "0x14.3";
             this.Item20Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item20Param2
-            this.Item20Param2.Location = new System.Drawing.Point(3, 26);
+            this.Item20Param2.Location = new System.Drawing.Point(77, 3);
             this.Item20Param2.Name = "Item20Param2";
             this.Item20Param2.Size = new System.Drawing.Size(68, 17);
             this.Item20Param2.TabIndex = 6;
@@ -3200,160 +3191,161 @@
             this.ZITemsTab.Controls.Add(this.tabPage3);
             this.ZITemsTab.Controls.Add(this.tabPage4);
             this.ZITemsTab.Controls.Add(this.tabPage2);
-            this.ZITemsTab.Location = new System.Drawing.Point(3, 771);
+            this.ZITemsTab.Controls.Add(this.tabPage74);
+            this.ZITemsTab.Location = new System.Drawing.Point(3, 108);
             this.ZITemsTab.Name = "ZITemsTab";
             this.ZITemsTab.Size = new System.Drawing.Size(600, 118);
             this.ZITemsTab.TabIndex = 0;
             // tabPage1
-            this.tabPage1.Controls.Add(this.Item36Param1);
-            this.tabPage1.Controls.Add(this.Item36Param2);
-            this.tabPage1.Controls.Add(this.Item36Param3);
-            this.tabPage1.Controls.Add(this.Item36Param4);
-            this.tabPage1.Controls.Add(this.Item36Param5);
-            this.tabPage1.Controls.Add(this.Item36Param6);
-            this.tabPage1.Controls.Add(this.Item36Param7);
-            this.tabPage1.Controls.Add(this.Item36Param8);
-            this.tabPage1.Controls.Add(this.Item37Param1);
-            this.tabPage1.Controls.Add(this.Item37Param2);
-            this.tabPage1.Controls.Add(this.Item37Param3);
-            this.tabPage1.Controls.Add(this.Item37Param4);
-            this.tabPage1.Controls.Add(this.Item37Param5);
-            this.tabPage1.Controls.Add(this.Item37Param6);
-            this.tabPage1.Controls.Add(this.Item37Param7);
-            this.tabPage1.Controls.Add(this.Item37Param8);
-            this.tabPage1.Controls.Add(this.Item38Param1);
-            this.tabPage1.Controls.Add(this.Item38Param2);
-            this.tabPage1.Controls.Add(this.Item38Param3);
-            this.tabPage1.Controls.Add(this.Item38Param4);
-            this.tabPage1.Controls.Add(this.Item38Param5);
-            this.tabPage1.Controls.Add(this.Item38Param6);
-            this.tabPage1.Controls.Add(this.Item38Param7);
-            this.tabPage1.Controls.Add(this.Item38Param8);
-            this.tabPage1.Controls.Add(this.Item39Param1);
-            this.tabPage1.Controls.Add(this.Item39Param2);
-            this.tabPage1.Controls.Add(this.Item39Param3);
-            this.tabPage1.Controls.Add(this.Item39Param4);
-            this.tabPage1.Controls.Add(this.Item39Param5);
-            this.tabPage1.Controls.Add(this.Item39Param6);
-            this.tabPage1.Controls.Add(this.Item39Param7);
-            this.tabPage1.Controls.Add(this.Item39Param8);
+            this.tabPage1.Controls.Add(this.Item20Param1);
+            this.tabPage1.Controls.Add(this.Item20Param2);
+            this.tabPage1.Controls.Add(this.Item20Param3);
+            this.tabPage1.Controls.Add(this.Item20Param4);
+            this.tabPage1.Controls.Add(this.Item20Param5);
+            this.tabPage1.Controls.Add(this.Item20Param6);
+            this.tabPage1.Controls.Add(this.Item20Param7);
+            this.tabPage1.Controls.Add(this.Item20Param8);
+            this.tabPage1.Controls.Add(this.Item21Param1);
+            this.tabPage1.Controls.Add(this.Item21Param2);
+            this.tabPage1.Controls.Add(this.Item21Param3);
+            this.tabPage1.Controls.Add(this.Item21Param4);
+            this.tabPage1.Controls.Add(this.Item21Param5);
+            this.tabPage1.Controls.Add(this.Item21Param6);
+            this.tabPage1.Controls.Add(this.Item21Param7);
+            this.tabPage1.Controls.Add(this.Item21Param8);
+            this.tabPage1.Controls.Add(this.Item22Param1);
+            this.tabPage1.Controls.Add(this.Item22Param2);
+            this.tabPage1.Controls.Add(this.Item22Param3);
+            this.tabPage1.Controls.Add(this.Item22Param4);
+            this.tabPage1.Controls.Add(this.Item22Param5);
+            this.tabPage1.Controls.Add(this.Item22Param6);
+            this.tabPage1.Controls.Add(this.Item22Param7);
+            this.tabPage1.Controls.Add(this.Item22Param8);
+            this.tabPage1.Controls.Add(this.Item23Param1);
+            this.tabPage1.Controls.Add(this.Item23Param2);
+            this.tabPage1.Controls.Add(this.Item23Param3);
+            this.tabPage1.Controls.Add(this.Item23Param4);
+            this.tabPage1.Controls.Add(this.Item23Param5);
+            this.tabPage1.Controls.Add(this.Item23Param6);
+            this.tabPage1.Controls.Add(this.Item23Param7);
+            this.tabPage1.Controls.Add(this.Item23Param8);
             this.tabPage1.Name = "tabPage1";
             this.tabPage1.Size = new System.Drawing.Size(592, 92);
-            this.tabPage1.Text = "0x24-0x27";
+            this.tabPage1.Text = "0x14-0x17";
             // Item30Param8
-            this.Item30Param8.Location = new System.Drawing.Point(3, 532);
+            this.Item30Param8.Location = new System.Drawing.Point(521, 49);
             this.Item30Param8.Name = "Item30Param8";
             this.Item30Param8.Size = new System.Drawing.Size(68, 17);
             this.Item30Param8.TabIndex = 0;
             this.Item30Param8.Text = "0x1E.8";
             this.Item30Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param7
-            this.Item30Param7.Location = new System.Drawing.Point(3, 509);
+            this.Item30Param7.Location = new System.Drawing.Point(447, 49);
             this.Item30Param7.Name = "Item30Param7";
             this.Item30Param7.Size = new System.Drawing.Size(68, 17);
             this.Item30Param7.TabIndex = 1;
             this.Item30Param7.Text = "0x1E.7";
             this.Item30Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param5
-            this.Item30Param5.Location = new System.Drawing.Point(3, 463);
+            this.Item30Param5.Location = new System.Drawing.Point(299, 49);
             this.Item30Param5.Name = "Item30Param5";
             this.Item30Param5.Size = new System.Drawing.Size(68, 17);
             this.Item30Param5.TabIndex = 2;
             this.Item30Param5.Text = "0x1E.5";
             this.Item30Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param3
-            this.Item30Param3.Location = new System.Drawing.Point(3, 417);
+            this.Item30Param3.Location = new System.Drawing.Point(151, 49);
             this.Item30Param3.Name = "Item30Param3";
             this.Item30Param3.Size = new System.Drawing.Size(68, 17);
             this.Item30Param3.TabIndex = 3;
             this.Item30Param3.Text = "0x1E.3";
             this.Item30Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param7
-            this.Item29Param7.Location = new System.Drawing.Point(3, 325);
+            this.Item29Param7.Location = new System.Drawing.Point(447, 26);
             this.Item29Param7.Name = "Item29Param7";
             this.Item29Param7.Size = new System.Drawing.Size(68, 17);
             this.Item29Param7.TabIndex = 4;
             this.Item29Param7.Text = "0x1D.7";
             this.Item29Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param6
-            this.Item29Param6.Location = new System.Drawing.Point(3, 302);
+            this.Item29Param6.Location = new System.Drawing.Point(373, 26);
             this.Item29Param6.Name = "Item29Param6";
             this.Item29Param6.Size = new System.Drawing.Size(68, 17);
             this.Item29Param6.TabIndex = 5;
             this.Item29Param6.Text = "0x1D.6";
             this.Item29Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param5
-            this.Item29Param5.Location = new System.Drawing.Point(3, 279);
+            this.Item29Param5.Location = new System.Drawing.Point(299, 26);
             this.Item29Param5.Name = "Item29Param5";
             this.Item29Param5.Size = new System.Drawing.Size(68, 17);
             this.Item29Param5.TabIndex = 6;
             this.Item29Param5.Text = "0x1D.5";
             this.Item29Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param4
-            this.Item29Param4.Location = new System.Drawing.Point(3, 256);
+            this.Item29Param4.Location = new System.Drawing.Point(225, 26);
             this.Item29Param4.Name = "Item29Param4";
             this.Item29Param4.Size = new System.Drawing.Size(68, 17);
             this.Item29Param4.TabIndex = 7;
             this.Item29Param4.Text = "0x1D.4";
             this.Item29Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param2
-            this.Item29Param2.Location = new System.Drawing.Point(3, 210);
+            this.Item29Param2.Location = new System.Drawing.Point(77, 26);
             this.Item29Param2.Name = "Item29Param2";
             this.Item29Param2.Size = new System.Drawing.Size(68, 17);
             this.Item29Param2.TabIndex = 8;
             this.Item29Param2.Text = "0x1D.2";
             this.Item29Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param1
-            this.Item29Param1.Location = new System.Drawing.Point(3, 187);
+            this.Item29Param1.Location = new System.Drawing.Point(3, 26);
             this.Item29Param1.Name = "Item29Param1";
             this.Item29Param1.Size = new System.Drawing.Size(68, 17);
             this.Item29Param1.TabIndex = 9;
             this.Item29Param1.Text = "0x1D.1";
             this.Item29Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param8
-            this.Item28Param8.Location = new System.Drawing.Point(3, 164);
+            this.Item28Param8.Location = new System.Drawing.Point(521, 3);
             this.Item28Param8.Name = "Item28Param8";
             this.Item28Param8.Size = new System.Drawing.Size(68, 17);
             this.Item28Param8.TabIndex = 10;
             this.Item28Param8.Text = "0x1C.8";
             this.Item28Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param7
-            this.Item28Param7.Location = new System.Drawing.Point(3, 141);
+            this.Item28Param7.Location = new System.Drawing.Point(447, 3);
             this.Item28Param7.Name = "Item28Param7";
             this.Item28Param7.Size = new System.Drawing.Size(68, 17);
             this.Item28Param7.TabIndex = 11;
             this.Item28Param7.Text = "0x1C.7";
             this.Item28Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param6
-            this.Item28Param6.Location = new System.Drawing.Point(3, 118);
+            this.Item28Param6.Location = new System.Drawing.Point(373, 3);
             this.Item28Param6.Name = "Item28Param6";
             this.Item28Param6.Size = new System.Drawing.Size(68, 17);
             this.Item28Param6.TabIndex = 12;
             this.Item28Param6.Text = "0x1C.6";
             this.Item28Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param5
-            this.Item28Param5.Location = new System.Drawing.Point(3, 95);
+            this.Item28Param5.Location = new System.Drawing.Point(299, 3);
             this.Item28Param5.Name = "Item28Param5";
             this.Item28Param5.Size = new System.Drawing.Size(68, 17);
             this.Item28Param5.TabIndex = 13;
             this.Item28Param5.Text = "0x1C.5";
             this.Item28Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param4
-            this.Item28Param4.Location = new System.Drawing.Point(3, 72);
+            this.Item28Param4.Location = new System.Drawing.Point(225, 3);
             this.Item28Param4.Name = "Item28Param4";
             this.Item28Param4.Size = new System.Drawing.Size(68, 17);
             this.Item28Param4.TabIndex = 14;
             this.Item28Param4.Text = "0x1C.4";
             this.Item28Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param3
-            this.Item28Param3.Location = new System.Drawing.Point(3, 49);
+            this.Item28Param3.Location = new System.Drawing.Point(151, 3);
             this.Item28Param3.Name = "Item28Param3";
             this.Item28Param3.Size = new System.Drawing.Size(68, 17);
             this.Item28Param3.TabIndex = 15;
             this.Item28Param3.Text = "0x1C.3";
             this.Item28Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item28Param2
-            this.Item28Param2.Location = new System.Drawing.Point(3, 26);
+            this.Item28Param2.Location = new System.Drawing.Point(77, 3);
             this.Item28Param2.Name = "Item28Param2";
             this.Item28Param2.Size = new System.Drawing.Size(68, 17);
             this.Item28Param2.TabIndex = 16;
@@ -3367,154 +3359,154 @@
             this.Item28Param1.Text = "0x1C.1";
             this.Item28Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param8
-            this.Item27Param8.Location = new System.Drawing.Point(3, 716);
+            this.Item27Param8.Location = new System.Drawing.Point(521, 72);
             this.Item27Param8.Name = "Item27Param8";
             this.Item27Param8.Size = new System.Drawing.Size(68, 17);
             this.Item27Param8.TabIndex = 0;
             this.Item27Param8.Text = "0x1B.8";
             this.Item27Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param7
-            this.Item27Param7.Location = new System.Drawing.Point(3, 693);
+            this.Item27Param7.Location = new System.Drawing.Point(447, 72);
             this.Item27Param7.Name = "Item27Param7";
             this.Item27Param7.Size = new System.Drawing.Size(68, 17);
             this.Item27Param7.TabIndex = 1;
             this.Item27Param7.Text = "0x1B.7";
             this.Item27Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param6
-            this.Item27Param6.Location = new System.Drawing.Point(3, 670);
+            this.Item27Param6.Location = new System.Drawing.Point(373, 72);
             this.Item27Param6.Name = "Item27Param6";
             this.Item27Param6.Size = new System.Drawing.Size(68, 17);
             this.Item27Param6.TabIndex = 2;
             this.Item27Param6.Text = "0x1B.6";
             this.Item27Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param5
-            this.Item27Param5.Location = new System.Drawing.Point(3, 647);
+            this.Item27Param5.Location = new System.Drawing.Point(299, 72);
             this.Item27Param5.Name = "Item27Param5";
             this.Item27Param5.Size = new System.Drawing.Size(68, 17);
             this.Item27Param5.TabIndex = 3;
             this.Item27Param5.Text = "0x1B.5";
             this.Item27Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param4
-            this.Item27Param4.Location = new System.Drawing.Point(3, 624);
+            this.Item27Param4.Location = new System.Drawing.Point(225, 72);
             this.Item27Param4.Name = "Item27Param4";
             this.Item27Param4.Size = new System.Drawing.Size(68, 17);
             this.Item27Param4.TabIndex = 4;
             this.Item27Param4.Text = "0x1B.4";
             this.Item27Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param3
-            this.Item27Param3.Location = new System.Drawing.Point(3, 601);
+            this.Item27Param3.Location = new System.Drawing.Point(151, 72);
             this.Item27Param3.Name = "Item27Param3";
             this.Item27Param3.Size = new System.Drawing.Size(68, 17);
             this.Item27Param3.TabIndex = 5;
             this.Item27Param3.Text = "0x1B.3";
             this.Item27Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param2
-            this.Item27Param2.Location = new System.Drawing.Point(3, 578);
+            this.Item27Param2.Location = new System.Drawing.Point(77, 72);
             this.Item27Param2.Name = "Item27Param2";
             this.Item27Param2.Size = new System.Drawing.Size(68, 17);
             this.Item27Param2.TabIndex = 6;
             this.Item27Param2.Text = "0x1B.2";
             this.Item27Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param8
-            this.Item26Param8.Location = new System.Drawing.Point(3, 532);
+            this.Item26Param8.Location = new System.Drawing.Point(521, 49);
             this.Item26Param8.Name = "Item26Param8";
             this.Item26Param8.Size = new System.Drawing.Size(68, 17);
             this.Item26Param8.TabIndex = 7;
             this.Item26Param8.Text = "0x1A.8";
             this.Item26Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param7
-            this.Item26Param7.Location = new System.Drawing.Point(3, 509);
+            this.Item26Param7.Location = new System.Drawing.Point(447, 49);
             this.Item26Param7.Name = "Item26Param7";
             this.Item26Param7.Size = new System.Drawing.Size(68, 17);
             this.Item26Param7.TabIndex = 8;
             this.Item26Param7.Text = "0x1A.7";
             this.Item26Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param6
-            this.Item26Param6.Location = new System.Drawing.Point(3, 486);
+            this.Item26Param6.Location = new System.Drawing.Point(373, 49);
             this.Item26Param6.Name = "Item26Param6";
             this.Item26Param6.Size = new System.Drawing.Size(68, 17);
             this.Item26Param6.TabIndex = 9;
             this.Item26Param6.Text = "0x1A.6";
             this.Item26Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param4
-            this.Item26Param4.Location = new System.Drawing.Point(3, 440);
+            this.Item26Param4.Location = new System.Drawing.Point(225, 49);
             this.Item26Param4.Name = "Item26Param4";
             this.Item26Param4.Size = new System.Drawing.Size(68, 17);
             this.Item26Param4.TabIndex = 10;
             this.Item26Param4.Text = "0x1A.4";
             this.Item26Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param3
-            this.Item26Param3.Location = new System.Drawing.Point(3, 417);
+            this.Item26Param3.Location = new System.Drawing.Point(151, 49);
             this.Item26Param3.Name = "Item26Param3";
             this.Item26Param3.Size = new System.Drawing.Size(68, 17);
             this.Item26Param3.TabIndex = 11;
             this.Item26Param3.Text = "0x1A.3";
             this.Item26Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param1
-            this.Item26Param1.Location = new System.Drawing.Point(3, 371);
+            this.Item26Param1.Location = new System.Drawing.Point(3, 49);
             this.Item26Param1.Name = "Item26Param1";
             this.Item26Param1.Size = new System.Drawing.Size(68, 17);
             this.Item26Param1.TabIndex = 12;
             this.Item26Param1.Text = "0x1A.1";
             this.Item26Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param7
-            this.Item25Param7.Location = new System.Drawing.Point(3, 325);
+            this.Item25Param7.Location = new System.Drawing.Point(447, 26);
             this.Item25Param7.Name = "Item25Param7";
             this.Item25Param7.Size = new System.Drawing.Size(68, 17);
             this.Item25Param7.TabIndex = 13;
             this.Item25Param7.Text = "0x19.7";
             this.Item25Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param5
-            this.Item25Param5.Location = new System.Drawing.Point(3, 279);
+            this.Item25Param5.Location = new System.Drawing.Point(299, 26);
             this.Item25Param5.Name = "Item25Param5";
             this.Item25Param5.Size = new System.Drawing.Size(68, 17);
             this.Item25Param5.TabIndex = 14;
             this.Item25Param5.Text = "0x19.5";
             this.Item25Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param3
-            this.Item25Param3.Location = new System.Drawing.Point(3, 233);
+            this.Item25Param3.Location = new System.Drawing.Point(151, 26);
             this.Item25Param3.Name = "Item25Param3";
             this.Item25Param3.Size = new System.Drawing.Size(68, 17);
             this.Item25Param3.TabIndex = 15;
             this.Item25Param3.Text = "0x19.3";
             this.Item25Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param1
-            this.Item25Param1.Location = new System.Drawing.Point(3, 187);
+            this.Item25Param1.Location = new System.Drawing.Point(3, 26);
             this.Item25Param1.Name = "Item25Param1";
             this.Item25Param1.Size = new System.Drawing.Size(68, 17);
             this.Item25Param1.TabIndex = 16;
             this.Item25Param1.Text = "0x19.1";
             this.Item25Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param7
-            this.Item24Param7.Location = new System.Drawing.Point(3, 141);
+            this.Item24Param7.Location = new System.Drawing.Point(447, 3);
             this.Item24Param7.Name = "Item24Param7";
             this.Item24Param7.Size = new System.Drawing.Size(68, 17);
             this.Item24Param7.TabIndex = 17;
             this.Item24Param7.Text = "0x18.7";
             this.Item24Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param5
-            this.Item24Param5.Location = new System.Drawing.Point(3, 95);
+            this.Item24Param5.Location = new System.Drawing.Point(299, 3);
             this.Item24Param5.Name = "Item24Param5";
             this.Item24Param5.Size = new System.Drawing.Size(68, 17);
             this.Item24Param5.TabIndex = 18;
             this.Item24Param5.Text = "0x18.5";
             this.Item24Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param4
-            this.Item24Param4.Location = new System.Drawing.Point(3, 72);
+            this.Item24Param4.Location = new System.Drawing.Point(225, 3);
             this.Item24Param4.Name = "Item24Param4";
             this.Item24Param4.Size = new System.Drawing.Size(68, 17);
             this.Item24Param4.TabIndex = 19;
             this.Item24Param4.Text = "0x18.4";
             this.Item24Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param3
-            this.Item24Param3.Location = new System.Drawing.Point(3, 49);
+            this.Item24Param3.Location = new System.Drawing.Point(151, 3);
             this.Item24Param3.Name = "Item24Param3";
             this.Item24Param3.Size = new System.Drawing.Size(68, 17);
             this.Item24Param3.TabIndex = 20;
             this.Item24Param3.Text = "0x18.3";
             this.Item24Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param2
-            this.Item24Param2.Location = new System.Drawing.Point(3, 26);
+            this.Item24Param2.Location = new System.Drawing.Point(77, 3);
             this.Item24Param2.Name = "Item24Param2";
             this.Item24Param2.Size = new System.Drawing.Size(68, 17);
             this.Item24Param2.TabIndex = 21;
@@ -3528,9 +3520,41 @@
             this.Item24Param1.Text = "0x18.1";
             this.Item24Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // tabPage3
+            this.tabPage3.Controls.Add(this.Item24Param1);
+            this.tabPage3.Controls.Add(this.Item24Param2);
+            this.tabPage3.Controls.Add(this.Item24Param3);
+            this.tabPage3.Controls.Add(this.Item24Param4);
+            this.tabPage3.Controls.Add(this.Item24Param5);
+            this.tabPage3.Controls.Add(this.Item24Param6);
+            this.tabPage3.Controls.Add(this.Item24Param7);
+            this.tabPage3.Controls.Add(this.Item24Param8);
+            this.tabPage3.Controls.Add(this.Item25Param1);
+            this.tabPage3.Controls.Add(this.Item25Param2);
+            this.tabPage3.Controls.Add(this.Item25Param3);
+            this.tabPage3.Controls.Add(this.Item25Param4);
+            this.tabPage3.Controls.Add(this.Item25Param5);
+            this.tabPage3.Controls.Add(this.Item25Param6);
+            this.tabPage3.Controls.Add(this.Item25Param7);
+            this.tabPage3.Controls.Add(this.Item25Param8);
+            this.tabPage3.Controls.Add(this.Item26Param1);
+            this.tabPage3.Controls.Add(this.Item26Param2);
+            this.tabPage3.Controls.Add(this.Item26Param3);
+            this.tabPage3.Controls.Add(this.Item26Param4);
+            this.tabPage3.Controls.Add(this.Item26Param5);
+            this.tabPage3.Controls.Add(this.Item26Param6);
+            this.tabPage3.Controls.Add(this.Item26Param7);
+            this.tabPage3.Controls.Add(this.Item26Param8);
+            this.tabPage3.Controls.Add(this.Item27Param1);
+            this.tabPage3.Controls.Add(this.Item27Param2);
+            this.tabPage3.Controls.Add(this.Item27Param3);
+            this.tabPage3.Controls.Add(this.Item27Param4);
+            this.tabPage3.Controls.Add(this.Item27Param5);
+            this.tabPage3.Controls.Add(this.Item27Param6);
+            this.tabPage3.Controls.Add(this.Item27Param7);
+            this.tabPage3.Controls.Add(this.Item27Param8);
             this.tabPage3.Name = "tabPage3";
             this.tabPage3.Size = new System.Drawing.Size(592, 92);
-            this.tabPage3.Text = "tab Page 3";
+            this.tabPage3.Text = "0x18-0x1B";
             // Item37Param5
             this.Item37Param5.Location = new System.Drawing.Point(299, 26);
             this.Item37Param5.Name = "Item37Param5";
@@ -3546,35 +3570,35 @@
             this.Item37Param4.Text = "0x25.4";
             this.Item37Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param6
-            this.Item35Param6.Location = new System.Drawing.Point(3, 670);
+            this.Item35Param6.Location = new System.Drawing.Point(373, 72);
             this.Item35Param6.Name = "Item35Param6";
             this.Item35Param6.Size = new System.Drawing.Size(68, 17);
             this.Item35Param6.TabIndex = 0;
             this.Item35Param6.Text = "0x23.6";
             this.Item35Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param5
-            this.Item35Param5.Location = new System.Drawing.Point(3, 647);
+            this.Item35Param5.Location = new System.Drawing.Point(299, 72);
             this.Item35Param5.Name = "Item35Param5";
             this.Item35Param5.Size = new System.Drawing.Size(68, 17);
             this.Item35Param5.TabIndex = 1;
             this.Item35Param5.Text = "0x23.5";
             this.Item35Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param4
-            this.Item35Param4.Location = new System.Drawing.Point(3, 624);
+            this.Item35Param4.Location = new System.Drawing.Point(225, 72);
             this.Item35Param4.Name = "Item35Param4";
             this.Item35Param4.Size = new System.Drawing.Size(68, 17);
             this.Item35Param4.TabIndex = 2;
             this.Item35Param4.Text = "0x23.4";
             this.Item35Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param3
-            this.Item35Param3.Location = new System.Drawing.Point(3, 601);
+            this.Item35Param3.Location = new System.Drawing.Point(151, 72);
             this.Item35Param3.Name = "Item35Param3";
             this.Item35Param3.Size = new System.Drawing.Size(68, 17);
             this.Item35Param3.TabIndex = 3;
             this.Item35Param3.Text = "0x23.3";
             this.Item35Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param2
-            this.Item35Param2.Location = new System.Drawing.Point(3, 578);
+            this.Item35Param2.Location = new System.Drawing.Point(77, 72);
             this.Item35Param2.Name = "Item35Param2";
             this.Item35Param2.Size = new System.Drawing.Size(68, 17);
             this.Item35Param2.TabIndex = 4;
@@ -3602,7 +3626,7 @@
             this.Item38Param2.Text = "0x26.2";
             this.Item38Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param1
-            this.Item35Param1.Location = new System.Drawing.Point(3, 555);
+            this.Item35Param1.Location = new System.Drawing.Point(3, 72);
             this.Item35Param1.Name = "Item35Param1";
             this.Item35Param1.Size = new System.Drawing.Size(68, 17);
             this.Item35Param1.TabIndex = 5;
@@ -3616,140 +3640,140 @@
             this.Item38Param5.Text = "0x26.5";
             this.Item38Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param8
-            this.Item34Param8.Location = new System.Drawing.Point(3, 532);
+            this.Item34Param8.Location = new System.Drawing.Point(521, 49);
             this.Item34Param8.Name = "Item34Param8";
             this.Item34Param8.Size = new System.Drawing.Size(68, 17);
             this.Item34Param8.TabIndex = 6;
             this.Item34Param8.Text = "0x22.8";
             this.Item34Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param7
-            this.Item34Param7.Location = new System.Drawing.Point(3, 509);
+            this.Item34Param7.Location = new System.Drawing.Point(447, 49);
             this.Item34Param7.Name = "Item34Param7";
             this.Item34Param7.Size = new System.Drawing.Size(68, 17);
             this.Item34Param7.TabIndex = 7;
             this.Item34Param7.Text = "0x22.7";
             this.Item34Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param6
-            this.Item34Param6.Location = new System.Drawing.Point(3, 486);
+            this.Item34Param6.Location = new System.Drawing.Point(373, 49);
             this.Item34Param6.Name = "Item34Param6";
             this.Item34Param6.Size = new System.Drawing.Size(68, 17);
             this.Item34Param6.TabIndex = 8;
             this.Item34Param6.Text = "0x22.6";
             this.Item34Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param5
-            this.Item34Param5.Location = new System.Drawing.Point(3, 463);
+            this.Item34Param5.Location = new System.Drawing.Point(299, 49);
             this.Item34Param5.Name = "Item34Param5";
             this.Item34Param5.Size = new System.Drawing.Size(68, 17);
             this.Item34Param5.TabIndex = 9;
             this.Item34Param5.Text = "0x22.5";
             this.Item34Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param4
-            this.Item34Param4.Location = new System.Drawing.Point(3, 440);
+            this.Item34Param4.Location = new System.Drawing.Point(225, 49);
             this.Item34Param4.Name = "Item34Param4";
             this.Item34Param4.Size = new System.Drawing.Size(68, 17);
             this.Item34Param4.TabIndex = 10;
             this.Item34Param4.Text = "0x22.4";
             this.Item34Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param3
-            this.Item34Param3.Location = new System.Drawing.Point(3, 417);
+            this.Item34Param3.Location = new System.Drawing.Point(151, 49);
             this.Item34Param3.Name = "Item34Param3";
             this.Item34Param3.Size = new System.Drawing.Size(68, 17);
             this.Item34Param3.TabIndex = 11;
             this.Item34Param3.Text = "0x22.3";
             this.Item34Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param2
-            this.Item34Param2.Location = new System.Drawing.Point(3, 394);
+            this.Item34Param2.Location = new System.Drawing.Point(77, 49);
             this.Item34Param2.Name = "Item34Param2";
             this.Item34Param2.Size = new System.Drawing.Size(68, 17);
             this.Item34Param2.TabIndex = 12;
             this.Item34Param2.Text = "0x22.2";
             this.Item34Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item34Param1
-            this.Item34Param1.Location = new System.Drawing.Point(3, 371);
+            this.Item34Param1.Location = new System.Drawing.Point(3, 49);
             this.Item34Param1.Name = "Item34Param1";
             this.Item34Param1.Size = new System.Drawing.Size(68, 17);
             this.Item34Param1.TabIndex = 13;
             this.Item34Param1.Text = "0x22.1";
             this.Item34Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param8
-            this.Item33Param8.Location = new System.Drawing.Point(3, 348);
+            this.Item33Param8.Location = new System.Drawing.Point(521, 26);
             this.Item33Param8.Name = "Item33Param8";
             this.Item33Param8.Size = new System.Drawing.Size(68, 17);
             this.Item33Param8.TabIndex = 14;
             this.Item33Param8.Text = "0x21.8";
             this.Item33Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param7
-            this.Item33Param7.Location = new System.Drawing.Point(3, 325);
+            this.Item33Param7.Location = new System.Drawing.Point(447, 26);
             this.Item33Param7.Name = "Item33Param7";
             this.Item33Param7.Size = new System.Drawing.Size(68, 17);
             this.Item33Param7.TabIndex = 15;
             this.Item33Param7.Text = "0x21.7";
             this.Item33Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param6
-            this.Item33Param6.Location = new System.Drawing.Point(3, 302);
+            this.Item33Param6.Location = new System.Drawing.Point(373, 26);
             this.Item33Param6.Name = "Item33Param6";
             this.Item33Param6.Size = new System.Drawing.Size(68, 17);
             this.Item33Param6.TabIndex = 16;
             this.Item33Param6.Text = "0x21.6";
             this.Item33Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param5
-            this.Item33Param5.Location = new System.Drawing.Point(3, 279);
+            this.Item33Param5.Location = new System.Drawing.Point(299, 26);
             this.Item33Param5.Name = "Item33Param5";
             this.Item33Param5.Size = new System.Drawing.Size(68, 17);
             this.Item33Param5.TabIndex = 17;
             this.Item33Param5.Text = "0x21.5";
             this.Item33Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param3
-            this.Item33Param3.Location = new System.Drawing.Point(3, 233);
+            this.Item33Param3.Location = new System.Drawing.Point(151, 26);
             this.Item33Param3.Name = "Item33Param3";
             this.Item33Param3.Size = new System.Drawing.Size(68, 17);
             this.Item33Param3.TabIndex = 18;
             this.Item33Param3.Text = "0x21.3";
             this.Item33Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param8
-            this.Item32Param8.Location = new System.Drawing.Point(3, 164);
+            this.Item32Param8.Location = new System.Drawing.Point(521, 3);
             this.Item32Param8.Name = "Item32Param8";
             this.Item32Param8.Size = new System.Drawing.Size(68, 17);
             this.Item32Param8.TabIndex = 19;
             this.Item32Param8.Text = "0x20.8";
             this.Item32Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param7
-            this.Item32Param7.Location = new System.Drawing.Point(3, 141);
+            this.Item32Param7.Location = new System.Drawing.Point(447, 3);
             this.Item32Param7.Name = "Item32Param7";
             this.Item32Param7.Size = new System.Drawing.Size(68, 17);
             this.Item32Param7.TabIndex = 20;
             this.Item32Param7.Text = "0x20.7";
             this.Item32Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param6
-            this.Item32Param6.Location = new System.Drawing.Point(3, 118);
+            this.Item32Param6.Location = new System.Drawing.Point(373, 3);
             this.Item32Param6.Name = "Item32Param6";
             this.Item32Param6.Size = new System.Drawing.Size(68, 17);
             this.Item32Param6.TabIndex = 21;
             this.Item32Param6.Text = "0x20.6";
             this.Item32Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param5
-            this.Item32Param5.Location = new System.Drawing.Point(3, 95);
+            this.Item32Param5.Location = new System.Drawing.Point(299, 3);
             this.Item32Param5.Name = "Item32Param5";
             this.Item32Param5.Size = new System.Drawing.Size(68, 17);
             this.Item32Param5.TabIndex = 22;
             this.Item32Param5.Text = "0x20.5";
             this.Item32Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param4
-            this.Item32Param4.Location = new System.Drawing.Point(3, 72);
+            this.Item32Param4.Location = new System.Drawing.Point(225, 3);
             this.Item32Param4.Name = "Item32Param4";
             this.Item32Param4.Size = new System.Drawing.Size(68, 17);
             this.Item32Param4.TabIndex = 23;
             this.Item32Param4.Text = "0x20.4";
             this.Item32Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param3
-            this.Item32Param3.Location = new System.Drawing.Point(3, 49);
+            this.Item32Param3.Location = new System.Drawing.Point(151, 3);
             this.Item32Param3.Name = "Item32Param3";
             this.Item32Param3.Size = new System.Drawing.Size(68, 17);
             this.Item32Param3.TabIndex = 24;
             this.Item32Param3.Text = "0x20.3";
             this.Item32Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item32Param2
-            this.Item32Param2.Location = new System.Drawing.Point(3, 26);
+            this.Item32Param2.Location = new System.Drawing.Point(77, 3);
             this.Item32Param2.Name = "Item32Param2";
             this.Item32Param2.Size = new System.Drawing.Size(68, 17);
             this.Item32Param2.TabIndex = 25;
@@ -3763,65 +3787,97 @@
             this.Item32Param1.Text = "0x20.1";
             this.Item32Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param1
-            this.Item33Param1.Location = new System.Drawing.Point(3, 187);
+            this.Item33Param1.Location = new System.Drawing.Point(3, 26);
             this.Item33Param1.Name = "Item33Param1";
             this.Item33Param1.Size = new System.Drawing.Size(68, 17);
             this.Item33Param1.TabIndex = 27;
             this.Item33Param1.Text = "0x21.1";
             this.Item33Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param2
-            this.Item31Param2.Location = new System.Drawing.Point(3, 578);
+            this.Item31Param2.Location = new System.Drawing.Point(77, 72);
             this.Item31Param2.Name = "Item31Param2";
             this.Item31Param2.Size = new System.Drawing.Size(68, 17);
             this.Item31Param2.TabIndex = 18;
             this.Item31Param2.Text = "0x1F.2";
             this.Item31Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param8
-            this.Item31Param8.Location = new System.Drawing.Point(3, 716);
+            this.Item31Param8.Location = new System.Drawing.Point(521, 72);
             this.Item31Param8.Name = "Item31Param8";
             this.Item31Param8.Size = new System.Drawing.Size(68, 17);
             this.Item31Param8.TabIndex = 19;
             this.Item31Param8.Text = "0x1F.8";
             this.Item31Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param7
-            this.Item31Param7.Location = new System.Drawing.Point(3, 693);
+            this.Item31Param7.Location = new System.Drawing.Point(447, 72);
             this.Item31Param7.Name = "Item31Param7";
             this.Item31Param7.Size = new System.Drawing.Size(68, 17);
             this.Item31Param7.TabIndex = 20;
             this.Item31Param7.Text = "0x1F.7";
             this.Item31Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param6
-            this.Item31Param6.Location = new System.Drawing.Point(3, 670);
+            this.Item31Param6.Location = new System.Drawing.Point(373, 72);
             this.Item31Param6.Name = "Item31Param6";
             this.Item31Param6.Size = new System.Drawing.Size(68, 17);
             this.Item31Param6.TabIndex = 21;
             this.Item31Param6.Text = "0x1F.6";
             this.Item31Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param5
-            this.Item31Param5.Location = new System.Drawing.Point(3, 647);
+            this.Item31Param5.Location = new System.Drawing.Point(299, 72);
             this.Item31Param5.Name = "Item31Param5";
             this.Item31Param5.Size = new System.Drawing.Size(68, 17);
             this.Item31Param5.TabIndex = 22;
             this.Item31Param5.Text = "0x1F.5";
             this.Item31Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param4
-            this.Item31Param4.Location = new System.Drawing.Point(3, 624);
+            this.Item31Param4.Location = new System.Drawing.Point(225, 72);
             this.Item31Param4.Name = "Item31Param4";
             this.Item31Param4.Size = new System.Drawing.Size(68, 17);
             this.Item31Param4.TabIndex = 23;
             this.Item31Param4.Text = "0x1F.4";
             this.Item31Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param3
-            this.Item31Param3.Location = new System.Drawing.Point(3, 601);
+            this.Item31Param3.Location = new System.Drawing.Point(151, 72);
             this.Item31Param3.Name = "Item31Param3";
             this.Item31Param3.Size = new System.Drawing.Size(68, 17);
             this.Item31Param3.TabIndex = 24;
             this.Item31Param3.Text = "0x1F.3";
             this.Item31Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // tabPage4
+            this.tabPage4.Controls.Add(this.Item28Param1);
+            this.tabPage4.Controls.Add(this.Item28Param2);
+            this.tabPage4.Controls.Add(this.Item28Param3);
+            this.tabPage4.Controls.Add(this.Item28Param4);
+            this.tabPage4.Controls.Add(this.Item28Param5);
+            this.tabPage4.Controls.Add(this.Item28Param6);
+            this.tabPage4.Controls.Add(this.Item28Param7);
+            this.tabPage4.Controls.Add(this.Item28Param8);
+            this.tabPage4.Controls.Add(this.Item29Param1);
+            this.tabPage4.Controls.Add(this.Item29Param2);
+            this.tabPage4.Controls.Add(this.Item29Param3);
+            this.tabPage4.Controls.Add(this.Item29Param4);
+            this.tabPage4.Controls.Add(this.Item29Param5);
+            this.tabPage4.Controls.Add(this.Item29Param6);
+            this.tabPage4.Controls.Add(this.Item29Param7);
+            this.tabPage4.Controls.Add(this.Item29Param8);
+            this.tabPage4.Controls.Add(this.Item30Param1);
+            this.tabPage4.Controls.Add(this.Item30Param2);
+            this.tabPage4.Controls.Add(this.Item30Param3);
+            this.tabPage4.Controls.Add(this.Item30Param4);
+            this.tabPage4.Controls.Add(this.Item30Param5);
+            this.tabPage4.Controls.Add(this.Item30Param6);
+            this.tabPage4.Controls.Add(this.Item30Param7);
+            this.tabPage4.Controls.Add(this.Item30Param8);
+            this.tabPage4.Controls.Add(this.Item31Param1);
+            this.tabPage4.Controls.Add(this.Item31Param2);
+            this.tabPage4.Controls.Add(this.Item31Param3);
+            this.tabPage4.Controls.Add(this.Item31Param4);
+            this.tabPage4.Controls.Add(this.Item31Param5);
+            this.tabPage4.Controls.Add(this.Item31Param6);
+            this.tabPage4.Controls.Add(this.Item31Param7);
+            this.tabPage4.Controls.Add(this.Item31Param8);
             this.tabPage4.Name = "tabPage4";
             this.tabPage4.Size = new System.Drawing.Size(592, 92);
-            this.tabPage4.Text = "tab Page 4";
+            this.tabPage4.Text = "0x1C-0x1F";
             // Item39Param2
             this.Item39Param2.Location = new System.Drawing.Point(77, 72);
             this.Item39Param2.Name = "Item39Param2";
@@ -3914,16 +3970,48 @@
             this.Item36Param1.Text = "0x24.1";
             this.Item36Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param8
-            this.Item35Param8.Location = new System.Drawing.Point(3, 716);
+            this.Item35Param8.Location = new System.Drawing.Point(521, 72);
             this.Item35Param8.Name = "Item35Param8";
             this.Item35Param8.Size = new System.Drawing.Size(68, 17);
             this.Item35Param8.TabIndex = 28;
             this.Item35Param8.Text = "0x23.8";
             this.Item35Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // tabPage2
+            this.tabPage2.Controls.Add(this.Item32Param1);
+            this.tabPage2.Controls.Add(this.Item32Param2);
+            this.tabPage2.Controls.Add(this.Item32Param3);
+            this.tabPage2.Controls.Add(this.Item32Param4);
+            this.tabPage2.Controls.Add(this.Item32Param5);
+            this.tabPage2.Controls.Add(this.Item32Param6);
+            this.tabPage2.Controls.Add(this.Item32Param7);
+            this.tabPage2.Controls.Add(this.Item32Param8);
+            this.tabPage2.Controls.Add(this.Item33Param1);
+            this.tabPage2.Controls.Add(this.Item33Param2);
+            this.tabPage2.Controls.Add(this.Item33Param3);
+            this.tabPage2.Controls.Add(this.Item33Param4);
+            this.tabPage2.Controls.Add(this.Item33Param5);
+            this.tabPage2.Controls.Add(this.Item33Param6);
+            this.tabPage2.Controls.Add(this.Item33Param7);
+            this.tabPage2.Controls.Add(this.Item33Param8);
+            this.tabPage2.Controls.Add(this.Item34Param1);
+            this.tabPage2.Controls.Add(this.Item34Param2);
+            this.tabPage2.Controls.Add(this.Item34Param3);
+            this.tabPage2.Controls.Add(this.Item34Param4);
+            this.tabPage2.Controls.Add(this.Item34Param5);
+            this.tabPage2.Controls.Add(this.Item34Param6);
+            this.tabPage2.Controls.Add(this.Item34Param7);
+            this.tabPage2.Controls.Add(this.Item34Param8);
+            this.tabPage2.Controls.Add(this.Item35Param1);
+            this.tabPage2.Controls.Add(this.Item35Param2);
+            this.tabPage2.Controls.Add(this.Item35Param3);
+            this.tabPage2.Controls.Add(this.Item35Param4);
+            this.tabPage2.Controls.Add(this.Item35Param5);
+            this.tabPage2.Controls.Add(this.Item35Param6);
+            this.tabPage2.Controls.Add(this.Item35Param7);
+            this.tabPage2.Controls.Add(this.Item35Param8);
             this.tabPage2.Name = "tabPage2";
             this.tabPage2.Size = new System.Drawing.Size(592, 92);
-            this.tabPage2.Text = "tab Page 2";
+            this.tabPage2.Text = "0x20-0x23";
             // Item37Param3
             this.Item37Param3.Location = new System.Drawing.Point(151, 26);
             this.Item37Param3.Name = "Item37Param3";
@@ -3967,112 +4055,112 @@
             this.Item36Param6.Text = "0x24.6";
             this.Item36Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item35Param7
-            this.Item35Param7.Location = new System.Drawing.Point(3, 693);
+            this.Item35Param7.Location = new System.Drawing.Point(447, 72);
             this.Item35Param7.Name = "Item35Param7";
             this.Item35Param7.Size = new System.Drawing.Size(68, 17);
             this.Item35Param7.TabIndex = 29;
             this.Item35Param7.Text = "0x23.7";
             this.Item35Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param2
-            this.Item33Param2.Location = new System.Drawing.Point(3, 210);
+            this.Item33Param2.Location = new System.Drawing.Point(77, 26);
             this.Item33Param2.Name = "Item33Param2";
             this.Item33Param2.Size = new System.Drawing.Size(68, 17);
             this.Item33Param2.TabIndex = 30;
             this.Item33Param2.Text = "0x21.2";
             this.Item33Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param8
-            this.Item29Param8.Location = new System.Drawing.Point(3, 348);
+            this.Item29Param8.Location = new System.Drawing.Point(521, 26);
             this.Item29Param8.Name = "Item29Param8";
             this.Item29Param8.Size = new System.Drawing.Size(68, 17);
             this.Item29Param8.TabIndex = 25;
             this.Item29Param8.Text = "0x1D.8";
             this.Item29Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item29Param3
-            this.Item29Param3.Location = new System.Drawing.Point(3, 233);
+            this.Item29Param3.Location = new System.Drawing.Point(151, 26);
             this.Item29Param3.Name = "Item29Param3";
             this.Item29Param3.Size = new System.Drawing.Size(68, 17);
             this.Item29Param3.TabIndex = 26;
             this.Item29Param3.Text = "0x1D.3";
             this.Item29Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param6
-            this.Item30Param6.Location = new System.Drawing.Point(3, 486);
+            this.Item30Param6.Location = new System.Drawing.Point(373, 49);
             this.Item30Param6.Name = "Item30Param6";
             this.Item30Param6.Size = new System.Drawing.Size(68, 17);
             this.Item30Param6.TabIndex = 27;
             this.Item30Param6.Text = "0x1E.6";
             this.Item30Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param4
-            this.Item30Param4.Location = new System.Drawing.Point(3, 440);
+            this.Item30Param4.Location = new System.Drawing.Point(225, 49);
             this.Item30Param4.Name = "Item30Param4";
             this.Item30Param4.Size = new System.Drawing.Size(68, 17);
             this.Item30Param4.TabIndex = 28;
             this.Item30Param4.Text = "0x1E.4";
             this.Item30Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param2
-            this.Item30Param2.Location = new System.Drawing.Point(3, 394);
+            this.Item30Param2.Location = new System.Drawing.Point(77, 49);
             this.Item30Param2.Name = "Item30Param2";
             this.Item30Param2.Size = new System.Drawing.Size(68, 17);
             this.Item30Param2.TabIndex = 29;
             this.Item30Param2.Text = "0x1E.2";
             this.Item30Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item30Param1
-            this.Item30Param1.Location = new System.Drawing.Point(3, 371);
+            this.Item30Param1.Location = new System.Drawing.Point(3, 49);
             this.Item30Param1.Name = "Item30Param1";
             this.Item30Param1.Size = new System.Drawing.Size(68, 17);
             this.Item30Param1.TabIndex = 30;
             this.Item30Param1.Text = "0x1E.1";
             this.Item30Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item27Param1
-            this.Item27Param1.Location = new System.Drawing.Point(3, 555);
+            this.Item27Param1.Location = new System.Drawing.Point(3, 72);
             this.Item27Param1.Name = "Item27Param1";
             this.Item27Param1.Size = new System.Drawing.Size(68, 17);
             this.Item27Param1.TabIndex = 23;
             this.Item27Param1.Text = "0x1B.1";
             this.Item27Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item26Param2
-            this.Item26Param2.Location = new System.Drawing.Point(3, 394);
+            this.Item26Param2.Location = new System.Drawing.Point(77, 49);
             this.Item26Param2.Name = "Item26Param2";
             this.Item26Param2.Size = new System.Drawing.Size(68, 17);
             this.Item26Param2.TabIndex = 24;
             this.Item26Param2.Text = "0x1A.2";
             this.Item26Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param8
-            this.Item25Param8.Location = new System.Drawing.Point(3, 348);
+            this.Item25Param8.Location = new System.Drawing.Point(521, 26);
             this.Item25Param8.Name = "Item25Param8";
             this.Item25Param8.Size = new System.Drawing.Size(68, 17);
             this.Item25Param8.TabIndex = 25;
             this.Item25Param8.Text = "0x19.8";
             this.Item25Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param6
-            this.Item25Param6.Location = new System.Drawing.Point(3, 302);
+            this.Item25Param6.Location = new System.Drawing.Point(373, 26);
             this.Item25Param6.Name = "Item25Param6";
             this.Item25Param6.Size = new System.Drawing.Size(68, 17);
             this.Item25Param6.TabIndex = 26;
             this.Item25Param6.Text = "0x19.6";
             this.Item25Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param4
-            this.Item25Param4.Location = new System.Drawing.Point(3, 256);
+            this.Item25Param4.Location = new System.Drawing.Point(225, 26);
             this.Item25Param4.Name = "Item25Param4";
             this.Item25Param4.Size = new System.Drawing.Size(68, 17);
             this.Item25Param4.TabIndex = 27;
             this.Item25Param4.Text = "0x19.4";
             this.Item25Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item25Param2
-            this.Item25Param2.Location = new System.Drawing.Point(3, 210);
+            this.Item25Param2.Location = new System.Drawing.Point(77, 26);
             this.Item25Param2.Name = "Item25Param2";
             this.Item25Param2.Size = new System.Drawing.Size(68, 17);
             this.Item25Param2.TabIndex = 28;
             this.Item25Param2.Text = "0x19.2";
             this.Item25Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param8
-            this.Item24Param8.Location = new System.Drawing.Point(3, 164);
+            this.Item24Param8.Location = new System.Drawing.Point(521, 3);
             this.Item24Param8.Name = "Item24Param8";
             this.Item24Param8.Size = new System.Drawing.Size(68, 17);
             this.Item24Param8.TabIndex = 29;
             this.Item24Param8.Text = "0x18.8";
             this.Item24Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item24Param6
-            this.Item24Param6.Location = new System.Drawing.Point(3, 118);
+            this.Item24Param6.Location = new System.Drawing.Point(373, 3);
             this.Item24Param6.Name = "Item24Param6";
             this.Item24Param6.Size = new System.Drawing.Size(68, 17);
             this.Item24Param6.TabIndex = 30;
@@ -4304,14 +4392,14 @@
             this.ItemListBox.TabIndex = 10;
             this.ItemListBox.SelectedIndexChanged += new System.EventHandler(this.CambiarItem);
             // Item26Param5
-            this.Item26Param5.Location = new System.Drawing.Point(3, 463);
+            this.Item26Param5.Location = new System.Drawing.Point(299, 49);
             this.Item26Param5.Name = "Item26Param5";
             this.Item26Param5.Size = new System.Drawing.Size(68, 17);
             this.Item26Param5.TabIndex = 31;
             this.Item26Param5.Text = "0x1A.5";
             this.Item26Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item31Param1
-            this.Item31Param1.Location = new System.Drawing.Point(3, 555);
+            this.Item31Param1.Location = new System.Drawing.Point(3, 72);
             this.Item31Param1.Name = "Item31Param1";
             this.Item31Param1.Size = new System.Drawing.Size(68, 17);
             this.Item31Param1.TabIndex = 31;
@@ -4325,7 +4413,7 @@
             this.Item39Param1.Text = "0x27.1";
             this.Item39Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item33Param4
-            this.Item33Param4.Location = new System.Drawing.Point(3, 256);
+            this.Item33Param4.Location = new System.Drawing.Point(225, 26);
             this.Item33Param4.Name = "Item33Param4";
             this.Item33Param4.Size = new System.Drawing.Size(68, 17);
             this.Item33Param4.TabIndex = 31;
@@ -8497,12 +8585,12 @@
             this.File17ParamC3.TabIndex = 24;
             this.File17ParamC3.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label126
-            this.label126.Location = new System.Drawing.Point(702, 83);
+            this.label126.Location = new System.Drawing.Point(3, 83);
             this.label126.Name = "label126";
             this.label126.Size = new System.Drawing.Size(123, 17);
             this.label126.Text = "0x1B4";
             // label127
-            this.label127.Location = new System.Drawing.Point(469, 83);
+            this.label127.Location = new System.Drawing.Point(935, 57);
             this.label127.Name = "label127";
             this.label127.Size = new System.Drawing.Size(123, 17);
             this.label127.Text = "0x1A8";
@@ -8547,7 +8635,7 @@
             this.File17ParamB6.TabIndex = 27;
             this.File17ParamB6.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label105
-            this.label105.Location = new System.Drawing.Point(702, 57);
+            this.label105.Location = new System.Drawing.Point(236, 57);
             this.label105.Name = "label105";
             this.label105.Size = new System.Drawing.Size(123, 17);
             this.label105.Text = "0x184";
@@ -8559,12 +8647,12 @@
             this.File17ParamC1.TabIndex = 28;
             this.File17ParamC1.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label107
-            this.label107.Location = new System.Drawing.Point(3, 83);
+            this.label107.Location = new System.Drawing.Point(469, 57);
             this.label107.Name = "label107";
             this.label107.Size = new System.Drawing.Size(123, 17);
             this.label107.Text = "0x190";
             // label108
-            this.label108.Location = new System.Drawing.Point(236, 83);
+            this.label108.Location = new System.Drawing.Point(702, 57);
             this.label108.Name = "label108";
             this.label108.Size = new System.Drawing.Size(123, 17);
             this.label108.Text = "0x19C";
@@ -8581,7 +8669,7 @@
             this.label109.Size = new System.Drawing.Size(130, 17);
             this.label109.Text = "0x13E";
             // label112
-            this.label112.Location = new System.Drawing.Point(571, 31);
+            this.label112.Location = new System.Drawing.Point(287, 31);
             this.label112.Name = "label112";
             this.label112.Size = new System.Drawing.Size(32, 17);
             this.label112.Text = "0x84";
@@ -8599,12 +8687,12 @@
             this.File17ParamBF.TabIndex = 31;
             this.File17ParamBF.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label120
-            this.label120.Location = new System.Drawing.Point(429, 31);
+            this.label120.Location = new System.Drawing.Point(145, 31);
             this.label120.Name = "label120";
             this.label120.Size = new System.Drawing.Size(32, 17);
             this.label120.Text = "0x78";
             // label148
-            this.label148.Location = new System.Drawing.Point(287, 31);
+            this.label148.Location = new System.Drawing.Point(3, 31);
             this.label148.Name = "label148";
             this.label148.Size = new System.Drawing.Size(32, 17);
             this.label148.Text = "0x6C";
@@ -8649,7 +8737,7 @@
             "252", "253", "254", "255"});
             this.File17ParamB2.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label104
-            this.label104.Location = new System.Drawing.Point(145, 31);
+            this.label104.Location = new System.Drawing.Point(997, 5);
             this.label104.Name = "label104";
             this.label104.Size = new System.Drawing.Size(32, 17);
             this.label104.Text = "0x60";
@@ -8658,9 +8746,9 @@
             this.tabControl1.Controls.Add(this.tabPage59);
             this.tabControl1.Controls.Add(this.tabPage61);
             this.tabControl1.Controls.Add(this.tabPage62);
-            this.tabControl1.Location = new System.Drawing.Point(270, 3);
+            this.tabControl1.Location = new System.Drawing.Point(3, 76);
             this.tabControl1.Name = "tabControl1";
-            this.tabControl1.Size = new System.Drawing.Size(960, 316);
+            this.tabControl1.Size = new System.Drawing.Size(1212, 289);
             this.tabControl1.TabIndex = 0;
             // tabPage58
             this.tabPage58.Controls.Add(this.groupBox17);
@@ -8683,70 +8771,70 @@
             this.tabPage58.Controls.Add(this.label485);
             this.tabPage58.Controls.Add(this.label178);
             this.tabPage58.Name = "tabPage58";
-            this.tabPage58.Size = new System.Drawing.Size(952, 290);
+            this.tabPage58.Size = new System.Drawing.Size(1204, 263);
             this.tabPage58.Text = "Flags / Lists";
             // Blast2_Byte1B4
-            this.Blast2_Byte1B4.Location = new System.Drawing.Point(829, 81);
+            this.Blast2_Byte1B4.Location = new System.Drawing.Point(130, 81);
             this.Blast2_Byte1B4.Name = "Blast2_Byte1B4";
             this.Blast2_Byte1B4.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1B4.TabIndex = 0;
             this.Blast2_Byte1B4.TextChanged += new System.EventHandler(this.UpdateValue);
             // label3943
-            this.label3943.Location = new System.Drawing.Point(3, 31);
+            this.label3943.Location = new System.Drawing.Point(855, 5);
             this.label3943.Name = "label3943";
             this.label3943.Size = new System.Drawing.Size(32, 17);
             this.label3943.Text = "0x54";
             // Blast2_Byte1A8
-            this.Blast2_Byte1A8.Location = new System.Drawing.Point(596, 81);
+            this.Blast2_Byte1A8.Location = new System.Drawing.Point(1062, 55);
             this.Blast2_Byte1A8.Name = "Blast2_Byte1A8";
             this.Blast2_Byte1A8.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1A8.TabIndex = 1;
             this.Blast2_Byte1A8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label178
-            this.label178.Location = new System.Drawing.Point(447, 268);
+            this.label178.Location = new System.Drawing.Point(747, 241);
             this.label178.Name = "label178";
             this.label178.Size = new System.Drawing.Size(130, 17);
             this.label178.Text = "0x220";
             // label184
-            this.label184.Location = new System.Drawing.Point(3, 241);
+            this.label184.Location = new System.Drawing.Point(603, 214);
             this.label184.Name = "label184";
             this.label184.Size = new System.Drawing.Size(130, 17);
             this.label184.Text = "Blast 2 Byte 208 S";
             // Blast2_Byte184
-            this.Blast2_Byte184.Location = new System.Drawing.Point(829, 55);
+            this.Blast2_Byte184.Location = new System.Drawing.Point(363, 55);
             this.Blast2_Byte184.Name = "Blast2_Byte184";
             this.Blast2_Byte184.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte184.TabIndex = 2;
             this.Blast2_Byte184.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte190
-            this.Blast2_Byte190.Location = new System.Drawing.Point(130, 81);
+            this.Blast2_Byte190.Location = new System.Drawing.Point(596, 55);
             this.Blast2_Byte190.Name = "Blast2_Byte190";
             this.Blast2_Byte190.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte190.TabIndex = 3;
             this.Blast2_Byte190.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte19C
-            this.Blast2_Byte19C.Location = new System.Drawing.Point(363, 81);
+            this.Blast2_Byte19C.Location = new System.Drawing.Point(829, 55);
             this.Blast2_Byte19C.Name = "Blast2_Byte19C";
             this.Blast2_Byte19C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte19C.TabIndex = 4;
             this.Blast2_Byte19C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label185
-            this.label185.Location = new System.Drawing.Point(603, 214);
+            this.label185.Location = new System.Drawing.Point(303, 214);
             this.label185.Name = "label185";
             this.label185.Size = new System.Drawing.Size(130, 17);
             this.label185.Text = "0x208";
             // label186
-            this.label186.Location = new System.Drawing.Point(303, 214);
+            this.label186.Location = new System.Drawing.Point(3, 214);
             this.label186.Name = "label186";
             this.label186.Size = new System.Drawing.Size(130, 17);
             this.label186.Text = "0x159";
             // label171
-            this.label171.Location = new System.Drawing.Point(236, 135);
+            this.label171.Location = new System.Drawing.Point(236, 109);
             this.label171.Name = "label171";
             this.label171.Size = new System.Drawing.Size(123, 17);
             this.label171.Text = "0x1FC";
             // label174
-            this.label174.Location = new System.Drawing.Point(3, 214);
+            this.label174.Location = new System.Drawing.Point(907, 5);
             this.label174.Name = "label174";
             this.label174.Size = new System.Drawing.Size(130, 17);
             this.label174.Text = "0x14D";
@@ -9308,10 +9396,10 @@
             this.tabPage59.Controls.Add(this.label221);
             this.tabPage59.Controls.Add(this.label225);
             this.tabPage59.Name = "tabPage59";
-            this.tabPage59.Size = new System.Drawing.Size(952, 290);
+            this.tabPage59.Size = new System.Drawing.Size(1204, 263);
             this.tabPage59.Text = "0x00-0xFF";
             // Blast2_Byte84
-            this.Blast2_Byte84.Location = new System.Drawing.Point(607, 29);
+            this.Blast2_Byte84.Location = new System.Drawing.Point(323, 29);
             this.Blast2_Byte84.Name = "Blast2_Byte84";
             this.Blast2_Byte84.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte84.TabIndex = 0;
@@ -9322,61 +9410,61 @@
             this.label182.Size = new System.Drawing.Size(32, 17);
             this.label182.Text = "0x24";
             // Blast2_Byte78
-            this.Blast2_Byte78.Location = new System.Drawing.Point(465, 29);
+            this.Blast2_Byte78.Location = new System.Drawing.Point(181, 29);
             this.Blast2_Byte78.Name = "Blast2_Byte78";
             this.Blast2_Byte78.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte78.TabIndex = 1;
             this.Blast2_Byte78.TextChanged += new System.EventHandler(this.UpdateValue);
             // label181
-            this.label181.Location = new System.Drawing.Point(3, 161);
+            this.label181.Location = new System.Drawing.Point(935, 109);
             this.label181.Name = "label181";
             this.label181.Size = new System.Drawing.Size(123, 17);
             this.label181.Text = "0x238";
             // label169
-            this.label169.Location = new System.Drawing.Point(702, 135);
+            this.label169.Location = new System.Drawing.Point(702, 109);
             this.label169.Name = "label169";
             this.label169.Size = new System.Drawing.Size(123, 17);
             this.label169.Text = "0x22C";
             // label168
-            this.label168.Location = new System.Drawing.Point(469, 135);
+            this.label168.Location = new System.Drawing.Point(469, 109);
             this.label168.Name = "label168";
             this.label168.Size = new System.Drawing.Size(123, 17);
             this.label168.Text = "0x214";
             // Blast2_Byte6C
-            this.Blast2_Byte6C.Location = new System.Drawing.Point(323, 29);
+            this.Blast2_Byte6C.Location = new System.Drawing.Point(39, 29);
             this.Blast2_Byte6C.Name = "Blast2_Byte6C";
             this.Blast2_Byte6C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte6C.TabIndex = 2;
             this.Blast2_Byte6C.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte60
-            this.Blast2_Byte60.Location = new System.Drawing.Point(181, 29);
+            this.Blast2_Byte60.Location = new System.Drawing.Point(1033, 3);
             this.Blast2_Byte60.Name = "Blast2_Byte60";
             this.Blast2_Byte60.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte60.TabIndex = 3;
             this.Blast2_Byte60.TextChanged += new System.EventHandler(this.UpdateValue);
             // label166
-            this.label166.Location = new System.Drawing.Point(3, 135);
+            this.label166.Location = new System.Drawing.Point(3, 109);
             this.label166.Name = "label166";
             this.label166.Size = new System.Drawing.Size(123, 17);
             this.label166.Text = "0x1F0";
             // label167
-            this.label167.Location = new System.Drawing.Point(702, 109);
+            this.label167.Location = new System.Drawing.Point(935, 83);
             this.label167.Name = "label167";
             this.label167.Size = new System.Drawing.Size(123, 17);
             this.label167.Text = "0x1E4";
             // label170
-            this.label170.Location = new System.Drawing.Point(469, 109);
+            this.label170.Location = new System.Drawing.Point(702, 83);
             this.label170.Name = "label170";
             this.label170.Size = new System.Drawing.Size(123, 17);
             this.label170.Text = "0x1D8";
             // Blast2_Byte54
-            this.Blast2_Byte54.Location = new System.Drawing.Point(39, 29);
+            this.Blast2_Byte54.Location = new System.Drawing.Point(891, 3);
             this.Blast2_Byte54.Name = "Blast2_Byte54";
             this.Blast2_Byte54.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte54.TabIndex = 4;
             this.Blast2_Byte54.TextChanged += new System.EventHandler(this.UpdateValue);
             // label165
-            this.label165.Location = new System.Drawing.Point(236, 109);
+            this.label165.Location = new System.Drawing.Point(469, 83);
             this.label165.Name = "label165";
             this.label165.Size = new System.Drawing.Size(123, 17);
             this.label165.Text = "0x1CC";
@@ -9450,16 +9538,16 @@
             this.tabPage61.Controls.Add(this.label507);
             this.tabPage61.Controls.Add(this.label509);
             this.tabPage61.Name = "tabPage61";
-            this.tabPage61.Size = new System.Drawing.Size(952, 290);
+            this.tabPage61.Size = new System.Drawing.Size(1204, 263);
             this.tabPage61.Text = "Counters";
             // label180
-            this.label180.Location = new System.Drawing.Point(3, 109);
+            this.label180.Location = new System.Drawing.Point(236, 83);
             this.label180.Name = "label180";
             this.label180.Size = new System.Drawing.Size(123, 17);
             this.label180.Text = "0x1C0";
             // Blast2_Byte220
             this.Blast2_Byte220.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte220.Location = new System.Drawing.Point(581, 266);
+            this.Blast2_Byte220.Location = new System.Drawing.Point(881, 239);
             this.Blast2_Byte220.Name = "Blast2_Byte220";
             this.Blast2_Byte220.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte220.TabIndex = 1;
@@ -9467,19 +9555,19 @@
             "0", "1", "2", "3", "4", "5", "None"});
             this.Blast2_Byte220.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte209
-            this.Blast2_Byte209.Location = new System.Drawing.Point(303, 239);
+            this.Blast2_Byte209.Location = new System.Drawing.Point(903, 212);
             this.Blast2_Byte209.Name = "Blast2_Byte209";
             this.Blast2_Byte209.Size = new System.Drawing.Size(138, 17);
             this.Blast2_Byte209.TabIndex = 2;
             this.Blast2_Byte209.Text = "Blast 2 Byte 209";
             // label187
-            this.label187.Location = new System.Drawing.Point(469, 57);
+            this.label187.Location = new System.Drawing.Point(3, 57);
             this.label187.Name = "label187";
             this.label187.Size = new System.Drawing.Size(123, 17);
             this.label187.Text = "0x178";
             // Blast2_Byte208_S
             this.Blast2_Byte208_S.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte208_S.Location = new System.Drawing.Point(137, 239);
+            this.Blast2_Byte208_S.Location = new System.Drawing.Point(737, 212);
             this.Blast2_Byte208_S.Name = "Blast2_Byte208_S";
             this.Blast2_Byte208_S.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte208_S.TabIndex = 3;
@@ -9488,24 +9576,24 @@
             "18", "19", "20", "21", "22", "23", "24", "25", "26", "27", "28", "29", "30", "31", "32", "33",
             "34", "35", "36", "37", "38", "39", "40", "41", "42", "43", "44"});
             // label188
-            this.label188.Location = new System.Drawing.Point(236, 57);
+            this.label188.Location = new System.Drawing.Point(935, 31);
             this.label188.Name = "label188";
             this.label188.Size = new System.Drawing.Size(123, 17);
             this.label188.Text = "0x16C";
             // Blast2_Byte208
             this.Blast2_Byte208.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte208.Location = new System.Drawing.Point(737, 212);
+            this.Blast2_Byte208.Location = new System.Drawing.Point(437, 212);
             this.Blast2_Byte208.Name = "Blast2_Byte208";
             this.Blast2_Byte208.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte208.TabIndex = 4;
             // label183
-            this.label183.Location = new System.Drawing.Point(469, 31);
+            this.label183.Location = new System.Drawing.Point(236, 31);
             this.label183.Name = "label183";
             this.label183.Size = new System.Drawing.Size(123, 17);
             this.label183.Text = "0x147";
             // Blast2_Byte159
             this.Blast2_Byte159.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte159.Location = new System.Drawing.Point(437, 212);
+            this.Blast2_Byte159.Location = new System.Drawing.Point(137, 212);
             this.Blast2_Byte159.Name = "Blast2_Byte159";
             this.Blast2_Byte159.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte159.TabIndex = 5;
@@ -9513,24 +9601,24 @@
             "0", "1", "2", "3", "4", "Other"});
             this.Blast2_Byte159.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte1FC
-            this.Blast2_Byte1FC.Location = new System.Drawing.Point(363, 133);
+            this.Blast2_Byte1FC.Location = new System.Drawing.Point(363, 107);
             this.Blast2_Byte1FC.Name = "Blast2_Byte1FC";
             this.Blast2_Byte1FC.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1FC.TabIndex = 5;
             this.Blast2_Byte1FC.TextChanged += new System.EventHandler(this.UpdateValue);
             // label285
-            this.label285.Location = new System.Drawing.Point(702, 31);
+            this.label285.Location = new System.Drawing.Point(469, 31);
             this.label285.Name = "label285";
             this.label285.Size = new System.Drawing.Size(123, 17);
             this.label285.Text = "0x14A";
             // label175
-            this.label175.Location = new System.Drawing.Point(3, 31);
+            this.label175.Location = new System.Drawing.Point(935, 5);
             this.label175.Name = "label175";
             this.label175.Size = new System.Drawing.Size(123, 17);
             this.label175.Text = "0x141";
             // Blast2_Byte14D
             this.Blast2_Byte14D.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte14D.Location = new System.Drawing.Point(137, 212);
+            this.Blast2_Byte14D.Location = new System.Drawing.Point(1041, 3);
             this.Blast2_Byte14D.Name = "Blast2_Byte14D";
             this.Blast2_Byte14D.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte14D.TabIndex = 6;
@@ -9555,7 +9643,7 @@
             "252", "253", "254", "255"});
             this.Blast2_Byte14D.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label163
-            this.label163.Location = new System.Drawing.Point(236, 31);
+            this.label163.Location = new System.Drawing.Point(3, 31);
             this.label163.Name = "label163";
             this.label163.Size = new System.Drawing.Size(123, 17);
             this.label163.Text = "0x144";
@@ -9621,7 +9709,7 @@
             this.tabPage62.Controls.Add(this.label472);
             this.tabPage62.Controls.Add(this.label474);
             this.tabPage62.Name = "tabPage62";
-            this.tabPage62.Size = new System.Drawing.Size(952, 290);
+            this.tabPage62.Size = new System.Drawing.Size(1204, 263);
             this.tabPage62.Text = "0x100-";
             // label228
             this.label228.Location = new System.Drawing.Point(702, 5);
@@ -9629,7 +9717,7 @@
             this.label228.Size = new System.Drawing.Size(123, 17);
             this.label228.Text = "0x128";
             // Blast2_Byte238
-            this.Blast2_Byte238.Location = new System.Drawing.Point(130, 159);
+            this.Blast2_Byte238.Location = new System.Drawing.Point(1062, 107);
             this.Blast2_Byte238.Name = "Blast2_Byte238";
             this.Blast2_Byte238.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte238.TabIndex = 6;
@@ -9640,7 +9728,7 @@
             this.label227.Size = new System.Drawing.Size(123, 17);
             this.label227.Text = "0x11C";
             // Blast2_Byte22C
-            this.Blast2_Byte22C.Location = new System.Drawing.Point(829, 133);
+            this.Blast2_Byte22C.Location = new System.Drawing.Point(829, 107);
             this.Blast2_Byte22C.Name = "Blast2_Byte22C";
             this.Blast2_Byte22C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte22C.TabIndex = 7;
@@ -9656,45 +9744,45 @@
             this.label224.Size = new System.Drawing.Size(123, 17);
             this.label224.Text = "0x104";
             // label225
-            this.label225.Location = new System.Drawing.Point(287, 57);
+            this.label225.Location = new System.Drawing.Point(855, 31);
             this.label225.Name = "label225";
             this.label225.Size = new System.Drawing.Size(32, 17);
             this.label225.Text = "0xF8";
             // Blast2_Byte214
-            this.Blast2_Byte214.Location = new System.Drawing.Point(596, 133);
+            this.Blast2_Byte214.Location = new System.Drawing.Point(596, 107);
             this.Blast2_Byte214.Name = "Blast2_Byte214";
             this.Blast2_Byte214.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte214.TabIndex = 8;
             this.Blast2_Byte214.TextChanged += new System.EventHandler(this.UpdateValue);
             // label221
-            this.label221.Location = new System.Drawing.Point(145, 57);
+            this.label221.Location = new System.Drawing.Point(713, 31);
             this.label221.Name = "label221";
             this.label221.Size = new System.Drawing.Size(32, 17);
             this.label221.Text = "0xEC";
             // Blast2_Byte1F0
-            this.Blast2_Byte1F0.Location = new System.Drawing.Point(130, 133);
+            this.Blast2_Byte1F0.Location = new System.Drawing.Point(130, 107);
             this.Blast2_Byte1F0.Name = "Blast2_Byte1F0";
             this.Blast2_Byte1F0.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1F0.TabIndex = 9;
             this.Blast2_Byte1F0.TextChanged += new System.EventHandler(this.UpdateValue);
             // label222
-            this.label222.Location = new System.Drawing.Point(3, 57);
+            this.label222.Location = new System.Drawing.Point(571, 31);
             this.label222.Name = "label222";
             this.label222.Size = new System.Drawing.Size(32, 17);
             this.label222.Text = "0xE0";
             // Blast2_Byte1E4
-            this.Blast2_Byte1E4.Location = new System.Drawing.Point(829, 107);
+            this.Blast2_Byte1E4.Location = new System.Drawing.Point(1062, 81);
             this.Blast2_Byte1E4.Name = "Blast2_Byte1E4";
             this.Blast2_Byte1E4.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1E4.TabIndex = 10;
             this.Blast2_Byte1E4.TextChanged += new System.EventHandler(this.UpdateValue);
             // label219
-            this.label219.Location = new System.Drawing.Point(713, 31);
+            this.label219.Location = new System.Drawing.Point(429, 31);
             this.label219.Name = "label219";
             this.label219.Size = new System.Drawing.Size(32, 17);
             this.label219.Text = "0xD4";
             // Blast2_Byte1D8
-            this.Blast2_Byte1D8.Location = new System.Drawing.Point(596, 107);
+            this.Blast2_Byte1D8.Location = new System.Drawing.Point(829, 81);
             this.Blast2_Byte1D8.Name = "Blast2_Byte1D8";
             this.Blast2_Byte1D8.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1D8.TabIndex = 11;
@@ -9705,7 +9793,7 @@
             this.label220.Size = new System.Drawing.Size(32, 17);
             this.label220.Text = "0x30";
             // Blast2_Byte1CC
-            this.Blast2_Byte1CC.Location = new System.Drawing.Point(363, 107);
+            this.Blast2_Byte1CC.Location = new System.Drawing.Point(596, 81);
             this.Blast2_Byte1CC.Name = "Blast2_Byte1CC";
             this.Blast2_Byte1CC.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1CC.TabIndex = 12;
@@ -9716,7 +9804,7 @@
             this.label214.Size = new System.Drawing.Size(32, 17);
             this.label214.Text = "0x18";
             // Blast2_Byte1C0
-            this.Blast2_Byte1C0.Location = new System.Drawing.Point(130, 107);
+            this.Blast2_Byte1C0.Location = new System.Drawing.Point(363, 81);
             this.Blast2_Byte1C0.Name = "Blast2_Byte1C0";
             this.Blast2_Byte1C0.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte1C0.TabIndex = 13;
@@ -9727,7 +9815,7 @@
             this.label218.Size = new System.Drawing.Size(32, 17);
             this.label218.Text = "0x48";
             // Blast2_Byte178
-            this.Blast2_Byte178.Location = new System.Drawing.Point(596, 55);
+            this.Blast2_Byte178.Location = new System.Drawing.Point(130, 55);
             this.Blast2_Byte178.Name = "Blast2_Byte178";
             this.Blast2_Byte178.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte178.TabIndex = 14;
@@ -9738,7 +9826,7 @@
             this.label215.Size = new System.Drawing.Size(32, 17);
             this.label215.Text = "0x1E";
             // Blast2_Byte16C
-            this.Blast2_Byte16C.Location = new System.Drawing.Point(363, 55);
+            this.Blast2_Byte16C.Location = new System.Drawing.Point(1062, 29);
             this.Blast2_Byte16C.Name = "Blast2_Byte16C";
             this.Blast2_Byte16C.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte16C.TabIndex = 15;
@@ -9749,22 +9837,22 @@
             this.label216.Size = new System.Drawing.Size(32, 17);
             this.label216.Text = "0x3C";
             // label217
-            this.label217.Location = new System.Drawing.Point(3, 57);
+            this.label217.Location = new System.Drawing.Point(702, 31);
             this.label217.Name = "label217";
             this.label217.Size = new System.Drawing.Size(123, 17);
             this.label217.Text = "0x168";
             // label212
-            this.label212.Location = new System.Drawing.Point(205, 193);
+            this.label212.Location = new System.Drawing.Point(205, 167);
             this.label212.Name = "label212";
             this.label212.Size = new System.Drawing.Size(32, 17);
             this.label212.Text = "0x16";
             // label213
-            this.label213.Location = new System.Drawing.Point(3, 193);
+            this.label213.Location = new System.Drawing.Point(3, 167);
             this.label213.Name = "label213";
             this.label213.Size = new System.Drawing.Size(32, 17);
             this.label213.Text = "0x15";
             // label208
-            this.label208.Location = new System.Drawing.Point(3, 86);
+            this.label208.Location = new System.Drawing.Point(3, 59);
             this.label208.Name = "label208";
             this.label208.Size = new System.Drawing.Size(32, 17);
             this.label208.Text = "0x2C";
@@ -9774,12 +9862,12 @@
             this.label211.Size = new System.Drawing.Size(32, 17);
             this.label211.Text = "0x23";
             // label201
-            this.label201.Location = new System.Drawing.Point(407, 219);
+            this.label201.Location = new System.Drawing.Point(3, 193);
             this.label201.Name = "label201";
             this.label201.Size = new System.Drawing.Size(32, 17);
             this.label201.Text = "0x1B";
             // label202
-            this.label202.Location = new System.Drawing.Point(3, 32);
+            this.label202.Location = new System.Drawing.Point(811, 5);
             this.label202.Name = "label202";
             this.label202.Size = new System.Drawing.Size(32, 17);
             this.label202.Text = "0x24";
@@ -9789,45 +9877,45 @@
             this.label203.Size = new System.Drawing.Size(32, 17);
             this.label203.Text = "0x06";
             // Blast2_Byte147
-            this.Blast2_Byte147.Location = new System.Drawing.Point(596, 29);
+            this.Blast2_Byte147.Location = new System.Drawing.Point(363, 29);
             this.Blast2_Byte147.Name = "Blast2_Byte147";
             this.Blast2_Byte147.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte147.TabIndex = 16;
             this.Blast2_Byte147.TextChanged += new System.EventHandler(this.UpdateValue);
             // label199
-            this.label199.Location = new System.Drawing.Point(609, 141);
+            this.label199.Location = new System.Drawing.Point(205, 141);
             this.label199.Name = "label199";
             this.label199.Size = new System.Drawing.Size(32, 17);
             this.label199.Text = "0x0E";
             // label200
-            this.label200.Location = new System.Drawing.Point(407, 141);
+            this.label200.Location = new System.Drawing.Point(3, 141);
             this.label200.Name = "label200";
             this.label200.Size = new System.Drawing.Size(32, 17);
             this.label200.Text = "0x0C";
             // Blast2_Byte14A
-            this.Blast2_Byte14A.Location = new System.Drawing.Point(829, 29);
+            this.Blast2_Byte14A.Location = new System.Drawing.Point(596, 29);
             this.Blast2_Byte14A.Name = "Blast2_Byte14A";
             this.Blast2_Byte14A.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte14A.TabIndex = 17;
             this.Blast2_Byte14A.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte141
-            this.Blast2_Byte141.Location = new System.Drawing.Point(130, 29);
+            this.Blast2_Byte141.Location = new System.Drawing.Point(1062, 3);
             this.Blast2_Byte141.Name = "Blast2_Byte141";
             this.Blast2_Byte141.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte141.TabIndex = 18;
             this.Blast2_Byte141.TextChanged += new System.EventHandler(this.UpdateValue);
             // label197
-            this.label197.Location = new System.Drawing.Point(205, 141);
+            this.label197.Location = new System.Drawing.Point(993, 5);
             this.label197.Name = "label197";
             this.label197.Size = new System.Drawing.Size(32, 17);
             this.label197.Text = "0x0A";
             // label198
-            this.label198.Location = new System.Drawing.Point(3, 141);
+            this.label198.Location = new System.Drawing.Point(791, 5);
             this.label198.Name = "label198";
             this.label198.Size = new System.Drawing.Size(32, 17);
             this.label198.Text = "0x08";
             // Blast2_Byte144
-            this.Blast2_Byte144.Location = new System.Drawing.Point(363, 29);
+            this.Blast2_Byte144.Location = new System.Drawing.Point(130, 29);
             this.Blast2_Byte144.Name = "Blast2_Byte144";
             this.Blast2_Byte144.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte144.TabIndex = 19;
@@ -9861,7 +9949,7 @@
             this.Blast2_Byte110.TabIndex = 22;
             this.Blast2_Byte110.TextChanged += new System.EventHandler(this.UpdateValue);
             // label194
-            this.label194.Location = new System.Drawing.Point(232, 99);
+            this.label194.Location = new System.Drawing.Point(684, 73);
             this.label194.Name = "label194";
             this.label194.Size = new System.Drawing.Size(116, 17);
             this.label194.Text = "Skirt Offset";
@@ -9872,12 +9960,12 @@
             this.Blast2_Byte104.TabIndex = 23;
             this.Blast2_Byte104.TextChanged += new System.EventHandler(this.UpdateValue);
             // label193
-            this.label193.Location = new System.Drawing.Point(6, 47);
+            this.label193.Location = new System.Drawing.Point(910, 21);
             this.label193.Name = "label193";
             this.label193.Size = new System.Drawing.Size(116, 17);
             this.label193.Text = "Camera 4";
             // Blast2_ByteF8
-            this.Blast2_ByteF8.Location = new System.Drawing.Point(323, 55);
+            this.Blast2_ByteF8.Location = new System.Drawing.Point(891, 29);
             this.Blast2_ByteF8.Name = "Blast2_ByteF8";
             this.Blast2_ByteF8.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteF8.TabIndex = 6;
@@ -9888,7 +9976,7 @@
             this.label192.Size = new System.Drawing.Size(116, 17);
             this.label192.Text = "Camera 3";
             // Blast2_ByteEC
-            this.Blast2_ByteEC.Location = new System.Drawing.Point(181, 55);
+            this.Blast2_ByteEC.Location = new System.Drawing.Point(749, 29);
             this.Blast2_ByteEC.Name = "Blast2_ByteEC";
             this.Blast2_ByteEC.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteEC.TabIndex = 7;
@@ -9899,7 +9987,7 @@
             this.label179.Size = new System.Drawing.Size(116, 17);
             this.label179.Text = "Camera 2";
             // Blast2_ByteE0
-            this.Blast2_ByteE0.Location = new System.Drawing.Point(39, 55);
+            this.Blast2_ByteE0.Location = new System.Drawing.Point(607, 29);
             this.Blast2_ByteE0.Name = "Blast2_ByteE0";
             this.Blast2_ByteE0.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteE0.TabIndex = 8;
@@ -9910,7 +9998,7 @@
             this.label161.Size = new System.Drawing.Size(116, 17);
             this.label161.Text = "Bones";
             // Blast2_ByteD4
-            this.Blast2_ByteD4.Location = new System.Drawing.Point(749, 29);
+            this.Blast2_ByteD4.Location = new System.Drawing.Point(465, 29);
             this.Blast2_ByteD4.Name = "Blast2_ByteD4";
             this.Blast2_ByteD4.Size = new System.Drawing.Size(100, 20);
             this.Blast2_ByteD4.TabIndex = 9;
@@ -9921,37 +10009,37 @@
             this.label191.Size = new System.Drawing.Size(116, 17);
             this.label191.Text = "Camera 1";
             // label189
-            this.label189.Location = new System.Drawing.Point(458, 73);
+            this.label189.Location = new System.Drawing.Point(6, 73);
             this.label189.Name = "label189";
             this.label189.Size = new System.Drawing.Size(116, 17);
             this.label189.Text = "Total Sum";
             // label190
-            this.label190.Location = new System.Drawing.Point(232, 73);
+            this.label190.Location = new System.Drawing.Point(910, 47);
             this.label190.Name = "label190";
             this.label190.Size = new System.Drawing.Size(116, 17);
             this.label190.Text = "Sum";
             // label157
-            this.label157.Location = new System.Drawing.Point(6, 73);
+            this.label157.Location = new System.Drawing.Point(684, 47);
             this.label157.Name = "label157";
             this.label157.Size = new System.Drawing.Size(116, 17);
             this.label157.Text = "Palettes";
             // label158
-            this.label158.Location = new System.Drawing.Point(684, 47);
+            this.label158.Location = new System.Drawing.Point(458, 47);
             this.label158.Name = "label158";
             this.label158.Size = new System.Drawing.Size(116, 17);
             this.label158.Text = "Reflections";
             // label159
-            this.label159.Location = new System.Drawing.Point(458, 47);
+            this.label159.Location = new System.Drawing.Point(232, 47);
             this.label159.Name = "label159";
             this.label159.Size = new System.Drawing.Size(116, 17);
             this.label159.Text = "Shaders";
             // label160
-            this.label160.Location = new System.Drawing.Point(232, 47);
+            this.label160.Location = new System.Drawing.Point(6, 47);
             this.label160.Name = "label160";
             this.label160.Size = new System.Drawing.Size(116, 17);
             this.label160.Text = "Textures";
             // label156
-            this.label156.Location = new System.Drawing.Point(684, 73);
+            this.label156.Location = new System.Drawing.Point(232, 73);
             this.label156.Name = "label156";
             this.label156.Size = new System.Drawing.Size(116, 17);
             this.label156.Text = "Blink Texture ID";
@@ -9981,7 +10069,7 @@
             this.label151.Size = new System.Drawing.Size(39, 17);
             this.label151.Text = "Union";
             // label143
-            this.label143.Location = new System.Drawing.Point(236, 31);
+            this.label143.Location = new System.Drawing.Point(3, 31);
             this.label143.Name = "label143";
             this.label143.Size = new System.Drawing.Size(123, 17);
             this.label143.Text = "0x9E";
@@ -10001,12 +10089,12 @@
             this.label129.Size = new System.Drawing.Size(32, 17);
             this.label129.Text = "0x60";
             // label130
-            this.label130.Location = new System.Drawing.Point(145, 83);
+            this.label130.Location = new System.Drawing.Point(855, 57);
             this.label130.Name = "label130";
             this.label130.Size = new System.Drawing.Size(32, 17);
             this.label130.Text = "0x5E";
             // label131
-            this.label131.Location = new System.Drawing.Point(3, 83);
+            this.label131.Location = new System.Drawing.Point(713, 57);
             this.label131.Name = "label131";
             this.label131.Size = new System.Drawing.Size(32, 17);
             this.label131.Text = "0x5C";
@@ -10017,17 +10105,17 @@
             this.Blast2_Byte30.TabIndex = 10;
             this.Blast2_Byte30.TextChanged += new System.EventHandler(this.UpdateValue);
             // label128
-            this.label128.Location = new System.Drawing.Point(855, 57);
+            this.label128.Location = new System.Drawing.Point(571, 57);
             this.label128.Name = "label128";
             this.label128.Size = new System.Drawing.Size(32, 17);
             this.label128.Text = "0x5A";
             // label173
-            this.label173.Location = new System.Drawing.Point(145, 57);
+            this.label173.Location = new System.Drawing.Point(997, 31);
             this.label173.Name = "label173";
             this.label173.Size = new System.Drawing.Size(32, 17);
             this.label173.Text = "0x50";
             // label172
-            this.label172.Location = new System.Drawing.Point(287, 57);
+            this.label172.Location = new System.Drawing.Point(3, 57);
             this.label172.Name = "label172";
             this.label172.Size = new System.Drawing.Size(32, 17);
             this.label172.Text = "0x52";
@@ -10037,17 +10125,17 @@
             this.Blast2_Byte18.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte18.TabIndex = 11;
             // label177
-            this.label177.Location = new System.Drawing.Point(855, 31);
+            this.label177.Location = new System.Drawing.Point(713, 31);
             this.label177.Name = "label177";
             this.label177.Size = new System.Drawing.Size(32, 17);
             this.label177.Text = "0x4C";
             // label176
-            this.label176.Location = new System.Drawing.Point(3, 57);
+            this.label176.Location = new System.Drawing.Point(855, 31);
             this.label176.Name = "label176";
             this.label176.Size = new System.Drawing.Size(32, 17);
             this.label176.Text = "0x4E";
             // label164
-            this.label164.Location = new System.Drawing.Point(571, 31);
+            this.label164.Location = new System.Drawing.Point(429, 31);
             this.label164.Name = "label164";
             this.label164.Size = new System.Drawing.Size(32, 17);
             this.label164.Text = "0x48";
@@ -10069,7 +10157,7 @@
             this.Blast2_Byte3C.TabIndex = 14;
             this.Blast2_Byte3C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label162
-            this.label162.Location = new System.Drawing.Point(429, 31);
+            this.label162.Location = new System.Drawing.Point(287, 31);
             this.label162.Name = "label162";
             this.label162.Size = new System.Drawing.Size(32, 17);
             this.label162.Text = "0x46";
@@ -10128,7 +10216,7 @@
             this.super3Menu.Text = "Super 3";
             this.super3Menu.Click += new System.EventHandler(this.ImportNewSuper);
             // Blast2_Byte168
-            this.Blast2_Byte168.Location = new System.Drawing.Point(130, 55);
+            this.Blast2_Byte168.Location = new System.Drawing.Point(829, 29);
             this.Blast2_Byte168.Name = "Blast2_Byte168";
             this.Blast2_Byte168.Size = new System.Drawing.Size(100, 20);
             this.Blast2_Byte168.TabIndex = 24;
@@ -10136,9 +10224,9 @@
             // tabControl10
             this.tabControl10.Controls.Add(this.tabPage63);
             this.tabControl10.Controls.Add(this.tabPage65);
-            this.tabControl10.Location = new System.Drawing.Point(257, 3);
+            this.tabControl10.Location = new System.Drawing.Point(3, 55);
             this.tabControl10.Name = "tabControl10";
-            this.tabControl10.Size = new System.Drawing.Size(816, 294);
+            this.tabControl10.Size = new System.Drawing.Size(1220, 241);
             this.tabControl10.TabIndex = 0;
             // tabPage63
             this.tabPage63.Controls.Add(this.MeleeByte_00);
@@ -10188,38 +10276,38 @@
             this.tabPage63.Controls.Add(this.label461);
             this.tabPage63.Controls.Add(this.label88);
             this.tabPage63.Name = "tabPage63";
-            this.tabPage63.Size = new System.Drawing.Size(808, 268);
+            this.tabPage63.Size = new System.Drawing.Size(1212, 215);
             this.tabPage63.Text = "0x00-0x1F";
             // label282
-            this.label282.Location = new System.Drawing.Point(287, 31);
+            this.label282.Location = new System.Drawing.Point(145, 31);
             this.label282.Name = "label282";
             this.label282.Size = new System.Drawing.Size(32, 17);
             this.label282.Text = "0x44";
             // MeleeByte_16
-            this.MeleeByte_16.Location = new System.Drawing.Point(241, 191);
+            this.MeleeByte_16.Location = new System.Drawing.Point(241, 165);
             this.MeleeByte_16.Name = "MeleeByte_16";
             this.MeleeByte_16.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_16.TabIndex = 0;
             this.MeleeByte_16.TextChanged += new System.EventHandler(this.UpdateValue);
             // label283
-            this.label283.Location = new System.Drawing.Point(3, 31);
+            this.label283.Location = new System.Drawing.Point(997, 5);
             this.label283.Name = "label283";
             this.label283.Size = new System.Drawing.Size(32, 17);
             this.label283.Text = "0x3E";
             // MeleeByte_15
-            this.MeleeByte_15.Location = new System.Drawing.Point(39, 191);
+            this.MeleeByte_15.Location = new System.Drawing.Point(39, 165);
             this.MeleeByte_15.Name = "MeleeByte_15";
             this.MeleeByte_15.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_15.TabIndex = 1;
             this.MeleeByte_15.TextChanged += new System.EventHandler(this.UpdateValue);
             // label281
-            this.label281.Location = new System.Drawing.Point(713, 31);
+            this.label281.Location = new System.Drawing.Point(571, 31);
             this.label281.Name = "label281";
             this.label281.Size = new System.Drawing.Size(32, 17);
             this.label281.Text = "0x4A";
             // MeleeByte_2C
             this.MeleeByte_2C.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_2C.Location = new System.Drawing.Point(39, 84);
+            this.MeleeByte_2C.Location = new System.Drawing.Point(39, 57);
             this.MeleeByte_2C.Name = "MeleeByte_2C";
             this.MeleeByte_2C.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_2C.TabIndex = 0;
@@ -10281,7 +10369,7 @@
             this.label279.Text = "0x14";
             // MeleeByte_1B
             this.MeleeByte_1B.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1B.Location = new System.Drawing.Point(443, 217);
+            this.MeleeByte_1B.Location = new System.Drawing.Point(39, 191);
             this.MeleeByte_1B.Name = "MeleeByte_1B";
             this.MeleeByte_1B.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1B.TabIndex = 2;
@@ -10312,7 +10400,7 @@
             this.label278.Text = "0x18";
             // MeleeByte_24
             this.MeleeByte_24.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_24.Location = new System.Drawing.Point(39, 30);
+            this.MeleeByte_24.Location = new System.Drawing.Point(847, 3);
             this.MeleeByte_24.Name = "MeleeByte_24";
             this.MeleeByte_24.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_24.TabIndex = 2;
@@ -10353,46 +10441,46 @@
             this.label276.Size = new System.Drawing.Size(123, 17);
             this.label276.Text = "0x94";
             // MeleeByte_0E
-            this.MeleeByte_0E.Location = new System.Drawing.Point(645, 139);
+            this.MeleeByte_0E.Location = new System.Drawing.Point(241, 139);
             this.MeleeByte_0E.Name = "MeleeByte_0E";
             this.MeleeByte_0E.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_0E.TabIndex = 4;
             this.MeleeByte_0E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label250
-            this.label250.Location = new System.Drawing.Point(205, 214);
+            this.label250.Location = new System.Drawing.Point(3, 214);
             this.label250.Name = "label250";
             this.label250.Size = new System.Drawing.Size(32, 17);
             this.label250.Text = "0x64";
             // MeleeByte_0C
-            this.MeleeByte_0C.Location = new System.Drawing.Point(443, 139);
+            this.MeleeByte_0C.Location = new System.Drawing.Point(39, 139);
             this.MeleeByte_0C.Name = "MeleeByte_0C";
             this.MeleeByte_0C.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_0C.TabIndex = 5;
             this.MeleeByte_0C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label247
-            this.label247.Location = new System.Drawing.Point(429, 57);
+            this.label247.Location = new System.Drawing.Point(145, 57);
             this.label247.Name = "label247";
             this.label247.Size = new System.Drawing.Size(32, 17);
             this.label247.Text = "0x54";
             // MeleeByte_0A
-            this.MeleeByte_0A.Location = new System.Drawing.Point(241, 139);
+            this.MeleeByte_0A.Location = new System.Drawing.Point(1029, 3);
             this.MeleeByte_0A.Name = "MeleeByte_0A";
             this.MeleeByte_0A.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_0A.TabIndex = 6;
             this.MeleeByte_0A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label246
-            this.label246.Location = new System.Drawing.Point(713, 57);
+            this.label246.Location = new System.Drawing.Point(429, 57);
             this.label246.Name = "label246";
             this.label246.Size = new System.Drawing.Size(32, 17);
             this.label246.Text = "0x58";
             // MeleeByte_08
-            this.MeleeByte_08.Location = new System.Drawing.Point(39, 139);
+            this.MeleeByte_08.Location = new System.Drawing.Point(827, 3);
             this.MeleeByte_08.Name = "MeleeByte_08";
             this.MeleeByte_08.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_08.TabIndex = 7;
             this.MeleeByte_08.TextChanged += new System.EventHandler(this.UpdateValue);
             // label245
-            this.label245.Location = new System.Drawing.Point(571, 57);
+            this.label245.Location = new System.Drawing.Point(287, 57);
             this.label245.Name = "label245";
             this.label245.Size = new System.Drawing.Size(32, 17);
             this.label245.Text = "0x56";
@@ -10445,7 +10533,7 @@
             this.groupBox18.Controls.Add(this.label194);
             this.groupBox18.Location = new System.Drawing.Point(3, 3);
             this.groupBox18.Name = "groupBox18";
-            this.groupBox18.Size = new System.Drawing.Size(910, 123);
+            this.groupBox18.Size = new System.Drawing.Size(1136, 97);
             this.groupBox18.Text = "Header";
             // ExportSelMdlBtn
             this.ExportSelMdlBtn.Location = new System.Drawing.Point(406, 19);
@@ -10462,7 +10550,7 @@
             this.ExportAllPartsBtn.Text = "Export All Parts";
             this.ExportAllPartsBtn.Click += new System.EventHandler(this.ExportarPartes);
             // FaldaOffsetText
-            this.FaldaOffsetText.Location = new System.Drawing.Point(352, 97);
+            this.FaldaOffsetText.Location = new System.Drawing.Point(804, 71);
             this.FaldaOffsetText.Name = "FaldaOffsetText";
             this.FaldaOffsetText.Size = new System.Drawing.Size(100, 20);
             this.FaldaOffsetText.TabIndex = 0;
@@ -10473,7 +10561,7 @@
             this.label229.Size = new System.Drawing.Size(32, 17);
             this.label229.Text = "0x10";
             // Camara4pmdl
-            this.Camara4pmdl.Location = new System.Drawing.Point(126, 45);
+            this.Camara4pmdl.Location = new System.Drawing.Point(1030, 19);
             this.Camara4pmdl.Name = "Camara4pmdl";
             this.Camara4pmdl.Size = new System.Drawing.Size(100, 20);
             this.Camara4pmdl.TabIndex = 1;
@@ -10504,7 +10592,7 @@
             this.BonesBox.TabIndex = 4;
             this.BonesBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label238
-            this.label238.Location = new System.Drawing.Point(407, 214);
+            this.label238.Location = new System.Drawing.Point(205, 214);
             this.label238.Name = "label238";
             this.label238.Size = new System.Drawing.Size(32, 17);
             this.label238.Text = "0x66";
@@ -10515,7 +10603,7 @@
             this.Camara1pmdl.TabIndex = 5;
             this.Camara1pmdl.TextChanged += new System.EventHandler(this.UpdateValue);
             // label239
-            this.label239.Location = new System.Drawing.Point(3, 57);
+            this.label239.Location = new System.Drawing.Point(702, 31);
             this.label239.Name = "label239";
             this.label239.Size = new System.Drawing.Size(123, 17);
             this.label239.Text = "0xB0";
@@ -10527,29 +10615,29 @@
             this.PMDL_Byte0C_1.Text = "0x0C.1";
             this.PMDL_Byte0C_1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // SumatoriaTotalBox
-            this.SumatoriaTotalBox.Location = new System.Drawing.Point(578, 71);
+            this.SumatoriaTotalBox.Location = new System.Drawing.Point(126, 71);
             this.SumatoriaTotalBox.Name = "SumatoriaTotalBox";
             this.SumatoriaTotalBox.Size = new System.Drawing.Size(100, 20);
             this.SumatoriaTotalBox.TabIndex = 6;
             this.SumatoriaTotalBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label231
-            this.label231.Location = new System.Drawing.Point(702, 31);
+            this.label231.Location = new System.Drawing.Point(469, 31);
             this.label231.Name = "label231";
             this.label231.Size = new System.Drawing.Size(123, 17);
             this.label231.Text = "0xA8";
             // SumatoriaBox
-            this.SumatoriaBox.Location = new System.Drawing.Point(352, 71);
+            this.SumatoriaBox.Location = new System.Drawing.Point(1030, 45);
             this.SumatoriaBox.Name = "SumatoriaBox";
             this.SumatoriaBox.Size = new System.Drawing.Size(100, 20);
             this.SumatoriaBox.TabIndex = 7;
             this.SumatoriaBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label232
-            this.label232.Location = new System.Drawing.Point(3, 31);
+            this.label232.Location = new System.Drawing.Point(935, 5);
             this.label232.Name = "label232";
             this.label232.Size = new System.Drawing.Size(123, 17);
             this.label232.Text = "0x9C";
             // CantPaletasBox
-            this.CantPaletasBox.Location = new System.Drawing.Point(126, 71);
+            this.CantPaletasBox.Location = new System.Drawing.Point(804, 45);
             this.CantPaletasBox.Name = "CantPaletasBox";
             this.CantPaletasBox.Size = new System.Drawing.Size(100, 20);
             this.CantPaletasBox.TabIndex = 8;
@@ -10560,7 +10648,7 @@
             this.label233.Size = new System.Drawing.Size(123, 17);
             this.label233.Text = "0x98";
             // CantBrillosBox
-            this.CantBrillosBox.Location = new System.Drawing.Point(804, 45);
+            this.CantBrillosBox.Location = new System.Drawing.Point(578, 45);
             this.CantBrillosBox.Name = "CantBrillosBox";
             this.CantBrillosBox.Size = new System.Drawing.Size(100, 20);
             this.CantBrillosBox.TabIndex = 9;
@@ -10571,7 +10659,7 @@
             this.label234.Size = new System.Drawing.Size(123, 17);
             this.label234.Text = "0x9A";
             // CantSombreadosBox
-            this.CantSombreadosBox.Location = new System.Drawing.Point(578, 45);
+            this.CantSombreadosBox.Location = new System.Drawing.Point(352, 45);
             this.CantSombreadosBox.Name = "CantSombreadosBox";
             this.CantSombreadosBox.Size = new System.Drawing.Size(100, 20);
             this.CantSombreadosBox.TabIndex = 10;
@@ -10582,7 +10670,7 @@
             this.label235.Size = new System.Drawing.Size(123, 17);
             this.label235.Text = "0x96";
             // CantTexturasBox
-            this.CantTexturasBox.Location = new System.Drawing.Point(352, 45);
+            this.CantTexturasBox.Location = new System.Drawing.Point(126, 45);
             this.CantTexturasBox.Name = "CantTexturasBox";
             this.CantTexturasBox.Size = new System.Drawing.Size(100, 20);
             this.CantTexturasBox.TabIndex = 11;
@@ -10593,32 +10681,32 @@
             this.label236.Size = new System.Drawing.Size(32, 17);
             this.label236.Text = "0x20";
             // IDTexParpadeo
-            this.IDTexParpadeo.Location = new System.Drawing.Point(804, 71);
+            this.IDTexParpadeo.Location = new System.Drawing.Point(352, 71);
             this.IDTexParpadeo.Name = "IDTexParpadeo";
             this.IDTexParpadeo.Size = new System.Drawing.Size(100, 20);
             this.IDTexParpadeo.TabIndex = 12;
             this.IDTexParpadeo.TextChanged += new System.EventHandler(this.UpdateValue);
             // label237
-            this.label237.Location = new System.Drawing.Point(469, 31);
+            this.label237.Location = new System.Drawing.Point(236, 31);
             this.label237.Name = "label237";
             this.label237.Size = new System.Drawing.Size(123, 17);
             this.label237.Text = "0xA0";
             // ExportFaldaBtn
-            this.ExportFaldaBtn.Location = new System.Drawing.Point(6, 254);
+            this.ExportFaldaBtn.Location = new System.Drawing.Point(667, 225);
             this.ExportFaldaBtn.Name = "ExportFaldaBtn";
             this.ExportFaldaBtn.Size = new System.Drawing.Size(100, 23);
             this.ExportFaldaBtn.TabIndex = 0;
             this.ExportFaldaBtn.Text = "Export Skirt";
             this.ExportFaldaBtn.Click += new System.EventHandler(this.ExportSkirtMdl);
             // IDShadeSkirtToAllBtn
-            this.IDShadeSkirtToAllBtn.Location = new System.Drawing.Point(557, 225);
+            this.IDShadeSkirtToAllBtn.Location = new System.Drawing.Point(352, 225);
             this.IDShadeSkirtToAllBtn.Name = "IDShadeSkirtToAllBtn";
             this.IDShadeSkirtToAllBtn.Size = new System.Drawing.Size(107, 23);
             this.IDShadeSkirtToAllBtn.TabIndex = 1;
             this.IDShadeSkirtToAllBtn.Text = "Shader to All";
             this.IDShadeSkirtToAllBtn.Click += new System.EventHandler(this.ChangeAllIDSombraFalda);
             // IDTexSkirtToAllBtn
-            this.IDTexSkirtToAllBtn.Location = new System.Drawing.Point(416, 225);
+            this.IDTexSkirtToAllBtn.Location = new System.Drawing.Point(211, 225);
             this.IDTexSkirtToAllBtn.Name = "IDTexSkirtToAllBtn";
             this.IDTexSkirtToAllBtn.Size = new System.Drawing.Size(135, 23);
             this.IDTexSkirtToAllBtn.TabIndex = 2;
@@ -10630,7 +10718,7 @@
             this.IDTexFaldaBox.Size = new System.Drawing.Size(100, 20);
             this.IDTexFaldaBox.TabIndex = 3;
             // label248
-            this.label248.Location = new System.Drawing.Point(3, 31);
+            this.label248.Location = new System.Drawing.Point(997, 5);
             this.label248.Name = "label248";
             this.label248.Size = new System.Drawing.Size(32, 17);
             this.label248.Text = "0x8C";
@@ -10640,7 +10728,7 @@
             this.label249.Size = new System.Drawing.Size(32, 17);
             this.label249.Text = "0x84";
             // AñadirFaldaBtn
-            this.AñadirFaldaBtn.Location = new System.Drawing.Point(670, 225);
+            this.AñadirFaldaBtn.Location = new System.Drawing.Point(465, 225);
             this.AñadirFaldaBtn.Name = "AñadirFaldaBtn";
             this.AñadirFaldaBtn.Size = new System.Drawing.Size(90, 23);
             this.AñadirFaldaBtn.TabIndex = 4;
@@ -10652,7 +10740,7 @@
             this.IDSombraFaldaBox.Size = new System.Drawing.Size(100, 20);
             this.IDSombraFaldaBox.TabIndex = 5;
             // EliminarFaldaBtn
-            this.EliminarFaldaBtn.Location = new System.Drawing.Point(766, 225);
+            this.EliminarFaldaBtn.Location = new System.Drawing.Point(561, 225);
             this.EliminarFaldaBtn.Name = "EliminarFaldaBtn";
             this.EliminarFaldaBtn.Size = new System.Drawing.Size(100, 23);
             this.EliminarFaldaBtn.TabIndex = 6;
@@ -10679,7 +10767,7 @@
             this.GrupoFalda.Controls.Add(this.label430);
             this.GrupoFalda.Location = new System.Drawing.Point(3, 3);
             this.GrupoFalda.Name = "GrupoFalda";
-            this.GrupoFalda.Size = new System.Drawing.Size(872, 283);
+            this.GrupoFalda.Size = new System.Drawing.Size(1041, 254);
             this.GrupoFalda.Text = "Skirt";
             // ListaFalda
             this.ListaFalda.Location = new System.Drawing.Point(6, 19);
@@ -10769,38 +10857,38 @@
             this.MeshGroup.Controls.Add(this.label398);
             this.MeshGroup.Location = new System.Drawing.Point(3, 3);
             this.MeshGroup.Name = "MeshGroup";
-            this.MeshGroup.Size = new System.Drawing.Size(852, 403);
+            this.MeshGroup.Size = new System.Drawing.Size(1117, 403);
             this.MeshGroup.Text = "Meshes";
             // ExportIndivBtn
-            this.ExportIndivBtn.Location = new System.Drawing.Point(175, 374);
+            this.ExportIndivBtn.Location = new System.Drawing.Point(739, 345);
             this.ExportIndivBtn.Name = "ExportIndivBtn";
             this.ExportIndivBtn.Size = new System.Drawing.Size(149, 23);
             this.ExportIndivBtn.TabIndex = 0;
             this.ExportIndivBtn.Text = "Export Checked .msh";
             this.ExportIndivBtn.Click += new System.EventHandler(this.ExportarIndividual);
             // IDSombraAllbtn
-            this.IDSombraAllbtn.Location = new System.Drawing.Point(739, 345);
+            this.IDSombraAllbtn.Location = new System.Drawing.Point(457, 345);
             this.IDSombraAllbtn.Name = "IDSombraAllbtn";
             this.IDSombraAllbtn.Size = new System.Drawing.Size(107, 23);
             this.IDSombraAllbtn.TabIndex = 1;
             this.IDSombraAllbtn.Text = "Shader to All";
             this.IDSombraAllbtn.Click += new System.EventHandler(this.ChangeAllIDSombra);
             // IDTexAllbtn
-            this.IDTexAllbtn.Location = new System.Drawing.Point(457, 345);
+            this.IDTexAllbtn.Location = new System.Drawing.Point(175, 345);
             this.IDTexAllbtn.Name = "IDTexAllbtn";
             this.IDTexAllbtn.Size = new System.Drawing.Size(135, 23);
             this.IDTexAllbtn.TabIndex = 2;
             this.IDTexAllbtn.Text = "Texture ID to All";
             this.IDTexAllbtn.Click += new System.EventHandler(this.ChangeAllIDTex);
             // AddMshAll
-            this.AddMshAll.Location = new System.Drawing.Point(426, 374);
+            this.AddMshAll.Location = new System.Drawing.Point(990, 345);
             this.AddMshAll.Name = "AddMshAll";
             this.AddMshAll.Size = new System.Drawing.Size(121, 23);
             this.AddMshAll.TabIndex = 3;
             this.AddMshAll.Text = "Add .msh Folder";
             this.AddMshAll.Click += new System.EventHandler(this.AddMshAll_Click);
             // ObjToMsh
-            this.ObjToMsh.Location = new System.Drawing.Point(553, 374);
+            this.ObjToMsh.Location = new System.Drawing.Point(6, 374);
             this.ObjToMsh.Name = "ObjToMsh";
             this.ObjToMsh.Size = new System.Drawing.Size(142, 23);
             this.ObjToMsh.TabIndex = 4;
@@ -10817,7 +10905,7 @@
             this.label241.Size = new System.Drawing.Size(32, 17);
             this.label241.Text = "0x6A";
             // EliminarIndvBtn
-            this.EliminarIndvBtn.Location = new System.Drawing.Point(701, 374);
+            this.EliminarIndvBtn.Location = new System.Drawing.Point(154, 374);
             this.EliminarIndvBtn.Name = "EliminarIndvBtn";
             this.EliminarIndvBtn.Size = new System.Drawing.Size(114, 23);
             this.EliminarIndvBtn.TabIndex = 6;
@@ -10851,12 +10939,12 @@
             this.groupBox19.Controls.Add(this.ImportBneBtn);
             this.groupBox19.Controls.Add(this.label152);
             this.groupBox19.Controls.Add(this.label151);
-            this.groupBox19.Location = new System.Drawing.Point(3, 132);
+            this.groupBox19.Location = new System.Drawing.Point(3, 106);
             this.groupBox19.Name = "groupBox19";
-            this.groupBox19.Size = new System.Drawing.Size(841, 77);
+            this.groupBox19.Size = new System.Drawing.Size(1208, 77);
             this.groupBox19.Text = "Part";
             // label244
-            this.label244.Location = new System.Drawing.Point(145, 31);
+            this.label244.Location = new System.Drawing.Point(3, 31);
             this.label244.Name = "label244";
             this.label244.Size = new System.Drawing.Size(32, 17);
             this.label244.Text = "0x42";
@@ -10885,35 +10973,35 @@
             this.IDAnclajeBox.TabIndex = 4;
             this.IDAnclajeBox.Leave += new System.EventHandler(this.ModifyUnion);
             // ExportAllBneBtn
-            this.ExportAllBneBtn.Location = new System.Drawing.Point(479, 48);
+            this.ExportAllBneBtn.Location = new System.Drawing.Point(112, 48);
             this.ExportAllBneBtn.Name = "ExportAllBneBtn";
             this.ExportAllBneBtn.Size = new System.Drawing.Size(128, 23);
             this.ExportAllBneBtn.TabIndex = 5;
             this.ExportAllBneBtn.Text = "Export All Bones";
             this.ExportAllBneBtn.Click += new System.EventHandler(this.ExportAllBones);
             // ExportSelBneBtn
-            this.ExportSelBneBtn.Location = new System.Drawing.Point(373, 48);
+            this.ExportSelBneBtn.Location = new System.Drawing.Point(6, 48);
             this.ExportSelBneBtn.Name = "ExportSelBneBtn";
             this.ExportSelBneBtn.Size = new System.Drawing.Size(100, 23);
             this.ExportSelBneBtn.TabIndex = 6;
             this.ExportSelBneBtn.Text = "Export Bones";
             this.ExportSelBneBtn.Click += new System.EventHandler(this.ExportSingleBne);
             // ImportBneBtn
-            this.ImportBneBtn.Location = new System.Drawing.Point(613, 48);
+            this.ImportBneBtn.Location = new System.Drawing.Point(246, 48);
             this.ImportBneBtn.Name = "ImportBneBtn";
             this.ImportBneBtn.Size = new System.Drawing.Size(100, 23);
             this.ImportBneBtn.TabIndex = 7;
             this.ImportBneBtn.Text = "Import Bones";
             this.ImportBneBtn.Click += new System.EventHandler(this.ImportarHuesos);
             // FlipUVs
-            this.FlipUVs.Location = new System.Drawing.Point(274, 48);
+            this.FlipUVs.Location = new System.Drawing.Point(1109, 19);
             this.FlipUVs.Name = "FlipUVs";
             this.FlipUVs.Size = new System.Drawing.Size(93, 23);
             this.FlipUVs.TabIndex = 8;
             this.FlipUVs.Text = "Mirror Part";
             this.FlipUVs.Click += new System.EventHandler(this.FlipUVs_Click);
             // DeleteSelMdlBtn
-            this.DeleteSelMdlBtn.Location = new System.Drawing.Point(175, 48);
+            this.DeleteSelMdlBtn.Location = new System.Drawing.Point(1010, 19);
             this.DeleteSelMdlBtn.Name = "DeleteSelMdlBtn";
             this.DeleteSelMdlBtn.Size = new System.Drawing.Size(93, 23);
             this.DeleteSelMdlBtn.TabIndex = 9;
@@ -10935,18 +11023,18 @@
             this.AddNewMdlBtn.Click += new System.EventHandler(this.AñadirParte);
             // progressBar1
             this.progressBar1.Visible = false;
-            this.progressBar1.Location = new System.Drawing.Point(3, 773);
+            this.progressBar1.Location = new System.Drawing.Point(3, 747);
             this.progressBar1.Name = "progressBar1";
             this.progressBar1.Size = new System.Drawing.Size(300, 20);
             // ImportSkirtObjBtn
-            this.ImportSkirtObjBtn.Location = new System.Drawing.Point(246, 254);
+            this.ImportSkirtObjBtn.Location = new System.Drawing.Point(907, 225);
             this.ImportSkirtObjBtn.Name = "ImportSkirtObjBtn";
             this.ImportSkirtObjBtn.Size = new System.Drawing.Size(128, 23);
             this.ImportSkirtObjBtn.TabIndex = 8;
             this.ImportSkirtObjBtn.Text = "Import Skirt OBJ";
             this.ImportSkirtObjBtn.Click += new System.EventHandler(this.ImportSkirtObj);
             // ExportSkirtObjBtn
-            this.ExportSkirtObjBtn.Location = new System.Drawing.Point(112, 254);
+            this.ExportSkirtObjBtn.Location = new System.Drawing.Point(773, 225);
             this.ExportSkirtObjBtn.Name = "ExportSkirtObjBtn";
             this.ExportSkirtObjBtn.Size = new System.Drawing.Size(128, 23);
             this.ExportSkirtObjBtn.TabIndex = 9;
@@ -10955,7 +11043,7 @@
             // ImportMapObjBtn
             this.ImportMapObjBtn.Enabled = false;
             this.ImportMapObjBtn.Visible = false;
-            this.ImportMapObjBtn.Location = new System.Drawing.Point(307, 445);
+            this.ImportMapObjBtn.Location = new System.Drawing.Point(6, 604);
             this.ImportMapObjBtn.Name = "ImportMapObjBtn";
             this.ImportMapObjBtn.Size = new System.Drawing.Size(90, 23);
             this.ImportMapObjBtn.TabIndex = 4;
@@ -10964,7 +11052,7 @@
             // ExportMapObjBtn
             this.ExportMapObjBtn.Enabled = false;
             this.ExportMapObjBtn.Visible = false;
-            this.ExportMapObjBtn.Location = new System.Drawing.Point(211, 445);
+            this.ExportMapObjBtn.Location = new System.Drawing.Point(6, 575);
             this.ExportMapObjBtn.Name = "ExportMapObjBtn";
             this.ExportMapObjBtn.Size = new System.Drawing.Size(90, 23);
             this.ExportMapObjBtn.TabIndex = 5;
@@ -10972,7 +11060,7 @@
             this.ExportMapObjBtn.Click += new System.EventHandler(this.ExportMapObj);
             // progressBar2
             this.progressBar2.Visible = false;
-            this.progressBar2.Location = new System.Drawing.Point(894, 445);
+            this.progressBar2.Location = new System.Drawing.Point(6, 749);
             this.progressBar2.Name = "progressBar2";
             this.progressBar2.Size = new System.Drawing.Size(220, 20);
             // importSkillMenu
@@ -11005,9 +11093,9 @@
             this.tabControl2.Controls.Add(this.tabPage69);
             this.tabControl2.Controls.Add(this.tabPage67);
             this.tabControl2.Controls.Add(this.tabPage68);
-            this.tabControl2.Location = new System.Drawing.Point(189, 3);
+            this.tabControl2.Location = new System.Drawing.Point(3, 76);
             this.tabControl2.Name = "tabControl2";
-            this.tabControl2.Size = new System.Drawing.Size(1016, 262);
+            this.tabControl2.Size = new System.Drawing.Size(1218, 262);
             this.tabControl2.TabIndex = 0;
             // tabPage69
             this.tabPage69.Controls.Add(this.Blast1_Byte10);
@@ -11057,15 +11145,15 @@
             this.tabPage69.Controls.Add(this.label131);
             this.tabPage69.Controls.Add(this.label130);
             this.tabPage69.Name = "tabPage69";
-            this.tabPage69.Size = new System.Drawing.Size(1008, 236);
+            this.tabPage69.Size = new System.Drawing.Size(1210, 236);
             this.tabPage69.Text = "0x00-0x5F";
             // label297
-            this.label297.Location = new System.Drawing.Point(3, 59);
+            this.label297.Location = new System.Drawing.Point(407, 32);
             this.label297.Name = "label297";
             this.label297.Size = new System.Drawing.Size(32, 17);
             this.label297.Text = "0x31";
             // Blast1_Byte9E
-            this.Blast1_Byte9E.Location = new System.Drawing.Point(363, 29);
+            this.Blast1_Byte9E.Location = new System.Drawing.Point(130, 29);
             this.Blast1_Byte9E.Name = "Blast1_Byte9E";
             this.Blast1_Byte9E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte9E.TabIndex = 0;
@@ -11077,7 +11165,7 @@
             this.Blast1_Byte6C.TabIndex = 0;
             this.Blast1_Byte6C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label301
-            this.label301.Location = new System.Drawing.Point(609, 32);
+            this.label301.Location = new System.Drawing.Point(205, 32);
             this.label301.Name = "label301";
             this.label301.Size = new System.Drawing.Size(32, 17);
             this.label301.Text = "0x30";
@@ -11088,7 +11176,7 @@
             this.Blast1_Byte62.TabIndex = 1;
             this.Blast1_Byte62.TextChanged += new System.EventHandler(this.UpdateValue);
             // label302
-            this.label302.Location = new System.Drawing.Point(205, 32);
+            this.label302.Location = new System.Drawing.Point(1013, 5);
             this.label302.Name = "label302";
             this.label302.Size = new System.Drawing.Size(32, 17);
             this.label302.Text = "0x28";
@@ -11099,51 +11187,51 @@
             this.Blast1_Byte60.TabIndex = 2;
             this.Blast1_Byte60.TextChanged += new System.EventHandler(this.UpdateValue);
             // label303
-            this.label303.Location = new System.Drawing.Point(609, 102);
+            this.label303.Location = new System.Drawing.Point(1013, 76);
             this.label303.Name = "label303";
             this.label303.Size = new System.Drawing.Size(32, 17);
             this.label303.Text = "0x1C";
             // Blast1_Byte5E
-            this.Blast1_Byte5E.Location = new System.Drawing.Point(181, 81);
+            this.Blast1_Byte5E.Location = new System.Drawing.Point(891, 55);
             this.Blast1_Byte5E.Name = "Blast1_Byte5E";
             this.Blast1_Byte5E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte5E.TabIndex = 0;
             this.Blast1_Byte5E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label304
-            this.label304.Location = new System.Drawing.Point(407, 102);
+            this.label304.Location = new System.Drawing.Point(811, 76);
             this.label304.Name = "label304";
             this.label304.Size = new System.Drawing.Size(32, 17);
             this.label304.Text = "0x18";
             // Blast1_Byte5C
-            this.Blast1_Byte5C.Location = new System.Drawing.Point(39, 81);
+            this.Blast1_Byte5C.Location = new System.Drawing.Point(749, 55);
             this.Blast1_Byte5C.Name = "Blast1_Byte5C";
             this.Blast1_Byte5C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte5C.TabIndex = 1;
             this.Blast1_Byte5C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label305
-            this.label305.Location = new System.Drawing.Point(205, 102);
+            this.label305.Location = new System.Drawing.Point(609, 76);
             this.label305.Name = "label305";
             this.label305.Size = new System.Drawing.Size(32, 17);
             this.label305.Text = "0x14";
             // Blast1_Byte5A
-            this.Blast1_Byte5A.Location = new System.Drawing.Point(891, 55);
+            this.Blast1_Byte5A.Location = new System.Drawing.Point(607, 55);
             this.Blast1_Byte5A.Name = "Blast1_Byte5A";
             this.Blast1_Byte5A.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte5A.TabIndex = 2;
             this.Blast1_Byte5A.TextChanged += new System.EventHandler(this.UpdateValue);
             // label306
-            this.label306.Location = new System.Drawing.Point(3, 102);
+            this.label306.Location = new System.Drawing.Point(407, 76);
             this.label306.Name = "label306";
             this.label306.Size = new System.Drawing.Size(32, 17);
             this.label306.Text = "0x10";
             // Blast1_Byte50
-            this.Blast1_Byte50.Location = new System.Drawing.Point(181, 55);
+            this.Blast1_Byte50.Location = new System.Drawing.Point(1033, 29);
             this.Blast1_Byte50.Name = "Blast1_Byte50";
             this.Blast1_Byte50.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte50.TabIndex = 3;
             this.Blast1_Byte50.TextChanged += new System.EventHandler(this.UpdateValue);
             // label317
-            this.label317.Location = new System.Drawing.Point(609, 76);
+            this.label317.Location = new System.Drawing.Point(205, 76);
             this.label317.Name = "label317";
             this.label317.Size = new System.Drawing.Size(32, 17);
             this.label317.Text = "0x0C";
@@ -11153,13 +11241,13 @@
             this.label318.Size = new System.Drawing.Size(32, 17);
             this.label318.Text = "0x02";
             // Blast1_Byte52
-            this.Blast1_Byte52.Location = new System.Drawing.Point(323, 55);
+            this.Blast1_Byte52.Location = new System.Drawing.Point(39, 55);
             this.Blast1_Byte52.Name = "Blast1_Byte52";
             this.Blast1_Byte52.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte52.TabIndex = 4;
             this.Blast1_Byte52.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte4C
-            this.Blast1_Byte4C.Location = new System.Drawing.Point(891, 29);
+            this.Blast1_Byte4C.Location = new System.Drawing.Point(749, 29);
             this.Blast1_Byte4C.Name = "Blast1_Byte4C";
             this.Blast1_Byte4C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte4C.TabIndex = 5;
@@ -11170,40 +11258,40 @@
             this.label319.Size = new System.Drawing.Size(32, 17);
             this.label319.Text = "0x24";
             // label320
-            this.label320.Location = new System.Drawing.Point(407, 59);
+            this.label320.Location = new System.Drawing.Point(811, 32);
             this.label320.Name = "label320";
             this.label320.Size = new System.Drawing.Size(32, 17);
             this.label320.Text = "0x33";
             // Blast1_Byte4E
-            this.Blast1_Byte4E.Location = new System.Drawing.Point(39, 55);
+            this.Blast1_Byte4E.Location = new System.Drawing.Point(891, 29);
             this.Blast1_Byte4E.Name = "Blast1_Byte4E";
             this.Blast1_Byte4E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte4E.TabIndex = 6;
             this.Blast1_Byte4E.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte48
-            this.Blast1_Byte48.Location = new System.Drawing.Point(607, 29);
+            this.Blast1_Byte48.Location = new System.Drawing.Point(465, 29);
             this.Blast1_Byte48.Name = "Blast1_Byte48";
             this.Blast1_Byte48.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte48.TabIndex = 7;
             this.Blast1_Byte48.TextChanged += new System.EventHandler(this.UpdateValue);
             // label321
-            this.label321.Location = new System.Drawing.Point(205, 59);
+            this.label321.Location = new System.Drawing.Point(609, 32);
             this.label321.Name = "label321";
             this.label321.Size = new System.Drawing.Size(32, 17);
             this.label321.Text = "0x32";
             // Blast1_Byte46
-            this.Blast1_Byte46.Location = new System.Drawing.Point(465, 29);
+            this.Blast1_Byte46.Location = new System.Drawing.Point(323, 29);
             this.Blast1_Byte46.Name = "Blast1_Byte46";
             this.Blast1_Byte46.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte46.TabIndex = 8;
             this.Blast1_Byte46.TextChanged += new System.EventHandler(this.UpdateValue);
             // label322
-            this.label322.Location = new System.Drawing.Point(407, 32);
+            this.label322.Location = new System.Drawing.Point(3, 32);
             this.label322.Name = "label322";
             this.label322.Size = new System.Drawing.Size(32, 17);
             this.label322.Text = "0x2C";
             // Blast1_Byte44
-            this.Blast1_Byte44.Location = new System.Drawing.Point(323, 29);
+            this.Blast1_Byte44.Location = new System.Drawing.Point(181, 29);
             this.Blast1_Byte44.Name = "Blast1_Byte44";
             this.Blast1_Byte44.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte44.TabIndex = 9;
@@ -11214,23 +11302,23 @@
             this.label323.Size = new System.Drawing.Size(32, 17);
             this.label323.Text = "0x20";
             // Blast1_Byte3E
-            this.Blast1_Byte3E.Location = new System.Drawing.Point(39, 29);
+            this.Blast1_Byte3E.Location = new System.Drawing.Point(1033, 3);
             this.Blast1_Byte3E.Name = "Blast1_Byte3E";
             this.Blast1_Byte3E.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte3E.TabIndex = 10;
             this.Blast1_Byte3E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label326
-            this.label326.Location = new System.Drawing.Point(407, 76);
+            this.label326.Location = new System.Drawing.Point(3, 76);
             this.label326.Name = "label326";
             this.label326.Size = new System.Drawing.Size(32, 17);
             this.label326.Text = "0x08";
             // label327
-            this.label327.Location = new System.Drawing.Point(3, 76);
+            this.label327.Location = new System.Drawing.Point(809, 5);
             this.label327.Name = "label327";
             this.label327.Size = new System.Drawing.Size(32, 17);
             this.label327.Text = "0x03";
             // Blast1_Byte4A
-            this.Blast1_Byte4A.Location = new System.Drawing.Point(749, 29);
+            this.Blast1_Byte4A.Location = new System.Drawing.Point(607, 29);
             this.Blast1_Byte4A.Name = "Blast1_Byte4A";
             this.Blast1_Byte4A.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte4A.TabIndex = 11;
@@ -11247,7 +11335,7 @@
             this.Blast1_Byte28.TabIndex = 12;
             this.Blast1_Byte28.TextChanged += new System.EventHandler(this.UpdateValue);
             // label347
-            this.label347.Location = new System.Drawing.Point(205, 76);
+            this.label347.Location = new System.Drawing.Point(1011, 5);
             this.label347.Name = "label347";
             this.label347.Size = new System.Drawing.Size(32, 17);
             this.label347.Text = "0x04";
@@ -11262,12 +11350,12 @@
             this.label350.Size = new System.Drawing.Size(102, 17);
             this.label350.Text = "Camera in File";
             // label351
-            this.label351.Location = new System.Drawing.Point(716, 47);
+            this.label351.Location = new System.Drawing.Point(574, 47);
             this.label351.Name = "label351";
             this.label351.Size = new System.Drawing.Size(32, 17);
             this.label351.Text = "0x22";
             // label352
-            this.label352.Location = new System.Drawing.Point(574, 47);
+            this.label352.Location = new System.Drawing.Point(432, 47);
             this.label352.Name = "label352";
             this.label352.Size = new System.Drawing.Size(32, 17);
             this.label352.Text = "0x20";
@@ -11284,7 +11372,7 @@
             this.Blast1_Byte38.TabIndex = 15;
             this.Blast1_Byte38.TextChanged += new System.EventHandler(this.UpdateValue);
             // label353
-            this.label353.Location = new System.Drawing.Point(432, 47);
+            this.label353.Location = new System.Drawing.Point(290, 47);
             this.label353.Name = "label353";
             this.label353.Size = new System.Drawing.Size(32, 17);
             this.label353.Text = "0x1C";
@@ -11322,7 +11410,7 @@
             this.tabPage66.Controls.Add(this.label250);
             this.tabPage66.Controls.Add(this.label238);
             this.tabPage66.Name = "tabPage66";
-            this.tabPage66.Size = new System.Drawing.Size(1008, 236);
+            this.tabPage66.Size = new System.Drawing.Size(1210, 236);
             this.tabPage66.Text = "Flags / Lists";
             // Blast1_Byte94
             this.Blast1_Byte94.Location = new System.Drawing.Point(130, 3);
@@ -11337,7 +11425,7 @@
             this.label271.Text = "0x03";
             // Blast1_Byte64
             this.Blast1_Byte64.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast1_Byte64.Location = new System.Drawing.Point(241, 212);
+            this.Blast1_Byte64.Location = new System.Drawing.Point(39, 212);
             this.Blast1_Byte64.Name = "Blast1_Byte64";
             this.Blast1_Byte64.Size = new System.Drawing.Size(160, 21);
             this.Blast1_Byte64.TabIndex = 0;
@@ -11350,13 +11438,13 @@
             this.label332.Size = new System.Drawing.Size(32, 17);
             this.label332.Text = "0x02";
             // Blast1_Byte54
-            this.Blast1_Byte54.Location = new System.Drawing.Point(465, 55);
+            this.Blast1_Byte54.Location = new System.Drawing.Point(181, 55);
             this.Blast1_Byte54.Name = "Blast1_Byte54";
             this.Blast1_Byte54.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte54.TabIndex = 16;
             this.Blast1_Byte54.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte58
-            this.Blast1_Byte58.Location = new System.Drawing.Point(749, 55);
+            this.Blast1_Byte58.Location = new System.Drawing.Point(465, 55);
             this.Blast1_Byte58.Name = "Blast1_Byte58";
             this.Blast1_Byte58.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte58.TabIndex = 17;
@@ -11367,7 +11455,7 @@
             this.label307.Size = new System.Drawing.Size(32, 17);
             this.label307.Text = "0x01";
             // Blast1_Byte56
-            this.Blast1_Byte56.Location = new System.Drawing.Point(607, 55);
+            this.Blast1_Byte56.Location = new System.Drawing.Point(323, 55);
             this.Blast1_Byte56.Name = "Blast1_Byte56";
             this.Blast1_Byte56.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte56.TabIndex = 18;
@@ -11378,12 +11466,12 @@
             this.label308.Size = new System.Drawing.Size(32, 17);
             this.label308.Text = "0x00";
             // label309
-            this.label309.Location = new System.Drawing.Point(290, 47);
+            this.label309.Location = new System.Drawing.Point(148, 47);
             this.label309.Name = "label309";
             this.label309.Size = new System.Drawing.Size(32, 17);
             this.label309.Text = "0x18";
             // label253
-            this.label253.Location = new System.Drawing.Point(148, 47);
+            this.label253.Location = new System.Drawing.Point(6, 47);
             this.label253.Name = "label253";
             this.label253.Size = new System.Drawing.Size(32, 17);
             this.label253.Text = "0x14";
@@ -11399,7 +11487,7 @@
             this.Blast1_Byte10.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte10.TabIndex = 20;
             // label251
-            this.label251.Location = new System.Drawing.Point(6, 47);
+            this.label251.Location = new System.Drawing.Point(1000, 21);
             this.label251.Name = "label251";
             this.label251.Size = new System.Drawing.Size(32, 17);
             this.label251.Text = "0x10";
@@ -11714,11 +11802,11 @@
             this.tabPage67.Controls.Add(this.label249);
             this.tabPage67.Controls.Add(this.label248);
             this.tabPage67.Name = "tabPage67";
-            this.tabPage67.Size = new System.Drawing.Size(1008, 236);
+            this.tabPage67.Size = new System.Drawing.Size(1210, 236);
             this.tabPage67.Text = "0x60-0x8F";
             // Blast1_Byte66
             this.Blast1_Byte66.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast1_Byte66.Location = new System.Drawing.Point(443, 212);
+            this.Blast1_Byte66.Location = new System.Drawing.Point(241, 212);
             this.Blast1_Byte66.Name = "Blast1_Byte66";
             this.Blast1_Byte66.Size = new System.Drawing.Size(160, 21);
             this.Blast1_Byte66.TabIndex = 1;
@@ -11731,7 +11819,7 @@
             this.label331.Size = new System.Drawing.Size(32, 17);
             this.label331.Text = "0x0C";
             // Blast1_ByteB0
-            this.Blast1_ByteB0.Location = new System.Drawing.Point(130, 55);
+            this.Blast1_ByteB0.Location = new System.Drawing.Point(829, 29);
             this.Blast1_ByteB0.Name = "Blast1_ByteB0";
             this.Blast1_ByteB0.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteB0.TabIndex = 2;
@@ -11742,7 +11830,7 @@
             this.label288.Size = new System.Drawing.Size(32, 17);
             this.label288.Text = "0x08";
             // Blast1_ByteA8
-            this.Blast1_ByteA8.Location = new System.Drawing.Point(829, 29);
+            this.Blast1_ByteA8.Location = new System.Drawing.Point(596, 29);
             this.Blast1_ByteA8.Name = "Blast1_ByteA8";
             this.Blast1_ByteA8.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteA8.TabIndex = 3;
@@ -11758,7 +11846,7 @@
             this.label272.Size = new System.Drawing.Size(46, 17);
             this.label272.Text = "Camera";
             // Blast1_Byte9C
-            this.Blast1_Byte9C.Location = new System.Drawing.Point(130, 29);
+            this.Blast1_Byte9C.Location = new System.Drawing.Point(1062, 3);
             this.Blast1_Byte9C.Name = "Blast1_Byte9C";
             this.Blast1_Byte9C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte9C.TabIndex = 4;
@@ -11797,7 +11885,7 @@
             this.Blast1_Byte96.TabIndex = 7;
             this.Blast1_Byte96.TextChanged += new System.EventHandler(this.UpdateValue);
             // label252
-            this.label252.Location = new System.Drawing.Point(867, 21);
+            this.label252.Location = new System.Drawing.Point(6, 525);
             this.label252.Name = "label252";
             this.label252.Size = new System.Drawing.Size(95, 17);
             this.label252.Text = "Palette ID";
@@ -11835,21 +11923,21 @@
             this.tabPage68.Controls.Add(this.label473);
             this.tabPage68.Controls.Add(this.label478);
             this.tabPage68.Name = "tabPage68";
-            this.tabPage68.Size = new System.Drawing.Size(1008, 236);
+            this.tabPage68.Size = new System.Drawing.Size(1210, 236);
             this.tabPage68.Text = "0x90-";
             // label284
-            this.label284.Location = new System.Drawing.Point(6, 99);
+            this.label284.Location = new System.Drawing.Point(458, 73);
             this.label284.Name = "label284";
             this.label284.Size = new System.Drawing.Size(116, 17);
             this.label284.Text = "Alpha Texture ID";
             // Blast1_ByteA0
-            this.Blast1_ByteA0.Location = new System.Drawing.Point(596, 29);
+            this.Blast1_ByteA0.Location = new System.Drawing.Point(363, 29);
             this.Blast1_ByteA0.Name = "Blast1_ByteA0";
             this.Blast1_ByteA0.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteA0.TabIndex = 8;
             this.Blast1_ByteA0.TextChanged += new System.EventHandler(this.UpdateValue);
             // Blast1_Byte8C
-            this.Blast1_Byte8C.Location = new System.Drawing.Point(39, 29);
+            this.Blast1_Byte8C.Location = new System.Drawing.Point(1033, 3);
             this.Blast1_Byte8C.Name = "Blast1_Byte8C";
             this.Blast1_Byte8C.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte8C.TabIndex = 3;
@@ -11893,7 +11981,7 @@
             this.label255.Size = new System.Drawing.Size(74, 17);
             this.label255.Text = "Map Slot 4";
             // Blast1_Byte42
-            this.Blast1_Byte42.Location = new System.Drawing.Point(181, 29);
+            this.Blast1_Byte42.Location = new System.Drawing.Point(39, 29);
             this.Blast1_Byte42.Name = "Blast1_Byte42";
             this.Blast1_Byte42.Size = new System.Drawing.Size(100, 20);
             this.Blast1_Byte42.TabIndex = 22;
@@ -11935,9 +12023,9 @@
             // tabControl3
             this.tabControl3.Controls.Add(this.tabPage70);
             this.tabControl3.Controls.Add(this.tabPage71);
-            this.tabControl3.Location = new System.Drawing.Point(360, 3);
+            this.tabControl3.Location = new System.Drawing.Point(3, 32);
             this.tabControl3.Name = "tabControl3";
-            this.tabControl3.Size = new System.Drawing.Size(816, 149);
+            this.tabControl3.Size = new System.Drawing.Size(1220, 123);
             this.tabControl3.TabIndex = 0;
             // tabPage70
             this.tabPage70.Controls.Add(this.groupBox36);
@@ -11960,7 +12048,7 @@
             this.tabPage70.Controls.Add(this.label304);
             this.tabPage70.Controls.Add(this.label303);
             this.tabPage70.Name = "tabPage70";
-            this.tabPage70.Size = new System.Drawing.Size(808, 123);
+            this.tabPage70.Size = new System.Drawing.Size(1212, 97);
             this.tabPage70.Text = "0x00-0x1F";
             // label339
             this.label339.Location = new System.Drawing.Point(3, 5);
@@ -11979,7 +12067,7 @@
             this.label335.Text = "Map Slot 6";
             // KiBlast_Byte31
             this.KiBlast_Byte31.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte31.Location = new System.Drawing.Point(39, 57);
+            this.KiBlast_Byte31.Location = new System.Drawing.Point(443, 30);
             this.KiBlast_Byte31.Name = "KiBlast_Byte31";
             this.KiBlast_Byte31.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte31.TabIndex = 0;
@@ -11987,7 +12075,7 @@
             "0", "1", "2", "3", "4", "5", "Other"});
             this.KiBlast_Byte31.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // KiBlast_Byte30
-            this.KiBlast_Byte30.Location = new System.Drawing.Point(645, 30);
+            this.KiBlast_Byte30.Location = new System.Drawing.Point(241, 30);
             this.KiBlast_Byte30.Name = "KiBlast_Byte30";
             this.KiBlast_Byte30.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte30.TabIndex = 1;
@@ -12003,7 +12091,7 @@
             this.label293.Size = new System.Drawing.Size(39, 17);
             this.label293.Text = "Songs";
             // KiBlast_Byte28
-            this.KiBlast_Byte28.Location = new System.Drawing.Point(241, 30);
+            this.KiBlast_Byte28.Location = new System.Drawing.Point(1049, 3);
             this.KiBlast_Byte28.Name = "KiBlast_Byte28";
             this.KiBlast_Byte28.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte28.TabIndex = 2;
@@ -12014,7 +12102,7 @@
             this.label314.Size = new System.Drawing.Size(32, 17);
             this.label314.Text = "0x00";
             // KiBlast_Byte1C
-            this.KiBlast_Byte1C.Location = new System.Drawing.Point(645, 100);
+            this.KiBlast_Byte1C.Location = new System.Drawing.Point(1049, 74);
             this.KiBlast_Byte1C.Name = "KiBlast_Byte1C";
             this.KiBlast_Byte1C.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte1C.TabIndex = 0;
@@ -12025,7 +12113,7 @@
             this.label312.Size = new System.Drawing.Size(32, 17);
             this.label312.Text = "0x04";
             // KiBlast_Byte18
-            this.KiBlast_Byte18.Location = new System.Drawing.Point(443, 100);
+            this.KiBlast_Byte18.Location = new System.Drawing.Point(847, 74);
             this.KiBlast_Byte18.Name = "KiBlast_Byte18";
             this.KiBlast_Byte18.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte18.TabIndex = 1;
@@ -12036,7 +12124,7 @@
             this.label311.Size = new System.Drawing.Size(32, 17);
             this.label311.Text = "0x08";
             // KiBlast_Byte14
-            this.KiBlast_Byte14.Location = new System.Drawing.Point(241, 100);
+            this.KiBlast_Byte14.Location = new System.Drawing.Point(645, 74);
             this.KiBlast_Byte14.Name = "KiBlast_Byte14";
             this.KiBlast_Byte14.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte14.TabIndex = 2;
@@ -12047,7 +12135,7 @@
             this.label310.Size = new System.Drawing.Size(32, 17);
             this.label310.Text = "0x0C";
             // KiBlast_Byte10
-            this.KiBlast_Byte10.Location = new System.Drawing.Point(39, 100);
+            this.KiBlast_Byte10.Location = new System.Drawing.Point(443, 74);
             this.KiBlast_Byte10.Name = "KiBlast_Byte10";
             this.KiBlast_Byte10.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte10.TabIndex = 3;
@@ -12058,7 +12146,7 @@
             this.label300.Size = new System.Drawing.Size(32, 17);
             this.label300.Text = "0x10";
             // KiBlast_Byte0C
-            this.KiBlast_Byte0C.Location = new System.Drawing.Point(645, 74);
+            this.KiBlast_Byte0C.Location = new System.Drawing.Point(241, 74);
             this.KiBlast_Byte0C.Name = "KiBlast_Byte0C";
             this.KiBlast_Byte0C.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte0C.TabIndex = 4;
@@ -12132,7 +12220,7 @@
             this.tabPage71.Controls.Add(this.label321);
             this.tabPage71.Controls.Add(this.label320);
             this.tabPage71.Name = "tabPage71";
-            this.tabPage71.Size = new System.Drawing.Size(808, 123);
+            this.tabPage71.Size = new System.Drawing.Size(1212, 97);
             this.tabPage71.Text = "0x20-";
             // label336
             this.label336.Location = new System.Drawing.Point(1000, 21);
@@ -12140,7 +12228,7 @@
             this.label336.Size = new System.Drawing.Size(32, 17);
             this.label336.Text = "0x1C";
             // KiBlast_Byte33
-            this.KiBlast_Byte33.Location = new System.Drawing.Point(443, 57);
+            this.KiBlast_Byte33.Location = new System.Drawing.Point(847, 30);
             this.KiBlast_Byte33.Name = "KiBlast_Byte33";
             this.KiBlast_Byte33.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte33.TabIndex = 4;
@@ -12151,7 +12239,7 @@
             this.label337.Size = new System.Drawing.Size(32, 17);
             this.label337.Text = "0x20";
             // KiBlast_Byte32
-            this.KiBlast_Byte32.Location = new System.Drawing.Point(241, 57);
+            this.KiBlast_Byte32.Location = new System.Drawing.Point(645, 30);
             this.KiBlast_Byte32.Name = "KiBlast_Byte32";
             this.KiBlast_Byte32.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte32.TabIndex = 5;
@@ -12162,7 +12250,7 @@
             this.label333.Size = new System.Drawing.Size(32, 17);
             this.label333.Text = "0x24";
             // KiBlast_Byte2C
-            this.KiBlast_Byte2C.Location = new System.Drawing.Point(443, 30);
+            this.KiBlast_Byte2C.Location = new System.Drawing.Point(39, 30);
             this.KiBlast_Byte2C.Name = "KiBlast_Byte2C";
             this.KiBlast_Byte2C.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte2C.TabIndex = 6;
@@ -12184,13 +12272,13 @@
             this.label299.Size = new System.Drawing.Size(32, 17);
             this.label299.Text = "0x44";
             // KiBlast_Byte08
-            this.KiBlast_Byte08.Location = new System.Drawing.Point(443, 74);
+            this.KiBlast_Byte08.Location = new System.Drawing.Point(39, 74);
             this.KiBlast_Byte08.Name = "KiBlast_Byte08";
             this.KiBlast_Byte08.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte08.TabIndex = 6;
             this.KiBlast_Byte08.TextChanged += new System.EventHandler(this.UpdateValue);
             // KiBlast_Byte03
-            this.KiBlast_Byte03.Location = new System.Drawing.Point(39, 74);
+            this.KiBlast_Byte03.Location = new System.Drawing.Point(845, 3);
             this.KiBlast_Byte03.Name = "KiBlast_Byte03";
             this.KiBlast_Byte03.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte03.TabIndex = 7;
@@ -12220,7 +12308,7 @@
             this.label298.Size = new System.Drawing.Size(32, 17);
             this.label298.Text = "0x54";
             // KiBlast_Byte04
-            this.KiBlast_Byte04.Location = new System.Drawing.Point(241, 74);
+            this.KiBlast_Byte04.Location = new System.Drawing.Point(1047, 3);
             this.KiBlast_Byte04.Name = "KiBlast_Byte04";
             this.KiBlast_Byte04.Size = new System.Drawing.Size(100, 20);
             this.KiBlast_Byte04.TabIndex = 8;
@@ -12229,7 +12317,7 @@
             this.groupBox25.Controls.Add(this.CamEdit_ReplaceSelect);
             this.groupBox25.Controls.Add(this.CamEdit_ReplaceBtn);
             this.groupBox25.Controls.Add(this.label350);
-            this.groupBox25.Location = new System.Drawing.Point(3, 80);
+            this.groupBox25.Location = new System.Drawing.Point(3, 132);
             this.groupBox25.Name = "groupBox25";
             this.groupBox25.Size = new System.Drawing.Size(374, 48);
             this.groupBox25.Text = "Replace from File";
@@ -12281,9 +12369,9 @@
             this.groupBox24.Controls.Add(this.label353);
             this.groupBox24.Controls.Add(this.label352);
             this.groupBox24.Controls.Add(this.label351);
-            this.groupBox24.Location = new System.Drawing.Point(231, 3);
+            this.groupBox24.Location = new System.Drawing.Point(3, 55);
             this.groupBox24.Name = "groupBox24";
-            this.groupBox24.Size = new System.Drawing.Size(1000, 71);
+            this.groupBox24.Size = new System.Drawing.Size(1142, 71);
             this.groupBox24.Text = "Camera";
             // label361
             this.label361.Location = new System.Drawing.Point(858, 125);
@@ -12291,7 +12379,7 @@
             this.label361.Size = new System.Drawing.Size(32, 17);
             this.label361.Text = "0x98";
             // CamEdit_Byte22
-            this.CamEdit_Byte22.Location = new System.Drawing.Point(752, 45);
+            this.CamEdit_Byte22.Location = new System.Drawing.Point(610, 45);
             this.CamEdit_Byte22.Name = "CamEdit_Byte22";
             this.CamEdit_Byte22.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte22.TabIndex = 0;
@@ -12301,7 +12389,7 @@
             this.label360.Size = new System.Drawing.Size(32, 17);
             this.label360.Text = "0x94";
             // CamEdit_Byte20
-            this.CamEdit_Byte20.Location = new System.Drawing.Point(610, 45);
+            this.CamEdit_Byte20.Location = new System.Drawing.Point(468, 45);
             this.CamEdit_Byte20.Name = "CamEdit_Byte20";
             this.CamEdit_Byte20.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte20.TabIndex = 1;
@@ -12311,7 +12399,7 @@
             this.label359.Size = new System.Drawing.Size(32, 17);
             this.label359.Text = "0x90";
             // CamEdit_Byte1C
-            this.CamEdit_Byte1C.Location = new System.Drawing.Point(468, 45);
+            this.CamEdit_Byte1C.Location = new System.Drawing.Point(326, 45);
             this.CamEdit_Byte1C.Name = "CamEdit_Byte1C";
             this.CamEdit_Byte1C.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte1C.TabIndex = 2;
@@ -12391,19 +12479,19 @@
             this.label344.Size = new System.Drawing.Size(32, 17);
             this.label344.Text = "0x68";
             // CamEdit_Byte18
-            this.CamEdit_Byte18.Location = new System.Drawing.Point(326, 45);
+            this.CamEdit_Byte18.Location = new System.Drawing.Point(184, 45);
             this.CamEdit_Byte18.Name = "CamEdit_Byte18";
             this.CamEdit_Byte18.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte18.TabIndex = 7;
             this.CamEdit_Byte18.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte14
-            this.CamEdit_Byte14.Location = new System.Drawing.Point(184, 45);
+            this.CamEdit_Byte14.Location = new System.Drawing.Point(42, 45);
             this.CamEdit_Byte14.Name = "CamEdit_Byte14";
             this.CamEdit_Byte14.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte14.TabIndex = 8;
             this.CamEdit_Byte14.TextChanged += new System.EventHandler(this.UpdateValue);
             // CamEdit_Byte10
-            this.CamEdit_Byte10.Location = new System.Drawing.Point(42, 45);
+            this.CamEdit_Byte10.Location = new System.Drawing.Point(1036, 19);
             this.CamEdit_Byte10.Name = "CamEdit_Byte10";
             this.CamEdit_Byte10.Size = new System.Drawing.Size(100, 20);
             this.CamEdit_Byte10.TabIndex = 9;
@@ -12452,7 +12540,7 @@
             this.label362.Size = new System.Drawing.Size(32, 17);
             this.label362.Text = "0x5C";
             // button2
-            this.button2.Location = new System.Drawing.Point(288, 345);
+            this.button2.Location = new System.Drawing.Point(6, 345);
             this.button2.Name = "button2";
             this.button2.Size = new System.Drawing.Size(163, 23);
             this.button2.TabIndex = 8;
@@ -12468,14 +12556,14 @@
             this.tabControl4.Controls.Add(this.tabPage73);
             this.tabControl4.Controls.Add(this.tabPage75);
             this.tabControl4.Controls.Add(this.tabPage64);
-            this.tabControl4.Location = new System.Drawing.Point(3, 332);
+            this.tabControl4.Location = new System.Drawing.Point(3, 306);
             this.tabControl4.Name = "tabControl4";
-            this.tabControl4.Size = new System.Drawing.Size(944, 435);
+            this.tabControl4.Size = new System.Drawing.Size(1133, 435);
             this.tabControl4.TabIndex = 0;
             // tabPage72
             this.tabPage72.Controls.Add(this.MeshGroup);
             this.tabPage72.Name = "tabPage72";
-            this.tabPage72.Size = new System.Drawing.Size(936, 409);
+            this.tabPage72.Size = new System.Drawing.Size(1125, 409);
             this.tabPage72.Text = "Meshes";
             // ListaIndividuales
             this.ListaIndividuales.CheckOnClick = true;
@@ -12489,7 +12577,7 @@
             this.tabPage73.Controls.Add(this.groupBox47);
             this.tabPage73.Controls.Add(this.groupBox50);
             this.tabPage73.Name = "tabPage73";
-            this.tabPage73.Size = new System.Drawing.Size(936, 409);
+            this.tabPage73.Size = new System.Drawing.Size(1125, 409);
             this.tabPage73.Text = "OBJ / XPS / DAE";
             // button4
             this.button4.Location = new System.Drawing.Point(102, 19);
@@ -12567,7 +12655,7 @@
             this.Anm_YPosition.Size = new System.Drawing.Size(100, 20);
             this.Anm_YPosition.TabIndex = 4;
             // DBT_NumberBox
-            this.DBT_NumberBox.Location = new System.Drawing.Point(966, 19);
+            this.DBT_NumberBox.Location = new System.Drawing.Point(105, 523);
             this.DBT_NumberBox.Name = "DBT_NumberBox";
             this.DBT_NumberBox.Size = new System.Drawing.Size(100, 20);
             this.DBT_NumberBox.TabIndex = 6;
@@ -12590,21 +12678,21 @@
             this.ListaIDs.TabIndex = 0;
             this.ListaIDs.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.SeleccionarID);
             // button6
-            this.button6.Location = new System.Drawing.Point(330, 374);
+            this.button6.Location = new System.Drawing.Point(894, 345);
             this.button6.Name = "button6";
             this.button6.Size = new System.Drawing.Size(90, 23);
             this.button6.TabIndex = 10;
             this.button6.Text = "Add .msh";
             this.button6.Click += new System.EventHandler(this.AñadirIndividual);
             // button5
-            this.button5.Location = new System.Drawing.Point(175, 345);
+            this.button5.Location = new System.Drawing.Point(991, 19);
             this.button5.Name = "button5";
             this.button5.Size = new System.Drawing.Size(107, 23);
             this.button5.TabIndex = 11;
             this.button5.Text = "Invert Checks";
             this.button5.Click += new System.EventHandler(this.InvertSelection);
             // AlphaTexID
-            this.AlphaTexID.Location = new System.Drawing.Point(126, 97);
+            this.AlphaTexID.Location = new System.Drawing.Point(578, 71);
             this.AlphaTexID.Name = "AlphaTexID";
             this.AlphaTexID.Size = new System.Drawing.Size(100, 20);
             this.AlphaTexID.TabIndex = 13;
@@ -12639,9 +12727,9 @@
             this.groupBox26.Controls.Add(this.button28);
             this.groupBox26.Controls.Add(this.label270);
             this.groupBox26.Controls.Add(this.label257);
-            this.groupBox26.Location = new System.Drawing.Point(312, 19);
+            this.groupBox26.Location = new System.Drawing.Point(6, 625);
             this.groupBox26.Name = "groupBox26";
-            this.groupBox26.Size = new System.Drawing.Size(903, 77);
+            this.groupBox26.Size = new System.Drawing.Size(1095, 48);
             this.groupBox26.Text = "Sound";
             // button11
             this.button11.Location = new System.Drawing.Point(708, 19);
@@ -12742,7 +12830,7 @@
             this.VAGEditor_FileOpened.Controls.Add(this.groupBox26);
             this.VAGEditor_FileOpened.Location = new System.Drawing.Point(3, 3);
             this.VAGEditor_FileOpened.Name = "VAGEditor_FileOpened";
-            this.VAGEditor_FileOpened.Size = new System.Drawing.Size(1221, 625);
+            this.VAGEditor_FileOpened.Size = new System.Drawing.Size(1107, 679);
             this.VAGEditor_FileOpened.Text = "";
             // AudioLengthBox
             this.AudioLengthBox.Location = new System.Drawing.Point(254, 19);
@@ -13024,7 +13112,7 @@
             // ImportColBtn
             this.ImportColBtn.Enabled = false;
             this.ImportColBtn.Visible = false;
-            this.ImportColBtn.Location = new System.Drawing.Point(499, 445);
+            this.ImportColBtn.Location = new System.Drawing.Point(6, 662);
             this.ImportColBtn.Name = "ImportColBtn";
             this.ImportColBtn.Size = new System.Drawing.Size(135, 23);
             this.ImportColBtn.TabIndex = 7;
@@ -13561,7 +13649,7 @@
             this.Movement_Byte28.TabIndex = 39;
             this.Movement_Byte28.TextChanged += new System.EventHandler(this.UpdateValue);
             // button13
-            this.button13.Location = new System.Drawing.Point(6, 48);
+            this.button13.Location = new System.Drawing.Point(841, 19);
             this.button13.Name = "button13";
             this.button13.Size = new System.Drawing.Size(163, 23);
             this.button13.TabIndex = 12;
@@ -13706,7 +13794,7 @@
             this.MeleeMultiplyBox.Size = new System.Drawing.Size(100, 20);
             this.MeleeMultiplyBox.TabIndex = 4;
             // button18
-            this.button18.Location = new System.Drawing.Point(6, 374);
+            this.button18.Location = new System.Drawing.Point(570, 345);
             this.button18.Name = "button18";
             this.button18.Size = new System.Drawing.Size(163, 23);
             this.button18.TabIndex = 12;
@@ -13813,7 +13901,7 @@
             this.QuotesByte_3.Text = "Byte 3";
             this.QuotesByte_3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label430
-            this.label430.Location = new System.Drawing.Point(211, 227);
+            this.label430.Location = new System.Drawing.Point(6, 227);
             this.label430.Name = "label430";
             this.label430.Size = new System.Drawing.Size(95, 17);
             this.label430.Text = "Parent Bone 3";
@@ -13825,7 +13913,7 @@
             this.QuotesByte_1.Text = "Byte 1";
             this.QuotesByte_1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label429
-            this.label429.Location = new System.Drawing.Point(6, 227);
+            this.label429.Location = new System.Drawing.Point(827, 21);
             this.label429.Name = "label429";
             this.label429.Size = new System.Drawing.Size(95, 17);
             this.label429.Text = "Parent Bone 2";
@@ -14057,7 +14145,7 @@
             this.File17Param30.TabIndex = 20;
             this.File17Param30.TextChanged += new System.EventHandler(this.UpdateValue);
             // label47
-            this.label47.Location = new System.Drawing.Point(609, 59);
+            this.label47.Location = new System.Drawing.Point(1013, 32);
             this.label47.Name = "label47";
             this.label47.Size = new System.Drawing.Size(32, 17);
             this.label47.Text = "0x2B";
@@ -14071,7 +14159,7 @@
             "0", "1", "2", "3", "4", "5", "6", "7", "8", "9"});
             this.File17Param2C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label49
-            this.label49.Location = new System.Drawing.Point(407, 59);
+            this.label49.Location = new System.Drawing.Point(811, 32);
             this.label49.Name = "label49";
             this.label49.Size = new System.Drawing.Size(32, 17);
             this.label49.Text = "0x2A";
@@ -14085,7 +14173,7 @@
             "0", "1", "2", "3", "4", "5", "6", "7", "8", "9"});
             this.File17Param28.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label133
-            this.label133.Location = new System.Drawing.Point(3, 59);
+            this.label133.Location = new System.Drawing.Point(407, 32);
             this.label133.Name = "label133";
             this.label133.Size = new System.Drawing.Size(32, 17);
             this.label133.Text = "0x28";
@@ -14096,7 +14184,7 @@
             this.File17ParamC7.TabIndex = 35;
             this.File17ParamC7.TextChanged += new System.EventHandler(this.UpdateValue);
             // label45
-            this.label45.Location = new System.Drawing.Point(609, 32);
+            this.label45.Location = new System.Drawing.Point(205, 32);
             this.label45.Name = "label45";
             this.label45.Size = new System.Drawing.Size(32, 17);
             this.label45.Text = "0x27";
@@ -14107,12 +14195,12 @@
             this.File17Param40.TabIndex = 21;
             this.File17Param40.TextChanged += new System.EventHandler(this.UpdateValue);
             // label51
-            this.label51.Location = new System.Drawing.Point(407, 32);
+            this.label51.Location = new System.Drawing.Point(3, 32);
             this.label51.Name = "label51";
             this.label51.Size = new System.Drawing.Size(32, 17);
             this.label51.Text = "0x26";
             // label48
-            this.label48.Location = new System.Drawing.Point(205, 32);
+            this.label48.Location = new System.Drawing.Point(1013, 5);
             this.label48.Name = "label48";
             this.label48.Size = new System.Drawing.Size(32, 17);
             this.label48.Text = "0x25";
@@ -14166,7 +14254,7 @@
             this.AFLTextBox.Size = new System.Drawing.Size(900, 600);
             this.AFLTextBox.TabIndex = 0;
             // label432
-            this.label432.Location = new System.Drawing.Point(205, 219);
+            this.label432.Location = new System.Drawing.Point(1013, 167);
             this.label432.Name = "label432";
             this.label432.Size = new System.Drawing.Size(32, 17);
             this.label432.Text = "0x1A";
@@ -14183,7 +14271,7 @@
             this.AFLReplaceBtn.Text = "Replace";
             this.AFLReplaceBtn.Click += new System.EventHandler(this.FindAndReplaceText);
             // label292
-            this.label292.Location = new System.Drawing.Point(3, 219);
+            this.label292.Location = new System.Drawing.Point(811, 167);
             this.label292.Name = "label292";
             this.label292.Size = new System.Drawing.Size(32, 17);
             this.label292.Text = "0x19";
@@ -14199,7 +14287,7 @@
             this.IDSombra3DBox.Size = new System.Drawing.Size(160, 21);
             this.IDSombra3DBox.TabIndex = 13;
             // button21
-            this.button21.Location = new System.Drawing.Point(598, 345);
+            this.button21.Location = new System.Drawing.Point(316, 345);
             this.button21.Name = "button21";
             this.button21.Size = new System.Drawing.Size(135, 23);
             this.button21.TabIndex = 14;
@@ -14208,7 +14296,7 @@
             // tabPage75
             this.tabPage75.Controls.Add(this.GrupoFalda);
             this.tabPage75.Name = "tabPage75";
-            this.tabPage75.Size = new System.Drawing.Size(936, 409);
+            this.tabPage75.Size = new System.Drawing.Size(1125, 409);
             this.tabPage75.Text = "Skirt";
             // groupBox39
             this.groupBox39.Controls.Add(this.PMDL_Byte0C_1);
@@ -14243,7 +14331,7 @@
             this.groupBox39.Controls.Add(this.PMDL_Byte0F_6);
             this.groupBox39.Controls.Add(this.PMDL_Byte0F_7);
             this.groupBox39.Controls.Add(this.PMDL_Byte0F_8);
-            this.groupBox39.Location = new System.Drawing.Point(3, 215);
+            this.groupBox39.Location = new System.Drawing.Point(3, 189);
             this.groupBox39.Name = "groupBox39";
             this.groupBox39.Size = new System.Drawing.Size(598, 111);
             this.groupBox39.Text = "Header Flags";
@@ -14346,7 +14434,7 @@
             this.TourOpItem1.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem1.TabIndex = 1;
             // label433
-            this.label433.Location = new System.Drawing.Point(609, 193);
+            this.label433.Location = new System.Drawing.Point(609, 167);
             this.label433.Name = "label433";
             this.label433.Size = new System.Drawing.Size(32, 17);
             this.label433.Text = "0x18";
@@ -14372,7 +14460,7 @@
             this.TourOpItem3.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem3.TabIndex = 4;
             // label434
-            this.label434.Location = new System.Drawing.Point(407, 193);
+            this.label434.Location = new System.Drawing.Point(407, 167);
             this.label434.Name = "label434";
             this.label434.Size = new System.Drawing.Size(32, 17);
             this.label434.Text = "0x17";
@@ -14383,7 +14471,7 @@
             this.TourOpItem4.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem4.TabIndex = 5;
             // label435
-            this.label435.Location = new System.Drawing.Point(609, 167);
+            this.label435.Location = new System.Drawing.Point(1013, 141);
             this.label435.Name = "label435";
             this.label435.Size = new System.Drawing.Size(32, 17);
             this.label435.Text = "0x14";
@@ -14394,7 +14482,7 @@
             this.TourOpItem5.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem5.TabIndex = 6;
             // label436
-            this.label436.Location = new System.Drawing.Point(407, 167);
+            this.label436.Location = new System.Drawing.Point(811, 141);
             this.label436.Name = "label436";
             this.label436.Size = new System.Drawing.Size(32, 17);
             this.label436.Text = "0x13";
@@ -14405,7 +14493,7 @@
             this.TourOpItem6.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem6.TabIndex = 7;
             // label437
-            this.label437.Location = new System.Drawing.Point(205, 167);
+            this.label437.Location = new System.Drawing.Point(609, 141);
             this.label437.Name = "label437";
             this.label437.Size = new System.Drawing.Size(32, 17);
             this.label437.Text = "0x12";
@@ -14416,7 +14504,7 @@
             this.TourOpItem7.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem7.TabIndex = 8;
             // label438
-            this.label438.Location = new System.Drawing.Point(3, 167);
+            this.label438.Location = new System.Drawing.Point(407, 141);
             this.label438.Name = "label438";
             this.label438.Size = new System.Drawing.Size(32, 17);
             this.label438.Text = "0x10";
@@ -14427,7 +14515,7 @@
             this.TourOpItem8.Size = new System.Drawing.Size(160, 21);
             this.TourOpItem8.TabIndex = 9;
             // label439
-            this.label439.Location = new System.Drawing.Point(609, 86);
+            this.label439.Location = new System.Drawing.Point(609, 59);
             this.label439.Name = "label439";
             this.label439.Size = new System.Drawing.Size(32, 17);
             this.label439.Text = "0x2F";
@@ -14438,12 +14526,12 @@
             this.TourOpDif.TabIndex = 10;
             this.TourOpDif.TextChanged += new System.EventHandler(this.UpdateValue);
             // label440
-            this.label440.Location = new System.Drawing.Point(407, 86);
+            this.label440.Location = new System.Drawing.Point(407, 59);
             this.label440.Name = "label440";
             this.label440.Size = new System.Drawing.Size(32, 17);
             this.label440.Text = "0x2E";
             // label443
-            this.label443.Location = new System.Drawing.Point(205, 86);
+            this.label443.Location = new System.Drawing.Point(205, 59);
             this.label443.Name = "label443";
             this.label443.Size = new System.Drawing.Size(32, 17);
             this.label443.Text = "0x2D";
@@ -14544,7 +14632,7 @@
             this.UnlockItem_Byte1C.TabIndex = 4;
             this.UnlockItem_Byte1C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label455
-            this.label455.Location = new System.Drawing.Point(6, 48);
+            this.label455.Location = new System.Drawing.Point(759, 21);
             this.label455.Name = "label455";
             this.label455.Size = new System.Drawing.Size(81, 17);
             this.label455.Text = "Rotation X";
@@ -14803,7 +14891,7 @@
             this.chichi_TextBox.Size = new System.Drawing.Size(500, 100);
             this.chichi_TextBox.TabIndex = 0;
             // label447
-            this.label447.Location = new System.Drawing.Point(6, 74);
+            this.label447.Location = new System.Drawing.Point(508, 48);
             this.label447.Name = "label447";
             this.label447.Size = new System.Drawing.Size(81, 17);
             this.label447.Text = "Rotation W";
@@ -14818,7 +14906,7 @@
             "Comment 8", "Comment 9", "Comment 10"});
             this.chichi_SelectText.SelectedIndexChanged += new System.EventHandler(this.loadChichi);
             // button24
-            this.button24.Location = new System.Drawing.Point(6, 345);
+            this.button24.Location = new System.Drawing.Point(822, 19);
             this.button24.Name = "button24";
             this.button24.Size = new System.Drawing.Size(163, 23);
             this.button24.TabIndex = 15;
@@ -14978,7 +15066,7 @@
             "252", "253", "254", "255"});
             this.MisionRefereeBox.SelectedIndexChanged += new System.EventHandler(this.UpdateMainMissionValues);
             // label448
-            this.label448.Location = new System.Drawing.Point(508, 48);
+            this.label448.Location = new System.Drawing.Point(257, 48);
             this.label448.Name = "label448";
             this.label448.Size = new System.Drawing.Size(81, 17);
             this.label448.Text = "Rotation Z";
@@ -14988,7 +15076,7 @@
             this.MisionByte14.Size = new System.Drawing.Size(100, 20);
             this.MisionByte14.TabIndex = 7;
             // label460
-            this.label460.Location = new System.Drawing.Point(257, 48);
+            this.label460.Location = new System.Drawing.Point(6, 48);
             this.label460.Name = "label460";
             this.label460.Size = new System.Drawing.Size(81, 17);
             this.label460.Text = "Rotation Y";
@@ -15012,10 +15100,10 @@
             // tabPage64
             this.tabPage64.Controls.Add(this.groupBox33);
             this.tabPage64.Name = "tabPage64";
-            this.tabPage64.Size = new System.Drawing.Size(936, 409);
+            this.tabPage64.Size = new System.Drawing.Size(1125, 409);
             this.tabPage64.Text = "Faces";
             // label88
-            this.label88.Location = new System.Drawing.Point(407, 246);
+            this.label88.Location = new System.Drawing.Point(811, 193);
             this.label88.Name = "label88";
             this.label88.Size = new System.Drawing.Size(32, 17);
             this.label88.Text = "0x1F";
@@ -15058,7 +15146,7 @@
             this.PMDL_Byte0C_2.Text = "0x0C.2";
             this.PMDL_Byte0C_2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label461
-            this.label461.Location = new System.Drawing.Point(205, 246);
+            this.label461.Location = new System.Drawing.Point(609, 193);
             this.label461.Name = "label461";
             this.label461.Size = new System.Drawing.Size(32, 17);
             this.label461.Text = "0x1E";
@@ -15069,23 +15157,23 @@
             this.SkirtParentBox1.TabIndex = 10;
             this.SkirtParentBox1.Leave += new System.EventHandler(this.ChangeParentBone);
             // label463
-            this.label463.Location = new System.Drawing.Point(3, 246);
+            this.label463.Location = new System.Drawing.Point(407, 193);
             this.label463.Name = "label463";
             this.label463.Size = new System.Drawing.Size(32, 17);
             this.label463.Text = "0x1D";
             // SkirtParentBox3
-            this.SkirtParentBox3.Location = new System.Drawing.Point(310, 225);
+            this.SkirtParentBox3.Location = new System.Drawing.Point(105, 225);
             this.SkirtParentBox3.Name = "SkirtParentBox3";
             this.SkirtParentBox3.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox3.TabIndex = 11;
             this.SkirtParentBox3.Leave += new System.EventHandler(this.ChangeParentBone);
             // label462
-            this.label462.Location = new System.Drawing.Point(609, 219);
+            this.label462.Location = new System.Drawing.Point(205, 193);
             this.label462.Name = "label462";
             this.label462.Size = new System.Drawing.Size(32, 17);
             this.label462.Text = "0x1C";
             // SkirtParentBox2
-            this.SkirtParentBox2.Location = new System.Drawing.Point(105, 225);
+            this.SkirtParentBox2.Location = new System.Drawing.Point(926, 19);
             this.SkirtParentBox2.Name = "SkirtParentBox2";
             this.SkirtParentBox2.Size = new System.Drawing.Size(100, 20);
             this.SkirtParentBox2.TabIndex = 12;
@@ -15119,7 +15207,7 @@
             // groupBox50
             this.groupBox50.Controls.Add(this.button3);
             this.groupBox50.Controls.Add(this.button4);
-            this.groupBox50.Location = new System.Drawing.Point(3, 111);
+            this.groupBox50.Location = new System.Drawing.Point(924, 57);
             this.groupBox50.Name = "groupBox50";
             this.groupBox50.Size = new System.Drawing.Size(198, 48);
             this.groupBox50.Text = "DAE";
@@ -15159,7 +15247,7 @@
             // ExportMapXPSBtn
             this.ExportMapXPSBtn.Enabled = false;
             this.ExportMapXPSBtn.Visible = false;
-            this.ExportMapXPSBtn.Location = new System.Drawing.Point(403, 445);
+            this.ExportMapXPSBtn.Location = new System.Drawing.Point(6, 633);
             this.ExportMapXPSBtn.Name = "ExportMapXPSBtn";
             this.ExportMapXPSBtn.Size = new System.Drawing.Size(90, 23);
             this.ExportMapXPSBtn.TabIndex = 8;
@@ -15189,96 +15277,96 @@
             this.groupBox53.Controls.Add(this.Progress_0x0B_F);
             this.groupBox53.Controls.Add(this.Progress_0x0B_G);
             this.groupBox53.Controls.Add(this.Progress_0x0B_H);
-            this.groupBox53.Location = new System.Drawing.Point(1071, 3);
+            this.groupBox53.Location = new System.Drawing.Point(3, 189);
             this.groupBox53.Name = "groupBox53";
-            this.groupBox53.Size = new System.Drawing.Size(154, 203);
+            this.groupBox53.Size = new System.Drawing.Size(598, 65);
             this.groupBox53.Text = "Flags";
             // Progress_0x0B_G
-            this.Progress_0x0B_G.Location = new System.Drawing.Point(6, 180);
+            this.Progress_0x0B_G.Location = new System.Drawing.Point(450, 42);
             this.Progress_0x0B_G.Name = "Progress_0x0B_G";
             this.Progress_0x0B_G.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_G.TabIndex = 0;
             this.Progress_0x0B_G.Text = "0x0B.G";
             this.Progress_0x0B_G.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_G
-            this.Progress_0x0A_G.Location = new System.Drawing.Point(6, 88);
+            this.Progress_0x0A_G.Location = new System.Drawing.Point(450, 19);
             this.Progress_0x0A_G.Name = "Progress_0x0A_G";
             this.Progress_0x0A_G.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_G.TabIndex = 1;
             this.Progress_0x0A_G.Text = "0x0A.G";
             this.Progress_0x0A_G.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_H
-            this.Progress_0x0B_H.Location = new System.Drawing.Point(80, 180);
+            this.Progress_0x0B_H.Location = new System.Drawing.Point(524, 42);
             this.Progress_0x0B_H.Name = "Progress_0x0B_H";
             this.Progress_0x0B_H.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_H.TabIndex = 2;
             this.Progress_0x0B_H.Text = "0x0B.H";
             this.Progress_0x0B_H.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_H
-            this.Progress_0x0A_H.Location = new System.Drawing.Point(80, 88);
+            this.Progress_0x0A_H.Location = new System.Drawing.Point(524, 19);
             this.Progress_0x0A_H.Name = "Progress_0x0A_H";
             this.Progress_0x0A_H.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_H.TabIndex = 3;
             this.Progress_0x0A_H.Text = "0x0A.H";
             this.Progress_0x0A_H.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_F
-            this.Progress_0x0B_F.Location = new System.Drawing.Point(80, 157);
+            this.Progress_0x0B_F.Location = new System.Drawing.Point(376, 42);
             this.Progress_0x0B_F.Name = "Progress_0x0B_F";
             this.Progress_0x0B_F.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_F.TabIndex = 4;
             this.Progress_0x0B_F.Text = "0x0B.F";
             this.Progress_0x0B_F.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_F
-            this.Progress_0x0A_F.Location = new System.Drawing.Point(80, 65);
+            this.Progress_0x0A_F.Location = new System.Drawing.Point(376, 19);
             this.Progress_0x0A_F.Name = "Progress_0x0A_F";
             this.Progress_0x0A_F.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_F.TabIndex = 5;
             this.Progress_0x0A_F.Text = "0x0A.F";
             this.Progress_0x0A_F.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_E
-            this.Progress_0x0B_E.Location = new System.Drawing.Point(6, 157);
+            this.Progress_0x0B_E.Location = new System.Drawing.Point(302, 42);
             this.Progress_0x0B_E.Name = "Progress_0x0B_E";
             this.Progress_0x0B_E.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_E.TabIndex = 6;
             this.Progress_0x0B_E.Text = "0x0B.E";
             this.Progress_0x0B_E.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_E
-            this.Progress_0x0A_E.Location = new System.Drawing.Point(6, 65);
+            this.Progress_0x0A_E.Location = new System.Drawing.Point(302, 19);
             this.Progress_0x0A_E.Name = "Progress_0x0A_E";
             this.Progress_0x0A_E.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_E.TabIndex = 7;
             this.Progress_0x0A_E.Text = "0x0A.E";
             this.Progress_0x0A_E.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_D
-            this.Progress_0x0B_D.Location = new System.Drawing.Point(80, 134);
+            this.Progress_0x0B_D.Location = new System.Drawing.Point(228, 42);
             this.Progress_0x0B_D.Name = "Progress_0x0B_D";
             this.Progress_0x0B_D.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_D.TabIndex = 8;
             this.Progress_0x0B_D.Text = "0x0B.D";
             this.Progress_0x0B_D.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_D
-            this.Progress_0x0A_D.Location = new System.Drawing.Point(80, 42);
+            this.Progress_0x0A_D.Location = new System.Drawing.Point(228, 19);
             this.Progress_0x0A_D.Name = "Progress_0x0A_D";
             this.Progress_0x0A_D.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_D.TabIndex = 9;
             this.Progress_0x0A_D.Text = "0x0A.D";
             this.Progress_0x0A_D.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_C
-            this.Progress_0x0B_C.Location = new System.Drawing.Point(6, 134);
+            this.Progress_0x0B_C.Location = new System.Drawing.Point(154, 42);
             this.Progress_0x0B_C.Name = "Progress_0x0B_C";
             this.Progress_0x0B_C.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_C.TabIndex = 10;
             this.Progress_0x0B_C.Text = "0x0B.C";
             this.Progress_0x0B_C.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0A_C
-            this.Progress_0x0A_C.Location = new System.Drawing.Point(6, 42);
+            this.Progress_0x0A_C.Location = new System.Drawing.Point(154, 19);
             this.Progress_0x0A_C.Name = "Progress_0x0A_C";
             this.Progress_0x0A_C.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0A_C.TabIndex = 11;
             this.Progress_0x0A_C.Text = "0x0A.C";
             this.Progress_0x0A_C.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_B
-            this.Progress_0x0B_B.Location = new System.Drawing.Point(80, 111);
+            this.Progress_0x0B_B.Location = new System.Drawing.Point(80, 42);
             this.Progress_0x0B_B.Name = "Progress_0x0B_B";
             this.Progress_0x0B_B.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_B.TabIndex = 12;
@@ -15292,7 +15380,7 @@
             this.Progress_0x0A_B.Text = "0x0A.B";
             this.Progress_0x0A_B.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Progress_0x0B_A
-            this.Progress_0x0B_A.Location = new System.Drawing.Point(6, 111);
+            this.Progress_0x0B_A.Location = new System.Drawing.Point(6, 42);
             this.Progress_0x0B_A.Name = "Progress_0x0B_A";
             this.Progress_0x0B_A.Size = new System.Drawing.Size(68, 17);
             this.Progress_0x0B_A.TabIndex = 14;
@@ -15344,7 +15432,7 @@
             this.Progress_HealthImg.Name = "Progress_HealthImg";
             this.Progress_HealthImg.Size = new System.Drawing.Size(400, 80);
             // label470
-            this.label470.Location = new System.Drawing.Point(205, 59);
+            this.label470.Location = new System.Drawing.Point(609, 32);
             this.label470.Name = "label470";
             this.label470.Size = new System.Drawing.Size(32, 17);
             this.label470.Text = "0x29";
@@ -15355,7 +15443,7 @@
             this.Progress_HealthBox.TabIndex = 2;
             this.Progress_HealthBox.TextChanged += new System.EventHandler(this.UpdateValue);
             // label469
-            this.label469.Location = new System.Drawing.Point(3, 32);
+            this.label469.Location = new System.Drawing.Point(811, 5);
             this.label469.Name = "label469";
             this.label469.Size = new System.Drawing.Size(32, 17);
             this.label469.Text = "0x27";
@@ -15408,7 +15496,7 @@
             this.groupBox54.Controls.Add(this.label54);
             this.groupBox54.Controls.Add(this.label44);
             this.groupBox54.Controls.Add(this.label46);
-            this.groupBox54.Location = new System.Drawing.Point(3, 212);
+            this.groupBox54.Location = new System.Drawing.Point(3, 260);
             this.groupBox54.Name = "groupBox54";
             this.groupBox54.Size = new System.Drawing.Size(1178, 89);
             this.groupBox54.Text = "Restrictions";
@@ -15452,12 +15540,12 @@
             this.label475.Size = new System.Drawing.Size(32, 17);
             this.label475.Text = "0x25";
             // label476
-            this.label476.Location = new System.Drawing.Point(236, 57);
+            this.label476.Location = new System.Drawing.Point(935, 31);
             this.label476.Name = "label476";
             this.label476.Size = new System.Drawing.Size(123, 17);
             this.label476.Text = "0xB8";
             // label477
-            this.label477.Location = new System.Drawing.Point(469, 57);
+            this.label477.Location = new System.Drawing.Point(3, 57);
             this.label477.Name = "label477";
             this.label477.Size = new System.Drawing.Size(123, 17);
             this.label477.Text = "0xC0";
@@ -15476,7 +15564,7 @@
             this.Progress_Restr3.TabIndex = 3;
             this.Progress_Restr3.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label478
-            this.label478.Location = new System.Drawing.Point(3, 83);
+            this.label478.Location = new System.Drawing.Point(469, 57);
             this.label478.Name = "label478";
             this.label478.Size = new System.Drawing.Size(123, 17);
             this.label478.Text = "Real Guard Damage";
@@ -15507,12 +15595,12 @@
             "252", "253", "254", "255"});
             this.Progress_Costumes.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label473
-            this.label473.Location = new System.Drawing.Point(702, 57);
+            this.label473.Location = new System.Drawing.Point(236, 57);
             this.label473.Name = "label473";
             this.label473.Size = new System.Drawing.Size(123, 17);
             this.label473.Text = "Real Damage";
             // label474
-            this.label474.Location = new System.Drawing.Point(469, 161);
+            this.label474.Location = new System.Drawing.Point(236, 135);
             this.label474.Name = "label474";
             this.label474.Size = new System.Drawing.Size(123, 17);
             this.label474.Text = "Real Guard Damage";
@@ -15543,7 +15631,7 @@
             "252", "253", "254", "255"});
             this.File17Param8C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label472
-            this.label472.Location = new System.Drawing.Point(236, 161);
+            this.label472.Location = new System.Drawing.Point(3, 135);
             this.label472.Name = "label472";
             this.label472.Size = new System.Drawing.Size(123, 17);
             this.label472.Text = "Real Damage";
@@ -15604,14 +15692,14 @@
             this.BgImageBtn.Text = "Background";
             this.BgImageBtn.CheckedChanged += new System.EventHandler(this.UpdateBgImage);
             // button30
-            this.button30.Location = new System.Drawing.Point(6, 99);
+            this.button30.Location = new System.Drawing.Point(264, 73);
             this.button30.Name = "button30";
             this.button30.Size = new System.Drawing.Size(93, 23);
             this.button30.TabIndex = 5;
             this.button30.Text = "Copy Camera";
             this.button30.Click += new System.EventHandler(this.CopyCameraBtn_Click);
             // button31
-            this.button31.Location = new System.Drawing.Point(105, 99);
+            this.button31.Location = new System.Drawing.Point(363, 73);
             this.button31.Name = "button31";
             this.button31.Size = new System.Drawing.Size(100, 23);
             this.button31.TabIndex = 6;
@@ -15680,7 +15768,7 @@
             this.tabPage65.Controls.Add(this.label440);
             this.tabPage65.Controls.Add(this.label439);
             this.tabPage65.Name = "tabPage65";
-            this.tabPage65.Size = new System.Drawing.Size(808, 268);
+            this.tabPage65.Size = new System.Drawing.Size(1212, 215);
             this.tabPage65.Text = "0x20-0x2F";
             // label500
             this.label500.Location = new System.Drawing.Point(479, 5);
@@ -15688,7 +15776,7 @@
             this.label500.Size = new System.Drawing.Size(39, 17);
             this.label500.Text = "0x9C";
             // MeleeByte_2B
-            this.MeleeByte_2B.Location = new System.Drawing.Point(645, 57);
+            this.MeleeByte_2B.Location = new System.Drawing.Point(1049, 30);
             this.MeleeByte_2B.Name = "MeleeByte_2B";
             this.MeleeByte_2B.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2B.TabIndex = 3;
@@ -15699,7 +15787,7 @@
             this.label494.Size = new System.Drawing.Size(39, 17);
             this.label494.Text = "0x96";
             // MeleeByte_2A
-            this.MeleeByte_2A.Location = new System.Drawing.Point(443, 57);
+            this.MeleeByte_2A.Location = new System.Drawing.Point(847, 30);
             this.MeleeByte_2A.Name = "MeleeByte_2A";
             this.MeleeByte_2A.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2A.TabIndex = 4;
@@ -15715,7 +15803,7 @@
             this.label496.Size = new System.Drawing.Size(32, 17);
             this.label496.Text = "0x3C";
             // MeleeByte_28
-            this.MeleeByte_28.Location = new System.Drawing.Point(39, 57);
+            this.MeleeByte_28.Location = new System.Drawing.Point(443, 30);
             this.MeleeByte_28.Name = "MeleeByte_28";
             this.MeleeByte_28.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_28.TabIndex = 5;
@@ -15726,18 +15814,18 @@
             this.label497.Size = new System.Drawing.Size(32, 17);
             this.label497.Text = "0x3A";
             // MeleeByte_27
-            this.MeleeByte_27.Location = new System.Drawing.Point(645, 30);
+            this.MeleeByte_27.Location = new System.Drawing.Point(241, 30);
             this.MeleeByte_27.Name = "MeleeByte_27";
             this.MeleeByte_27.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_27.TabIndex = 6;
             this.MeleeByte_27.TextChanged += new System.EventHandler(this.UpdateValue);
             // label498
-            this.label498.Location = new System.Drawing.Point(3, 214);
+            this.label498.Location = new System.Drawing.Point(1011, 5);
             this.label498.Name = "label498";
             this.label498.Size = new System.Drawing.Size(32, 17);
             this.label498.Text = "0x40";
             // MeleeByte_26
-            this.MeleeByte_26.Location = new System.Drawing.Point(443, 30);
+            this.MeleeByte_26.Location = new System.Drawing.Point(39, 30);
             this.MeleeByte_26.Name = "MeleeByte_26";
             this.MeleeByte_26.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_26.TabIndex = 7;
@@ -15748,13 +15836,13 @@
             this.label499.Size = new System.Drawing.Size(53, 17);
             this.label499.Text = "0x04";
             // MeleeByte_25
-            this.MeleeByte_25.Location = new System.Drawing.Point(241, 30);
+            this.MeleeByte_25.Location = new System.Drawing.Point(1049, 3);
             this.MeleeByte_25.Name = "MeleeByte_25";
             this.MeleeByte_25.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_25.TabIndex = 8;
             this.MeleeByte_25.TextChanged += new System.EventHandler(this.UpdateValue);
             // label493
-            this.label493.Location = new System.Drawing.Point(264, 48);
+            this.label493.Location = new System.Drawing.Point(6, 48);
             this.label493.Name = "label493";
             this.label493.Size = new System.Drawing.Size(88, 17);
             this.label493.Text = "DP";
@@ -15765,12 +15853,12 @@
             this.MeleeByte_20.TabIndex = 9;
             this.MeleeByte_20.TextChanged += new System.EventHandler(this.UpdateValue);
             // label486
-            this.label486.Location = new System.Drawing.Point(6, 48);
+            this.label486.Location = new System.Drawing.Point(780, 21);
             this.label486.Name = "label486";
             this.label486.Size = new System.Drawing.Size(88, 17);
             this.label486.Text = "Costumes";
             // MeleeByte_1A
-            this.MeleeByte_1A.Location = new System.Drawing.Point(241, 217);
+            this.MeleeByte_1A.Location = new System.Drawing.Point(1049, 165);
             this.MeleeByte_1A.Name = "MeleeByte_1A";
             this.MeleeByte_1A.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_1A.TabIndex = 9;
@@ -15781,106 +15869,106 @@
             this.label483.Size = new System.Drawing.Size(39, 17);
             this.label483.Text = "Value";
             // MeleeByte_19
-            this.MeleeByte_19.Location = new System.Drawing.Point(39, 217);
+            this.MeleeByte_19.Location = new System.Drawing.Point(847, 165);
             this.MeleeByte_19.Name = "MeleeByte_19";
             this.MeleeByte_19.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_19.TabIndex = 10;
             this.MeleeByte_19.TextChanged += new System.EventHandler(this.UpdateValue);
             // label484
-            this.label484.Location = new System.Drawing.Point(447, 241);
+            this.label484.Location = new System.Drawing.Point(3, 241);
             this.label484.Name = "label484";
             this.label484.Size = new System.Drawing.Size(130, 17);
             this.label484.Text = "0x20E";
             // MeleeByte_18
-            this.MeleeByte_18.Location = new System.Drawing.Point(645, 191);
+            this.MeleeByte_18.Location = new System.Drawing.Point(645, 165);
             this.MeleeByte_18.Name = "MeleeByte_18";
             this.MeleeByte_18.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_18.TabIndex = 11;
             this.MeleeByte_18.TextChanged += new System.EventHandler(this.UpdateValue);
             // label485
-            this.label485.Location = new System.Drawing.Point(3, 268);
+            this.label485.Location = new System.Drawing.Point(303, 241);
             this.label485.Name = "label485";
             this.label485.Size = new System.Drawing.Size(130, 17);
             this.label485.Text = "Blast 2 Byte 20E S";
             // MeleeByte_17
-            this.MeleeByte_17.Location = new System.Drawing.Point(443, 191);
+            this.MeleeByte_17.Location = new System.Drawing.Point(443, 165);
             this.MeleeByte_17.Name = "MeleeByte_17";
             this.MeleeByte_17.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_17.TabIndex = 12;
             this.MeleeByte_17.TextChanged += new System.EventHandler(this.UpdateValue);
             // label480
-            this.label480.Location = new System.Drawing.Point(598, 57);
+            this.label480.Location = new System.Drawing.Point(122, 57);
             this.label480.Name = "label480";
             this.label480.Size = new System.Drawing.Size(39, 17);
             this.label480.Text = "0xCF";
             // MeleeByte_14
-            this.MeleeByte_14.Location = new System.Drawing.Point(645, 165);
+            this.MeleeByte_14.Location = new System.Drawing.Point(1049, 139);
             this.MeleeByte_14.Name = "MeleeByte_14";
             this.MeleeByte_14.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_14.TabIndex = 13;
             this.MeleeByte_14.TextChanged += new System.EventHandler(this.UpdateValue);
             // label481
-            this.label481.Location = new System.Drawing.Point(479, 57);
+            this.label481.Location = new System.Drawing.Point(3, 57);
             this.label481.Name = "label481";
             this.label481.Size = new System.Drawing.Size(39, 17);
             this.label481.Text = "0xCC";
             // MeleeByte_13
-            this.MeleeByte_13.Location = new System.Drawing.Point(443, 165);
+            this.MeleeByte_13.Location = new System.Drawing.Point(847, 139);
             this.MeleeByte_13.Name = "MeleeByte_13";
             this.MeleeByte_13.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_13.TabIndex = 14;
             this.MeleeByte_13.TextChanged += new System.EventHandler(this.UpdateValue);
             // label482
-            this.label482.Location = new System.Drawing.Point(360, 57);
+            this.label482.Location = new System.Drawing.Point(1074, 31);
             this.label482.Name = "label482";
             this.label482.Size = new System.Drawing.Size(39, 17);
             this.label482.Text = "0xC9";
             // MeleeByte_12
-            this.MeleeByte_12.Location = new System.Drawing.Point(241, 165);
+            this.MeleeByte_12.Location = new System.Drawing.Point(645, 139);
             this.MeleeByte_12.Name = "MeleeByte_12";
             this.MeleeByte_12.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_12.TabIndex = 15;
             this.MeleeByte_12.TextChanged += new System.EventHandler(this.UpdateValue);
             // label479
-            this.label479.Location = new System.Drawing.Point(241, 57);
+            this.label479.Location = new System.Drawing.Point(955, 31);
             this.label479.Name = "label479";
             this.label479.Size = new System.Drawing.Size(39, 17);
             this.label479.Text = "0xC6";
             // MeleeByte_10
-            this.MeleeByte_10.Location = new System.Drawing.Point(39, 165);
+            this.MeleeByte_10.Location = new System.Drawing.Point(443, 139);
             this.MeleeByte_10.Name = "MeleeByte_10";
             this.MeleeByte_10.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_10.TabIndex = 16;
             this.MeleeByte_10.TextChanged += new System.EventHandler(this.UpdateValue);
             // label501
-            this.label501.Location = new System.Drawing.Point(122, 57);
+            this.label501.Location = new System.Drawing.Point(836, 31);
             this.label501.Name = "label501";
             this.label501.Size = new System.Drawing.Size(39, 17);
             this.label501.Text = "0xC3";
             // MeleeByte_2F
-            this.MeleeByte_2F.Location = new System.Drawing.Point(645, 84);
+            this.MeleeByte_2F.Location = new System.Drawing.Point(645, 57);
             this.MeleeByte_2F.Name = "MeleeByte_2F";
             this.MeleeByte_2F.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2F.TabIndex = 10;
             this.MeleeByte_2F.TextChanged += new System.EventHandler(this.UpdateValue);
             // label502
-            this.label502.Location = new System.Drawing.Point(3, 57);
+            this.label502.Location = new System.Drawing.Point(717, 31);
             this.label502.Name = "label502";
             this.label502.Size = new System.Drawing.Size(39, 17);
             this.label502.Text = "0xC0";
             // MeleeByte_2E
-            this.MeleeByte_2E.Location = new System.Drawing.Point(443, 84);
+            this.MeleeByte_2E.Location = new System.Drawing.Point(443, 57);
             this.MeleeByte_2E.Name = "MeleeByte_2E";
             this.MeleeByte_2E.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2E.TabIndex = 11;
             this.MeleeByte_2E.TextChanged += new System.EventHandler(this.UpdateValue);
             // label503
-            this.label503.Location = new System.Drawing.Point(836, 31);
+            this.label503.Location = new System.Drawing.Point(598, 31);
             this.label503.Name = "label503";
             this.label503.Size = new System.Drawing.Size(39, 17);
             this.label503.Text = "0xBD";
             // MeleeByte_2D
-            this.MeleeByte_2D.Location = new System.Drawing.Point(241, 84);
+            this.MeleeByte_2D.Location = new System.Drawing.Point(241, 57);
             this.MeleeByte_2D.Name = "MeleeByte_2D";
             this.MeleeByte_2D.Size = new System.Drawing.Size(100, 20);
             this.MeleeByte_2D.TabIndex = 12;
@@ -16116,7 +16204,7 @@
             this.CNF3_04.TabIndex = 7;
             this.CNF3_04.TextChanged += new System.EventHandler(this.UpdateValue);
             // label289
-            this.label289.Location = new System.Drawing.Point(717, 31);
+            this.label289.Location = new System.Drawing.Point(479, 31);
             this.label289.Name = "label289";
             this.label289.Size = new System.Drawing.Size(39, 17);
             this.label289.Text = "0xBA";
@@ -16127,326 +16215,209 @@
             this.CNF3_00.TabIndex = 8;
             this.CNF3_00.TextChanged += new System.EventHandler(this.UpdateValue);
             // label508
-            this.label508.Location = new System.Drawing.Point(598, 31);
+            this.label508.Location = new System.Drawing.Point(360, 31);
             this.label508.Name = "label508";
             this.label508.Size = new System.Drawing.Size(39, 17);
             this.label508.Text = "0xB7";
-            // ItemEquipTab
-            this.ItemEquipTab.Controls.Add(this.tabPage74);
-            this.ItemEquipTab.Controls.Add(this.tabPage76);
-            this.ItemEquipTab.Controls.Add(this.tabPage77);
-            this.ItemEquipTab.Controls.Add(this.tabPage78);
-            this.ItemEquipTab.Location = new System.Drawing.Point(1130, 3);
-            this.ItemEquipTab.Name = "ItemEquipTab";
-            this.ItemEquipTab.Size = new System.Drawing.Size(82, 762);
-            this.ItemEquipTab.TabIndex = 1;
             // tabPage74
-            this.tabPage74.Controls.Add(this.Item20Param1);
-            this.tabPage74.Controls.Add(this.Item20Param2);
-            this.tabPage74.Controls.Add(this.Item20Param3);
-            this.tabPage74.Controls.Add(this.Item20Param4);
-            this.tabPage74.Controls.Add(this.Item20Param5);
-            this.tabPage74.Controls.Add(this.Item20Param6);
-            this.tabPage74.Controls.Add(this.Item20Param7);
-            this.tabPage74.Controls.Add(this.Item20Param8);
-            this.tabPage74.Controls.Add(this.Item21Param1);
-            this.tabPage74.Controls.Add(this.Item21Param2);
-            this.tabPage74.Controls.Add(this.Item21Param3);
-            this.tabPage74.Controls.Add(this.Item21Param4);
-            this.tabPage74.Controls.Add(this.Item21Param5);
-            this.tabPage74.Controls.Add(this.Item21Param6);
-            this.tabPage74.Controls.Add(this.Item21Param7);
-            this.tabPage74.Controls.Add(this.Item21Param8);
-            this.tabPage74.Controls.Add(this.Item22Param1);
-            this.tabPage74.Controls.Add(this.Item22Param2);
-            this.tabPage74.Controls.Add(this.Item22Param3);
-            this.tabPage74.Controls.Add(this.Item22Param4);
-            this.tabPage74.Controls.Add(this.Item22Param5);
-            this.tabPage74.Controls.Add(this.Item22Param6);
-            this.tabPage74.Controls.Add(this.Item22Param7);
-            this.tabPage74.Controls.Add(this.Item22Param8);
-            this.tabPage74.Controls.Add(this.Item23Param1);
-            this.tabPage74.Controls.Add(this.Item23Param2);
-            this.tabPage74.Controls.Add(this.Item23Param3);
-            this.tabPage74.Controls.Add(this.Item23Param4);
-            this.tabPage74.Controls.Add(this.Item23Param5);
-            this.tabPage74.Controls.Add(this.Item23Param6);
-            this.tabPage74.Controls.Add(this.Item23Param7);
-            this.tabPage74.Controls.Add(this.Item23Param8);
+            this.tabPage74.Controls.Add(this.Item36Param1);
+            this.tabPage74.Controls.Add(this.Item36Param2);
+            this.tabPage74.Controls.Add(this.Item36Param3);
+            this.tabPage74.Controls.Add(this.Item36Param4);
+            this.tabPage74.Controls.Add(this.Item36Param5);
+            this.tabPage74.Controls.Add(this.Item36Param6);
+            this.tabPage74.Controls.Add(this.Item36Param7);
+            this.tabPage74.Controls.Add(this.Item36Param8);
+            this.tabPage74.Controls.Add(this.Item37Param1);
+            this.tabPage74.Controls.Add(this.Item37Param2);
+            this.tabPage74.Controls.Add(this.Item37Param3);
+            this.tabPage74.Controls.Add(this.Item37Param4);
+            this.tabPage74.Controls.Add(this.Item37Param5);
+            this.tabPage74.Controls.Add(this.Item37Param6);
+            this.tabPage74.Controls.Add(this.Item37Param7);
+            this.tabPage74.Controls.Add(this.Item37Param8);
+            this.tabPage74.Controls.Add(this.Item38Param1);
+            this.tabPage74.Controls.Add(this.Item38Param2);
+            this.tabPage74.Controls.Add(this.Item38Param3);
+            this.tabPage74.Controls.Add(this.Item38Param4);
+            this.tabPage74.Controls.Add(this.Item38Param5);
+            this.tabPage74.Controls.Add(this.Item38Param6);
+            this.tabPage74.Controls.Add(this.Item38Param7);
+            this.tabPage74.Controls.Add(this.Item38Param8);
+            this.tabPage74.Controls.Add(this.Item39Param1);
+            this.tabPage74.Controls.Add(this.Item39Param2);
+            this.tabPage74.Controls.Add(this.Item39Param3);
+            this.tabPage74.Controls.Add(this.Item39Param4);
+            this.tabPage74.Controls.Add(this.Item39Param5);
+            this.tabPage74.Controls.Add(this.Item39Param6);
+            this.tabPage74.Controls.Add(this.Item39Param7);
+            this.tabPage74.Controls.Add(this.Item39Param8);
             this.tabPage74.Name = "tabPage74";
-            this.tabPage74.Size = new System.Drawing.Size(74, 736);
-            this.tabPage74.Text = "0x14-0x17";
-            // tabPage76
-            this.tabPage76.Controls.Add(this.Item24Param1);
-            this.tabPage76.Controls.Add(this.Item24Param2);
-            this.tabPage76.Controls.Add(this.Item24Param3);
-            this.tabPage76.Controls.Add(this.Item24Param4);
-            this.tabPage76.Controls.Add(this.Item24Param5);
-            this.tabPage76.Controls.Add(this.Item24Param6);
-            this.tabPage76.Controls.Add(this.Item24Param7);
-            this.tabPage76.Controls.Add(this.Item24Param8);
-            this.tabPage76.Controls.Add(this.Item25Param1);
-            this.tabPage76.Controls.Add(this.Item25Param2);
-            this.tabPage76.Controls.Add(this.Item25Param3);
-            this.tabPage76.Controls.Add(this.Item25Param4);
-            this.tabPage76.Controls.Add(this.Item25Param5);
-            this.tabPage76.Controls.Add(this.Item25Param6);
-            this.tabPage76.Controls.Add(this.Item25Param7);
-            this.tabPage76.Controls.Add(this.Item25Param8);
-            this.tabPage76.Controls.Add(this.Item26Param1);
-            this.tabPage76.Controls.Add(this.Item26Param2);
-            this.tabPage76.Controls.Add(this.Item26Param3);
-            this.tabPage76.Controls.Add(this.Item26Param4);
-            this.tabPage76.Controls.Add(this.Item26Param5);
-            this.tabPage76.Controls.Add(this.Item26Param6);
-            this.tabPage76.Controls.Add(this.Item26Param7);
-            this.tabPage76.Controls.Add(this.Item26Param8);
-            this.tabPage76.Controls.Add(this.Item27Param1);
-            this.tabPage76.Controls.Add(this.Item27Param2);
-            this.tabPage76.Controls.Add(this.Item27Param3);
-            this.tabPage76.Controls.Add(this.Item27Param4);
-            this.tabPage76.Controls.Add(this.Item27Param5);
-            this.tabPage76.Controls.Add(this.Item27Param6);
-            this.tabPage76.Controls.Add(this.Item27Param7);
-            this.tabPage76.Controls.Add(this.Item27Param8);
-            this.tabPage76.Name = "tabPage76";
-            this.tabPage76.Size = new System.Drawing.Size(74, 736);
-            this.tabPage76.Text = "0x18-0x1B";
+            this.tabPage74.Size = new System.Drawing.Size(592, 92);
+            this.tabPage74.Text = "0x24-0x27";
             // Item21Param7
-            this.Item21Param7.Location = new System.Drawing.Point(3, 325);
+            this.Item21Param7.Location = new System.Drawing.Point(447, 26);
             this.Item21Param7.Name = "Item21Param7";
             this.Item21Param7.Size = new System.Drawing.Size(68, 17);
             this.Item21Param7.TabIndex = 8;
             this.Item21Param7.Text = "0x15.7";
             this.Item21Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param1
-            this.Item21Param1.Location = new System.Drawing.Point(3, 187);
+            this.Item21Param1.Location = new System.Drawing.Point(3, 26);
             this.Item21Param1.Name = "Item21Param1";
             this.Item21Param1.Size = new System.Drawing.Size(68, 17);
             this.Item21Param1.TabIndex = 9;
             this.Item21Param1.Text = "0x15.1";
             this.Item21Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param8
-            this.Item21Param8.Location = new System.Drawing.Point(3, 348);
+            this.Item21Param8.Location = new System.Drawing.Point(521, 26);
             this.Item21Param8.Name = "Item21Param8";
             this.Item21Param8.Size = new System.Drawing.Size(68, 17);
             this.Item21Param8.TabIndex = 10;
             this.Item21Param8.Text = "0x15.8";
             this.Item21Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param2
-            this.Item21Param2.Location = new System.Drawing.Point(3, 210);
+            this.Item21Param2.Location = new System.Drawing.Point(77, 26);
             this.Item21Param2.Name = "Item21Param2";
             this.Item21Param2.Size = new System.Drawing.Size(68, 17);
             this.Item21Param2.TabIndex = 11;
             this.Item21Param2.Text = "0x15.2";
             this.Item21Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param6
-            this.Item21Param6.Location = new System.Drawing.Point(3, 302);
+            this.Item21Param6.Location = new System.Drawing.Point(373, 26);
             this.Item21Param6.Name = "Item21Param6";
             this.Item21Param6.Size = new System.Drawing.Size(68, 17);
             this.Item21Param6.TabIndex = 12;
             this.Item21Param6.Text = "0x15.6";
             this.Item21Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param3
-            this.Item21Param3.Location = new System.Drawing.Point(3, 233);
+            this.Item21Param3.Location = new System.Drawing.Point(151, 26);
             this.Item21Param3.Name = "Item21Param3";
             this.Item21Param3.Size = new System.Drawing.Size(68, 17);
             this.Item21Param3.TabIndex = 13;
             this.Item21Param3.Text = "0x15.3";
             this.Item21Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param5
-            this.Item21Param5.Location = new System.Drawing.Point(3, 279);
+            this.Item21Param5.Location = new System.Drawing.Point(299, 26);
             this.Item21Param5.Name = "Item21Param5";
             this.Item21Param5.Size = new System.Drawing.Size(68, 17);
             this.Item21Param5.TabIndex = 14;
             this.Item21Param5.Text = "0x15.5";
             this.Item21Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item21Param4
-            this.Item21Param4.Location = new System.Drawing.Point(3, 256);
+            this.Item21Param4.Location = new System.Drawing.Point(225, 26);
             this.Item21Param4.Name = "Item21Param4";
             this.Item21Param4.Size = new System.Drawing.Size(68, 17);
             this.Item21Param4.TabIndex = 15;
             this.Item21Param4.Text = "0x15.4";
             this.Item21Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
-            // tabPage77
-            this.tabPage77.Controls.Add(this.Item28Param1);
-            this.tabPage77.Controls.Add(this.Item28Param2);
-            this.tabPage77.Controls.Add(this.Item28Param3);
-            this.tabPage77.Controls.Add(this.Item28Param4);
-            this.tabPage77.Controls.Add(this.Item28Param5);
-            this.tabPage77.Controls.Add(this.Item28Param6);
-            this.tabPage77.Controls.Add(this.Item28Param7);
-            this.tabPage77.Controls.Add(this.Item28Param8);
-            this.tabPage77.Controls.Add(this.Item29Param1);
-            this.tabPage77.Controls.Add(this.Item29Param2);
-            this.tabPage77.Controls.Add(this.Item29Param3);
-            this.tabPage77.Controls.Add(this.Item29Param4);
-            this.tabPage77.Controls.Add(this.Item29Param5);
-            this.tabPage77.Controls.Add(this.Item29Param6);
-            this.tabPage77.Controls.Add(this.Item29Param7);
-            this.tabPage77.Controls.Add(this.Item29Param8);
-            this.tabPage77.Controls.Add(this.Item30Param1);
-            this.tabPage77.Controls.Add(this.Item30Param2);
-            this.tabPage77.Controls.Add(this.Item30Param3);
-            this.tabPage77.Controls.Add(this.Item30Param4);
-            this.tabPage77.Controls.Add(this.Item30Param5);
-            this.tabPage77.Controls.Add(this.Item30Param6);
-            this.tabPage77.Controls.Add(this.Item30Param7);
-            this.tabPage77.Controls.Add(this.Item30Param8);
-            this.tabPage77.Controls.Add(this.Item31Param1);
-            this.tabPage77.Controls.Add(this.Item31Param2);
-            this.tabPage77.Controls.Add(this.Item31Param3);
-            this.tabPage77.Controls.Add(this.Item31Param4);
-            this.tabPage77.Controls.Add(this.Item31Param5);
-            this.tabPage77.Controls.Add(this.Item31Param6);
-            this.tabPage77.Controls.Add(this.Item31Param7);
-            this.tabPage77.Controls.Add(this.Item31Param8);
-            this.tabPage77.Name = "tabPage77";
-            this.tabPage77.Size = new System.Drawing.Size(74, 736);
-            this.tabPage77.Text = "0x1C-0x1F";
             // Item22Param7
-            this.Item22Param7.Location = new System.Drawing.Point(3, 509);
+            this.Item22Param7.Location = new System.Drawing.Point(447, 49);
             this.Item22Param7.Name = "Item22Param7";
             this.Item22Param7.Size = new System.Drawing.Size(68, 17);
             this.Item22Param7.TabIndex = 16;
             this.Item22Param7.Text = "0x16.7";
             this.Item22Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param1
-            this.Item22Param1.Location = new System.Drawing.Point(3, 371);
+            this.Item22Param1.Location = new System.Drawing.Point(3, 49);
             this.Item22Param1.Name = "Item22Param1";
             this.Item22Param1.Size = new System.Drawing.Size(68, 17);
             this.Item22Param1.TabIndex = 17;
             this.Item22Param1.Text = "0x16.1";
             this.Item22Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param8
-            this.Item22Param8.Location = new System.Drawing.Point(3, 532);
+            this.Item22Param8.Location = new System.Drawing.Point(521, 49);
             this.Item22Param8.Name = "Item22Param8";
             this.Item22Param8.Size = new System.Drawing.Size(68, 17);
             this.Item22Param8.TabIndex = 18;
             this.Item22Param8.Text = "0x16.8";
             this.Item22Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param2
-            this.Item22Param2.Location = new System.Drawing.Point(3, 394);
+            this.Item22Param2.Location = new System.Drawing.Point(77, 49);
             this.Item22Param2.Name = "Item22Param2";
             this.Item22Param2.Size = new System.Drawing.Size(68, 17);
             this.Item22Param2.TabIndex = 19;
             this.Item22Param2.Text = "0x16.2";
             this.Item22Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param6
-            this.Item22Param6.Location = new System.Drawing.Point(3, 486);
+            this.Item22Param6.Location = new System.Drawing.Point(373, 49);
             this.Item22Param6.Name = "Item22Param6";
             this.Item22Param6.Size = new System.Drawing.Size(68, 17);
             this.Item22Param6.TabIndex = 20;
             this.Item22Param6.Text = "0x16.6";
             this.Item22Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param3
-            this.Item22Param3.Location = new System.Drawing.Point(3, 417);
+            this.Item22Param3.Location = new System.Drawing.Point(151, 49);
             this.Item22Param3.Name = "Item22Param3";
             this.Item22Param3.Size = new System.Drawing.Size(68, 17);
             this.Item22Param3.TabIndex = 21;
             this.Item22Param3.Text = "0x16.3";
             this.Item22Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param5
-            this.Item22Param5.Location = new System.Drawing.Point(3, 463);
+            this.Item22Param5.Location = new System.Drawing.Point(299, 49);
             this.Item22Param5.Name = "Item22Param5";
             this.Item22Param5.Size = new System.Drawing.Size(68, 17);
             this.Item22Param5.TabIndex = 22;
             this.Item22Param5.Text = "0x16.5";
             this.Item22Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item22Param4
-            this.Item22Param4.Location = new System.Drawing.Point(3, 440);
+            this.Item22Param4.Location = new System.Drawing.Point(225, 49);
             this.Item22Param4.Name = "Item22Param4";
             this.Item22Param4.Size = new System.Drawing.Size(68, 17);
             this.Item22Param4.TabIndex = 23;
             this.Item22Param4.Text = "0x16.4";
             this.Item22Param4.CheckedChanged += new System.EventHandler(this.UpdateValue);
-            // tabPage78
-            this.tabPage78.Controls.Add(this.Item32Param1);
-            this.tabPage78.Controls.Add(this.Item32Param2);
-            this.tabPage78.Controls.Add(this.Item32Param3);
-            this.tabPage78.Controls.Add(this.Item32Param4);
-            this.tabPage78.Controls.Add(this.Item32Param5);
-            this.tabPage78.Controls.Add(this.Item32Param6);
-            this.tabPage78.Controls.Add(this.Item32Param7);
-            this.tabPage78.Controls.Add(this.Item32Param8);
-            this.tabPage78.Controls.Add(this.Item33Param1);
-            this.tabPage78.Controls.Add(this.Item33Param2);
-            this.tabPage78.Controls.Add(this.Item33Param3);
-            this.tabPage78.Controls.Add(this.Item33Param4);
-            this.tabPage78.Controls.Add(this.Item33Param5);
-            this.tabPage78.Controls.Add(this.Item33Param6);
-            this.tabPage78.Controls.Add(this.Item33Param7);
-            this.tabPage78.Controls.Add(this.Item33Param8);
-            this.tabPage78.Controls.Add(this.Item34Param1);
-            this.tabPage78.Controls.Add(this.Item34Param2);
-            this.tabPage78.Controls.Add(this.Item34Param3);
-            this.tabPage78.Controls.Add(this.Item34Param4);
-            this.tabPage78.Controls.Add(this.Item34Param5);
-            this.tabPage78.Controls.Add(this.Item34Param6);
-            this.tabPage78.Controls.Add(this.Item34Param7);
-            this.tabPage78.Controls.Add(this.Item34Param8);
-            this.tabPage78.Controls.Add(this.Item35Param1);
-            this.tabPage78.Controls.Add(this.Item35Param2);
-            this.tabPage78.Controls.Add(this.Item35Param3);
-            this.tabPage78.Controls.Add(this.Item35Param4);
-            this.tabPage78.Controls.Add(this.Item35Param5);
-            this.tabPage78.Controls.Add(this.Item35Param6);
-            this.tabPage78.Controls.Add(this.Item35Param7);
-            this.tabPage78.Controls.Add(this.Item35Param8);
-            this.tabPage78.Name = "tabPage78";
-            this.tabPage78.Size = new System.Drawing.Size(74, 736);
-            this.tabPage78.Text = "0x20-0x23";
             // Item23Param7
-            this.Item23Param7.Location = new System.Drawing.Point(3, 693);
+            this.Item23Param7.Location = new System.Drawing.Point(447, 72);
             this.Item23Param7.Name = "Item23Param7";
             this.Item23Param7.Size = new System.Drawing.Size(68, 17);
             this.Item23Param7.TabIndex = 24;
             this.Item23Param7.Text = "0x17.7";
             this.Item23Param7.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param1
-            this.Item23Param1.Location = new System.Drawing.Point(3, 555);
+            this.Item23Param1.Location = new System.Drawing.Point(3, 72);
             this.Item23Param1.Name = "Item23Param1";
             this.Item23Param1.Size = new System.Drawing.Size(68, 17);
             this.Item23Param1.TabIndex = 25;
             this.Item23Param1.Text = "0x17.1";
             this.Item23Param1.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param8
-            this.Item23Param8.Location = new System.Drawing.Point(3, 716);
+            this.Item23Param8.Location = new System.Drawing.Point(521, 72);
             this.Item23Param8.Name = "Item23Param8";
             this.Item23Param8.Size = new System.Drawing.Size(68, 17);
             this.Item23Param8.TabIndex = 26;
             this.Item23Param8.Text = "0x17.8";
             this.Item23Param8.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param2
-            this.Item23Param2.Location = new System.Drawing.Point(3, 578);
+            this.Item23Param2.Location = new System.Drawing.Point(77, 72);
             this.Item23Param2.Name = "Item23Param2";
             this.Item23Param2.Size = new System.Drawing.Size(68, 17);
             this.Item23Param2.TabIndex = 27;
             this.Item23Param2.Text = "0x17.2";
             this.Item23Param2.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param6
-            this.Item23Param6.Location = new System.Drawing.Point(3, 670);
+            this.Item23Param6.Location = new System.Drawing.Point(373, 72);
             this.Item23Param6.Name = "Item23Param6";
             this.Item23Param6.Size = new System.Drawing.Size(68, 17);
             this.Item23Param6.TabIndex = 28;
             this.Item23Param6.Text = "0x17.6";
             this.Item23Param6.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param3
-            this.Item23Param3.Location = new System.Drawing.Point(3, 601);
+            this.Item23Param3.Location = new System.Drawing.Point(151, 72);
             this.Item23Param3.Name = "Item23Param3";
             this.Item23Param3.Size = new System.Drawing.Size(68, 17);
             this.Item23Param3.TabIndex = 29;
             this.Item23Param3.Text = "0x17.3";
             this.Item23Param3.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param5
-            this.Item23Param5.Location = new System.Drawing.Point(3, 647);
+            this.Item23Param5.Location = new System.Drawing.Point(299, 72);
             this.Item23Param5.Name = "Item23Param5";
             this.Item23Param5.Size = new System.Drawing.Size(68, 17);
             this.Item23Param5.TabIndex = 30;
             this.Item23Param5.Text = "0x17.5";
             this.Item23Param5.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // Item23Param4
-            this.Item23Param4.Location = new System.Drawing.Point(3, 624);
+            this.Item23Param4.Location = new System.Drawing.Point(225, 72);
             this.Item23Param4.Name = "Item23Param4";
             this.Item23Param4.Size = new System.Drawing.Size(68, 17);
             this.Item23Param4.TabIndex = 31;
@@ -16883,7 +16854,7 @@
             this.groupBox56.Controls.Add(this.label275);
             this.groupBox56.Controls.Add(this.label274);
             this.groupBox56.Controls.Add(this.label273);
-            this.groupBox56.Location = new System.Drawing.Point(3, 470);
+            this.groupBox56.Location = new System.Drawing.Point(3, 498);
             this.groupBox56.Name = "groupBox56";
             this.groupBox56.Size = new System.Drawing.Size(1151, 77);
             this.groupBox56.Text = "Height / Scale / Frames";
@@ -16898,20 +16869,20 @@
             // tabControl5
             this.tabControl5.Controls.Add(this.tabPage79);
             this.tabControl5.Controls.Add(this.tabPage80);
-            this.tabControl5.Location = new System.Drawing.Point(298, 3);
+            this.tabControl5.Location = new System.Drawing.Point(3, 57);
             this.tabControl5.Name = "tabControl5";
-            this.tabControl5.Size = new System.Drawing.Size(794, 461);
+            this.tabControl5.Size = new System.Drawing.Size(1024, 435);
             this.tabControl5.TabIndex = 0;
             // tabPage79
             this.tabPage79.Controls.Add(this.groupBox57);
             this.tabPage79.Controls.Add(this.groupBox59);
             this.tabPage79.Name = "tabPage79";
-            this.tabPage79.Size = new System.Drawing.Size(786, 435);
+            this.tabPage79.Size = new System.Drawing.Size(1016, 409);
             this.tabPage79.Text = "Bones";
             // tabPage80
             this.tabPage80.Controls.Add(this.groupBox58);
             this.tabPage80.Name = "tabPage80";
-            this.tabPage80.Size = new System.Drawing.Size(786, 435);
+            this.tabPage80.Size = new System.Drawing.Size(1016, 409);
             this.tabPage80.Text = "Events";
             // groupBox57
             this.groupBox57.Controls.Add(this.AnimBoneList);
@@ -16962,15 +16933,15 @@
             this.groupBox59.Controls.Add(this.label447);
             this.groupBox59.Location = new System.Drawing.Point(3, 334);
             this.groupBox59.Name = "groupBox59";
-            this.groupBox59.Size = new System.Drawing.Size(759, 98);
+            this.groupBox59.Size = new System.Drawing.Size(1010, 72);
             this.groupBox59.Text = "Key Frame";
             // AnimFrameRData1Box
-            this.AnimFrameRData1Box.Location = new System.Drawing.Point(91, 46);
+            this.AnimFrameRData1Box.Location = new System.Drawing.Point(844, 19);
             this.AnimFrameRData1Box.Name = "AnimFrameRData1Box";
             this.AnimFrameRData1Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData1Box.TabIndex = 0;
             // label506
-            this.label506.Location = new System.Drawing.Point(479, 31);
+            this.label506.Location = new System.Drawing.Point(241, 31);
             this.label506.Name = "label506";
             this.label506.Size = new System.Drawing.Size(39, 17);
             this.label506.Text = "0xB4";
@@ -16980,7 +16951,7 @@
             this.AnimFrameTDataBox.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameTDataBox.TabIndex = 1;
             // label505
-            this.label505.Location = new System.Drawing.Point(360, 31);
+            this.label505.Location = new System.Drawing.Point(122, 31);
             this.label505.Name = "label505";
             this.label505.Size = new System.Drawing.Size(39, 17);
             this.label505.Text = "0xB1";
@@ -16992,7 +16963,7 @@
             this.AnimBoneSelectFrameBox.TabIndex = 2;
             this.AnimBoneSelectFrameBox.SelectedIndexChanged += new System.EventHandler(this.Anim_SelectFrame);
             // label504
-            this.label504.Location = new System.Drawing.Point(241, 31);
+            this.label504.Location = new System.Drawing.Point(3, 31);
             this.label504.Name = "label504";
             this.label504.Size = new System.Drawing.Size(39, 17);
             this.label504.Text = "0xAE";
@@ -17002,12 +16973,12 @@
             this.AnimFrameIndexBox.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameIndexBox.TabIndex = 3;
             // label467
-            this.label467.Location = new System.Drawing.Point(122, 31);
+            this.label467.Location = new System.Drawing.Point(1074, 5);
             this.label467.Name = "label467";
             this.label467.Size = new System.Drawing.Size(39, 17);
             this.label467.Text = "0xAB";
             // label466
-            this.label466.Location = new System.Drawing.Point(3, 31);
+            this.label466.Location = new System.Drawing.Point(955, 5);
             this.label466.Name = "label466";
             this.label466.Size = new System.Drawing.Size(39, 17);
             this.label466.Text = "0xA8";
@@ -17039,7 +17010,7 @@
             this.groupBox58.Controls.Add(this.label453);
             this.groupBox58.Location = new System.Drawing.Point(3, 3);
             this.groupBox58.Name = "groupBox58";
-            this.groupBox58.Size = new System.Drawing.Size(780, 214);
+            this.groupBox58.Size = new System.Drawing.Size(950, 187);
             this.groupBox58.Text = "Events";
             // AnimEventFlagTabControl
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage81);
@@ -17054,7 +17025,7 @@
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage83);
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage84);
             this.AnimEventFlagTabControl.Controls.Add(this.tabPage92);
-            this.AnimEventFlagTabControl.Location = new System.Drawing.Point(6, 46);
+            this.AnimEventFlagTabControl.Location = new System.Drawing.Point(780, 19);
             this.AnimEventFlagTabControl.Name = "AnimEventFlagTabControl";
             this.AnimEventFlagTabControl.Size = new System.Drawing.Size(164, 162);
             this.AnimEventFlagTabControl.TabIndex = 0;
@@ -17209,7 +17180,7 @@
             "Bit 0", "Bit 1", "Bit 2", "Bit 3", "Bit 4", "Bit 5", "Bit 6", "Bit 7"});
             this.AnimEventFlags8.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.Anim_WriteFlags);
             // AnimFrameRData4Box
-            this.AnimFrameRData4Box.Location = new System.Drawing.Point(91, 72);
+            this.AnimFrameRData4Box.Location = new System.Drawing.Point(593, 46);
             this.AnimFrameRData4Box.Name = "AnimFrameRData4Box";
             this.AnimFrameRData4Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData4Box.TabIndex = 4;
@@ -17219,22 +17190,22 @@
             this.label510.Size = new System.Drawing.Size(81, 17);
             this.label510.Text = "Import From";
             // AnimFrameRData3Box
-            this.AnimFrameRData3Box.Location = new System.Drawing.Point(593, 46);
+            this.AnimFrameRData3Box.Location = new System.Drawing.Point(342, 46);
             this.AnimFrameRData3Box.Name = "AnimFrameRData3Box";
             this.AnimFrameRData3Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData3Box.TabIndex = 5;
             // label509
-            this.label509.Location = new System.Drawing.Point(122, 109);
+            this.label509.Location = new System.Drawing.Point(360, 83);
             this.label509.Name = "label509";
             this.label509.Size = new System.Drawing.Size(39, 17);
             this.label509.Text = "0x229";
             // AnimFrameRData2Box
-            this.AnimFrameRData2Box.Location = new System.Drawing.Point(342, 46);
+            this.AnimFrameRData2Box.Location = new System.Drawing.Point(91, 46);
             this.AnimFrameRData2Box.Name = "AnimFrameRData2Box";
             this.AnimFrameRData2Box.Size = new System.Drawing.Size(100, 20);
             this.AnimFrameRData2Box.TabIndex = 6;
             // label507
-            this.label507.Location = new System.Drawing.Point(3, 109);
+            this.label507.Location = new System.Drawing.Point(241, 83);
             this.label507.Name = "label507";
             this.label507.Size = new System.Drawing.Size(39, 17);
             this.label507.Text = "0x226";
@@ -17302,13 +17273,13 @@
             this.AnimEventCountBox.TabIndex = 3;
             this.AnimEventCountBox.ValueChanged += new System.EventHandler(this.Anim_SetEvents);
             // label514
-            this.label514.Location = new System.Drawing.Point(836, 83);
+            this.label514.Location = new System.Drawing.Point(122, 83);
             this.label514.Name = "label514";
             this.label514.Size = new System.Drawing.Size(39, 17);
             this.label514.Text = "0x223";
             // MeleeByte_1F
             this.MeleeByte_1F.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1F.Location = new System.Drawing.Point(443, 244);
+            this.MeleeByte_1F.Location = new System.Drawing.Point(847, 191);
             this.MeleeByte_1F.Name = "MeleeByte_1F";
             this.MeleeByte_1F.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1F.TabIndex = 17;
@@ -17333,13 +17304,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1F.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label513
-            this.label513.Location = new System.Drawing.Point(717, 83);
+            this.label513.Location = new System.Drawing.Point(3, 83);
             this.label513.Name = "label513";
             this.label513.Size = new System.Drawing.Size(39, 17);
             this.label513.Text = "0x165";
             // MeleeByte_1E
             this.MeleeByte_1E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1E.Location = new System.Drawing.Point(241, 244);
+            this.MeleeByte_1E.Location = new System.Drawing.Point(645, 191);
             this.MeleeByte_1E.Name = "MeleeByte_1E";
             this.MeleeByte_1E.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1E.TabIndex = 18;
@@ -17364,13 +17335,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1E.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label512
-            this.label512.Location = new System.Drawing.Point(598, 83);
+            this.label512.Location = new System.Drawing.Point(1074, 57);
             this.label512.Name = "label512";
             this.label512.Size = new System.Drawing.Size(39, 17);
             this.label512.Text = "0x162";
             // MeleeByte_1D
             this.MeleeByte_1D.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1D.Location = new System.Drawing.Point(39, 244);
+            this.MeleeByte_1D.Location = new System.Drawing.Point(443, 191);
             this.MeleeByte_1D.Name = "MeleeByte_1D";
             this.MeleeByte_1D.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1D.TabIndex = 19;
@@ -17395,13 +17366,13 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1D.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label511
-            this.label511.Location = new System.Drawing.Point(479, 83);
+            this.label511.Location = new System.Drawing.Point(955, 57);
             this.label511.Name = "label511";
             this.label511.Size = new System.Drawing.Size(39, 17);
             this.label511.Text = "0x15F";
             // MeleeByte_1C
             this.MeleeByte_1C.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_1C.Location = new System.Drawing.Point(645, 217);
+            this.MeleeByte_1C.Location = new System.Drawing.Point(241, 191);
             this.MeleeByte_1C.Name = "MeleeByte_1C";
             this.MeleeByte_1C.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_1C.TabIndex = 20;
@@ -17426,7 +17397,7 @@
             "252", "253", "254", "255"});
             this.MeleeByte_1C.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label487
-            this.label487.Location = new System.Drawing.Point(360, 83);
+            this.label487.Location = new System.Drawing.Point(836, 57);
             this.label487.Name = "label487";
             this.label487.Size = new System.Drawing.Size(39, 17);
             this.label487.Text = "0x15C";
@@ -17457,7 +17428,7 @@
             "252", "253", "254", "255"});
             this.MeleeByte_22.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label488
-            this.label488.Location = new System.Drawing.Point(241, 83);
+            this.label488.Location = new System.Drawing.Point(717, 57);
             this.label488.Name = "label488";
             this.label488.Size = new System.Drawing.Size(39, 17);
             this.label488.Text = "0x156";
@@ -17494,7 +17465,7 @@
             this.groupBox61.Controls.Add(this.MeleeByte08Btn);
             this.groupBox61.Controls.Add(this.MeleeByte0ABtn);
             this.groupBox61.Controls.Add(this.label373);
-            this.groupBox61.Location = new System.Drawing.Point(3, 303);
+            this.groupBox61.Location = new System.Drawing.Point(3, 302);
             this.groupBox61.Name = "groupBox61";
             this.groupBox61.Size = new System.Drawing.Size(574, 48);
             this.groupBox61.Text = "Multiply for All Moves";
@@ -17532,7 +17503,7 @@
             "Bit 0", "Bit 1", "Bit 2", "Bit 3", "Bit 4", "Bit 5", "Bit 6", "Bit 7"});
             // MeleeByte_29
             this.MeleeByte_29.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.MeleeByte_29.Location = new System.Drawing.Point(241, 57);
+            this.MeleeByte_29.Location = new System.Drawing.Point(645, 30);
             this.MeleeByte_29.Name = "MeleeByte_29";
             this.MeleeByte_29.Size = new System.Drawing.Size(160, 21);
             this.MeleeByte_29.TabIndex = 15;
@@ -17564,13 +17535,13 @@
             this.Swap_AllLPS_JP.Text = "JP Voices";
             this.Swap_AllLPS_JP.Click += new System.EventHandler(this.swapInvertSelect);
             // label141
-            this.label141.Location = new System.Drawing.Point(122, 83);
+            this.label141.Location = new System.Drawing.Point(598, 57);
             this.label141.Name = "label141";
             this.label141.Size = new System.Drawing.Size(39, 17);
             this.label141.Text = "0x153";
             // KiBlast_Byte27
             this.KiBlast_Byte27.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.KiBlast_Byte27.Location = new System.Drawing.Point(39, 30);
+            this.KiBlast_Byte27.Location = new System.Drawing.Point(847, 3);
             this.KiBlast_Byte27.Name = "KiBlast_Byte27";
             this.KiBlast_Byte27.Size = new System.Drawing.Size(160, 21);
             this.KiBlast_Byte27.TabIndex = 8;
@@ -17595,7 +17566,7 @@
             "252", "253", "254", "255"});
             this.KiBlast_Byte27.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label75
-            this.label75.Location = new System.Drawing.Point(3, 83);
+            this.label75.Location = new System.Drawing.Point(479, 57);
             this.label75.Name = "label75";
             this.label75.Size = new System.Drawing.Size(39, 17);
             this.label75.Text = "0x150";
@@ -17626,7 +17597,7 @@
             "252", "253", "254", "255"});
             this.KiBlast_Byte26.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label74
-            this.label74.Location = new System.Drawing.Point(836, 57);
+            this.label74.Location = new System.Drawing.Point(360, 57);
             this.label74.Name = "label74";
             this.label74.Size = new System.Drawing.Size(39, 17);
             this.label74.Text = "0x13B";
@@ -17713,44 +17684,44 @@
             this.KiBlast_Byte01_E.Text = "0x01.E";
             this.KiBlast_Byte01_E.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label291
-            this.label291.Location = new System.Drawing.Point(717, 57);
+            this.label291.Location = new System.Drawing.Point(241, 57);
             this.label291.Name = "label291";
             this.label291.Size = new System.Drawing.Size(39, 17);
             this.label291.Text = "0x138";
             // Blast1_ByteB8
-            this.Blast1_ByteB8.Location = new System.Drawing.Point(363, 55);
+            this.Blast1_ByteB8.Location = new System.Drawing.Point(1062, 29);
             this.Blast1_ByteB8.Name = "Blast1_ByteB8";
             this.Blast1_ByteB8.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteB8.TabIndex = 9;
             this.Blast1_ByteB8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label316
-            this.label316.Location = new System.Drawing.Point(6, 447);
+            this.label316.Location = new System.Drawing.Point(6, 551);
             this.label316.Name = "label316";
             this.label316.Size = new System.Drawing.Size(95, 17);
             this.label316.Text = "Base Image ID";
             // Blast1_ByteC0
-            this.Blast1_ByteC0.Location = new System.Drawing.Point(596, 55);
+            this.Blast1_ByteC0.Location = new System.Drawing.Point(130, 55);
             this.Blast1_ByteC0.Name = "Blast1_ByteC0";
             this.Blast1_ByteC0.Size = new System.Drawing.Size(100, 20);
             this.Blast1_ByteC0.TabIndex = 10;
             this.Blast1_ByteC0.TextChanged += new System.EventHandler(this.UpdateValue);
             // BLAST1_RealDMGGuard
-            this.BLAST1_RealDMGGuard.Location = new System.Drawing.Point(130, 81);
+            this.BLAST1_RealDMGGuard.Location = new System.Drawing.Point(596, 55);
             this.BLAST1_RealDMGGuard.Name = "BLAST1_RealDMGGuard";
             this.BLAST1_RealDMGGuard.Size = new System.Drawing.Size(100, 20);
             this.BLAST1_RealDMGGuard.TabIndex = 11;
             // BLAST1_RealDMG
-            this.BLAST1_RealDMG.Location = new System.Drawing.Point(829, 55);
+            this.BLAST1_RealDMG.Location = new System.Drawing.Point(363, 55);
             this.BLAST1_RealDMG.Name = "BLAST1_RealDMG";
             this.BLAST1_RealDMG.Size = new System.Drawing.Size(100, 20);
             this.BLAST1_RealDMG.TabIndex = 12;
             // BLAST2_RealDMGGuard
-            this.BLAST2_RealDMGGuard.Location = new System.Drawing.Point(596, 159);
+            this.BLAST2_RealDMGGuard.Location = new System.Drawing.Point(363, 133);
             this.BLAST2_RealDMGGuard.Name = "BLAST2_RealDMGGuard";
             this.BLAST2_RealDMGGuard.Size = new System.Drawing.Size(100, 20);
             this.BLAST2_RealDMGGuard.TabIndex = 25;
             // BLAST2_RealDMG
-            this.BLAST2_RealDMG.Location = new System.Drawing.Point(363, 159);
+            this.BLAST2_RealDMG.Location = new System.Drawing.Point(130, 133);
             this.BLAST2_RealDMG.Name = "BLAST2_RealDMG";
             this.BLAST2_RealDMG.Size = new System.Drawing.Size(100, 20);
             this.BLAST2_RealDMG.TabIndex = 26;
@@ -17803,7 +17774,7 @@
             this.Blast1_Byte40.Maximum = new decimal(new int[] {256, 0, 0, 0});
             this.Blast1_Byte40.Minimum = new decimal(new int[] {1, 0, 0, 0});
             this.Blast1_Byte40.Value = new decimal(new int[] {1, 0, 0, 0});
-            this.Blast1_Byte40.Location = new System.Drawing.Point(39, 212);
+            this.Blast1_Byte40.Location = new System.Drawing.Point(1047, 3);
             this.Blast1_Byte40.Name = "Blast1_Byte40";
             this.Blast1_Byte40.Size = new System.Drawing.Size(70, 20);
             this.Blast1_Byte40.TabIndex = 4;
@@ -17849,14 +17820,14 @@
             // ImportMapRen
             this.ImportMapRen.Enabled = false;
             this.ImportMapRen.Visible = false;
-            this.ImportMapRen.Location = new System.Drawing.Point(640, 445);
+            this.ImportMapRen.Location = new System.Drawing.Point(6, 691);
             this.ImportMapRen.Name = "ImportMapRen";
             this.ImportMapRen.Size = new System.Drawing.Size(135, 23);
             this.ImportMapRen.TabIndex = 9;
             this.ImportMapRen.Text = "Replace Rendering";
             this.ImportMapRen.Click += new System.EventHandler(this.GenerateRenderingFile);
             // button15
-            this.button15.Location = new System.Drawing.Point(781, 445);
+            this.button15.Location = new System.Drawing.Point(6, 720);
             this.button15.Name = "button15";
             this.button15.Size = new System.Drawing.Size(107, 23);
             this.button15.TabIndex = 10;
@@ -17864,13 +17835,13 @@
             this.button15.Click += new System.EventHandler(this.FixBT1Water);
             // DPText_0C
             this.DPText_0C.Maximum = new decimal(new int[] {65535, 0, 0, 0});
-            this.DPText_0C.Location = new System.Drawing.Point(356, 46);
+            this.DPText_0C.Location = new System.Drawing.Point(98, 46);
             this.DPText_0C.Name = "DPText_0C";
             this.DPText_0C.Size = new System.Drawing.Size(70, 20);
             this.DPText_0C.TabIndex = 9;
             // CostumeBox_0A
             this.CostumeBox_0A.Maximum = new decimal(new int[] {65535, 0, 0, 0});
-            this.CostumeBox_0A.Location = new System.Drawing.Point(98, 46);
+            this.CostumeBox_0A.Location = new System.Drawing.Point(872, 19);
             this.CostumeBox_0A.Name = "CostumeBox_0A";
             this.CostumeBox_0A.Size = new System.Drawing.Size(70, 20);
             this.CostumeBox_0A.TabIndex = 10;
@@ -17972,34 +17943,34 @@
             this.FOD_Table_3_Item_Data.Size = new System.Drawing.Size(500, 400);
             this.FOD_Table_3_Item_Data.TabIndex = 1;
             // button17
-            this.button17.Location = new System.Drawing.Point(6, 48);
+            this.button17.Location = new System.Drawing.Point(903, 19);
             this.button17.Name = "button17";
             this.button17.Size = new System.Drawing.Size(90, 23);
             this.button17.TabIndex = 7;
             this.button17.Text = "Import All";
             this.button17.Click += new System.EventHandler(this.ImportAllAudios);
             // button28
-            this.button28.Location = new System.Drawing.Point(102, 48);
+            this.button28.Location = new System.Drawing.Point(999, 19);
             this.button28.Name = "button28";
             this.button28.Size = new System.Drawing.Size(90, 23);
             this.button28.TabIndex = 8;
             this.button28.Text = "All to WAV";
             this.button28.Click += new System.EventHandler(this.ConvertAll2Wav);
             // Blast2_Byte20F
-            this.Blast2_Byte20F.Location = new System.Drawing.Point(303, 266);
+            this.Blast2_Byte20F.Location = new System.Drawing.Point(603, 239);
             this.Blast2_Byte20F.Name = "Blast2_Byte20F";
             this.Blast2_Byte20F.Size = new System.Drawing.Size(138, 17);
             this.Blast2_Byte20F.TabIndex = 7;
             this.Blast2_Byte20F.Text = "Blast 2 Byte 20F";
             // Blast2_Byte20E
             this.Blast2_Byte20E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte20E.Location = new System.Drawing.Point(581, 239);
+            this.Blast2_Byte20E.Location = new System.Drawing.Point(137, 239);
             this.Blast2_Byte20E.Name = "Blast2_Byte20E";
             this.Blast2_Byte20E.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte20E.TabIndex = 8;
             // Blast2_Byte20E_S
             this.Blast2_Byte20E_S.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte20E_S.Location = new System.Drawing.Point(137, 266);
+            this.Blast2_Byte20E_S.Location = new System.Drawing.Point(437, 239);
             this.Blast2_Byte20E_S.Name = "Blast2_Byte20E_S";
             this.Blast2_Byte20E_S.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte20E_S.TabIndex = 9;
@@ -18019,98 +17990,98 @@
             this.FOD_Table_5_Item_Data.TabIndex = 1;
             // Blast2_ByteCF
             this.Blast2_ByteCF.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteCF.Location = new System.Drawing.Point(641, 55);
+            this.Blast2_ByteCF.Location = new System.Drawing.Point(165, 55);
             this.Blast2_ByteCF.Name = "Blast2_ByteCF";
             this.Blast2_ByteCF.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteCF.TabIndex = 3;
             this.Blast2_ByteCF.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteCC
             this.Blast2_ByteCC.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteCC.Location = new System.Drawing.Point(522, 55);
+            this.Blast2_ByteCC.Location = new System.Drawing.Point(46, 55);
             this.Blast2_ByteCC.Name = "Blast2_ByteCC";
             this.Blast2_ByteCC.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteCC.TabIndex = 4;
             this.Blast2_ByteCC.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC9
             this.Blast2_ByteC9.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC9.Location = new System.Drawing.Point(403, 55);
+            this.Blast2_ByteC9.Location = new System.Drawing.Point(1117, 29);
             this.Blast2_ByteC9.Name = "Blast2_ByteC9";
             this.Blast2_ByteC9.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC9.TabIndex = 5;
             this.Blast2_ByteC9.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC6
             this.Blast2_ByteC6.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC6.Location = new System.Drawing.Point(284, 55);
+            this.Blast2_ByteC6.Location = new System.Drawing.Point(998, 29);
             this.Blast2_ByteC6.Name = "Blast2_ByteC6";
             this.Blast2_ByteC6.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC6.TabIndex = 6;
             this.Blast2_ByteC6.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC3
             this.Blast2_ByteC3.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC3.Location = new System.Drawing.Point(165, 55);
+            this.Blast2_ByteC3.Location = new System.Drawing.Point(879, 29);
             this.Blast2_ByteC3.Name = "Blast2_ByteC3";
             this.Blast2_ByteC3.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC3.TabIndex = 7;
             this.Blast2_ByteC3.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteC0
             this.Blast2_ByteC0.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteC0.Location = new System.Drawing.Point(46, 55);
+            this.Blast2_ByteC0.Location = new System.Drawing.Point(760, 29);
             this.Blast2_ByteC0.Name = "Blast2_ByteC0";
             this.Blast2_ByteC0.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteC0.TabIndex = 8;
             this.Blast2_ByteC0.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteBD
             this.Blast2_ByteBD.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteBD.Location = new System.Drawing.Point(879, 29);
+            this.Blast2_ByteBD.Location = new System.Drawing.Point(641, 29);
             this.Blast2_ByteBD.Name = "Blast2_ByteBD";
             this.Blast2_ByteBD.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteBD.TabIndex = 9;
             this.Blast2_ByteBD.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteBA
             this.Blast2_ByteBA.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteBA.Location = new System.Drawing.Point(760, 29);
+            this.Blast2_ByteBA.Location = new System.Drawing.Point(522, 29);
             this.Blast2_ByteBA.Name = "Blast2_ByteBA";
             this.Blast2_ByteBA.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteBA.TabIndex = 10;
             this.Blast2_ByteBA.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteB7
             this.Blast2_ByteB7.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteB7.Location = new System.Drawing.Point(641, 29);
+            this.Blast2_ByteB7.Location = new System.Drawing.Point(403, 29);
             this.Blast2_ByteB7.Name = "Blast2_ByteB7";
             this.Blast2_ByteB7.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteB7.TabIndex = 11;
             this.Blast2_ByteB7.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteB4
             this.Blast2_ByteB4.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteB4.Location = new System.Drawing.Point(522, 29);
+            this.Blast2_ByteB4.Location = new System.Drawing.Point(284, 29);
             this.Blast2_ByteB4.Name = "Blast2_ByteB4";
             this.Blast2_ByteB4.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteB4.TabIndex = 12;
             this.Blast2_ByteB4.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteB1
             this.Blast2_ByteB1.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteB1.Location = new System.Drawing.Point(403, 29);
+            this.Blast2_ByteB1.Location = new System.Drawing.Point(165, 29);
             this.Blast2_ByteB1.Name = "Blast2_ByteB1";
             this.Blast2_ByteB1.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteB1.TabIndex = 13;
             this.Blast2_ByteB1.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteAE
             this.Blast2_ByteAE.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteAE.Location = new System.Drawing.Point(284, 29);
+            this.Blast2_ByteAE.Location = new System.Drawing.Point(46, 29);
             this.Blast2_ByteAE.Name = "Blast2_ByteAE";
             this.Blast2_ByteAE.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteAE.TabIndex = 14;
             this.Blast2_ByteAE.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteAB
             this.Blast2_ByteAB.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteAB.Location = new System.Drawing.Point(165, 29);
+            this.Blast2_ByteAB.Location = new System.Drawing.Point(1117, 3);
             this.Blast2_ByteAB.Name = "Blast2_ByteAB";
             this.Blast2_ByteAB.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteAB.TabIndex = 15;
             this.Blast2_ByteAB.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_ByteA8
             this.Blast2_ByteA8.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_ByteA8.Location = new System.Drawing.Point(46, 29);
+            this.Blast2_ByteA8.Location = new System.Drawing.Point(998, 3);
             this.Blast2_ByteA8.Name = "Blast2_ByteA8";
             this.Blast2_ByteA8.Size = new System.Drawing.Size(70, 20);
             this.Blast2_ByteA8.TabIndex = 16;
@@ -18184,90 +18155,90 @@
             this.button34.Click += new System.EventHandler(this.PlayAudio);
             // Blast2_Byte229
             this.Blast2_Byte229.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte229.Location = new System.Drawing.Point(165, 107);
+            this.Blast2_Byte229.Location = new System.Drawing.Point(403, 81);
             this.Blast2_Byte229.Name = "Blast2_Byte229";
             this.Blast2_Byte229.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte229.TabIndex = 22;
             this.Blast2_Byte229.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte226
             this.Blast2_Byte226.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte226.Location = new System.Drawing.Point(46, 107);
+            this.Blast2_Byte226.Location = new System.Drawing.Point(284, 81);
             this.Blast2_Byte226.Name = "Blast2_Byte226";
             this.Blast2_Byte226.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte226.TabIndex = 23;
             this.Blast2_Byte226.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte223
             this.Blast2_Byte223.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte223.Location = new System.Drawing.Point(879, 81);
+            this.Blast2_Byte223.Location = new System.Drawing.Point(165, 81);
             this.Blast2_Byte223.Name = "Blast2_Byte223";
             this.Blast2_Byte223.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte223.TabIndex = 24;
             this.Blast2_Byte223.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte165
             this.Blast2_Byte165.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte165.Location = new System.Drawing.Point(760, 81);
+            this.Blast2_Byte165.Location = new System.Drawing.Point(46, 81);
             this.Blast2_Byte165.Name = "Blast2_Byte165";
             this.Blast2_Byte165.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte165.TabIndex = 25;
             this.Blast2_Byte165.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte162
             this.Blast2_Byte162.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte162.Location = new System.Drawing.Point(641, 81);
+            this.Blast2_Byte162.Location = new System.Drawing.Point(1117, 55);
             this.Blast2_Byte162.Name = "Blast2_Byte162";
             this.Blast2_Byte162.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte162.TabIndex = 26;
             this.Blast2_Byte162.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte15F
             this.Blast2_Byte15F.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte15F.Location = new System.Drawing.Point(522, 81);
+            this.Blast2_Byte15F.Location = new System.Drawing.Point(998, 55);
             this.Blast2_Byte15F.Name = "Blast2_Byte15F";
             this.Blast2_Byte15F.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte15F.TabIndex = 27;
             this.Blast2_Byte15F.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte15C
             this.Blast2_Byte15C.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte15C.Location = new System.Drawing.Point(403, 81);
+            this.Blast2_Byte15C.Location = new System.Drawing.Point(879, 55);
             this.Blast2_Byte15C.Name = "Blast2_Byte15C";
             this.Blast2_Byte15C.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte15C.TabIndex = 28;
             this.Blast2_Byte15C.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte156
             this.Blast2_Byte156.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte156.Location = new System.Drawing.Point(284, 81);
+            this.Blast2_Byte156.Location = new System.Drawing.Point(760, 55);
             this.Blast2_Byte156.Name = "Blast2_Byte156";
             this.Blast2_Byte156.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte156.TabIndex = 29;
             this.Blast2_Byte156.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte153
             this.Blast2_Byte153.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte153.Location = new System.Drawing.Point(165, 81);
+            this.Blast2_Byte153.Location = new System.Drawing.Point(641, 55);
             this.Blast2_Byte153.Name = "Blast2_Byte153";
             this.Blast2_Byte153.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte153.TabIndex = 30;
             this.Blast2_Byte153.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte150
             this.Blast2_Byte150.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte150.Location = new System.Drawing.Point(46, 81);
+            this.Blast2_Byte150.Location = new System.Drawing.Point(522, 55);
             this.Blast2_Byte150.Name = "Blast2_Byte150";
             this.Blast2_Byte150.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte150.TabIndex = 31;
             this.Blast2_Byte150.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte13B
             this.Blast2_Byte13B.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte13B.Location = new System.Drawing.Point(879, 55);
+            this.Blast2_Byte13B.Location = new System.Drawing.Point(403, 55);
             this.Blast2_Byte13B.Name = "Blast2_Byte13B";
             this.Blast2_Byte13B.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte13B.TabIndex = 32;
             this.Blast2_Byte13B.ValueChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte138
             this.Blast2_Byte138.Maximum = new decimal(new int[] {255, 0, 0, 0});
-            this.Blast2_Byte138.Location = new System.Drawing.Point(760, 55);
+            this.Blast2_Byte138.Location = new System.Drawing.Point(284, 55);
             this.Blast2_Byte138.Name = "Blast2_Byte138";
             this.Blast2_Byte138.Size = new System.Drawing.Size(70, 20);
             this.Blast2_Byte138.TabIndex = 33;
             this.Blast2_Byte138.ValueChanged += new System.EventHandler(this.UpdateValue);
             // DBT_BaseImageID
-            this.DBT_BaseImageID.Location = new System.Drawing.Point(105, 445);
+            this.DBT_BaseImageID.Location = new System.Drawing.Point(105, 549);
             this.DBT_BaseImageID.Name = "DBT_BaseImageID";
             this.DBT_BaseImageID.Size = new System.Drawing.Size(100, 20);
             this.DBT_BaseImageID.TabIndex = 11;
@@ -18734,15 +18705,8 @@
             this.groupBox54.PerformLayout();
             this.tabPage65.ResumeLayout(false);
             this.tabPage65.PerformLayout();
-            this.ItemEquipTab.ResumeLayout(false);
             this.tabPage74.ResumeLayout(false);
             this.tabPage74.PerformLayout();
-            this.tabPage76.ResumeLayout(false);
-            this.tabPage76.PerformLayout();
-            this.tabPage77.ResumeLayout(false);
-            this.tabPage77.PerformLayout();
-            this.tabPage78.ResumeLayout(false);
-            this.tabPage78.PerformLayout();
             this.groupBox56.ResumeLayout(false);
             this.groupBox56.PerformLayout();
             this.AnimationFileName.ResumeLayout(false);
