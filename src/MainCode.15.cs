@@ -9,6 +9,64 @@ namespace Packing_Tool
 {
     public partial class MainCode : Form
     {
+        // Set while ReadMisionOpParams fills the boxes, so the handlers below leave the temp file
+        // alone when they fire for values that were only read.
+        private bool ReadingOpSet = false;
+
+        /// <summary>
+        /// Shows the selected set of the record FillFileBytes loaded, the inverse of
+        /// UpdateOpponentChar and UpdateOpponentItems: per slot the character id at +0, the
+        /// costume at +4, the AI level at +8 and eight items from +12. Stored ids 998 and 999 go
+        /// back to list positions 161/162 for characters and 350/351 for items.
+        /// </summary>
+        public void ReadMisionOpParams(object sender, EventArgs e)
+        {
+            ComboBox[] charBoxes = { MisionCharBox1, MisionCharBox2, MisionCharBox3, MisionCharBox4, MisionCharBox5 };
+            ComboBox[] skinBoxes = { MisionCharSkinBox1, MisionCharSkinBox2, MisionCharSkinBox3, MisionCharSkinBox4, MisionCharSkinBox5 };
+            TextBox[] iaBoxes = { MisionCharIABox1, MisionCharIABox2, MisionCharIABox3, MisionCharIABox4, MisionCharIABox5 };
+            ComboBox[,] itemBoxes = {
+                { MisionCharItem1Box1, MisionCharItem2Box1, MisionCharItem3Box1, MisionCharItem4Box1, MisionCharItem5Box1, MisionCharItem6Box1, MisionCharItem7Box1, MisionCharItem8Box1 },
+                { MisionCharItem1Box2, MisionCharItem2Box2, MisionCharItem3Box2, MisionCharItem4Box2, MisionCharItem5Box2, MisionCharItem6Box2, MisionCharItem7Box2, MisionCharItem8Box2 },
+                { MisionCharItem1Box3, MisionCharItem2Box3, MisionCharItem3Box3, MisionCharItem4Box3, MisionCharItem5Box3, MisionCharItem6Box3, MisionCharItem7Box3, MisionCharItem8Box3 },
+                { MisionCharItem1Box4, MisionCharItem2Box4, MisionCharItem3Box4, MisionCharItem4Box4, MisionCharItem5Box4, MisionCharItem6Box4, MisionCharItem7Box4, MisionCharItem8Box4 },
+                { MisionCharItem1Box5, MisionCharItem2Box5, MisionCharItem3Box5, MisionCharItem4Box5, MisionCharItem5Box5, MisionCharItem6Box5, MisionCharItem7Box5, MisionCharItem8Box5 } };
+            // Same 220-byte set stride as the writers.
+            var offset = (220 * MisionOpSetBox.SelectedIndex);
+
+            // Each box set here fires its handler, which still refreshes the slot image; the
+            // flag only keeps the record from being written back.
+            ReadingOpSet = true;
+            try
+            {
+                // Only slots that lie inside the loaded record are read. The one-opponent modes
+                // load 44 bytes, so their disabled slots 2 to 5 are left as ReadFile set them.
+                for (int n = 0; n < 5 && offset + 44 * n + 44 <= Mission100OpponentParam.Length; n++)
+                {
+                    var slot = offset + 44 * n;
+                    var charId = C.GetIntFrom4Bytes(slot, Mission100OpponentParam);
+                    switch (charId)
+                    {
+                        case 998: charBoxes[n].SelectedIndex = 161; break;
+                        case 999: charBoxes[n].SelectedIndex = 162; break;
+                        default: charBoxes[n].SelectedIndex = charId; break;
+                    }
+                    skinBoxes[n].SelectedIndex = C.GetIntFrom4Bytes(slot + 4, Mission100OpponentParam);
+                    iaBoxes[n].Text = C.GetIntFrom4Bytes(slot + 8, Mission100OpponentParam).ToString();
+                    for (int i = 0; i < 8; i++)
+                    {
+                        var itemId = C.GetIntFrom4Bytes(slot + 12 + 4 * i, Mission100OpponentParam);
+                        switch (itemId)
+                        {
+                            case 998: itemBoxes[n, i].SelectedIndex = 350; break;
+                            case 999: itemBoxes[n, i].SelectedIndex = 351; break;
+                            default: itemBoxes[n, i].SelectedIndex = itemId; break;
+                        }
+                    }
+                }
+            }
+            finally { ReadingOpSet = false; }
+        }
+
         public void UpdateOpponentChar(object sender, EventArgs e)
         {
             // Settings._assets is 1-based, so subtracting one picks the matching entry in
@@ -274,7 +332,7 @@ namespace Packing_Tool
             // The whole updated parameter block is written back to the temp file at OpponentIndex
             // times the selected entry. This covers every set, not only the 220 bytes just
             // changed.
-            F.UpdateBytesInFile(OpenedTempFile, Mission100OpponentParam, (OpponentIndex * MisionOpSelectBox.SelectedIndex));
+            if (!ReadingOpSet) F.UpdateBytesInFile(OpenedTempFile, Mission100OpponentParam, (OpponentIndex * MisionOpSelectBox.SelectedIndex));
         }
 
         /// <summary>
@@ -767,7 +825,7 @@ namespace Packing_Tool
             Mission100OpponentParam = C.UpdateIntToByteArray(Mission100OpponentParam, (itemOffset + offset), itemVariable);
             // The whole parameter block is written back to the temp file, as in the character
             // handler.
-            F.UpdateBytesInFile(OpenedTempFile, Mission100OpponentParam, (OpponentIndex * MisionOpSelectBox.SelectedIndex));
+            if (!ReadingOpSet) F.UpdateBytesInFile(OpenedTempFile, Mission100OpponentParam, (OpponentIndex * MisionOpSelectBox.SelectedIndex));
         }
 
         /// <summary>

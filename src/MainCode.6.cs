@@ -621,6 +621,20 @@ namespace Packing_Tool {
             File.WriteAllBytes(OpenedTempFile, getText);
         }
         public void AFL_UpdateProgress(object sender, ProgressChangedEventArgs e) { NewProgressWindow.ProgressBar_Main.Value = e.ProgressPercentage; }
+        /// <summary>
+        /// Shared by the swap, convert and AFL save workers. They report raw counts against the
+        /// maximum given to SetProgressBarParams, and some count past it, so the bar stops there.
+        /// </summary>
+        public void Default_ReportProgress(object sender, ProgressChangedEventArgs e) { NewProgressWindow.ProgressBar_Main.Value = Math.Min(e.ProgressPercentage, NewProgressWindow.ProgressBar_Main.Maximum); }
+        public void Default_Complete(object sender, RunWorkerCompletedEventArgs e)
+        {
+            NewProgressWindow.Close();
+            // These workers set no e.Result. An exception thrown in DoWork arrives here in e.Error.
+            if (e.Error != null)
+                MessageBox.Show("Exception Occured: " + e.Error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            else
+                MessageBox.Show("Process Complete!", "Done", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        }
         public void AFL_CloseProgress_Open(object sender, RunWorkerCompletedEventArgs e)
         {
             AFLTextBox.Text = AFLString.ToString();
