@@ -38,8 +38,8 @@ namespace Packing_Tool.Tests
                 // Filling the boxes wrote nothing back; an edit afterwards does.
                 string temp = Harness.Get<string>(m, "OpenedTempFile");
                 Assert.Equal(file, File.ReadAllBytes(temp));
-                Harness.OnUI(() => Harness.Get<TextBox>(m, "MisionCharIABox1").Text = "4");
-                Assert.Equal(4, BitConverter.ToInt32(File.ReadAllBytes(temp), set + 8));
+                Harness.OnUI(() => Harness.Get<ComboBox>(m, "MisionCharItem4Box1").SelectedIndex = 9);
+                Assert.Equal(9, BitConverter.ToInt32(File.ReadAllBytes(temp), set + 24));
             }
             finally { Harness.OnUI(() => m.Close()); }
         }
