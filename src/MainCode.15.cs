@@ -842,14 +842,15 @@ namespace Packing_Tool
             // included.
             vanillaFile = File.ReadAllBytes(OpenedTempFile);
 
-            // A sender that is not a Control leaves the name empty, and no case below matches it.
+            // A sender that is not a Control leaves the name empty. ReadFile passes none when Super 1
+            // is already checked, so an empty name reloads Super 1 as its button does.
             if (item != null) variable = item.Name;
 
             switch (variable)
             {
                 // The handler can also run when a button is being cleared, so only the button that
                 // is now checked loads its move. Buttons 1 to 3 map to move indexes 0 to 2.
-                case "Tecnica1Btn": if (Tecnica1Btn.Checked) GetBlast2Values(vanillaFile, 0);
+                case "Tecnica1Btn": default: if (Tecnica1Btn.Checked) GetBlast2Values(vanillaFile, 0);
                     break;
                 case "Tecnica2Btn": if (Tecnica2Btn.Checked) GetBlast2Values(vanillaFile, 1);
                     break;
