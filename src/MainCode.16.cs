@@ -356,11 +356,11 @@ namespace Packing_Tool
             Blast2_Byte14A.Text = (GetValuesFile[330 + Skill]).ToString(CultureInfo.InvariantCulture);
 
             ValueSet = GetValuesFile[333 + Skill];
-            // Values up to 254 select their own index, and 255 also selects 255. Either way the
-            // list must hold 256 items.
+            // Values up to 254 select their own index. 255 is what UpdateValue stores for entry 40,
+            // so it selects entry 40 again.
             if (ValueSet > (maxNum - 1))
             {
-                Blast2_Byte14D.SelectedIndex = maxNum;
+                Blast2_Byte14D.SelectedIndex = 40;
             }
             else
             {
