@@ -1067,10 +1067,10 @@ namespace Packing_Tool
 				case "File17ParamC7":
 					text = name.Split('m')[1];
 					index = int.Parse(text, NumberStyles.HexNumber);
-					// The text is a fraction stored in hundredths and clamped to 0 to 255. For
+					// The text is a fraction stored in hundredths, rounded and clamped to 0 to 255. For
 					// example, "1.5" becomes 150, and any negative value becomes 0. The text is
 					// parsed with the invariant culture, so a '.' separator is expected.
-					index2 = (int)(Convert.ToDouble(textBox.Text, CultureInfo.InvariantCulture) / 0.01);
+					index2 = (int)Math.Round(Convert.ToDouble(textBox.Text, CultureInfo.InvariantCulture) / 0.01);
 					if (index2 > 255)
 					{
 						index2 = 255;
