@@ -115,6 +115,29 @@ namespace Packing_Tool.Tests
             finally { Close(m); }
         }
 
+        [Fact]
+        public void CharacterParamsGatedCombosFollowTheirFlags()
+        {
+            // Bits 5-8 of 0x19 gate the combos 0x8F-0x92, bits 1-5 of 0x1A gate 0x93-0x97, and the
+            // unchecked File17Param8083 gates 0x8E. A file with no bit set leaves them all disabled.
+            byte[] file = new byte[0xCC];
+            string path = Write("017_character_param.dat", file);
+            var m = Open(path);
+            try
+            {
+                string[] gated = { "8E", "8F", "90", "91", "92", "93", "94", "95", "96", "97" };
+                Func<bool[]> enabled = () => Harness.OnUI(() => gated.Select(x => Ctl<Control>(m, "File17Param" + x).Enabled).ToArray());
+                Assert.Equal(new bool[10], enabled());
+                Harness.OnUI(() => Ctl<CheckBox>(m, "File17Param19_6").Checked = true);
+                Assert.Equal(new[] { false, false, true, false, false, false, false, false, false, false }, enabled());
+                Select(m, "File17Param90", 2);
+                Save(m);
+                file[0x19] = 0x20; file[0x90] = 2;
+                Assert.Equal(file, File.ReadAllBytes(path));
+            }
+            finally { Close(m); }
+        }
+
         static int MeleeCount => File.ReadAllLines("resource/txt/moves.txt").Length;
 
         [Fact]
