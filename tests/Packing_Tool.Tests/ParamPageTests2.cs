@@ -429,6 +429,28 @@ namespace Packing_Tool.Tests
         }
 
         [Fact]
+        public void CharacterCameraCopyAndPaste()
+        {
+            // The copy and paste camera buttons sit on the character page (60-byte records, the
+            // camera floats at 48, 52 and 56): the first character's camera goes to the second.
+            byte[] file = new byte[180];
+            Put(file, 48, 1.5f); Put(file, 52, 2.25f); Put(file, 56, -3f);
+            string path = Write("00_chara_param.dat", file);
+            var m = Open(path);
+            try
+            {
+                Click(m, "button30");
+                Select(m, "CharaBox", 1);
+                Assert.Equal("0", Text(m, "CameraBox1"));
+                Click(m, "button31");
+                Save(m);
+                Array.Copy(file, 48, file, 60 + 48, 12);
+                Assert.Equal(file, File.ReadAllBytes(path));
+            }
+            finally { Close(m); }
+        }
+
+        [Fact]
         public void CameraImportTakesTheChosenCamera()
         {
             byte[] source = new byte[360];
