@@ -127,13 +127,13 @@ namespace Packing_Tool
             // Tab-specific keys are checked only after the global shortcuts, so Ctrl combinations
             // above always take priority. Keys not handled here fall through to the base, which
             // keeps normal typing in text boxes working.
-            if (SelectedTabPage == TabPage_DBT)
+            if (TabControlManager.SelectedTab == TabPage_DBT)
             {
                 if (keyData == Keys.Delete) { EliminarImagen(null, null); return true; }
                 if (keyData == (Keys.Control | Keys.I)) { ImportarImagen(null, null); return true; }
             }
 
-            if (SelectedTabPage == TabPage_VAG)
+            if (TabControlManager.SelectedTab == TabPage_VAG)
             {
                 // A bare P starts playback whenever the sound page is selected, even while a text
                 // field on that page has focus.
@@ -172,6 +172,11 @@ namespace Packing_Tool
                 }
             }
             catch (Exception) { MessageBox.Show("Something went wrong, please \nrestart the program.", "Unexpected Error", MessageBoxButtons.OK, MessageBoxIcon.Error); }
+        }
+
+        private void AboutBtn_Click(object sender, EventArgs e)
+        {
+            new About().ShowDialog();
         }
 
         public void UpdateResources()

@@ -163,7 +163,7 @@ namespace Packing_Tool
             }
             CheckedListBox CheckedList = sender as CheckedListBox;
             // The flag list index comes from the control name: the part after the letter 's' in
-            // "chckedFlagList<n>", minus one, so list 1 maps to index 0.
+            // "AnimEventFlags<n>", minus one, so list 1 maps to index 0.
             int Index = Convert.ToInt32(CheckedList.Name.Split('s')[1]) - 1;
 
             bool[] IntFlags = new bool[32];
@@ -174,7 +174,7 @@ namespace Packing_Tool
             {
                 CheckedListBox List = AllControl.Find(delegate (Control tmpCtrl)
                 {
-                    return tmpCtrl.Name == "chckedFlagList" + ((Index / 4) * 4 + k).ToString();
+                    return tmpCtrl.Name == "AnimEventFlags" + ((Index / 4) * 4 + k + 1).ToString();
                 }) as CheckedListBox;
                 for (int q = 0; q < 8; ++q)
                 {
@@ -332,7 +332,7 @@ namespace Packing_Tool
                         Start = 114;
                         NCount = 1;
                         break;
-                    case "Anm_ApplyHeightOppAll":
+                    case "Anm_ApplyHeightOpp":
                         Start = 110;
                         NCount = 1;
                         break;

@@ -649,7 +649,7 @@ namespace Packing_Tool
                         QuotesChara.Items.AddRange(charaNames);
                         if (QuotesChara.SelectedIndex == 0)
                         {
-                            ChangeCharaHKB(null, null);
+                            ReadQuotes(null, null);
                             return;
                         }
                         else

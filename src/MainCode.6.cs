@@ -17,6 +17,31 @@ namespace Packing_Tool {
 
         #region OPEN FOLDER
         /// <summary>
+        /// Starts DBTExportFolder_DoWork on a chosen folder, in the format named by the clicked
+        /// menu item (exportAsPNG or exportAsBMP).
+        /// </summary>
+        public void DBTExportFolder(object sender, EventArgs e)
+        {
+            string ArgumentoEntrada = F.OpenFolder("Select the Folder with the DBT Files");
+            if (ArgumentoEntrada == "")
+            {
+                return;
+            }
+
+            NewProgressWindow = new ProgressWindow();
+            NewProgressWindow.Show();
+            NewProgressWindow.SetProgressBarParams(Directory.EnumerateFiles(ArgumentoEntrada, "*.*", SearchOption.AllDirectories).Count());
+
+            BgWorker = new BackgroundWorker();
+            BgWorker.WorkerReportsProgress = true;
+
+            BgWorker.DoWork += new DoWorkEventHandler(DBTExportFolder_DoWork);
+            BgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DBTExportFolder_Completed);
+            BgWorker.ProgressChanged += new ProgressChangedEventHandler(Default_ReportProgress);
+
+            BgWorker.RunWorkerAsync(new string[] { ArgumentoEntrada, (sender as ToolStripMenuItem).Name });
+        }
+        /// <summary>
         /// Exports every .dbt or .cdbt under args[0], including subfolders, into a folder named
         /// after each pack. args[1] picks the format: "exportAsPNG" or "exportAsBMP".
         /// </summary>

@@ -367,6 +367,29 @@ namespace Packing_Tool
         }
         public void GetSemiDamagedList(object sender, EventArgs e)
         {
+            string ArgumentoEntrada = F.OpenFolder("Select the Folder with the Paks");
+            if (ArgumentoEntrada == "")
+            {
+                return;
+            }
+            string ArgumentoSalida = F.OpenFolder("Select the Folder for result.txt");
+            if (ArgumentoSalida == "")
+            {
+                return;
+            }
+
+            NewProgressWindow = new ProgressWindow();
+            NewProgressWindow.Show();
+            NewProgressWindow.SetProgressBarParams(Directory.GetFiles(ArgumentoEntrada, "*.pak").Length);
+
+            BgWorker = new BackgroundWorker();
+            BgWorker.WorkerReportsProgress = true;
+
+            BgWorker.DoWork += new DoWorkEventHandler(_SemiDamagedListDoWork);
+            BgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(Default_Complete);
+            BgWorker.ProgressChanged += new ProgressChangedEventHandler(Default_ReportProgress);
+
+            BgWorker.RunWorkerAsync(new string[] { ArgumentoEntrada, ArgumentoSalida });
         }
 
         public void OpenDBT(string fileType)
