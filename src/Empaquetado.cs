@@ -15,9 +15,9 @@ namespace Packing_Tool
     /// when the source was a .cpak, so the folder is compressed again when repacked).
     /// A pak records no entry names, so each file is named NN_X.ext: the index zero-padded to at
     /// least 2 digits (3 when the pak has over 100 entries), "_" and the pak's own name. The
-    /// extension is ".pak" when the entry reads as a pak table itself, ".lps" for entries 52 to
-    /// 251 of a pak of at least 252 entries (the voice block of the Swap Tool's LPS buttons and of
-    /// the BT3 to BT4 conversion), and ".dat" for everything else.
+    /// extension is ".lps" for entries 52 to 251 of a pak of at least 252 entries (the voice block
+    /// of the Swap Tool's LPS buttons and of the BT3 to BT4 conversion), else ".pak" when the
+    /// entry reads as a pak table itself, and ".dat" for everything else.
     /// </summary>
     class Empaquetado
     {
@@ -87,7 +87,11 @@ namespace Packing_Tool
                 byte[] entrada = new byte[C.GetIntFrom4Bytes(8 + 4 * i, datos) - inicio];
                 Array.Copy(datos, inicio, entrada, 0, entrada.Length);
                 string archivo = Path.Combine(carpeta, i.ToString(digitos) + "_" + Path.GetFileName(carpeta));
-                if (EsPak(entrada))
+                if (i >= 52 && i < 252 && total >= 252)
+                {
+                    archivo += ".lps";
+                }
+                else if (EsPak(entrada))
                 {
                     if (recursivo)
                     {
@@ -95,10 +99,6 @@ namespace Packing_Tool
                         continue;
                     }
                     archivo += ".pak";
-                }
-                else if (i >= 52 && i < 252 && total >= 252)
-                {
-                    archivo += ".lps";
                 }
                 else
                 {
