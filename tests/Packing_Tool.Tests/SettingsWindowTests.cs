@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -12,13 +13,18 @@ namespace Packing_Tool.Tests
             const string path = "resource/user_config.cnf";
             string shipped = File.ReadAllText(path);
             string[] labels = File.ReadAllLines(path);
+            var m = Harness.NewMainCode();
+            // The window opens from the Settings menu item, as a person opens it.
+            System.Func<SystemSettings> open = () =>
+            {
+                Harness.Get<ToolStripMenuItem>(m, "SettingsMenuItem").PerformClick();
+                return Application.OpenForms.OfType<SystemSettings>().Single();
+            };
             try
             {
-                Settings.ReadUserSettings();
                 Harness.OnUI(() =>
                 {
-                    var w = new SystemSettings();
-                    w.Show();
+                    var w = open();
                     // Every input is turned away from the shipped value.
                     Harness.Get<CheckBox>(w, "DeleteFBox").Checked = true;
                     Harness.Get<CheckBox>(w, "BlastModeBox").Checked = true;
@@ -35,20 +41,21 @@ namespace Packing_Tool.Tests
                 Assert.True(Settings._deleteF && Settings._blastMode && Settings._WiiMode && Settings._recursiveUnpack);
                 Assert.Equal(1, Settings._assets);
                 Assert.False(Settings._old);
-                // A new window shows what was saved.
+                // Opened again, the window shows what was saved.
                 Harness.OnUI(() =>
                 {
-                    var w = new SystemSettings();
+                    var w = open();
                     Assert.True(Harness.Get<CheckBox>(w, "WiiModeBox").Checked);
                     Assert.Equal(0, Harness.Get<ComboBox>(w, "AssetsBox").SelectedIndex);
                     Assert.False(Harness.Get<CheckBox>(w, "OldBox").Checked);
-                    w.Dispose();
+                    w.Close();
                 });
             }
             finally
             {
                 File.WriteAllText(path, shipped);
                 Settings.ReadUserSettings();
+                Harness.OnUI(() => m.Close());
             }
         }
     }
