@@ -2544,7 +2544,6 @@
             this.TabControlManager.Name = "TabControlManager";
             this.TabControlManager.TabIndex = 0;
             this.TabControlManager.Visible = false;
-            this.TabControlManager.SelectedIndexChanged += new System.EventHandler(this.TabControlManager_SelectedIndexChanged);
             // TabPage_DBT
             this.TabPage_DBT.Controls.Add(this.groupBox1);
             this.TabPage_DBT.Controls.Add(this.PictureDBT);
