@@ -32,6 +32,8 @@ namespace Packing_Tool.Tests
             // The program reads resource/user_config.cnf from the working directory and the rest of
             // resource/ from its own folder; both are this output folder.
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            // Mono's file dialogs open in the desktop folder and stop on an error box without it.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             // The thread touches no static field of this class until the constructor has ended.
             var ready = new ManualResetEvent(false);
             Control ui = null;
