@@ -1254,10 +1254,9 @@ namespace Packing_Tool
 
                 if (File.Exists(FileTemp))
                 {
-                    // Entry i sits at byte i * 4. The bytes pass through C.processArray before
-                    // being turned into an int. A value outside the combo's range makes
+                    // Entry i sits at byte i * 4. A value outside the combo's range makes
                     // SelectedIndex throw.
-                    Temporal = C.processArray(F.GetBytesFromFile(FileTemp, (listView1.SelectedItems[0].Index * 4), 4));
+                    Temporal = F.GetBytesFromFile(FileTemp, (listView1.SelectedItems[0].Index * 4), 4);
                     ReferencePJ.SelectedIndex = C.GetIntFrom4Bytes(0, Temporal);
                 }
 
@@ -1265,13 +1264,13 @@ namespace Packing_Tool
                 {
                     // Same layout as the order file: one 4-byte value per entry, indexed by list
                     // position.
-                    Temporal = C.processArray(F.GetBytesFromFile(FileIDTemp, (listView1.SelectedItems[0].Index * 4), 4));
+                    Temporal = F.GetBytesFromFile(FileIDTemp, (listView1.SelectedItems[0].Index * 4), 4);
                     CR_TextID.SelectedIndex = C.GetIntFrom4Bytes(0, Temporal);
                 }
 
                 if (File.Exists(FileSlotTemp))
                 {
-                    Temporal = C.processArray(F.GetBytesFromFile(FileSlotTemp, (listView1.SelectedItems[0].Index * 4), 4));
+                    Temporal = F.GetBytesFromFile(FileSlotTemp, (listView1.SelectedItems[0].Index * 4), 4);
                     // The slot value goes into a text box as a number, so any value is shown
                     // without range limits.
                     CR_TextAmount.Text = (C.GetIntFrom4Bytes(0, Temporal)).ToString();
