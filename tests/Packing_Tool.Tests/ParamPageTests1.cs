@@ -198,6 +198,39 @@ namespace Packing_Tool.Tests
             });
         }
 
+        [Fact]
+        public void CountChangesResizeTheFileToWholeBlocks()
+        {
+            // Songs 3 -> 5, maps 8 -> 13, roster slots 9 -> 10: the count is written at 0, the
+            // file grows to the header plus 4 (or 36) bytes an entry, rounded up to 16, new
+            // entries zero, and the page is read again.
+            byte[] songs = new byte[32], maps = new byte[48], roster = Roster(9);
+            Put(songs, 0, 3); Put(songs, 16, 2); Put(maps, 0, 8); Put(maps, 16, 6);
+            string dir = Harness.TempDir();
+            var m = Harness.NewMainCode();
+            try
+            {
+                foreach (var c in new[] { Tuple.Create("15_songs_order.dat", songs, "TabPage_Songs", "SongsTotal", "5", "Song_ChangeAmount", 48),
+                                          Tuple.Create("17_map_select_order.dat", maps, "TabPage_Maps", "MapsAmount", "13", "button12", 80),
+                                          Tuple.Create("14_chara_order.dat", roster, "TabPage_Roster", "RosterCasillasTotales", "10", "button1", 384) })
+                {
+                    string path = Path.Combine(dir, c.Item1);
+                    File.WriteAllBytes(path, c.Item2);
+                    Open(m, path, c.Item3);
+                    SetText(m, c.Item4, c.Item5);
+                    Harness.OnUI(() => Ctl<Button>(m, c.Item6).PerformClick());
+                    byte[] expected = new byte[c.Item7];
+                    c.Item2.CopyTo(expected, 0);
+                    Put(expected, 0, int.Parse(c.Item5));
+                    Save(m, path, expected);
+                }
+                Assert.Equal(5, Harness.OnUI(() => Ctl<ListBox>(m, "songTextList").Items.Count));
+                Assert.Equal(3, Harness.OnUI(() => Ctl<ComboBox>(m, "MapRowSelector").Items.Count));
+                Assert.Equal(2, Harness.OnUI(() => Ctl<ComboBox>(m, "RosterFila").Items.Count));
+            }
+            finally { Harness.OnUI(() => m.Close()); }
+        }
+
         /// <summary>The character order file (one 4-byte character id per position).</summary>
         static byte[] Order(params int[] firstIds)
         {
@@ -223,6 +256,29 @@ namespace Packing_Tool.Tests
                 Put(f, 4, 50);
                 Save(m, path, f);
             });
+        }
+
+        [Fact]
+        public void RosterReferenceInWiiByteOrder()
+        {
+            // Wii files hold their ints most significant byte first; the list and the selected
+            // row's box must both read them so, and the edit is written back the same way.
+            byte[] f = Order(4, 9, 2);
+            for (int i = 0; i < f.Length; i += 4) Array.Reverse(f, i, 4);
+            string path = Write(f, "16_chara_order.dat", "ref");
+            var m = Harness.NewMainCode();
+            try
+            {
+                Settings._WiiMode = true;
+                Open(m, path, "TabPage_RosterCRF");
+                Assert.Equal(File.ReadAllLines("resource/txt/characters.txt")[9], Harness.OnUI(() => Ctl<ListView>(m, "listView1").Items[1].Text));
+                Harness.OnUI(() => Ctl<ListView>(m, "listView1").Items[1].Selected = true);
+                Assert.Equal(9, Index(m, "ReferencePJ"));
+                Select(m, "ReferencePJ", 50);
+                f[4] = 0; f[7] = 50;
+                Save(m, path, f);
+            }
+            finally { Settings._WiiMode = false; Harness.OnUI(() => m.Close()); }
         }
 
         [Fact]
