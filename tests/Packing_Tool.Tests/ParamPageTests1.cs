@@ -181,6 +181,27 @@ namespace Packing_Tool.Tests
         }
 
         [Fact]
+        public void RosterOfAssetSet2()
+        {
+            // Asset set 2: a 4-byte header and 44-byte slots.
+            byte[] f = new byte[96];
+            Put(f, 0, 2); Put(f, 4, 5); Put(f, 12, 5); Put(f, 48, 6); Put(f, 56, 6);
+            string path = Write(f, "14_chara_order.dat");
+            var m = Harness.NewMainCode();
+            try
+            {
+                Settings._assets = 2;
+                Open(m, path, "TabPage_Roster");
+                Assert.Equal(new[] { 5, 6 }, new[] { Index(m, "Casilla1"), Index(m, "Casilla2") });
+                Assert.False(Harness.OnUI(() => Ctl<Control>(m, "Char3Control").Enabled));
+                Select(m, "Casilla2", 20);
+                Put(f, 48, 20); Put(f, 56, 20);
+                Save(m, path, f);
+            }
+            finally { Settings._assets = 3; Harness.OnUI(() => m.Close()); }
+        }
+
+        [Fact]
         public void RosterRowPastTheDeclaredSlotsIsDropped()
         {
             // 7 slots fill row 1; the 16-byte alignment adds a second row with nothing declared
