@@ -389,6 +389,26 @@ namespace Packing_Tool.Tests
         }
 
         [Fact]
+        public void Blast1SignedBytesKeepTheirRange()
+        {
+            // 0x96-0x9C are signed bytes: -128 stays -128 through open and save, and a typed value
+            // past the range is stored as the nearest end, 127.
+            byte[] file = Blast1File();
+            file[0x96] = 0x80;
+            string path = Write("024_character_blast_1_param.dat", file);
+            var m = Open(path);
+            try
+            {
+                Assert.Equal("-128", Text(m, "Blast1_Byte96"));
+                SetText(m, "Blast1_Byte98", "200");
+                Save(m);
+                file[0x98] = 127;
+                Assert.Equal(file, File.ReadAllBytes(path));
+            }
+            finally { Close(m); }
+        }
+
+        [Fact]
         public void Blast1ImportFillsTheCheckedSlot()
         {
             byte[] source = Blast1File();
