@@ -1606,14 +1606,14 @@ namespace Packing_Tool
 					num = int.Parse(text, NumberStyles.HexNumber);
 					index = num3;
 					index2 = Convert.ToInt32(textBox.Text);
-					// These fields are clamped to the range −127 to 128 before writing.
-					if (index2 > 128)
+					// These fields are clamped to the signed byte range −128 to 127 before writing.
+					if (index2 > 127)
 					{
-						index2 = 128;
+						index2 = 127;
 					}
-					else if (index2 < -127)
+					else if (index2 < -128)
 					{
-						index2 = -127;
+						index2 = -128;
 					}
 					break;
 				case "MeleeByte_04":
