@@ -2592,8 +2592,6 @@
             this.TabPage_CNF3.Name = "TabPage_CNF3";
             this.TabPage_CNF3.Text = "Tab Page CNF3";
             // PictureDBT
-            this.PictureDBT.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-            this.PictureDBT.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
             this.PictureDBT.Location = new System.Drawing.Point(452, 120);
             this.PictureDBT.Name = "PictureDBT";
             this.PictureDBT.Size = new System.Drawing.Size(256, 256);
