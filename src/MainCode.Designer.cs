@@ -2633,10 +2633,10 @@
             this.DBT_IDBox.TabIndex = 3;
             // TabPage_HKBParam
             this.TabPage_HKBParam.Controls.Add(this.HKBCharaSel);
-            this.TabPage_HKBParam.Controls.Add(this.resImgBox);
             this.TabPage_HKBParam.Controls.Add(this.HealthBars);
             this.TabPage_HKBParam.Controls.Add(this.SelectKiBar);
             this.TabPage_HKBParam.Controls.Add(this.BlastNumber);
+            this.TabPage_HKBParam.Controls.Add(this.resImgBox);
             this.TabPage_HKBParam.Controls.Add(this.HealthBarPicture);
             this.TabPage_HKBParam.Controls.Add(this.label24);
             this.TabPage_HKBParam.Controls.Add(this.label35);
@@ -2775,7 +2775,7 @@
             this.TabPage_MiniCam.Name = "TabPage_MiniCam";
             this.TabPage_MiniCam.Text = "Tab Page Mini Cam";
             // HealthBars
-            this.HealthBars.Location = new System.Drawing.Point(487, 3);
+            this.HealthBars.Location = new System.Drawing.Point(353, 3);
             this.HealthBars.Name = "HealthBars";
             this.HealthBars.Size = new System.Drawing.Size(100, 20);
             this.HealthBars.TabIndex = 0;
@@ -2786,18 +2786,18 @@
             this.label36.Size = new System.Drawing.Size(95, 17);
             this.label36.Text = "Material";
             // label35
-            this.label35.Location = new System.Drawing.Point(395, 5);
+            this.label35.Location = new System.Drawing.Point(261, 5);
             this.label35.Name = "label35";
             this.label35.Size = new System.Drawing.Size(88, 17);
             this.label35.Text = "Health Bars";
             // label34
-            this.label34.Location = new System.Drawing.Point(911, 5);
+            this.label34.Location = new System.Drawing.Point(777, 5);
             this.label34.Name = "label34";
             this.label34.Size = new System.Drawing.Size(88, 17);
             this.label34.Text = "Blast Stocks";
             // BlastNumber
             this.BlastNumber.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.BlastNumber.Location = new System.Drawing.Point(1003, 3);
+            this.BlastNumber.Location = new System.Drawing.Point(869, 3);
             this.BlastNumber.Name = "BlastNumber";
             this.BlastNumber.Size = new System.Drawing.Size(160, 21);
             this.BlastNumber.TabIndex = 1;
@@ -2806,7 +2806,7 @@
             this.BlastNumber.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // SelectKiBar
             this.SelectKiBar.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.SelectKiBar.Location = new System.Drawing.Point(745, 3);
+            this.SelectKiBar.Location = new System.Drawing.Point(611, 3);
             this.SelectKiBar.Name = "SelectKiBar";
             this.SelectKiBar.Size = new System.Drawing.Size(160, 21);
             this.SelectKiBar.TabIndex = 2;
@@ -2814,7 +2814,7 @@
             "0", "1", "2", "3", "4", "5", "6", "7", "8", "9"});
             this.SelectKiBar.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // label33
-            this.label33.Location = new System.Drawing.Point(653, 5);
+            this.label33.Location = new System.Drawing.Point(519, 5);
             this.label33.Name = "label33";
             this.label33.Size = new System.Drawing.Size(88, 17);
             this.label33.Text = "Ki Bars";
@@ -2827,7 +2827,7 @@
             this.HKBCharaSel.SelectedIndexChanged += new System.EventHandler(this.ChangeCharaHKB);
             // resImgBox
             this.resImgBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.resImgBox.Location = new System.Drawing.Point(261, 3);
+            this.resImgBox.Location = new System.Drawing.Point(3, 30);
             this.resImgBox.Name = "resImgBox";
             this.resImgBox.Size = new System.Drawing.Size(128, 128);
             // label24
@@ -7704,9 +7704,9 @@
             // File17Param8083
             this.File17Param8083.Location = new System.Drawing.Point(607, 3);
             this.File17Param8083.Name = "File17Param8083";
-            this.File17Param8083.Size = new System.Drawing.Size(145, 17);
+            this.File17Param8083.Size = new System.Drawing.Size(89, 17);
             this.File17Param8083.TabIndex = 0;
-            this.File17Param8083.Text = "File 17Param 8083";
+            this.File17Param8083.Text = "0x80-0x83";
             this.File17Param8083.CheckedChanged += new System.EventHandler(this.UpdateValue);
             // label66
             this.label66.Location = new System.Drawing.Point(811, 86);
@@ -8663,7 +8663,7 @@
             // label109
             this.label109.Location = new System.Drawing.Point(607, 5);
             this.label109.Name = "label109";
-            this.label109.Size = new System.Drawing.Size(130, 17);
+            this.label109.Size = new System.Drawing.Size(67, 17);
             this.label109.Text = "0x13E";
             // label112
             this.label112.Location = new System.Drawing.Point(287, 31);
@@ -8745,7 +8745,7 @@
             this.tabControl1.Controls.Add(this.tabPage62);
             this.tabControl1.Location = new System.Drawing.Point(3, 76);
             this.tabControl1.Name = "tabControl1";
-            this.tabControl1.Size = new System.Drawing.Size(1212, 289);
+            this.tabControl1.Size = new System.Drawing.Size(1198, 289);
             this.tabControl1.TabIndex = 0;
             // tabPage58
             this.tabPage58.Controls.Add(this.groupBox17);
@@ -8768,7 +8768,7 @@
             this.tabPage58.Controls.Add(this.label485);
             this.tabPage58.Controls.Add(this.label178);
             this.tabPage58.Name = "tabPage58";
-            this.tabPage58.Size = new System.Drawing.Size(1204, 263);
+            this.tabPage58.Size = new System.Drawing.Size(1190, 263);
             this.tabPage58.Text = "Flags / Lists";
             // Blast2_Byte1B4
             this.Blast2_Byte1B4.Location = new System.Drawing.Point(130, 81);
@@ -8788,15 +8788,15 @@
             this.Blast2_Byte1A8.TabIndex = 1;
             this.Blast2_Byte1A8.TextChanged += new System.EventHandler(this.UpdateValue);
             // label178
-            this.label178.Location = new System.Drawing.Point(747, 241);
+            this.label178.Location = new System.Drawing.Point(307, 241);
             this.label178.Name = "label178";
-            this.label178.Size = new System.Drawing.Size(130, 17);
+            this.label178.Size = new System.Drawing.Size(67, 17);
             this.label178.Text = "0x220";
             // label184
-            this.label184.Location = new System.Drawing.Point(603, 214);
+            this.label184.Location = new System.Drawing.Point(477, 214);
             this.label184.Name = "label184";
-            this.label184.Size = new System.Drawing.Size(130, 17);
-            this.label184.Text = "Blast 2 Byte 208 S";
+            this.label184.Size = new System.Drawing.Size(67, 17);
+            this.label184.Text = "0x208 (S)";
             // Blast2_Byte184
             this.Blast2_Byte184.Location = new System.Drawing.Point(363, 55);
             this.Blast2_Byte184.Name = "Blast2_Byte184";
@@ -8816,14 +8816,14 @@
             this.Blast2_Byte19C.TabIndex = 4;
             this.Blast2_Byte19C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label185
-            this.label185.Location = new System.Drawing.Point(303, 214);
+            this.label185.Location = new System.Drawing.Point(240, 214);
             this.label185.Name = "label185";
-            this.label185.Size = new System.Drawing.Size(130, 17);
+            this.label185.Size = new System.Drawing.Size(67, 17);
             this.label185.Text = "0x208";
             // label186
             this.label186.Location = new System.Drawing.Point(3, 214);
             this.label186.Name = "label186";
-            this.label186.Size = new System.Drawing.Size(130, 17);
+            this.label186.Size = new System.Drawing.Size(67, 17);
             this.label186.Text = "0x159";
             // label171
             this.label171.Location = new System.Drawing.Point(236, 109);
@@ -8831,13 +8831,13 @@
             this.label171.Size = new System.Drawing.Size(123, 17);
             this.label171.Text = "0x1FC";
             // label174
-            this.label174.Location = new System.Drawing.Point(907, 5);
+            this.label174.Location = new System.Drawing.Point(844, 5);
             this.label174.Name = "label174";
-            this.label174.Size = new System.Drawing.Size(130, 17);
+            this.label174.Size = new System.Drawing.Size(67, 17);
             this.label174.Text = "0x14D";
             // Blast2_Byte13E
             this.Blast2_Byte13E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte13E.Location = new System.Drawing.Point(741, 3);
+            this.Blast2_Byte13E.Location = new System.Drawing.Point(678, 3);
             this.Blast2_Byte13E.Name = "Blast2_Byte13E";
             this.Blast2_Byte13E.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte13E.TabIndex = 0;
@@ -9393,7 +9393,7 @@
             this.tabPage59.Controls.Add(this.label221);
             this.tabPage59.Controls.Add(this.label225);
             this.tabPage59.Name = "tabPage59";
-            this.tabPage59.Size = new System.Drawing.Size(1204, 263);
+            this.tabPage59.Size = new System.Drawing.Size(1190, 263);
             this.tabPage59.Text = "0x00-0xFF";
             // Blast2_Byte84
             this.Blast2_Byte84.Location = new System.Drawing.Point(323, 29);
@@ -9535,7 +9535,7 @@
             this.tabPage61.Controls.Add(this.label507);
             this.tabPage61.Controls.Add(this.label509);
             this.tabPage61.Name = "tabPage61";
-            this.tabPage61.Size = new System.Drawing.Size(1204, 263);
+            this.tabPage61.Size = new System.Drawing.Size(1190, 263);
             this.tabPage61.Text = "Counters";
             // label180
             this.label180.Location = new System.Drawing.Point(236, 83);
@@ -9544,7 +9544,7 @@
             this.label180.Text = "0x1C0";
             // Blast2_Byte220
             this.Blast2_Byte220.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte220.Location = new System.Drawing.Point(881, 239);
+            this.Blast2_Byte220.Location = new System.Drawing.Point(378, 239);
             this.Blast2_Byte220.Name = "Blast2_Byte220";
             this.Blast2_Byte220.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte220.TabIndex = 1;
@@ -9552,11 +9552,11 @@
             "0", "1", "2", "3", "4", "5", "None"});
             this.Blast2_Byte220.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Blast2_Byte209
-            this.Blast2_Byte209.Location = new System.Drawing.Point(903, 212);
+            this.Blast2_Byte209.Location = new System.Drawing.Point(714, 212);
             this.Blast2_Byte209.Name = "Blast2_Byte209";
-            this.Blast2_Byte209.Size = new System.Drawing.Size(138, 17);
+            this.Blast2_Byte209.Size = new System.Drawing.Size(61, 17);
             this.Blast2_Byte209.TabIndex = 2;
-            this.Blast2_Byte209.Text = "Blast 2 Byte 209";
+            this.Blast2_Byte209.Text = "0x209";
             // label187
             this.label187.Location = new System.Drawing.Point(3, 57);
             this.label187.Name = "label187";
@@ -9564,7 +9564,7 @@
             this.label187.Text = "0x178";
             // Blast2_Byte208_S
             this.Blast2_Byte208_S.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte208_S.Location = new System.Drawing.Point(737, 212);
+            this.Blast2_Byte208_S.Location = new System.Drawing.Point(548, 212);
             this.Blast2_Byte208_S.Name = "Blast2_Byte208_S";
             this.Blast2_Byte208_S.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte208_S.TabIndex = 3;
@@ -9579,7 +9579,7 @@
             this.label188.Text = "0x16C";
             // Blast2_Byte208
             this.Blast2_Byte208.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte208.Location = new System.Drawing.Point(437, 212);
+            this.Blast2_Byte208.Location = new System.Drawing.Point(311, 212);
             this.Blast2_Byte208.Name = "Blast2_Byte208";
             this.Blast2_Byte208.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte208.TabIndex = 4;
@@ -9590,7 +9590,7 @@
             this.label183.Text = "0x147";
             // Blast2_Byte159
             this.Blast2_Byte159.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte159.Location = new System.Drawing.Point(137, 212);
+            this.Blast2_Byte159.Location = new System.Drawing.Point(74, 212);
             this.Blast2_Byte159.Name = "Blast2_Byte159";
             this.Blast2_Byte159.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte159.TabIndex = 5;
@@ -9615,7 +9615,7 @@
             this.label175.Text = "0x141";
             // Blast2_Byte14D
             this.Blast2_Byte14D.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte14D.Location = new System.Drawing.Point(1041, 3);
+            this.Blast2_Byte14D.Location = new System.Drawing.Point(915, 3);
             this.Blast2_Byte14D.Name = "Blast2_Byte14D";
             this.Blast2_Byte14D.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte14D.TabIndex = 6;
@@ -9706,7 +9706,7 @@
             this.tabPage62.Controls.Add(this.label472);
             this.tabPage62.Controls.Add(this.label474);
             this.tabPage62.Name = "tabPage62";
-            this.tabPage62.Size = new System.Drawing.Size(1204, 263);
+            this.tabPage62.Size = new System.Drawing.Size(1190, 263);
             this.tabPage62.Text = "0x100-";
             // label228
             this.label228.Location = new System.Drawing.Point(702, 5);
@@ -14032,7 +14032,7 @@
             this.File17Param48.TabIndex = 10;
             this.File17Param48.TextChanged += new System.EventHandler(this.UpdateValue);
             // label58
-            this.label58.Location = new System.Drawing.Point(6, 155);
+            this.label58.Location = new System.Drawing.Point(522, 21);
             this.label58.Name = "label58";
             this.label58.Size = new System.Drawing.Size(88, 17);
             this.label58.Text = "Ki Bars";
@@ -14043,7 +14043,7 @@
             this.File17Param64.TabIndex = 11;
             this.File17Param64.TextChanged += new System.EventHandler(this.UpdateValue);
             // label57
-            this.label57.Location = new System.Drawing.Point(398, 21);
+            this.label57.Location = new System.Drawing.Point(264, 21);
             this.label57.Name = "label57";
             this.label57.Size = new System.Drawing.Size(88, 17);
             this.label57.Text = "Health Bars";
@@ -14054,7 +14054,7 @@
             this.File17Param60.TabIndex = 12;
             this.File17Param60.TextChanged += new System.EventHandler(this.UpdateValue);
             // label50
-            this.label50.Location = new System.Drawing.Point(264, 155);
+            this.label50.Location = new System.Drawing.Point(780, 21);
             this.label50.Name = "label50";
             this.label50.Size = new System.Drawing.Size(88, 17);
             this.label50.Text = "Z-Item Slots";
@@ -14109,7 +14109,7 @@
             this.File17Param3C.TabIndex = 17;
             this.File17Param3C.TextChanged += new System.EventHandler(this.UpdateValue);
             // label43
-            this.label43.Location = new System.Drawing.Point(522, 155);
+            this.label43.Location = new System.Drawing.Point(6, 48);
             this.label43.Name = "label43";
             this.label43.Size = new System.Drawing.Size(88, 17);
             this.label43.Text = "Costumes";
@@ -14794,7 +14794,7 @@
             this.UnlockItem_Byte28.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // HealthBarPicture
             this.HealthBarPicture.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.HealthBarPicture.Location = new System.Drawing.Point(3, 137);
+            this.HealthBarPicture.Location = new System.Drawing.Point(137, 30);
             this.HealthBarPicture.Name = "HealthBarPicture";
             this.HealthBarPicture.Size = new System.Drawing.Size(400, 80);
             // TabPage_CRFChichi
@@ -15399,12 +15399,12 @@
             this.Progress_CharaSelect.SelectedIndexChanged += new System.EventHandler(this.Progress_SelectChara);
             // groupBox52
             this.groupBox52.Controls.Add(this.Progress_CharaSelect);
-            this.groupBox52.Controls.Add(this.Progress_CharaImg);
             this.groupBox52.Controls.Add(this.Progress_HealthBox);
-            this.groupBox52.Controls.Add(this.Progress_HealthImg);
             this.groupBox52.Controls.Add(this.Progress_KiBars);
             this.groupBox52.Controls.Add(this.Progress_EZSlots);
             this.groupBox52.Controls.Add(this.Progress_Costumes);
+            this.groupBox52.Controls.Add(this.Progress_CharaImg);
+            this.groupBox52.Controls.Add(this.Progress_HealthImg);
             this.groupBox52.Controls.Add(this.label55);
             this.groupBox52.Controls.Add(this.label57);
             this.groupBox52.Controls.Add(this.label58);
@@ -15412,11 +15412,11 @@
             this.groupBox52.Controls.Add(this.label43);
             this.groupBox52.Location = new System.Drawing.Point(3, 3);
             this.groupBox52.Name = "groupBox52";
-            this.groupBox52.Size = new System.Drawing.Size(1062, 180);
+            this.groupBox52.Size = new System.Drawing.Size(1038, 180);
             this.groupBox52.Text = "Character";
             // Progress_KiBars
             this.Progress_KiBars.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_KiBars.Location = new System.Drawing.Point(98, 153);
+            this.Progress_KiBars.Location = new System.Drawing.Point(614, 19);
             this.Progress_KiBars.Name = "Progress_KiBars";
             this.Progress_KiBars.Size = new System.Drawing.Size(160, 21);
             this.Progress_KiBars.TabIndex = 1;
@@ -15425,7 +15425,7 @@
             this.Progress_KiBars.SelectedIndexChanged += new System.EventHandler(this.UpdateValue);
             // Progress_HealthImg
             this.Progress_HealthImg.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_HealthImg.Location = new System.Drawing.Point(656, 19);
+            this.Progress_HealthImg.Location = new System.Drawing.Point(398, 46);
             this.Progress_HealthImg.Name = "Progress_HealthImg";
             this.Progress_HealthImg.Size = new System.Drawing.Size(400, 80);
             // label470
@@ -15434,7 +15434,7 @@
             this.label470.Size = new System.Drawing.Size(32, 17);
             this.label470.Text = "0x29";
             // Progress_HealthBox
-            this.Progress_HealthBox.Location = new System.Drawing.Point(490, 19);
+            this.Progress_HealthBox.Location = new System.Drawing.Point(356, 19);
             this.Progress_HealthBox.Name = "Progress_HealthBox";
             this.Progress_HealthBox.Size = new System.Drawing.Size(100, 20);
             this.Progress_HealthBox.TabIndex = 2;
@@ -15446,12 +15446,12 @@
             this.label469.Text = "0x27";
             // Progress_CharaImg
             this.Progress_CharaImg.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.Progress_CharaImg.Location = new System.Drawing.Point(264, 19);
+            this.Progress_CharaImg.Location = new System.Drawing.Point(264, 46);
             this.Progress_CharaImg.Name = "Progress_CharaImg";
             this.Progress_CharaImg.Size = new System.Drawing.Size(128, 128);
             // Progress_EZSlots
             this.Progress_EZSlots.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_EZSlots.Location = new System.Drawing.Point(356, 153);
+            this.Progress_EZSlots.Location = new System.Drawing.Point(872, 19);
             this.Progress_EZSlots.Name = "Progress_EZSlots";
             this.Progress_EZSlots.Size = new System.Drawing.Size(160, 21);
             this.Progress_EZSlots.TabIndex = 3;
@@ -15567,7 +15567,7 @@
             this.label478.Text = "Real Guard Damage";
             // Progress_Costumes
             this.Progress_Costumes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Progress_Costumes.Location = new System.Drawing.Point(614, 153);
+            this.Progress_Costumes.Location = new System.Drawing.Point(98, 46);
             this.Progress_Costumes.Name = "Progress_Costumes";
             this.Progress_Costumes.Size = new System.Drawing.Size(160, 21);
             this.Progress_Costumes.TabIndex = 4;
@@ -15872,9 +15872,9 @@
             this.MeleeByte_19.TabIndex = 10;
             this.MeleeByte_19.TextChanged += new System.EventHandler(this.UpdateValue);
             // label484
-            this.label484.Location = new System.Drawing.Point(3, 241);
+            this.label484.Location = new System.Drawing.Point(781, 214);
             this.label484.Name = "label484";
-            this.label484.Size = new System.Drawing.Size(130, 17);
+            this.label484.Size = new System.Drawing.Size(67, 17);
             this.label484.Text = "0x20E";
             // MeleeByte_18
             this.MeleeByte_18.Location = new System.Drawing.Point(645, 165);
@@ -15883,10 +15883,10 @@
             this.MeleeByte_18.TabIndex = 11;
             this.MeleeByte_18.TextChanged += new System.EventHandler(this.UpdateValue);
             // label485
-            this.label485.Location = new System.Drawing.Point(303, 241);
+            this.label485.Location = new System.Drawing.Point(3, 241);
             this.label485.Name = "label485";
-            this.label485.Size = new System.Drawing.Size(130, 17);
-            this.label485.Text = "Blast 2 Byte 20E S";
+            this.label485.Size = new System.Drawing.Size(67, 17);
+            this.label485.Text = "0x20E (S)";
             // MeleeByte_17
             this.MeleeByte_17.Location = new System.Drawing.Point(443, 165);
             this.MeleeByte_17.Name = "MeleeByte_17";
@@ -17954,20 +17954,20 @@
             this.button28.Text = "All to WAV";
             this.button28.Click += new System.EventHandler(this.ConvertAll2Wav);
             // Blast2_Byte20F
-            this.Blast2_Byte20F.Location = new System.Drawing.Point(603, 239);
+            this.Blast2_Byte20F.Location = new System.Drawing.Point(240, 239);
             this.Blast2_Byte20F.Name = "Blast2_Byte20F";
-            this.Blast2_Byte20F.Size = new System.Drawing.Size(138, 17);
+            this.Blast2_Byte20F.Size = new System.Drawing.Size(61, 17);
             this.Blast2_Byte20F.TabIndex = 7;
-            this.Blast2_Byte20F.Text = "Blast 2 Byte 20F";
+            this.Blast2_Byte20F.Text = "0x20F";
             // Blast2_Byte20E
             this.Blast2_Byte20E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte20E.Location = new System.Drawing.Point(137, 239);
+            this.Blast2_Byte20E.Location = new System.Drawing.Point(852, 212);
             this.Blast2_Byte20E.Name = "Blast2_Byte20E";
             this.Blast2_Byte20E.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte20E.TabIndex = 8;
             // Blast2_Byte20E_S
             this.Blast2_Byte20E_S.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.Blast2_Byte20E_S.Location = new System.Drawing.Point(437, 239);
+            this.Blast2_Byte20E_S.Location = new System.Drawing.Point(74, 239);
             this.Blast2_Byte20E_S.Name = "Blast2_Byte20E_S";
             this.Blast2_Byte20E_S.Size = new System.Drawing.Size(160, 21);
             this.Blast2_Byte20E_S.TabIndex = 9;
