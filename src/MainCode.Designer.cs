@@ -6134,6 +6134,7 @@
             // File17Param97
             this.File17Param97.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param97.Location = new System.Drawing.Point(645, 84);
+            this.File17Param97.Enabled = false;
             this.File17Param97.Name = "File17Param97";
             this.File17Param97.Size = new System.Drawing.Size(160, 21);
             this.File17Param97.TabIndex = 0;
@@ -6165,6 +6166,7 @@
             // File17Param96
             this.File17Param96.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param96.Location = new System.Drawing.Point(443, 84);
+            this.File17Param96.Enabled = false;
             this.File17Param96.Name = "File17Param96";
             this.File17Param96.Size = new System.Drawing.Size(160, 21);
             this.File17Param96.TabIndex = 1;
@@ -6196,6 +6198,7 @@
             // File17Param95
             this.File17Param95.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param95.Location = new System.Drawing.Point(241, 84);
+            this.File17Param95.Enabled = false;
             this.File17Param95.Name = "File17Param95";
             this.File17Param95.Size = new System.Drawing.Size(160, 21);
             this.File17Param95.TabIndex = 2;
@@ -6227,6 +6230,7 @@
             // File17Param94
             this.File17Param94.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param94.Location = new System.Drawing.Point(39, 84);
+            this.File17Param94.Enabled = false;
             this.File17Param94.Name = "File17Param94";
             this.File17Param94.Size = new System.Drawing.Size(160, 21);
             this.File17Param94.TabIndex = 3;
@@ -6258,6 +6262,7 @@
             // File17Param93
             this.File17Param93.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param93.Location = new System.Drawing.Point(1049, 57);
+            this.File17Param93.Enabled = false;
             this.File17Param93.Name = "File17Param93";
             this.File17Param93.Size = new System.Drawing.Size(160, 21);
             this.File17Param93.TabIndex = 4;
@@ -6289,6 +6294,7 @@
             // File17Param92
             this.File17Param92.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param92.Location = new System.Drawing.Point(847, 57);
+            this.File17Param92.Enabled = false;
             this.File17Param92.Name = "File17Param92";
             this.File17Param92.Size = new System.Drawing.Size(160, 21);
             this.File17Param92.TabIndex = 5;
@@ -6320,6 +6326,7 @@
             // File17Param91
             this.File17Param91.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param91.Location = new System.Drawing.Point(645, 57);
+            this.File17Param91.Enabled = false;
             this.File17Param91.Name = "File17Param91";
             this.File17Param91.Size = new System.Drawing.Size(160, 21);
             this.File17Param91.TabIndex = 6;
@@ -6351,6 +6358,7 @@
             // File17Param90
             this.File17Param90.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param90.Location = new System.Drawing.Point(443, 57);
+            this.File17Param90.Enabled = false;
             this.File17Param90.Name = "File17Param90";
             this.File17Param90.Size = new System.Drawing.Size(160, 21);
             this.File17Param90.TabIndex = 7;
@@ -6382,6 +6390,7 @@
             // File17Param8F
             this.File17Param8F.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param8F.Location = new System.Drawing.Point(241, 57);
+            this.File17Param8F.Enabled = false;
             this.File17Param8F.Name = "File17Param8F";
             this.File17Param8F.Size = new System.Drawing.Size(160, 21);
             this.File17Param8F.TabIndex = 8;
@@ -6413,6 +6422,7 @@
             // File17Param8E
             this.File17Param8E.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.File17Param8E.Location = new System.Drawing.Point(39, 57);
+            this.File17Param8E.Enabled = false;
             this.File17Param8E.Name = "File17Param8E";
             this.File17Param8E.Size = new System.Drawing.Size(160, 21);
             this.File17Param8E.TabIndex = 9;
