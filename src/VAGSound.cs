@@ -22,7 +22,9 @@ namespace Packing_Tool
         {
             this.VAGOffset = VAGOffset;
             this.VAGPos = VAGPos;
-            this.VAGFrequency = VAGFrequency;
+            // The record keeps the rate in 16 bits without a sign, so rates such as 44100 read
+            // right.
+            this.VAGFrequency = (UInt16)VAGFrequency;
             this.Looping = Looping;
             this.RawVAGData = RawVAGData;
         }
