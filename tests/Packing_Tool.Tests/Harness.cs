@@ -53,6 +53,13 @@ namespace Packing_Tool.Tests
             thread.Start();
             ready.WaitOne();
             marshal = ui;
+            // The runner unloads the test domain at the end; the UI thread's loop ends first, so
+            // the unload does not wait on it.
+            AppDomain.CurrentDomain.DomainUnload += (s, e) =>
+            {
+                marshal.BeginInvoke((MethodInvoker)Application.ExitThread);
+                thread.Join(5000);
+            };
         }
 
         /// <summary>Runs f on the UI thread and returns its value; its exception is rethrown here.</summary>
@@ -119,6 +126,9 @@ namespace Packing_Tool.Tests
             return dir;
         }
 
+        // A click runs after this tick has ended, so a box it opens is answered by a later tick.
+        static void Later(MethodInvoker click) => marshal.BeginInvoke(click);
+
         static object Field(object owner, string name) => owner.GetType().BaseType.GetField(name, Any)?.GetValue(owner) ?? owner.GetType().GetField(name, Any).GetValue(owner);
 
         static readonly HashSet<Form> seen = new HashSet<Form>(), answered = new HashSet<Form>();
@@ -141,7 +151,7 @@ namespace Packing_Tool.Tests
                     lock (messageAnswers)
                     {
                         if (messageAnswers.Count > 0) form.DialogResult = messageAnswers.Dequeue();
-                        else ((Button[])type.GetField("buttons", Any).GetValue(form))[0].PerformClick();
+                        else Later(((Button[])type.GetField("buttons", Any).GetValue(form))[0].PerformClick);
                     }
                 }
                 else if (type.Name == "DialogForm")
@@ -154,7 +164,7 @@ namespace Packing_Tool.Tests
                     // The path goes where a person would type it, then the dialog's own OK button.
                     if (dialog is FileDialog) ((ComboBox)Field(dialog, "fileNameComboBox")).Text = path;
                     else ((FolderBrowserDialog)dialog).SelectedPath = path;
-                    ((Button)Field(dialog, dialog is FileDialog ? "openSaveButton" : "okButton")).PerformClick();
+                    Later(((Button)Field(dialog, dialog is FileDialog ? "openSaveButton" : "okButton")).PerformClick);
                 }
             }
         }
