@@ -17,6 +17,31 @@ namespace Packing_Tool {
 
         #region OPEN FOLDER
         /// <summary>
+        /// Starts DBTExportFolder_DoWork on a chosen folder, in the format named by the clicked
+        /// menu item (exportAsPNG or exportAsBMP).
+        /// </summary>
+        public void DBTExportFolder(object sender, EventArgs e)
+        {
+            string ArgumentoEntrada = F.OpenFolder("Select the Folder with the DBT Files");
+            if (ArgumentoEntrada == "")
+            {
+                return;
+            }
+
+            NewProgressWindow = new ProgressWindow();
+            NewProgressWindow.Show();
+            NewProgressWindow.SetProgressBarParams(Directory.EnumerateFiles(ArgumentoEntrada, "*.*", SearchOption.AllDirectories).Count());
+
+            BgWorker = new BackgroundWorker();
+            BgWorker.WorkerReportsProgress = true;
+
+            BgWorker.DoWork += new DoWorkEventHandler(DBTExportFolder_DoWork);
+            BgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DBTExportFolder_Completed);
+            BgWorker.ProgressChanged += new ProgressChangedEventHandler(Default_ReportProgress);
+
+            BgWorker.RunWorkerAsync(new string[] { ArgumentoEntrada, (sender as ToolStripMenuItem).Name });
+        }
+        /// <summary>
         /// Exports every .dbt or .cdbt under args[0], including subfolders, into a folder named
         /// after each pack. args[1] picks the format: "exportAsPNG" or "exportAsBMP".
         /// </summary>
@@ -621,6 +646,20 @@ namespace Packing_Tool {
             File.WriteAllBytes(OpenedTempFile, getText);
         }
         public void AFL_UpdateProgress(object sender, ProgressChangedEventArgs e) { NewProgressWindow.ProgressBar_Main.Value = e.ProgressPercentage; }
+        /// <summary>
+        /// Shared by the swap, convert and AFL save workers. They report raw counts against the
+        /// maximum given to SetProgressBarParams, and some count past it, so the bar stops there.
+        /// </summary>
+        public void Default_ReportProgress(object sender, ProgressChangedEventArgs e) { NewProgressWindow.ProgressBar_Main.Value = Math.Min(e.ProgressPercentage, NewProgressWindow.ProgressBar_Main.Maximum); }
+        public void Default_Complete(object sender, RunWorkerCompletedEventArgs e)
+        {
+            NewProgressWindow.Close();
+            // These workers set no e.Result. An exception thrown in DoWork arrives here in e.Error.
+            if (e.Error != null)
+                MessageBox.Show("Exception Occured: " + e.Error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            else
+                MessageBox.Show("Process Complete!", "Done", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        }
         public void AFL_CloseProgress_Open(object sender, RunWorkerCompletedEventArgs e)
         {
             AFLTextBox.Text = AFLString.ToString();
