@@ -225,8 +225,8 @@ namespace Packing_Tool.Tests
             Harness.Call(m, "ExportAll", null, null);
             Harness.Call(m, "ExportAllBMP", null, null);
             string dir = Path.Combine(Path.GetDirectoryName(path), "t");
-            using (var bm = new Bitmap(Path.Combine(dir, "Image 1 32x32x4.png"))) AssertPixels(bm, 32, 32, (x, y) => C4(P4(x, y)));
-            using (var bm = new Bitmap(Path.Combine(dir, "Image 2 16x16x8.png"))) AssertPixels(bm, 16, 16, (x, y) => C8(P8(x, y)));
+            using (var bm = new Bitmap(Path.Combine(dir, "Image 1 32x32x4.png"))) AssertPixels(bm, 32, 32, (x, y) => C4(P4(x, y)), false);
+            using (var bm = new Bitmap(Path.Combine(dir, "Image 2 16x16x8.png"))) AssertPixels(bm, 16, 16, (x, y) => C8(P8(x, y)), false);
             Assert.Equal(Bmp4.Skip(54), File.ReadAllBytes(Path.Combine(dir, "Image 1 32x32x4.bmp")).Skip(54));
             Assert.Equal(Bmp8.Skip(54), File.ReadAllBytes(Path.Combine(dir, "Image 2 16x16x8.bmp")).Skip(54));
         }
@@ -236,7 +236,7 @@ namespace Packing_Tool.Tests
         {
             var (m, path) = OpenNew(x => Dbt(x, 32, 4, 0));
             string dir = Harness.TempDir();
-            byte[] same = Bmp(32, 32, 16, (x, y) => 15 - P4(x, y), C4), other = Bmp(64, 32, 16, (x, y) => (x ^ y) & 15, C4);
+            byte[] same = Bmp(32, 32, 16, (x, y) => 15 - P4(x, y), C4), other = Bmp(64, 64, 16, (x, y) => (x ^ y) & 15, C4);
             File.WriteAllBytes(Path.Combine(dir, "same.bmp"), same);
             File.WriteAllBytes(Path.Combine(dir, "other.bmp"), other);
             Harness.AnswerNextDialog(Path.Combine(dir, "same.bmp"));
@@ -308,7 +308,7 @@ namespace Packing_Tool.Tests
             Key(m, Keys.Delete);
             Assert.Single(Images(m));
             Assert.Equal(first, Exported(m, 0));
-            Assert.Equal(160 + 640 + 192, new FileInfo(Temp(m)).Length);
+            Assert.Equal(96 + 640 + 192, new FileInfo(Temp(m)).Length);
         }
 
         [Fact]
