@@ -19,51 +19,51 @@ namespace Packing_Tool
         /// </summary>
         bool GetImages(byte[] file, int offset, int pointer2, bool shared)
         {
-            Textura Imagen = new Textura();
+            Textura nuevaImagen = new Textura();
             bool sombra = pointer2 == 0;
-            Imagen.Offset_Image = offset;
-            Imagen.Offset_Palette = sombra ? offset : pointer2;
+            nuevaImagen.Offset_Image = offset;
+            nuevaImagen.Offset_Palette = sombra ? offset : pointer2;
             if (sombra)
             {
                 // The ramp is shown as a 16x16 image of its 256 colours.
-                Imagen.Width = 16;
-                Imagen.Height = 16;
-                Imagen.Bytexture = new byte[256];
+                nuevaImagen.Width = 16;
+                nuevaImagen.Height = 16;
+                nuevaImagen.Bytexture = new byte[256];
                 for (int i = 0; i < 256; i++)
-                    Imagen.Bytexture[(15 - i / 16) * 16 + i % 16] = (byte)i;
+                    nuevaImagen.Bytexture[(15 - i / 16) * 16 + i % 16] = (byte)i;
             }
             else
             {
-                Imagen.PaletteType = C.GetIntFrom4Bytes(pointer2 + 48, file);
-                if (Imagen.PaletteType != 8 && Imagen.PaletteType != 16)
+                nuevaImagen.PaletteType = C.GetIntFrom4Bytes(pointer2 + 48, file);
+                if (nuevaImagen.PaletteType != 8 && nuevaImagen.PaletteType != 16)
                     throw new Exception("Invalid Palette");
-                Imagen.Width = C.GetIntFrom4Bytes(offset + 48, file) * 2;
-                Imagen.Height = C.GetIntFrom4Bytes(offset + 52, file) * (Imagen.PaletteType == 8 ? 4 : 2);
-                if (Imagen.Width < 16 || Imagen.Height < 16 || Imagen.Width > 1024 || Imagen.Height > 1024 ||
-                    (Imagen.Width & (Imagen.Width - 1)) != 0 || (Imagen.Height & (Imagen.Height - 1)) != 0)
+                nuevaImagen.Width = C.GetIntFrom4Bytes(offset + 48, file) * 2;
+                nuevaImagen.Height = C.GetIntFrom4Bytes(offset + 52, file) * (nuevaImagen.PaletteType == 8 ? 4 : 2);
+                if (nuevaImagen.Width < 16 || nuevaImagen.Height < 16 || nuevaImagen.Width > 1024 || nuevaImagen.Height > 1024 ||
+                    (nuevaImagen.Width & (nuevaImagen.Width - 1)) != 0 || (nuevaImagen.Height & (nuevaImagen.Height - 1)) != 0)
                     throw new Exception("Invalid Texture Resolution");
-                if (Imagen.PaletteType == 8)
-                    Imagen.Bytexture = DesordenarTextura4(file, offset + 96, Imagen.Width, Imagen.Height);
+                if (nuevaImagen.PaletteType == 8)
+                    nuevaImagen.Bytexture = DesordenarTextura4(file, offset + 96, nuevaImagen.Width, nuevaImagen.Height);
                 else
-                    Imagen.Bytexture = DesordenarTextura8(file, offset + 96, Imagen.Width, Imagen.Height);
+                    nuevaImagen.Bytexture = DesordenarTextura8(file, offset + 96, nuevaImagen.Width, nuevaImagen.Height);
             }
 
             // Palette: R,G,B,A in the file, B,G,R,A in BytePal; 256 colours are stored swapped.
-            int colores = Imagen.PaletteType == 8 ? 16 : 256;
-            Imagen.BytePal = new byte[colores * 4];
-            Imagen.Alph = new byte[colores];
+            int colores = nuevaImagen.PaletteType == 8 ? 16 : 256;
+            nuevaImagen.BytePal = new byte[colores * 4];
+            nuevaImagen.Alph = new byte[colores];
             for (int i = 0; i < colores; i++)
             {
-                int origen = Imagen.Offset_Palette + 96 + (colores == 256 ? Textura.PosicionCSM(i) : i) * 4;
-                Imagen.BytePal[i * 4 + 0] = file[origen + 2];
-                Imagen.BytePal[i * 4 + 1] = file[origen + 1];
-                Imagen.BytePal[i * 4 + 2] = file[origen + 0];
-                Imagen.BytePal[i * 4 + 3] = file[origen + 3];
-                Imagen.Alph[i] = file[origen + 3];
+                int origen = nuevaImagen.Offset_Palette + 96 + (colores == 256 ? Textura.PosicionCSM(i) : i) * 4;
+                nuevaImagen.BytePal[i * 4 + 0] = file[origen + 2];
+                nuevaImagen.BytePal[i * 4 + 1] = file[origen + 1];
+                nuevaImagen.BytePal[i * 4 + 2] = file[origen + 0];
+                nuevaImagen.BytePal[i * 4 + 3] = file[origen + 3];
+                nuevaImagen.Alph[i] = file[origen + 3];
             }
-            Imagen.Imagen = CrearImagen(Imagen);
+            nuevaImagen.Imagen = CrearImagen(nuevaImagen);
 
-            ImagesDBT.Add(Imagen);
+            ImagesDBT.Add(nuevaImagen);
             if (sombra)
                 ImageList.Items.Add("Shading " + (++contSombra));
             else if (shared)
@@ -94,21 +94,21 @@ namespace Packing_Tool
         /// Builds the preview: 4 bits per pixel for 16 colours, else 8, with the PS2 alpha
         /// (0..0x80) doubled to 0..255.
         /// </summary>
-        Bitmap CrearImagen(Textura Imagen)
+        Bitmap CrearImagen(Textura textura)
         {
-            int w = Imagen.Width, h = Imagen.Height;
-            PixelFormat formato = Imagen.PaletteType == 8 ? PixelFormat.Format4bppIndexed : PixelFormat.Format8bppIndexed;
+            int w = textura.Width, h = textura.Height;
+            PixelFormat formato = textura.PaletteType == 8 ? PixelFormat.Format4bppIndexed : PixelFormat.Format8bppIndexed;
             Bitmap bm = new Bitmap(w, h, formato);
             ColorPalette pal = bm.Palette;
-            for (int i = 0; i < Imagen.Alph.Length && i < pal.Entries.Length; i++)
-                pal.Entries[i] = Color.FromArgb(Math.Min(255, Imagen.Alph[i] * 2), Imagen.BytePal[i * 4 + 2], Imagen.BytePal[i * 4 + 1], Imagen.BytePal[i * 4]);
+            for (int i = 0; i < textura.Alph.Length && i < pal.Entries.Length; i++)
+                pal.Entries[i] = Color.FromArgb(Math.Min(255, textura.Alph[i] * 2), textura.BytePal[i * 4 + 2], textura.BytePal[i * 4 + 1], textura.BytePal[i * 4]);
             bm.Palette = pal;
             BitmapData datos = bm.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, formato);
             byte[] filas = new byte[datos.Stride * h];
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++)
                 {
-                    byte indice = Imagen.Bytexture[(h - 1 - y) * w + x];
+                    byte indice = textura.Bytexture[(h - 1 - y) * w + x];
                     if (formato == PixelFormat.Format4bppIndexed)
                         filas[y * datos.Stride + x / 2] |= (byte)((x & 1) == 0 ? indice << 4 : indice);
                     else
