@@ -34,6 +34,8 @@ namespace Packing_Tool.Tests
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             // Mono's file dialogs open in the desktop folder and stop on an error box without it.
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+            // Program.Main's resolver: assemblies the runtime lacks are looked up in resource/.
+            AppDomain.CurrentDomain.AssemblyResolve += (ResolveEventHandler)Delegate.CreateDelegate(typeof(ResolveEventHandler), typeof(MainCode).Assembly.GetType("Packing_Tool.Program").GetMethod("MyHandler", Any));
             // The thread touches no static field of this class until the constructor has ended.
             var ready = new ManualResetEvent(false);
             Control ui = null;
