@@ -232,5 +232,22 @@ namespace Packing_Tool.Tests
             Assert.Equal(Enumerable.Repeat("This Image is not indexed correctly,\nPlease Use PNGOo to index it.", 2), Harness.Messages.Skip(1));
             Assert.Equal(before, File.ReadAllBytes(temp));
         }
+    
+        [Fact]
+        public void CreateDbt_FromAFolderOfPngs_HoldsThemInNameOrder()
+        {
+            MainCode m = Harness.NewMainCode();
+            string dir = Harness.TempDir();
+            Func<int, int, int> px = (x, y) => (x ^ y) & 15;
+            File.WriteAllBytes(Path.Combine(dir, "Image_10.png"), Png(16, 16, 8, P8, C8, 256));
+            File.WriteAllBytes(Path.Combine(dir, "Image_2.png"), Png(32, 32, 4, px, C4, 16));
+            Harness.AnswerNextDialog(dir);
+            Harness.Call(m, "DBTCreate", null, null);
+            Assert.Equal(new[] { "DBT Created Succesfully" }, Harness.Messages);
+            Harness.Open(m, Path.Combine(dir, "Result.DBT"));
+            Assert.Equal(2, Images(m).Count);
+            Assert.Equal(Bmp(32, 32, 16, px, C4).Skip(54), Exported(m, 0));
+            Assert.Equal(Bmp(16, 16, 256, P8, C8).Skip(54), Exported(m, 1));
+        }
     }
 }
