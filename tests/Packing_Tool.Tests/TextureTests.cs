@@ -232,6 +232,29 @@ namespace Packing_Tool.Tests
         }
 
         [Fact]
+        public void ExportFolder_WritesTheImagesOfEveryDbtBelowIt()
+        {
+            MainCode m = Harness.NewMainCode();
+            string dir = Harness.TempDir();
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            File.WriteAllBytes(Path.Combine(dir, "a.dbt"), Dbt(m, 32, 4, 0));
+            File.WriteAllBytes(Path.Combine(dir, "sub", "b.dbt"), Dbt(m, 32, 4, 0));
+            foreach (string item in new[] { "exportAsPNG", "exportAsBMP" })
+            {
+                Harness.Messages.Clear();
+                Harness.AnswerNextDialog(dir);
+                Harness.OnUI(() => Harness.Get<ToolStripMenuItem>(m, item).PerformClick());
+                StartersTests.WaitForMessage("Done!");
+            }
+            foreach (string pack in new[] { Path.Combine(dir, "a"), Path.Combine(dir, "sub", "b") })
+            {
+                using (var bm = new Bitmap(Path.Combine(pack, "Image_2.png"))) AssertPixels(bm, 16, 16, (x, y) => C8(P8(x, y)), false);
+                Assert.Equal(Bmp8.Skip(54), File.ReadAllBytes(Path.Combine(pack, "Image_2.bmp")).Skip(54));
+                Assert.True(File.Exists(Path.Combine(pack, "Image_1.bmp")));
+            }
+        }
+
+        [Fact]
         public void ReplaceImage_SameAndOtherSizeComeBackOutTheSameAfterSave()
         {
             var (m, path) = OpenNew(x => Dbt(x, 32, 4, 0));
