@@ -208,14 +208,15 @@ namespace Packing_Tool.Tests
         public void AddNewImage_FromIndexedPng_ComesBackOutAfterSave()
         {
             var (m, path) = OpenNew();
-            Func<int, int, int> px = (x, y) => (x ^ y) & 15;
+            // A palette shorter than the bit depth allows: the missing entries come out black.
+            Func<int, int, int> px = (x, y) => (x ^ y) % 10;
             Harness.OnUI(() => List(m).SelectedIndex = 1);
-            Harness.AnswerNextDialog(Write(Png(64, 64, 4, px, C4, 16)));
+            Harness.AnswerNextDialog(Write(Png(64, 64, 4, px, C4, 10)));
             Harness.Call(m, "ImportarNuevaImagen", null, null);
             Harness.Call(m, "QuickSaveFile", null, null);
             Harness.Open(m, path);
             Assert.Equal(3, Images(m).Count);
-            Assert.Equal(Bmp(64, 64, 16, px, C4).Skip(54), Exported(m, 2));
+            Assert.Equal(Bmp(64, 64, 16, px, i => i < 10 ? C4(i) : Color.Black).Skip(54), Exported(m, 2));
             Assert.Equal(Bmp(16, 16, 256, P8, C8).Skip(54), Exported(m, 1));
         }
 
