@@ -14,7 +14,6 @@ namespace System.Windows.Media.Imaging
 {
     public enum BitmapCreateOptions
     {
-        None = 0,
         PreservePixelFormat = 1
     }
 
