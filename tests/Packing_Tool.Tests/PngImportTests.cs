@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -18,17 +17,6 @@ namespace Packing_Tool.Tests
     /// </summary>
     public class PngImportTests
     {
-        static PngImportTests()
-        {
-            // Program.MyHandler looks in BaseDirectory + "resource/", but the runner's test domain
-            // has no separator at the end of BaseDirectory; this looks in the same resource/ folder.
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-            {
-                string dll = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resource", e.Name.Split(',')[0] + ".dll");
-                return File.Exists(dll) ? Assembly.LoadFile(dll) : null;
-            };
-        }
-
         static int P4(int x, int y) => (x * 7 + y * 3) & 15;
         static int P8(int x, int y) => (x * 5 + y * 17) & 255;
         static Color C4(int i) => Color.FromArgb(255, i * 16, 255 - i * 16, i * 3);
