@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Packing_Tool.Tests
@@ -31,13 +32,17 @@ namespace Packing_Tool.Tests
         static string[] Names(string folder) =>
             Directory.GetFileSystemEntries(folder).Select(Path.GetFileName).OrderBy(s => s, StringComparer.Ordinal).ToArray();
 
-        /// <summary>Runs a handler that starts BgWorker, then waits until the worker has completed.</summary>
+        /// <summary>
+        /// Runs a handler that picks a folder and starts BgWorker, then waits until the worker's
+        /// completion box (Default_Complete) has been answered and closed.
+        /// </summary>
         static void RunWorker(MainCode m, string handler, string folder)
         {
+            int shown = Harness.Messages.Count;
             Harness.AnswerNextDialog(folder);
             Harness.Call(m, handler, null, null);
-            for (int i = 0; i < 600 && Harness.OnUI(() => m.BgWorker.IsBusy); i++) Thread.Sleep(50);
-            Harness.OnUI(() => { });
+            for (int i = 0; i < 600 && (Harness.Messages.Count == shown || Harness.OnUI(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm"))); i++) Thread.Sleep(50);
+            Assert.Equal("Process Complete!", Harness.Messages.Last());
         }
 
         [Fact]
