@@ -17,49 +17,17 @@ namespace Packing_Tool.Tests
     /// </summary>
     public class PngImportTests
     {
-        static int P4(int x, int y) => (x * 7 + y * 3) & 15;
-        static int P8(int x, int y) => (x * 5 + y * 17) & 255;
+        static int P4(int x, int y) => TextureTests.P4(x, y);
+        static int P8(int x, int y) => TextureTests.P8(x, y);
         static Color C4(int i) => Color.FromArgb(255, i * 16, 255 - i * 16, i * 3);
-        static Color C8(int i) => Color.FromArgb(255, i, i ^ 0x5A, 255 - i);
+        static Color C8(int i) => TextureTests.C8(i);
 
-        /// <summary>An 8-bit BMP as the program exports them: 256 palette slots, alpha 0x80 in the 4th byte.</summary>
-        static byte[] Bmp(int w, int h, int colours, Func<int, int, int> px, Func<int, Color> pal, Func<int, byte> alpha = null)
-        {
-            byte[] b = new byte[1078 + w * h];
-            b[0] = (byte)'B'; b[1] = (byte)'M';
-            int[] ints = { b.Length, 0, 1078, 40, w, h };
-            for (int i = 0; i < ints.Length; i++) BitConverter.GetBytes(ints[i]).CopyTo(b, 2 + 4 * i);
-            b[26] = 1; b[28] = 8;
-            BitConverter.GetBytes(w * h).CopyTo(b, 34);
-            BitConverter.GetBytes(colours).CopyTo(b, 46);
-            BitConverter.GetBytes(colours).CopyTo(b, 50);
-            for (int i = 0; i < colours; i++)
-            {
-                Color c = pal(i);
-                b[54 + 4 * i] = c.B; b[55 + 4 * i] = c.G; b[56 + 4 * i] = c.R; b[57 + 4 * i] = alpha == null ? (byte)0x80 : alpha(i);
-            }
-            for (int y = 0; y < h; y++)
-                for (int x = 0; x < w; x++) b[1078 + (h - 1 - y) * w + x] = (byte)px(x, y);
-            return b;
-        }
+        /// <summary>The texture tests' BMP, with alpha 0x80 in the 4th byte unless alpha says otherwise.</summary>
+        static byte[] Bmp(int w, int h, int colours, Func<int, int, int> px, Func<int, Color> pal, Func<int, byte> alpha = null) => TextureTests.Bmp(w, h, colours, px, pal, alpha ?? (i => 0x80));
 
-        static byte[] Block(int rrw, int rrh, byte[] payload)
-        {
-            byte[] b = new byte[128 + payload.Length];
-            BitConverter.GetBytes(rrw).CopyTo(b, 48);
-            BitConverter.GetBytes(rrh).CopyTo(b, 52);
-            BitConverter.GetBytes(0x8000 | payload.Length / 16).CopyTo(b, 80);
-            payload.CopyTo(b, 96);
-            return b;
-        }
+        static byte[] Block(int rrw, int rrh, byte[] payload) => TextureTests.Block(rrw, rrh, payload);
 
-        static byte[] PalBlock(MainCode m, byte[] bmp, bool is256)
-        {
-            byte[] b = Block(is256 ? 16 : 8, is256 ? 16 : 2, new byte[is256 ? 1024 : 64]);
-            byte[] alpha = Enumerable.Range(0, 256).Select(i => bmp[57 + 4 * i]).ToArray();
-            Harness.Call(m, "UpdateImagePalette", b, bmp, alpha, 96, is256);
-            return b;
-        }
+        static byte[] PalBlock(MainCode m, byte[] bmp, bool is256) => TextureTests.PalBlock(m, bmp, is256);
 
         /// <summary>A .dbt with a 32-byte header, two 64-byte entries and their image and palette blocks.</summary>
         static byte[] Dbt(MainCode m)
