@@ -349,11 +349,10 @@ namespace Packing_Tool
                     OpenedFile = selectFile;
                     OpenedExt = ".snd";
                     File.WriteAllBytes(OpenedTempFile, Selected);
-                    // The raw sound data is taken from the first file that Directory.GetFiles
-                    // returns in the .snd file's folder, not from the .snd itself. The result
-                    // depends on what else sits in that folder and in what order the file system
-                    // lists it. An empty folder cannot occur here, because the .snd file is in it.
-                    Selected = File.ReadAllBytes(Directory.GetFiles(Path.GetDirectoryName(OpenedFile))[0]);
+                    // The raw sound data is taken from the first file by name in the .snd file's
+                    // folder, not from the .snd itself. The result depends on what else sits in
+                    // that folder. An empty folder cannot occur here, because the .snd file is in it.
+                    Selected = File.ReadAllBytes(Directory.GetFiles(Path.GetDirectoryName(OpenedFile)).OrderBy(f => f, StringComparer.OrdinalIgnoreCase).First());
                     File.WriteAllBytes(OpenedTempRaw, Selected);
                     // The folder name, not the file name, is what identifies the sound set in the
                     // editor header.

@@ -886,7 +886,8 @@ public void loadChichi(object sender, EventArgs e)
 		else if (new DirectoryInfo(Path.Combine(Path.GetDirectoryName(ChichiText), Path.GetFileNameWithoutExtension(ChichiTextFile))).Exists)
 		{
 			string[] CharFiles = Directory.GetFiles(Path.Combine(Path.GetDirectoryName(ChichiText), Path.GetFileNameWithoutExtension(ChichiTextFile)));
-			//The files are read out of order so we need to set an adjustment
+			Array.Sort(CharFiles, StringComparer.OrdinalIgnoreCase);
+			//The files are listed by name and the texts start at entry 9, so we need to set an adjustment
 			chichi_TextBox.Text = UnicodeEncoding.Unicode.GetString(File.ReadAllBytes(CharFiles[(chichi_SelectText.SelectedIndex) + 9]));
 		}
 	}

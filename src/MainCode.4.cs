@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.ComponentModel;
@@ -143,7 +144,7 @@ namespace Packing_Tool
                 else if (OpenedExt == ".snd")
                 {
                     F.QuickSave(OpenedFile, OpenedTempFile);
-                    F.QuickSave(Directory.GetFiles(Path.GetDirectoryName(OpenedFile))[0], OpenedTempRaw);
+                    F.QuickSave(Directory.GetFiles(Path.GetDirectoryName(OpenedFile)).OrderBy(f => f, StringComparer.OrdinalIgnoreCase).First(), OpenedTempRaw);
                 }
                 else if (this.OpenedExt == ".AFL")
                 {

@@ -30,7 +30,7 @@ namespace Packing_Tool
                     Archivo.ProcessFile(file, true);
                 }
             }
-            string[] Targets = Directory.GetFiles(Path.GetDirectoryName(ArgumentoEntrada) + "/" + Path.GetFileNameWithoutExtension(ArgumentoEntrada));
+            string[] Targets = Directory.GetFiles(Path.GetDirectoryName(ArgumentoEntrada) + "/" + Path.GetFileNameWithoutExtension(ArgumentoEntrada)).OrderBy(f => f, StringComparer.OrdinalIgnoreCase).ToArray();
             List<string> TargetFilesChanged = new List<string>();
             // The first underscore-separated token of each unpacked file name must be an integer.
             // It is compared with the checked positions in SwapList, so file "003_x" is picked
@@ -63,11 +63,11 @@ namespace Packing_Tool
                         // added under its source name.
                         int number = Convert.ToInt32(Path.GetFileName(TargetFilesChanged[n]).Split('_')[0]);
                         string newFolder = Path.Combine(Dir[h], Path.GetFileName(TargetFilesChanged[n]));
-                        foreach (string file in Directory.EnumerateFiles(Dir[h]))
+                        foreach (string file in Directory.EnumerateFiles(Dir[h]).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                         {
 
-                            // A file in the sibling folder without a numeric prefix makes
-                            // Convert.ToInt32 throw here.
+                            // The files are walked by name, so type.hep comes last; a file
+                            // without a numeric prefix makes Convert.ToInt32 throw here.
                             if (Convert.ToInt32(Path.GetFileName(file).Split('_')[0]) == number)
                             {
                                 newFolder = file;
@@ -118,9 +118,9 @@ namespace Packing_Tool
         {
             foreach (string file2 in Directory.EnumerateDirectories(e.Argument as string))
             {
-                // Each subfolder's first file is passed as the source pak. swapfunction then works
-                // on all paks in that subfolder.
-                DoWorkEventArgs e1 = new DoWorkEventArgs(Directory.GetFiles(file2)[0]);
+                // Each subfolder's first file by name is passed as the source pak. swapfunction
+                // then works on all paks in that subfolder.
+                DoWorkEventArgs e1 = new DoWorkEventArgs(Directory.GetFiles(file2).OrderBy(f => f, StringComparer.OrdinalIgnoreCase).First());
                 swapfunction(sender, e1);
             }
         }
