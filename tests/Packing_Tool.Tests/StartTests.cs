@@ -44,6 +44,27 @@ namespace Packing_Tool.Tests
         }
 
         [Fact]
+        public void OpensFromTheOpenButtonAndFromADrop()
+        {
+            string file = Path.Combine(Harness.TempDir(), "12_survivor_opponent_param.dat");
+            File.WriteAllBytes(file, new byte[3 * 0x898]);
+            var m = Harness.NewMainCode();
+            try
+            {
+                var pages = Harness.Get<TabControl>(m, "TabControlManager");
+                Harness.AnswerNextDialog(file);
+                Harness.OnUI(() => Harness.Get<ToolStripItem>(m, "QuickOpenBtn").PerformClick());
+                Assert.Same(Harness.Get<TabPage>(m, "TabPage_Opponent"), Harness.OnUI(() => pages.SelectedTab));
+                Harness.Messages.Clear();
+                Harness.OnUI(() => pages.SelectedTab = Harness.Get<TabPage>(m, "TabPage_DBT"));
+                Harness.Call(m, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
+                Assert.Contains("File Loaded Successfully", Harness.Messages);
+                Assert.Same(Harness.Get<TabPage>(m, "TabPage_Opponent"), Harness.OnUI(() => pages.SelectedTab));
+            }
+            finally { Harness.OnUI(() => m.Close()); }
+        }
+
+        [Fact]
         public void UnknownFilesAreNotSupported()
         {
             var m = Harness.NewMainCode();
