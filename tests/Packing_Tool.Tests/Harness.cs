@@ -122,6 +122,20 @@ namespace Packing_Tool.Tests
             });
         }
 
+        /// <summary>
+        /// Waits up to a minute, with the UI thread free, until 'count' message boxes have been
+        /// shown and none is open: how a background job's completion box is awaited.
+        /// </summary>
+        public static void WaitForMessages(int count)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!OnUI(() => Messages.Count >= count && !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm")))
+            {
+                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), "waited for " + count + " message boxes; seen: " + string.Join(" | ", Messages));
+                Thread.Sleep(50);
+            }
+        }
+
         /// <summary>Opens a file through the program's own dispatcher, GetFile.</summary>
         public static void Open(MainCode m, string path) => Call(m, "GetFile", path);
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -41,7 +40,7 @@ namespace Packing_Tool.Tests
             int shown = Harness.Messages.Count;
             Harness.AnswerNextDialog(folder);
             Harness.Call(m, handler, null, null);
-            for (int i = 0; i < 600 && (Harness.Messages.Count == shown || Harness.OnUI(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm"))); i++) Thread.Sleep(50);
+            Harness.WaitForMessages(shown + 1);
             Assert.Equal("Process Complete!", Harness.Messages.Last());
         }
 

@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -50,22 +48,12 @@ namespace Packing_Tool.Tests
                 Harness.AnswerNextDialog(output);
                 Harness.Call(m, "ShowHddenButton");
                 Harness.OnUI(() => Harness.Get<ToolStripItem>(m, "TESTToolStripBtn").PerformClick());
-                WaitForMessage("Process Complete!");
+                Harness.WaitForMessages(1);
+                Assert.Equal("Process Complete!", Harness.Messages.Last());
                 string[] lines = File.ReadAllLines(Path.Combine(output, "result.txt")).Where(l => l != "").OrderBy(l => l).ToArray();
                 Assert.Equal(new[] { "pj_1p\t\t\t\t\tSI", "pj_2p\t\t\t\t\tFALTA" }, lines);
             }
             finally { Harness.OnUI(() => m.Close()); }
-        }
-
-        /// <summary>Waits, with the UI thread free, until a worker's completion box has been shown.</summary>
-        internal static void WaitForMessage(string text)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!Harness.OnUI(() => Harness.Messages.Contains(text)))
-            {
-                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), "no \"" + text + "\" box; seen: " + string.Join(" | ", Harness.Messages));
-                Thread.Sleep(50);
-            }
         }
     }
 }

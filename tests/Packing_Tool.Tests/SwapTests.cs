@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -36,8 +34,7 @@ namespace Packing_Tool.Tests
                 Harness.OnUI(() => Harness.Get<CheckedListBox>(m, "SwapList").SetItemChecked(2, true));
                 Harness.AnswerNextDialog(Path.Combine(dir, "a.pak"));
                 Harness.Call(m, "swapFiles", null, null);
-                var clock = Stopwatch.StartNew();
-                while (Harness.OnUI(() => Harness.Messages.Count) == 0 && clock.Elapsed < TimeSpan.FromSeconds(60)) Thread.Sleep(50);
+                Harness.WaitForMessages(1);
                 Assert.Equal(new[] { "Process Complete!" }, Harness.OnUI(() => Harness.Messages.ToArray()));
 
                 Assert.Equal(new[] { "a.pak", "b.pak", "c.pak" }, Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).OrderBy(s => s).ToArray());

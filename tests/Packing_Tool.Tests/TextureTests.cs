@@ -244,7 +244,8 @@ namespace Packing_Tool.Tests
                 Harness.Messages.Clear();
                 Harness.AnswerNextDialog(dir);
                 Harness.OnUI(() => Harness.Get<ToolStripMenuItem>(m, item).PerformClick());
-                StartersTests.WaitForMessage("Done!");
+                Harness.WaitForMessages(1);
+                Assert.Equal("Done!", Harness.Messages.Last());
             }
             foreach (string pack in new[] { Path.Combine(dir, "a"), Path.Combine(dir, "sub", "b") })
             {
