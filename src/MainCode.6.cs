@@ -229,6 +229,9 @@ namespace Packing_Tool {
             // 32-byte placeholder with the value 8 at offset 4; ConvertirPNGtoBMP fills it in.
             C.UpdateIntToByteArray(placeholder, 4, 08);
             File.WriteAllBytes(OpenedTempFile, placeholder);
+            // The placeholder holds no image yet, so the list of any file opened before is dropped.
+            ImagesDBT.Clear();
+            ImageList.Items.Clear();
             var di = new DirectoryInfo(folder);
             // Digit runs are padded to 4 places so the sort is numeric. Image_2 becomes Image_0002
             // and sorts before Image_0010; runs of 4 or more digits are left unchanged.

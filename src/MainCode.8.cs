@@ -705,8 +705,6 @@ namespace Packing_Tool
                 {
                     //Obtenemos el numero de paletas
                     int NumeroPallets = C.TwoByteArrayToInt(0x32, Puntero);
-                    // libgdiplus writes 0 here whatever the palette holds; the palette ends where the pixels begin.
-                    if (NumeroPallets == 0) NumeroPallets = (C.GetIntFrom4Bytes(0x0A, Puntero) - 0x36) / 4;
                     //Array con la plantilla bmp
                     byte[] Palpuntero = new byte[1078];
                     Array.Copy(PlantillaBMP, Palpuntero, PlantillaBMP.Length);

@@ -34,13 +34,6 @@ namespace Packing_Tool.Tests
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             // Mono's file dialogs open in the desktop folder and stop on an error box without it.
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
-            // What Program.Main's resolver does: assemblies the runtime lacks come from resource/.
-            // (It adds "resource/" to BaseDirectory, which has no separator at its end here.)
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-            {
-                string dll = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resource", e.Name.Split(',')[0] + ".dll");
-                return File.Exists(dll) ? Assembly.LoadFile(dll) : null;
-            };
             // The thread touches no static field of this class until the constructor has ended.
             var ready = new ManualResetEvent(false);
             Control ui = null;

@@ -16,13 +16,13 @@ namespace Packing_Tool.Tests
     /// </summary>
     public class TextureTests
     {
-        internal static int P4(int x, int y) => (x * 7 + y * 3) & 15;
-        internal static int P8(int x, int y) => (x * 5 + y * 17) & 255;
+        static int P4(int x, int y) => (x * 7 + y * 3) & 15;
+        static int P8(int x, int y) => (x * 5 + y * 17) & 255;
         static Color C4(int i) => Color.FromArgb(i == 0 ? 0 : 255, i * 16, 255 - i * 16, i * 3);
-        internal static Color C8(int i) => Color.FromArgb(255, i, i ^ 0x5A, 255 - i);
+        static Color C8(int i) => Color.FromArgb(255, i, i ^ 0x5A, 255 - i);
 
-        /// <summary>An 8-bit BMP as the program exports them: 256 palette slots, alpha 0 or 0x80 in the 4th byte (or alpha's).</summary>
-        internal static byte[] Bmp(int w, int h, int colours, Func<int, int, int> px, Func<int, Color> pal, Func<int, byte> alpha = null)
+        /// <summary>An 8-bit BMP as the program exports them: 256 palette slots, alpha 0 or 0x80 in the 4th byte.</summary>
+        static byte[] Bmp(int w, int h, int colours, Func<int, int, int> px, Func<int, Color> pal)
         {
             byte[] b = new byte[1078 + w * h];
             b[0] = (byte)'B'; b[1] = (byte)'M';
@@ -35,7 +35,7 @@ namespace Packing_Tool.Tests
             for (int i = 0; i < colours; i++)
             {
                 Color c = pal(i);
-                b[54 + 4 * i] = c.B; b[55 + 4 * i] = c.G; b[56 + 4 * i] = c.R; b[57 + 4 * i] = alpha != null ? alpha(i) : (byte)(c.A == 0 ? 0 : 0x80);
+                b[54 + 4 * i] = c.B; b[55 + 4 * i] = c.G; b[56 + 4 * i] = c.R; b[57 + 4 * i] = (byte)(c.A == 0 ? 0 : 0x80);
             }
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++) b[1078 + (h - 1 - y) * w + x] = (byte)px(x, y);
@@ -46,7 +46,7 @@ namespace Packing_Tool.Tests
         static byte[] Bmp8 => Bmp(16, 16, 256, P8, C8);
 
         /// <summary>Image block (96-byte header, payload, 32-byte trailer) with the header fields the reader uses.</summary>
-        internal static byte[] Block(int rrw, int rrh, byte[] payload)
+        static byte[] Block(int rrw, int rrh, byte[] payload)
         {
             byte[] b = new byte[128 + payload.Length];
             BitConverter.GetBytes(rrw).CopyTo(b, 48);
@@ -56,7 +56,7 @@ namespace Packing_Tool.Tests
             return b;
         }
 
-        internal static byte[] PalBlock(MainCode m, byte[] bmp, bool is256)
+        static byte[] PalBlock(MainCode m, byte[] bmp, bool is256)
         {
             byte[] b = Block(is256 ? 16 : 8, is256 ? 16 : 2, new byte[is256 ? 1024 : 64]);
             byte[] alpha = Enumerable.Range(0, 256).Select(i => bmp[57 + 4 * i]).ToArray();
