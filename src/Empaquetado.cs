@@ -29,8 +29,9 @@ namespace Packing_Tool
         /// tool jobs (Swap Tool, BT3 to BT4), which copy files between flat folders: they ignore
         /// _recursiveUnpack and keep nested paks as files. Otherwise, with _recursiveUnpack set,
         /// every nested pak becomes a sub-folder NN_X with its own type.hep instead of a file.
+        /// False, with no folder written, when the bytes don't read as a pak.
         /// </summary>
-        public void ProcessFile(string pak, bool lote)
+        public bool ProcessFile(string pak, bool lote)
         {
             string carpeta = Path.Combine(Path.GetDirectoryName(pak), Path.GetFileNameWithoutExtension(pak));
             if (Path.GetExtension(pak).ToLower() == ".cpak")
@@ -40,11 +41,11 @@ namespace Packing_Tool
                 string temporal = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(pak)) + ".pak";
                 byte[] datos = File.ReadAllBytes(temporal);
                 File.Delete(temporal);
-                Desempaquetar(datos, carpeta, "true", !lote && Settings._recursiveUnpack);
+                return Desempaquetar(datos, carpeta, "true", !lote && Settings._recursiveUnpack);
             }
             else
             {
-                Desempaquetar(File.ReadAllBytes(pak), carpeta, "false", !lote && Settings._recursiveUnpack);
+                return Desempaquetar(File.ReadAllBytes(pak), carpeta, "false", !lote && Settings._recursiveUnpack);
             }
         }
 
@@ -76,8 +77,9 @@ namespace Packing_Tool
             }
         }
 
-        void Desempaquetar(byte[] datos, string carpeta, string linea2, bool recursivo)
+        bool Desempaquetar(byte[] datos, string carpeta, string linea2, bool recursivo)
         {
+            if (!EsPak(datos)) return false;
             Directory.CreateDirectory(carpeta);
             int total = C.GetIntFrom4Bytes(0, datos);
             string digitos = new string('0', Math.Max(2, (total - 1).ToString().Length));
@@ -107,6 +109,7 @@ namespace Packing_Tool
                 File.WriteAllBytes(archivo, entrada);
             }
             File.WriteAllLines(Path.Combine(carpeta, "type.hep"), new string[] { total.ToString(), linea2 });
+            return true;
         }
 
         byte[] Juntar(int count, string folder)

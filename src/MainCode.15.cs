@@ -38,11 +38,16 @@ namespace Packing_Tool
             ReadingOpSet = true;
             try
             {
-                // Only slots that lie inside the loaded record are read. The one-opponent modes
-                // load 44 bytes, so their disabled slots 2 to 5 are left as ReadFile set them.
-                for (int n = 0; n < 5 && offset + 44 * n + 44 <= Mission100OpponentParam.Length; n++)
+                // Only slots that lie inside the loaded record are read and enabled. A slot past
+                // it (2 to 5 in the one-opponent modes, which load 44 bytes, and 4 and 5 of the
+                // second circuit set) is disabled and shown "Empty", as ReadFile does.
+                for (int n = 0; n < 5; n++)
                 {
                     var slot = offset + 44 * n;
+                    bool inside = slot + 44 <= Mission100OpponentParam.Length;
+                    charBoxes[n].Enabled = skinBoxes[n].Enabled = iaBoxes[n].Enabled = inside;
+                    for (int i = 0; i < 8; i++) itemBoxes[n, i].Enabled = inside;
+                    if (!inside) { charBoxes[n].SelectedIndex = 162; continue; }
                     var charId = C.GetIntFrom4Bytes(slot, Mission100OpponentParam);
                     switch (charId)
                     {

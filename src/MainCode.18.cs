@@ -342,9 +342,8 @@ namespace Packing_Tool
                 //GET FILE BYTES
                 byte[] FileBytes = File.ReadAllBytes(OpenedTempFile);
                 byte[] NewBytes = new byte[Size];
-                // Files are joined in EnumerateFiles order. That order is not guaranteed to be
-                // sorted, so parts may be inserted in any order.
-                foreach (string OBJ in Directory.EnumerateFiles(FilePath))
+                // Files are joined in name order.
+                foreach (string OBJ in Directory.EnumerateFiles(FilePath).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                 {
                     byte[] ModelBytes = File.ReadAllBytes(OBJ);
                     Array.Copy(ModelBytes, 0, NewBytes, Count, ModelBytes.Length);
@@ -355,9 +354,9 @@ namespace Packing_Tool
                 LocationCount = END_ON;
                 Array.Copy(NewBytes, 0, TempFile, LocationCount, NewBytes.Length);
                 LocationCount += NewBytes.Length;
-                // Unlike the single add, skirt offsets are not shifted after this insert.
                 Array.Copy(FileBytes, END_ON, TempFile, LocationCount, FileBytes.Length - END_ON);
                 File.WriteAllBytes(OpenedTempFile, TempFile);
+                FixSkirtIndex("Añadir", Size);
                 pmdlFile(typeModel);
                 MessageBox.Show("Parts Imported Successfully", "Process Completed", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }

@@ -259,6 +259,8 @@ namespace Packing_Tool
                 buffer4[0x71] = buffer[2];
                 buffer4[0x72] = buffer[1];
                 buffer4[0x73] = buffer[0];
+                // Bit 1 of byte 0x0C (PMDL_Byte0C_2) marks the model as having a skirt.
+                buffer4[0x0C] |= 2;
                 // The skirt vertex block begins 0x10 bytes after the skirt start, just past its
                 // header.
                 buffer = this.C.HexToByte(this.C.IntToHex8(num + 0x10));
@@ -300,8 +302,8 @@ namespace Packing_Tool
 
         /// <summary>
         /// Drops the skirt by truncating the file by the skirt's length, which assumes the skirt is
-        /// the last block. It then zeroes the header pointer at 0x70..0x73 and appends the same
-        /// 64-byte trailer.
+        /// the last block. It then zeroes the header pointer at 0x70..0x73 and the skirt flag (bit
+        /// 1 of byte 0x0C) and appends the same 64-byte trailer.
         /// </summary>
         private void EliminarFalda(object sender, EventArgs e)
         {
@@ -318,6 +320,7 @@ namespace Packing_Tool
                 buffer2[0x71] = buffer3[2];
                 buffer2[0x72] = buffer3[1];
                 buffer2[0x73] = buffer3[0];
+                buffer2[0x0C] &= 0xFD;
                 File.WriteAllBytes(this.OpenedTempFile, buffer2);
                 using (FileStream stream = new FileStream(this.OpenedTempFile, FileMode.Open, FileAccess.ReadWrite))
                 {

@@ -87,8 +87,8 @@ namespace Packing_Tool
                 {
                     BinaryWriter Bin = new BinaryWriter(FS);
                     // The first 148 bytes are the header up to the command table; each command
-                    // takes 16 bytes: flag set 1 (4), flag set 2 (4), action frame (2), flag set 3
-                    // (4), which adds up to 14 bytes written per command.
+                    // takes 16 bytes: flag set 1 (4), flag set 2 (4), action frame (2), 2 skipped
+                    // bytes, flag set 3 (4), as AnimCommand reads them.
                     Bin.Write(BinAnim, 0, 148);
                     for (int i = 0; i < (int)AnimEventCountBox.Value; ++i)
                     {
@@ -102,6 +102,7 @@ namespace Packing_Tool
                             FlagSet = AnimList[0].CommandData[i].FlagSet_2;
                         }
                         Bin.Write(AnimList[0].CommandData[i].ActionFrame);
+                        Bin.Write((short)0);
                         FlagSet = AnimList[0].CommandData[i].FlagSet_3;
                         _UpdateAnimFlags(Bin, FlagSet);
                     }

@@ -216,7 +216,7 @@ namespace Packing_Tool
                             string CVF_FolderEx = eff_folder + "/06_param_common";
                             Directory.CreateDirectory(CVF_FolderEx);
                             int j =0;
-                            foreach (string CVF_Files in Directory.EnumerateFiles(dirname, "*.lps"))
+                            foreach (string CVF_Files in Directory.EnumerateFiles(dirname, "*.lps").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                             {                            
                                 // The number before the first underscore picks which .lps files
                                 // move. A name without a numeric prefix makes int.Parse throw, and
@@ -224,7 +224,7 @@ namespace Packing_Tool
                                 // repack pass.
                                 int num_CVF = int.Parse(Path.GetFileNameWithoutExtension(CVF_Files).Split('_')[0]);
                                 // Only files numbered 52 to 151 are copied here. They are
-                                // renumbered from 0 in enumeration order, so file 52 becomes
+                                // renumbered from 0 in name order, so file 52 becomes
                                 // "000_cv_00500_jp.lps" and file 53 becomes "001_cv_00501_jp.lps".
                                 if (num_CVF >= 52 && num_CVF < 152)
                                 {
@@ -236,7 +236,7 @@ namespace Packing_Tool
                             // same cv numbers as the "_jp" copies. The first file numbered 152 or
                             // higher gives "100_cv_00500_us.lps" and "200_cv_00500_la.lps".
                             j = 0;
-                            foreach (string CVF_Files in Directory.EnumerateFiles(dirname, "*.lps"))
+                            foreach (string CVF_Files in Directory.EnumerateFiles(dirname, "*.lps").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
                             {                            
                                 int num_CVF = int.Parse(Path.GetFileNameWithoutExtension(CVF_Files).Split('_')[0]);
                                 if (num_CVF >= 152)

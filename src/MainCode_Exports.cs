@@ -78,10 +78,7 @@ namespace Packing_Tool
                 + "/" + "OBJ Models" + "/" + Path.GetFileName(Path.GetDirectoryName(OpenedFile));
 
             string Text;
-            // This creates an OBJ folder next to the opened file, while the weights are written
-            // under the Personal folder path. That target directory must already exist, or the
-            // StreamWriter throws.
-            Directory.CreateDirectory(Path.GetDirectoryName(OpenedFile) + "/OBJ");
+            Directory.CreateDirectory(Output_Weights_Path);
             using (System.IO.StreamWriter New_Weight_File = new System.IO.StreamWriter(System.IO.Path.Combine(Output_Weights_Path + "/" + MDL3DList[Model_ID].BoneID + "_" + Parte3D[MDL3DList[Model_ID].BoneID] + ".dsw")))
             {
                 Text = "DoraYuki Skin Weight Format 3.00";
@@ -336,7 +333,7 @@ namespace Packing_Tool
                     new XElement(ns + "asset",
                         new XElement(ns + "contributor",
                             new XElement(ns + "author", "ElveZo"),
-                            new XElement(ns + "authoring_tool", "BT Studio" + "\0" + "\0" + "\0" + "\0" + "\0" + "\0")
+                            new XElement(ns + "authoring_tool", "BT Studio")
                             ),
                         new XElement(ns + "created", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")),
                         new XElement(ns + "modified", DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")),

@@ -17,8 +17,10 @@ namespace Packing_Tool
         {
             string selectFile = F.OpenFile("Packed Files (*.pak;*.cpak)|*.pak;*.cpak", "Select the Packed File", "");
             if (selectFile == "") return;
-            Archivo.ProcessFile(selectFile, false);
-            MessageBox.Show("File was unpacked successfully", "Process Completed", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            if (Archivo.ProcessFile(selectFile, false))
+                MessageBox.Show("File was unpacked successfully", "Process Completed", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            else
+                MessageBox.Show("The file could not be unpacked", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         /// <summary>
         /// Builds the pak of an unpacked folder (the one holding type.hep) beside it. Also Ctrl+R.

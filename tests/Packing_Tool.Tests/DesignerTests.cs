@@ -185,10 +185,8 @@ namespace Packing_Tool.Tests
         }
 
         // One event and one bone (rotation-only, one key frame); 71 bone pointers from offset 6.
-        [Fact]
-        public void AnimsPageShowsTheAnimationAndSavesAnEventFlag()
+        static byte[] Anm()
         {
-            string dir = Harness.TempDir(), path = Path.Combine(dir, "walk.anm");
             byte[] anm = new byte[188];
             anm[1] = 1;                                       // one event
             BitConverter.GetBytes((short)10).CopyTo(anm, 2);  // loop frame
@@ -196,6 +194,14 @@ namespace Packing_Tool.Tests
             BitConverter.GetBytes((short)3).CopyTo(anm, 156); // event 0 action frame
             BitConverter.GetBytes((short)1).CopyTo(anm, 164); // rotation only
             BitConverter.GetBytes((short)1).CopyTo(anm, 166); // one key frame
+            return anm;
+        }
+
+        [Fact]
+        public void AnimsPageShowsTheAnimationAndSavesAnEventFlag()
+        {
+            string dir = Harness.TempDir(), path = Path.Combine(dir, "walk.anm");
+            byte[] anm = Anm();
             File.WriteAllBytes(path, anm);
             MainCode m = Harness.NewMainCode();
             Harness.Open(m, path);
@@ -214,6 +220,26 @@ namespace Packing_Tool.Tests
             Close(m);
             anm[149] = 2;                                     // flag set 1, byte 1, bit 1
             Assert.Equal(anm, File.ReadAllBytes(path));
+        }
+
+        // A new event is a blank 16-byte command after the last one; the bone block moves by 16.
+        [Fact]
+        public void AnimsPageAddsAnEventAndTheSavedFileReopens()
+        {
+            string path = Path.Combine(Harness.TempDir(), "walk.anm");
+            byte[] anm = Anm();
+            File.WriteAllBytes(path, anm);
+            MainCode m = Harness.NewMainCode();
+            Harness.Open(m, path);
+            Harness.OnUI(() => Harness.Get<NumericUpDown>(m, "AnimEventCountBox").Value = 2);
+            Harness.Call(m, "QuickSaveFile", null, EventArgs.Empty);
+            byte[] expected = anm.Take(164).Concat(new byte[16]).Concat(anm.Skip(164)).ToArray();
+            expected[1] = 2;
+            BitConverter.GetBytes((short)45).CopyTo(expected, 6);
+            Assert.Equal(expected, File.ReadAllBytes(path));
+            Harness.Open(m, path);
+            Assert.Equal("1", Harness.OnUI(() => Harness.Get<TextBox>(m, "AnimBoneFrameCountBox").Text));
+            Close(m);
         }
 
         static void WaitFor(Func<bool> done)

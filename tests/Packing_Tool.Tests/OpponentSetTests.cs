@@ -43,5 +43,32 @@ namespace Packing_Tool.Tests
             }
             finally { Harness.OnUI(() => m.Close()); }
         }
+
+        [Fact]
+        public void CircuitSecondSetDisablesTheSlotsPastTheRecord()
+        {
+            // Circuit: 5 missions of 0x160 bytes, two sets 220 bytes apart, so set 2 holds slots 1 to 3.
+            byte[] file = new byte[5 * 0x160];
+            Put(file, 132, 7);
+            Put(file, 220 + 88, 9);
+            string path = Path.Combine(Harness.TempDir(), "08_circuit_opponent_param.dat");
+            File.WriteAllBytes(path, file);
+
+            var m = Harness.NewMainCode();
+            try
+            {
+                Harness.Open(m, path);
+                Func<string, ComboBox> box = name => Harness.Get<ComboBox>(m, name);
+                Harness.OnUI(() => box("MisionOpSetBox").SelectedIndex = 1);
+                Assert.Equal((9, true), Harness.OnUI(() => (box("MisionCharBox3").SelectedIndex, box("MisionCharBox3").Enabled)));
+                Assert.Equal((162, false, false), Harness.OnUI(() => (box("MisionCharBox4").SelectedIndex, box("MisionCharBox4").Enabled, box("MisionCharItem8Box5").Enabled)));
+                // A pick in a disabled slot writes nothing.
+                Harness.OnUI(() => box("MisionCharBox4").SelectedIndex = 5);
+                Assert.Equal(file, File.ReadAllBytes(Harness.Get<string>(m, "OpenedTempFile")));
+                Harness.OnUI(() => box("MisionOpSetBox").SelectedIndex = 0);
+                Assert.Equal((7, true), Harness.OnUI(() => (box("MisionCharBox4").SelectedIndex, box("MisionCharBox4").Enabled)));
+            }
+            finally { Harness.OnUI(() => m.Close()); }
+        }
     }
 }

@@ -66,6 +66,19 @@ namespace Packing_Tool.Tests
         }
 
         [Fact]
+        public void Unpack_by_menu_of_a_file_that_is_not_a_pak_reports_it_and_writes_no_folder()
+        {
+            string dir = Harness.TempDir(), pak = Path.Combine(dir, "x.pak");
+            File.WriteAllBytes(pak, Fill(40, 0x41));
+            MainCode m = Harness.NewMainCode();
+
+            Harness.AnswerNextDialog(pak);
+            Harness.Call(m, "UnpackBtn_Click", null, null);
+            Assert.Equal(new[] { "The file could not be unpacked" }, Harness.Messages);
+            Assert.Equal(new[] { "x.pak" }, Names(dir));
+        }
+
+        [Fact]
         public void Cpak_opened_unpacks_its_decompressed_pak_and_make_pak_compresses_it_again()
         {
             string dir = Harness.TempDir(), pak = Path.Combine(dir, "y.pak"), cpak = Path.Combine(dir, "y.cpak"), folder = Path.Combine(dir, "y");
@@ -199,12 +212,9 @@ namespace Packing_Tool.Tests
             byte[] effPak = File.ReadAllBytes(Path.Combine(dir, "c_eff.pak"));
             byte[] voices = Entries(effPak)[6];
             Assert.Equal(Pak(eff.Concat(new[] { voices }).ToArray()), effPak);
-            // The conversion renumbers the .lps files in the order the folder lists them.
+            // The conversion renumbers the .lps files in name order.
             int[] numbers = Entries(voices).Select(e => BitConverter.ToInt32(e, 0)).ToArray();
-            Assert.Equal(300, numbers.Length);
-            Assert.Equal(Enumerable.Range(52, 100), numbers.Take(100).OrderBy(i => i));
-            Assert.Equal(Enumerable.Range(152, 100), numbers.Skip(100).Take(100).OrderBy(i => i));
-            Assert.Equal(numbers.Skip(100).Take(100), numbers.Skip(200));
+            Assert.Equal(Enumerable.Range(52, 100).Concat(Enumerable.Range(152, 100)).Concat(Enumerable.Range(152, 100)), numbers);
         }
     }
 }
