@@ -200,11 +200,8 @@ namespace Packing_Tool.Tests
         [Fact]
         public void AnimsPageShowsTheAnimationAndSavesAnEventFlag()
         {
-            string dir = Harness.TempDir(), path = Path.Combine(dir, "walk.anm");
             byte[] anm = Anm();
-            File.WriteAllBytes(path, anm);
-            MainCode m = Harness.NewMainCode();
-            Harness.Open(m, path);
+            var (m, path) = Harness.OpenNew(_ => anm, "walk.anm");
             Harness.OnUI(() =>
             {
                 Assert.Same(Harness.Get<TabPage>(m, "TabPage_Anims"), Harness.Get<TabControl>(m, "TabControlManager").SelectedTab);
@@ -226,11 +223,8 @@ namespace Packing_Tool.Tests
         [Fact]
         public void AnimsPageAddsAnEventAndTheSavedFileReopens()
         {
-            string path = Path.Combine(Harness.TempDir(), "walk.anm");
             byte[] anm = Anm();
-            File.WriteAllBytes(path, anm);
-            MainCode m = Harness.NewMainCode();
-            Harness.Open(m, path);
+            var (m, path) = Harness.OpenNew(_ => anm, "walk.anm");
             Harness.OnUI(() => Harness.Get<NumericUpDown>(m, "AnimEventCountBox").Value = 2);
             Harness.Call(m, "QuickSaveFile", null, EventArgs.Empty);
             byte[] expected = anm.Take(164).Concat(new byte[16]).Concat(anm.Skip(164)).ToArray();

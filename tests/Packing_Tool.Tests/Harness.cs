@@ -132,6 +132,19 @@ namespace Packing_Tool.Tests
         /// <summary>Opens a file through the program's own dispatcher, GetFile.</summary>
         public static void Open(MainCode m, string path) => Call(m, "GetFile", path);
 
+        /// <summary>
+        /// A new main window that opens the file 'name', written to a new temp folder with the
+        /// bytes make gives for that window; returns the window and the file's path.
+        /// </summary>
+        public static (MainCode, string) OpenNew(Func<MainCode, byte[]> make, string name)
+        {
+            MainCode m = NewMainCode();
+            string path = Path.Combine(TempDir(), name);
+            File.WriteAllBytes(path, make(m));
+            Open(m, path);
+            return (m, path);
+        }
+
         /// <summary>A new empty folder under the temp folder.</summary>
         public static string TempDir()
         {

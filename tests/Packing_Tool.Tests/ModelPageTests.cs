@@ -57,14 +57,7 @@ namespace Packing_Tool.Tests
             return mdl;
         }
 
-        static (MainCode, string) Open(byte[] mdl)
-        {
-            string path = Path.Combine(Harness.TempDir(), "002_model.mdl");
-            File.WriteAllBytes(path, mdl);
-            MainCode m = Harness.NewMainCode();
-            Harness.Open(m, path);
-            return (m, path);
-        }
+        static (MainCode, string) Open(byte[] mdl) => Harness.OpenNew(_ => mdl, "002_model.mdl");
 
         static int Skirts(MainCode m) => Harness.OnUI(() => Harness.Get<ListBox>(m, "ListaFalda").Items.Count);
         static byte[] Temp(MainCode m) => File.ReadAllBytes(Harness.Get<string>(m, "OpenedTempFile"));

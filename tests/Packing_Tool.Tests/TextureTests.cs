@@ -96,14 +96,7 @@ namespace Packing_Tool.Tests
             return f;
         }
 
-        static (MainCode, string) OpenNew(Func<MainCode, byte[]> make, string name = "t.dbt")
-        {
-            MainCode m = Harness.NewMainCode();
-            string path = Path.Combine(Harness.TempDir(), name);
-            File.WriteAllBytes(path, make(m));
-            Harness.Open(m, path);
-            return (m, path);
-        }
+        static (MainCode, string) OpenNew(Func<MainCode, byte[]> make, string name = "t.dbt") => Harness.OpenNew(make, name);
 
         static List<Textura> Images(MainCode m) => Harness.Get<List<Textura>>(m, "ImagesDBT");
         static ListBox List(MainCode m) => Harness.Get<ListBox>(m, "ImageList");
