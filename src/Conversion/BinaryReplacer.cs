@@ -127,7 +127,7 @@ namespace Packing_Tool.Conversion
 
             br.ReadBytes(6);
             var objEnd = fs.Position;
-            while (fs.Position <= objEnd + objSize)
+            while (fs.Position < objEnd + objSize)
             {
                 // Each entry skips 20+difference bytes, reads 8 and skips 58-difference, so the 8
                 // bytes sit 16 bytes later when rmpTex is set. The fixed part is always 86 bytes.
