@@ -36,9 +36,10 @@ namespace Packing_Tool
 			byte[] NewTEX = new byte[EvenBlocks.Length * 2];
 			int NewOffset = 0;
 			int NewBlockOffset = 0;
-			// Each half comes back as 32 rows of 512 bytes. The output alternates them, with the
-			// even half in the first 512 bytes and the odd half in the next, so every step covers
-			// 1024 bytes. 32*1024 equals the 65536-byte input.
+			// Each half comes back at 4 bits per pixel, as 32 rows of 512 bytes. The output
+			// alternates them, with the even half in the first 512 bytes and the odd half in the
+			// next, so every step covers 1024 bytes. 32*1024 = 32768 bytes, half the 65536-byte
+			// input.
 			for (int Y = 0; Y < 32; Y++)
 			{
 				for (int X = 0; X < 512; X++)
@@ -77,7 +78,7 @@ namespace Packing_Tool
 			byte[] NewTEX = new byte[EvenBlocks.Length * 2];
 			int NewOffset = 0;
 			int NewBlockOffset = 0;
-			// 64 output pairs of 512 bytes, 64*1024 = 131072 bytes, which matches the input size.
+			// 64 output pairs of 512 bytes, 64*1024 = 65536 bytes, half the 131072-byte input.
 			for (int Y = 0; Y < 64; Y++)
 			{
 				for (int X = 0; X < 512; X++)
@@ -110,9 +111,8 @@ namespace Packing_Tool
 				OddData[i] = fileTex[i + 131072];
 			}
 			OddData = ImportarTex512x256(OddData);
-			// FinalTex is only half the input length, but the copy at +65536 writes BaseTexture,
-			// which is 131072 bytes long, so its index reaches past the end for a full 512x512
-			// input.
+			// Each 512x256 half comes back as 65536 bytes, so FinalTex is half the input length:
+			// the odd half first, then BaseTexture at +65536.
 			byte[] FinalTex = new byte[fileTex.Length / 2];
 			for (int i = 0; i < OddData.Length; i++)
 			{
@@ -378,15 +378,15 @@ namespace Packing_Tool
 
 			UpdateDBTHeader(HangingFile, FinalFile, Offset, Offset2, ImageSelectedIndex, -1);
 			#region Copy Headers
-			int TempStart2 = ImageSelectedIndex * 64;
+			int TempStart2 = Offset + ImageSelectedIndex * 64;
 			int Layer2Start = TempStart2 + 32;
-			// The offsets here leave out the map DBT offset, so this path assumes the DBT starts
-			// at 0. When the word at +36 gives a negative span, the word at +32 is used instead.
-			int temp2 = C.GetIntFrom4Bytes(36 + 64 * ImageList.SelectedIndex, HangingFile) * 4 - TempStart2 - 32 - 64;
+			// The offsets here include the map DBT offset. When the word at +36 gives a negative
+			// span, the word at +32 is used instead.
+			int temp2 = C.GetIntFrom4Bytes(TempStart2 + 36, HangingFile) * 4 - TempStart2 - 32 - 64;
 
 			if (temp2 < 0)
 			{
-				temp2 = C.GetIntFrom4Bytes(32 + 64 * ImageList.SelectedIndex, HangingFile) * 4 - TempStart2 - 32 - 64;
+				temp2 = C.GetIntFrom4Bytes(TempStart2 + 32, HangingFile) * 4 - TempStart2 - 32 - 64;
 			}
 
 			for (int i = 0; i < temp2; i++)
