@@ -532,9 +532,9 @@ namespace Packing_Tool
 
         private void CNF3SeleccionarPJ(object sender, EventArgs e)
         {
-            // Each record is 60 bytes. The check also rejects the last full record, because it
-            // uses >= on the end offset.
-            if (CharaBox.SelectedIndex * 60 + 60 >= new FileInfo(OpenedTempFile).Length) { CharaBox.SelectedIndex = 0; return; }
+            // Each record is 60 bytes. The check rejects any record whose end offset lies past
+            // the end of the file.
+            if (CharaBox.SelectedIndex * 60 + 60 > new FileInfo(OpenedTempFile).Length) { CharaBox.SelectedIndex = 0; return; }
             CNF3ImgBox.Image = Image.FromFile(Path.Combine(ExePath, "resource/images/Big/" + CharaBox.SelectedIndex + ".png"));
             var infoCnf = F.GetBytesFromFile(OpenedTempFile, 60 * CharaBox.SelectedIndex, 60);
             CNF3_00.Text = C.GetIntFrom4Bytes(0, infoCnf).ToString();
