@@ -354,6 +354,12 @@ namespace Packing_Tool
             else
             {
                 //Emergency last row has been selected, is not fully read.
+                for (int i = 1; i <= 7; i++)
+                {
+                    (Controles.Find(x => x.Name.Equals("Casilla" + i)) as ComboBox).EndUpdate();
+                    for (int j = 1; j <= 6; j++)
+                        (Controles.Find(x => x.Name.Equals("SubCasilla" + i + "_" + j)) as ComboBox).EndUpdate();
+                }
                 //Back reset fix to avoid a crash
                 RosterFila.SelectedIndex -= 1; //Fix
                 // The selection is moved back first, so the row being removed is no longer the
