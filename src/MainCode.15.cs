@@ -302,33 +302,33 @@ namespace Packing_Tool
                     // AI level boxes change no image, so a disabled box just returns without
                     // writing.
                     if (!MisionCharIABox1.Enabled) return;
-                    // The AI level is taken from the box text. Empty or non-numeric text makes
-                    // Convert.ToInt32 throw before anything is written.
-                    charIaVariable = Convert.ToInt32(MisionCharIABox1.Text);
+                    // The AI level is taken from the box text. Empty or non-numeric text returns
+                    // before anything is written.
+                    if (!int.TryParse(MisionCharIABox1.Text, out charIaVariable)) return;
                     // The AI level sits 8 bytes into the slot, after the character id and costume.
                     Mission100OpponentParam = C.UpdateIntToByteArray(Mission100OpponentParam, (8 + offset), charIaVariable);
                     break;
                 case "MisionCharIABox2":
                     if (!MisionCharIABox2.Enabled) return;
-                    charIaVariable = Convert.ToInt32(MisionCharIABox2.Text);
+                    if (!int.TryParse(MisionCharIABox2.Text, out charIaVariable)) return;
                     // Slot 2 AI level, at 44 + 8 = 52.
                     Mission100OpponentParam = C.UpdateIntToByteArray(Mission100OpponentParam, (52 + offset), charIaVariable);
                     break;
                 case "MisionCharIABox3":
                     if (!MisionCharIABox3.Enabled) return;
-                    charIaVariable = Convert.ToInt32(MisionCharIABox3.Text);
+                    if (!int.TryParse(MisionCharIABox3.Text, out charIaVariable)) return;
                     // Slot 3 AI level, at 88 + 8 = 96.
                     Mission100OpponentParam = C.UpdateIntToByteArray(Mission100OpponentParam, (96 + offset), charIaVariable);
                     break;
                 case "MisionCharIABox4":
                     if (!MisionCharIABox4.Enabled) return;
-                    charIaVariable = Convert.ToInt32(MisionCharIABox4.Text);
+                    if (!int.TryParse(MisionCharIABox4.Text, out charIaVariable)) return;
                     // Slot 4 AI level, at 132 + 8 = 140.
                     Mission100OpponentParam = C.UpdateIntToByteArray(Mission100OpponentParam, (140 + offset), charIaVariable);
                     break;
                 case "MisionCharIABox5":
                     if (!MisionCharIABox5.Enabled) return;
-                    charIaVariable = Convert.ToInt32(MisionCharIABox5.Text);
+                    if (!int.TryParse(MisionCharIABox5.Text, out charIaVariable)) return;
                     // Slot 5 AI level, at 176 + 8 = 184.
                     Mission100OpponentParam = C.UpdateIntToByteArray(Mission100OpponentParam, (184 + offset), charIaVariable);
                     break;
