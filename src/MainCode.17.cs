@@ -331,8 +331,9 @@ namespace Packing_Tool
                 }
             }
             // The checkbox was just set from the header flags, so bit 2 of byte 0x0C marks a model
-            // with a skirt block whose offset is stored at ModelNameOffset.
-            if (PMDL_Byte0C_2.Checked)
+            // with a skirt block whose offset is stored at ModelNameOffset. PCK and ExtraFace
+            // files set no flags, so the checkbox still holds the previous model's.
+            if (modelType != "PCKModel" && modelType != "ExtraFace" && PMDL_Byte0C_2.Checked)
             {
                 SkirtInt = C.GetIntFrom4Bytes(ModelNameOffset, Model);
                 FaldaOffsetText.Text = SkirtInt.ToString();
@@ -387,7 +388,7 @@ namespace Packing_Tool
             this.ListaIDs.Nodes.Add(ModelPartNodes[0]);
             if (ListaIDs.Nodes[0].GetNodeCount(false) < 1)
             {
-                for (int i = 1; i < AllNodes.Count - 1; i++)
+                for (int i = 1; i < AllNodes.Count; i++)
                 {
                     if (AllNodes[i].GetNodeCount(false) == 0)
                     {
@@ -473,8 +474,8 @@ namespace Packing_Tool
 
             if (!ListaIDs.Nodes.Find(ModelSelectedIndex.Name, true).Any())
                 ListaIDs.SelectedNode = ListaIDs.Nodes[0];
-
-            ListaIDs.SelectedNode = ListaIDs.Nodes.Find(ModelSelectedIndex.Name, true)[0];
+            else
+                ListaIDs.SelectedNode = ListaIDs.Nodes.Find(ModelSelectedIndex.Name, true)[0];
         }
         private void GetMapModelData()
         {
@@ -583,9 +584,15 @@ namespace Packing_Tool
                 fs.Seek(meshpoint + 8, SeekOrigin.Begin);
                 Startingoffset = reader.ReadInt32() + defsize;
                 // Older maps keep each vertex as three 48-byte chunks spaced 64 bytes apart (192
-                // bytes); they are packed to 144 bytes, so the file shrinks by 48 bytes per mesh
-                // entry, counted with ModelCount.
-                bytearray = new byte[fs.Length - (48 * ModelCount)];
+                // bytes); they are packed to 144 bytes, so the file shrinks by 48 bytes per vertex,
+                // summed over all mesh entries.
+                int VertexCount = 0;
+                for (int i = 0; i < ModelCount; i++)
+                {
+                    fs.Seek(meshpoint + i * 0x60 + 4, SeekOrigin.Begin);
+                    VertexCount += reader.ReadInt32();
+                }
+                bytearray = new byte[fs.Length - (48 * VertexCount)];
                 reader.Dispose(); sw.Dispose();
             }
 
