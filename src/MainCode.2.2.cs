@@ -14,8 +14,10 @@ namespace Packing_Tool
 			if (ListaIDs.SelectedNode != null && IDAnclajeBox.Enabled == true)
 			{
 				int originalBoneID = this.ListaPartes3D[SelectedModel].Union;
-				// Throws if the box does not hold a valid integer.
-				int updatedBoneID = System.Convert.ToInt32(IDAnclajeBox.Text);
+				// Does nothing if the box does not hold a valid integer.
+				int updatedBoneID;
+				if (!int.TryParse(IDAnclajeBox.Text, out updatedBoneID))
+					return;
 				if(originalBoneID != updatedBoneID)
 				{
 					this.F.UpdateIntInFile(GetModelStartIndex(SelectedModel), 4, this.OpenedTempFile, updatedBoneID, null);
