@@ -135,9 +135,9 @@ namespace Packing_Tool
 
             if (TabControlManager.SelectedTab == TabPage_VAG)
             {
-                // A bare P starts playback whenever the sound page is selected, even while a text
+                // A bare P starts playback whenever the sound page is selected, unless a text
                 // field on that page has focus.
-                if (keyData == Keys.P) { LoadAudioPlayer(null, null); return true; }
+                if (keyData == Keys.P && !(Control.FromHandle(msg.HWnd) is TextBoxBase)) { LoadAudioPlayer(null, null); return true; }
             }
 
             return base.ProcessCmdKey(ref msg, keyData);
