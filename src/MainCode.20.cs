@@ -248,12 +248,12 @@ namespace Packing_Tool
                 byte[] buffer3 = File.ReadAllBytes(this.OpenedTempFile);
                 int num = this.GetModelStartIndex(this.ListaPartes3D.Count - 1);
                 num += this.ListaPartes3D[this.ListaPartes3D.Count - 1].ModelArray.Length;
-                // The new buffer is sized for the whole old file plus the skirt, but only the
-                // bytes up to the insert point are copied. Whatever followed the last part is not
-                // carried over, and the remaining space stays zero.
+                // The new buffer is sized for the whole old file plus the skirt. The bytes up to
+                // the insert point are copied, then the skirt, then whatever followed the last part.
                 byte[] buffer4 = new byte[buffer3.Length + buffer2.Length];
                 Array.Copy(buffer3, buffer4, num);
                 Array.Copy(buffer2, 0, buffer4, num, buffer2.Length);
+                Array.Copy(buffer3, num, buffer4, num + buffer2.Length, buffer3.Length - num);
                 buffer = this.C.HexToByte(this.C.IntToHex8(num));
                 buffer4[0x70] = buffer[3];
                 buffer4[0x71] = buffer[2];
@@ -446,7 +446,12 @@ namespace Packing_Tool
                         num = 2;
                         break;
                 }
-                this.ListaSkirts[0].SetSkirtParent((this.ListaFalda.SelectedIndex * 3) + num, int.Parse(box.Text, CultureInfo.InvariantCulture));
+                int parentBone;
+                if (!int.TryParse(box.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out parentBone))
+                {
+                    return;
+                }
+                this.ListaSkirts[0].SetSkirtParent((this.ListaFalda.SelectedIndex * 3) + num, parentBone);
                 byte[] meshArray = this.ListaSkirts[0].MeshList[(this.ListaFalda.SelectedIndex * 3) + num].MeshArray;
                 int num2 = this.ListaSkirts[0].Offset_Vertex + (0x70 * ((this.ListaFalda.SelectedIndex * 3) + num));
                 this.F.UpdateBytesInFile(this.OpenedTempFile, meshArray, num2);
@@ -484,9 +489,9 @@ namespace Packing_Tool
         public void ExportSplitAllObjs(object sender, EventArgs e)
         {
             // Creates a folder under Documents, but the files themselves are written to an "OBJ"
-            // folder next to the opened file. The StreamWriter throws if that folder does not
-            // exist.
+            // folder next to the opened file, which is created here as well.
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/OBJ Models/" + Path.GetFileName(Path.GetDirectoryName(this.OpenedFile)));
+            Directory.CreateDirectory(Path.GetDirectoryName(this.OpenedFile) + "/OBJ/");
             for (int i = 0; i < this.ListaPartes3D.Count; i++)
             {
                 int boneID = this.ListaPartes3D[i].BoneID;
@@ -662,7 +667,7 @@ namespace Packing_Tool
             {
                 string str2 = "#Obj Model Exported with Sparking Studio by ElveZo";
                 writer.WriteLine(str2);
-                str2 = "mltlib ./" + parent + ".mtl";
+                str2 = "mtllib ./" + parent + ".mtl";
                 writer.WriteLine(str2);
                 int num = 1;
                 for (int j = 0; j < this.Map3DModel.Count; j++)
@@ -811,7 +816,7 @@ namespace Packing_Tool
                             this.progressBar1.Value = j;
                             // Groups whose name contains BONE go to the bone importer, and all
                             // other groups go to the model importer. Bone objects are skipped.
-                            if (strArray[j].Contains("g "))
+                            if (strArray[j].StartsWith("g ", StringComparison.Ordinal))
                             {
                                 if (strArray[j].Contains("BONE"))
                                 {
@@ -821,7 +826,7 @@ namespace Packing_Tool
                                 j = this.ImportObjModel(j, strArray, UVsList, normalsList);
                                 continue;
                             }
-                            if (strArray[j].Contains("o ") && !strArray[j].Contains("BONE"))
+                            if (strArray[j].StartsWith("o ", StringComparison.Ordinal) && !strArray[j].Contains("BONE"))
                             {
                                 j = this.ImportObjMesh(j, strArray, UVsList, normalsList);
                             }

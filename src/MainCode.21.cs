@@ -67,7 +67,7 @@ namespace Packing_Tool
                         for (i = 0; i < objFile.Length; i++)
                         {
                             progressBar1.Value = i;
-                            if (objFile[i].Contains("g "))
+                            if (objFile[i].StartsWith("g ", StringComparison.Ordinal))
                             {
                                 found = true;
                                 // BONE and SKIRT groups are tested before the generic branch. Any
@@ -99,7 +99,7 @@ namespace Packing_Tool
                                 i = ImportObjSkirtMesh(i, objFile, VTList, VNList);
                                 continue;
                             }
-                            if (objFile[i].Contains("o "))
+                            if (objFile[i].StartsWith("o ", StringComparison.Ordinal))
                             {
                                 found = true;
                                 i = ImportObjMesh(i, objFile, VTList, VNList);
@@ -168,12 +168,12 @@ namespace Packing_Tool
                     for (i = 0; i < objFile.Length; i++)
                     {
                         progressBar1.Value = i;
-                        if (objFile[i].Contains("g "))
+                        if (objFile[i].StartsWith("g ", StringComparison.Ordinal))
                         {
                             i = ImportObjFaceModel(i, objFile, VTList, VNList);
                             continue;
                         }
-                        if (objFile[i].Contains("o "))
+                        if (objFile[i].StartsWith("o ", StringComparison.Ordinal))
                         {
                             i = ImportObjFaceMesh(i, objFile, VTList, VNList);
                             continue;

@@ -457,7 +457,7 @@ namespace Packing_Tool
                         string tempLine = inputFile.ReadLine();
 
                         //Group Check
-                        if (tempLine.Contains("g "))
+                        if (tempLine.StartsWith("g ", StringComparison.Ordinal))
                         {
                             while (true)
                             {
