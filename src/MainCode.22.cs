@@ -22,9 +22,10 @@ namespace Packing_Tool
         public void XPSBoneModel(string line, StreamWriter NewModel, int ModelSelected)
         {
             string Parte3D = "";
-            // BT1 models take part names from BT13DParts, and every other type uses Parte3D. The
-            // name has to match the text of a ListaIDs node, or the Find below finds nothing.
-            if (typeModel == "BT1Model")
+            // PCK and BT1 models take part names from BT13DParts, and every other type uses
+            // Parte3D. The name has to match the text of a ListaIDs node, or the Find below finds
+            // nothing.
+            if (typeModel == "PCKModel" | typeModel == "BT1Model")
             {
                 Parte3D = BT13DParts[ListaPartes3D[ModelSelected].BoneID];
             }
@@ -363,7 +364,7 @@ namespace Packing_Tool
                 {
                     string partName = "";
 
-                    if (typeModel == "BT1Model")
+                    if (typeModel == "PCKModel" | typeModel == "BT1Model")
                     {
                         partName = BT13DParts[ListaPartes3D[ModelSelected].BoneID];
                     }
@@ -807,7 +808,7 @@ namespace Packing_Tool
                         // come before the vertices.
                         for (int k = 0; k < Amount_Mesh_Per_Model; k++)
                         {
-                            int Amount_Mesh_Per_Model2 = Map3DModel[ModelCount + k].MeshList.Count;
+                            int Amount_Mesh_Per_Model2 = Map3DModel[ModelCount + k].Damaged ? 0 : Map3DModel[ModelCount + k].MeshList.Count;
                             for (int g = 0; g < Amount_Mesh_Per_Model2; g++)
                             {
                                 Vertex_Count += Map3DModel[ModelCount + k].MeshList[g].Vertices;
@@ -887,7 +888,7 @@ namespace Packing_Tool
                         int CountVertex = 0;
                         for (int k = 0; k < Amount_Mesh_Per_Model; k++)
                         {
-                            int Amount_Mesh_Per_Model2 = Map3DModel[ModelCount + k].MeshList.Count;
+                            int Amount_Mesh_Per_Model2 = Map3DModel[ModelCount + k].Damaged ? 0 : Map3DModel[ModelCount + k].MeshList.Count;
                             for (int g = 0; g < Amount_Mesh_Per_Model2; g++)
                             {
                                 Vertex_Count = Map3DModel[ModelCount + k].MeshList[g].Vertices;
@@ -899,7 +900,7 @@ namespace Packing_Tool
 
                         for (int k = 0; k < Amount_Mesh_Per_Model; k++)
                         {
-                            int Amount_Mesh_Per_Model2 = Map3DModel[ModelCount + k].MeshList.Count;
+                            int Amount_Mesh_Per_Model2 = Map3DModel[ModelCount + k].Damaged ? 0 : Map3DModel[ModelCount + k].MeshList.Count;
                             for (int g = 0; g < Amount_Mesh_Per_Model2; g++)
                             {
                                 Vertex_Count = Map3DModel[ModelCount + k].MeshList[g].Vertices;
