@@ -77,7 +77,7 @@ namespace Packing_Tool
                         // With an unchanged vertex count, the vertices are written back in their
                         // stored order through an identity index list 0..Faces-1. No strip is
                         // rebuilt.
-                        if (Faces == ListaPartes3D[MeshIDX].MeshList[MeshCount].Vertices)
+                        if (MeshCount < MaxMeshCount && Faces == ListaPartes3D[MeshIDX].MeshList[MeshCount].Vertices)
                         {
                             for (int y = 0; y < Faces; y++)
                             {
@@ -465,10 +465,9 @@ namespace Packing_Tool
                             {
                                 for (int y = 0; y < Atributos.Count; y++)
                                 {
-                                    // CMeshHeader is the same array as MeshHeader, not a copy.
-                                    // Header text written into it stays in MeshHeader for every
-                                    // later block and mesh.
-                                    byte[] CMeshHeader = MeshHeader;
+                                    // CMeshHeader is a copy of MeshHeader. Header text written
+                                    // into it applies only to this block.
+                                    byte[] CMeshHeader = (byte[])MeshHeader.Clone();
                                     byte[] Byte4 = new byte[4];
                                     if (OriTxt != "dummy" && OriTxt != "missing")
                                     {
@@ -702,7 +701,7 @@ namespace Packing_Tool
                         // MeshCount*32.
                         byte[] SkirtID = ListaSkirts[0].GetSkirtID(MeshCount);
 
-                        if (OriTxt != "dummy")
+                        if (OriTxt != "dummy" && OriTxt != "missing")
                         {
                             byte[] ArrHexTxtBytes = C.HexToByte(OriTxt);
                             // The header text is copied from byte 16 of the ID record, and its
