@@ -35,7 +35,7 @@ public void ConvertAll2Wav(Object sender, EventArgs e)
 		GetAudio(Path.GetTempPath() + "bt3vag.vag");	//Extracting the Audio
 		Encrypt.vag2wav();		//Converting the audio
 		//Copying the .wav audio to the ADPCM Audio folder
-		File.Copy((Path.GetTempPath() + "bt3vag.wav"), (Path.GetDirectoryName(OpenedFile) + "/ADPCM Audio/" + i.ToString("000") + ".wav"));
+		File.Copy((Path.GetTempPath() + "bt3vag.wav"), (Path.GetDirectoryName(OpenedFile) + "/ADPCM Audio/" + i.ToString("000") + ".wav"), true);
 	}
 	System.Windows.Forms.MessageBox.Show("All Sounds Extracted Successfully", "Process Completed", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 }
@@ -163,6 +163,10 @@ public void ExtractAllAudios(object sender, EventArgs e)	{
 /// </summary>
 public void ImportAudio(Object sender, EventArgs e)	{
 	
+	if (AudioSelector.SelectedIndex == -1)		//This confirm if there is any audio selected in the list
+	{
+		return;
+	}
 	//Creating the necessary variables
 	string Filter = "Vag Audio File|*.vag";	//Setting the filter for any file type with the correct extension given in file filter menu
 	string Title = "Select the Audio file to import";		//Title for file dialog window box
