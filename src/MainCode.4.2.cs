@@ -80,10 +80,10 @@ namespace Packing_Tool
 				//Si el primer modelo no tiene mesh
 				if (this.ListaIndividuales.Items.Count <= 0)
 				{
-					// A part that had no meshes gets this byte set and 40 bytes skipped, so the
+					// A part that had no meshes gets this byte set and the type header skipped, so the
 					// new mesh lands after the blank type header.
 					parteArchivoOriginalB[99] = 0x60;
-					int6 += 40;
+					int6 += int1;
 				}
 
 				//Introducción de nuevos datos que reemplazan al original
