@@ -93,7 +93,7 @@ namespace Packing_Tool
 				if (this.ListaIndividuales.Items.Count <= 0)
 				{
 					parteArchivoOriginalB[99] = 0x60;
-					int7 += 40;
+					int7 += int1;
 				}
 
 				//Introducción de nuevos datos que reemplazan al original
