@@ -56,13 +56,13 @@ namespace Packing_Tool {
             foreach (var dir in Directory.EnumerateFiles(args[0], "*.*", SearchOption.AllDirectories))
             {
                 BgWorker.ReportProgress(i++);
-                if (dir.Contains(".dbt") || dir.Contains(".cdbt"))
+                if (dir.IndexOf(".dbt", StringComparison.OrdinalIgnoreCase) >= 0 || dir.IndexOf(".cdbt", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     foundPack = true;
                     OpenedTempFile = dir;
                     // A .cdbt is copied to the temp folder and unpacked there. OpenDBT then reads
                     // the unpacked CompressedImage.dbt rather than the source file.
-                    if (dir.Contains(".cdbt"))
+                    if (dir.IndexOf(".cdbt", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         string targetto = System.IO.Path.GetTempPath() + "CompressedImage.cdbt";
                         byte[] Placid = File.ReadAllBytes(dir);
@@ -246,8 +246,9 @@ namespace Packing_Tool {
                 if (ImageList.SelectedIndex < ImageList.Items.Count - 1)
                     ImageList.SelectedIndex++;
             }
-            // File.Move throws if Result.DBT already exists in the folder.
-            File.Move(OpenedTempFile, Path.Combine(folder, "Result.DBT"));
+            // An earlier Result.DBT in the folder is replaced.
+            File.Copy(OpenedTempFile, Path.Combine(folder, "Result.DBT"), true);
+            File.Delete(OpenedTempFile);
             if (File.Exists(tempfile))
             {
                 File.Copy(tempfile, OpenedTempFile);
