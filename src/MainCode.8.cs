@@ -609,18 +609,19 @@ namespace Packing_Tool
             string Path = F.OpenFolder("Select the Folder with all the .pak Files");
             if (Path == "") { return; }
 
-            // The loop stops at the first file that is not .png or .bmp and returns, so any files
-            // after it are not imported.
+            // Files that are not .png or .bmp are skipped, and the loop goes on with the rest.
             foreach ( String file in Directory.EnumerateFiles(Path)) 
             {
-                if (System.IO.Path.GetExtension(file) != ".png" && System.IO.Path.GetExtension(file) != ".bmp")
+                if (!string.Equals(System.IO.Path.GetExtension(file), ".png", StringComparison.OrdinalIgnoreCase) && !string.Equals(System.IO.Path.GetExtension(file), ".bmp", StringComparison.OrdinalIgnoreCase))
                 {
-                    return;
+                    continue;
                 }
 
                 // The ID comes from the second space-separated token of the name, as in "Image 3
-                // 64x64x4". A name without a space causes Split()[1] to throw.
-                int DestID = int.Parse(System.IO.Path.GetFileNameWithoutExtension(file).Split(' ')[1], CultureInfo.InvariantCulture);
+                // 64x64x4". A name without that numeric token is reported as an invalid ID.
+                string[] partes = System.IO.Path.GetFileNameWithoutExtension(file).Split(' ');
+                int DestID;
+                if (partes.Length < 2 || !int.TryParse(partes[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out DestID)) { DestID = 0; }
                 if (DestID < 1 || DestID > ImageList.Items.Count)
                 {
                     MessageBox.Show("Invalid Image ID on Image: " + System.IO.Path.GetFileNameWithoutExtension(file), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -636,7 +637,7 @@ namespace Packing_Tool
         {
             try
             {
-                if (Path.GetExtension(Image_Path).Contains(".bmp"))
+                if (Path.GetExtension(Image_Path).ToLower().Contains(".bmp"))
                 {
                     ImportBMPImage(Image_Path);
                     OpenDBT(typeModel);
