@@ -251,11 +251,11 @@ namespace Packing_Tool
                 GetIndividual(offset, out Ind, out offset);
                 if (Ind != null)
                 {
-                    int tempVIndex = 8 + (Ind[0x02] * 16) - 20;
+                    int tempStart = 8 + (Ind[0x02] * 16);
+                    int tempVIndex = tempStart - 20;
                     TotalVertexAmount += Ind[tempVIndex];
-                    // Reparsed meshes use fixed offsets 0x58 and 0x34 rather than those derived
-                    // from the header rows.
-                    Mesh temp = new Mesh(Ind, false, 0x58, 0x34);
+                    // Reparsed meshes use the offsets derived from the header rows.
+                    Mesh temp = new Mesh(Ind, false, tempStart, tempVIndex);
                     Meshes.Add(temp);
                 }
             }
