@@ -18,6 +18,7 @@ namespace Packing_Tool
         private byte[] MAP_DATA;
         private int Terrain_Collision_Count;
         private int Terrain_Collision_Data_Index;
+        private int Old_Format_Shift; // Shift applied to the table pointer header offset
         /// <summary>
         /// Element 0 is the main mesh header offset in bytes (0 means no main mesh). Element 1 is
         /// {sub-object count, sub-object table offset in bytes}.
@@ -27,6 +28,7 @@ namespace Packing_Tool
         public TerrainCollision(byte[] MAP_FILE, int Old_Format)
         {
             MAP_DATA = MAP_FILE; // Store the map file's content in a field for later.
+            Old_Format_Shift = Old_Format;
             Terrain_Collision_Count = C.GetIntFrom4Bytes(56, MAP_FILE); // Read where the amount of collision objects is
             // Old_Format shifts where the table pointer is read. Pointers are stored in 4-byte
             // units, so a stored 25 means byte 100.
@@ -218,7 +220,7 @@ namespace Packing_Tool
                 {
                     using (BinaryReader reader = new BinaryReader(stream))
                     {
-                        stream.Seek(60, SeekOrigin.Begin); // Go to Terrain_Collision_Offset header
+                        stream.Seek(60 - Old_Format_Shift, SeekOrigin.Begin); // Go to Terrain_Collision_Offset header
                         The_Pointer = reader.ReadUInt32() * 4;
                         The_Pointer = (uint)(The_Pointer + 64 * Object_ID); // Add next pointer depending on the Object_ID
                         if (Destructable_ID > 0) // If Destructable_ID does not equal 0, then
