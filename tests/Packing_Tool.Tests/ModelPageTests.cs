@@ -80,13 +80,17 @@ namespace Packing_Tool.Tests
         [Fact]
         public void AddSkirt_SetsTheSkirtFlagSoItIsListed()
         {
-            var (m, _) = Open(Mdl(false, 0));
-            string skirt = Path.Combine(Harness.TempDir(), "SKIRT.mdl");
-            File.WriteAllBytes(skirt, Skirt());
-            Harness.AnswerNextDialog(skirt);
-            Harness.Call(m, "AñadirFalda", null, null);
-            Assert.Equal(1, Skirts(m));
-            Assert.Equal(Mdl(true, 0).Concat(Trailer()), Temp(m));
+            // A model whose skirt was deleted keeps the trailer, which then follows the new skirt.
+            foreach (byte[] after in new[] { new byte[0], Trailer() })
+            {
+                var (m, _) = Open(Mdl(false, 0).Concat(after).ToArray());
+                string skirt = Path.Combine(Harness.TempDir(), "SKIRT.mdl");
+                File.WriteAllBytes(skirt, Skirt());
+                Harness.AnswerNextDialog(skirt);
+                Harness.Call(m, "AñadirFalda", null, null);
+                Assert.Equal(1, Skirts(m));
+                Assert.Equal(Mdl(true, 0).Concat(Trailer()), Temp(m));
+            }
         }
 
         [Fact]
@@ -112,6 +116,7 @@ namespace Packing_Tool.Tests
             Harness.AnswerNextDialog(dir);
             Harness.Call(m, "AñadirTodasLasPartes", null, null);
             Assert.Equal("Parts Imported Successfully", Harness.Messages.Last());
+            Assert.Equal(1 + ids.Length, Harness.OnUI(() => Harness.Get<TreeView>(m, "ListaIDs").Nodes.Count));
             Assert.Equal(1, Skirts(m));
             Assert.Equal(Mdl(true, new[] { 0 }.Concat(ids).ToArray()), Temp(m));
         }

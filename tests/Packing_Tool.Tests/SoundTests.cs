@@ -147,6 +147,8 @@ namespace Packing_Tool.Tests
         {
             OpenTwoSounds();
             Harness.Call(m, "ExtractAllAudios", null, EventArgs.Empty);
+            // A second run finds the .wav files of the first and replaces them.
+            Harness.Call(m, "ConvertAll2Wav", null, EventArgs.Empty);
             Harness.Call(m, "ConvertAll2Wav", null, EventArgs.Empty);
             string outDir = Path.Combine(dir, "ADPCM Audio");
             Assert.Equal(Sound0, File.ReadAllBytes(Path.Combine(outDir, "000.vag")).Skip(48));

@@ -96,6 +96,14 @@ namespace Packing_Tool.Tests
             return f;
         }
 
+        /// <summary>A map whose DBT starts at 0x60, given in words at 0x54.</summary>
+        static byte[] Map(MainCode m)
+        {
+            byte[] f = Dbt(m, 0x80, 4, 0);
+            f[0] = 1; BitConverter.GetBytes(0x60 / 4).CopyTo(f, 84); f[0x60] = 2;
+            return f;
+        }
+
         static (MainCode, string) OpenNew(Func<MainCode, byte[]> make, string name = "t.dbt") => Harness.OpenNew(make, name);
 
         static List<Textura> Images(MainCode m) => Harness.Get<List<Textura>>(m, "ImagesDBT");
@@ -135,12 +143,7 @@ namespace Packing_Tool.Tests
         [Fact]
         public void OpenModels_MapWaterAndCmdlTablesGiveTheSameImages()
         {
-            var (map, _) = OpenNew(m =>
-            {
-                byte[] f = Dbt(m, 0x80, 4, 0);
-                f[0] = 1; BitConverter.GetBytes(0x60 / 4).CopyTo(f, 84); f[0x60] = 2;
-                return f;
-            }, "00_map_main_data.mdl");
+            var (map, _) = OpenNew(Map, "00_map_main_data.mdl");
             AssertBothImages(map);
             var (water, _) = OpenNew(m =>
             {
@@ -268,6 +271,20 @@ namespace Packing_Tool.Tests
         }
 
         [Fact]
+        public void ImportAll_TakesEachImageByTheIdInItsName()
+        {
+            var (m, _) = OpenNew(x => Dbt(x, 32, 4, 0));
+            string dir = Harness.TempDir();
+            byte[] bmp = Bmp(32, 32, 16, (x, y) => 15 - P4(x, y), C4);
+            // An upper-case extension counts, and a file that is no image is passed over.
+            File.WriteAllBytes(Path.Combine(dir, "Image 1 32x32x4.BMP"), bmp);
+            File.WriteAllText(Path.Combine(dir, "notes.txt"), "");
+            Harness.AnswerNextDialog(dir);
+            Harness.Call(m, "ImportAllImages", null, null);
+            Assert.Equal(bmp.Skip(54), Exported(m, 0));
+        }
+
+        [Fact]
         public void AddNewImage_ComesBackOutTheSameAfterSave()
         {
             var (m, path) = OpenNew(x => Dbt(x, 32, 4, 0));
@@ -286,18 +303,21 @@ namespace Packing_Tool.Tests
         [Fact]
         public void AddPalette_ShowsImage1InItsColours_AndDeletes()
         {
-            var (m, _) = OpenNew(x => Dbt(x, 32, 4, 0));
-            long before = new FileInfo(Temp(m)).Length;
-            string bmp = Path.Combine(Harness.TempDir(), "p.bmp");
-            File.WriteAllBytes(bmp, Bmp(32, 32, 16, P4, i => C8(i * 9)));
-            Harness.AnswerNextDialog(bmp);
-            Harness.Call(m, "AddNewPalette", null, null);
-            Assert.Equal(new[] { "Image 1", "Palette 2", "Image 3" }, List(m).Items.Cast<object>().Select(o => o.ToString()));
-            AssertPixels(Images(m)[1].Imagen, 32, 32, (x, y) => C8(P4(x, y) * 9));
-            Harness.OnUI(() => List(m).SelectedIndex = 1);
-            Harness.Call(m, "EliminarImagen", null, null);
-            Assert.Equal(before, new FileInfo(Temp(m)).Length);
-            AssertBothImages(m);
+            foreach (var (make, name) in new (Func<MainCode, byte[]>, string)[] { (x => Dbt(x, 32, 4, 0), "t.dbt"), (Map, "00_map_main_data.mdl") })
+            {
+                var (m, _) = OpenNew(make, name);
+                long before = new FileInfo(Temp(m)).Length;
+                string bmp = Path.Combine(Harness.TempDir(), "p.bmp");
+                File.WriteAllBytes(bmp, Bmp(32, 32, 16, P4, i => C8(i * 9)));
+                Harness.AnswerNextDialog(bmp);
+                Harness.Call(m, "AddNewPalette", null, null);
+                Assert.Equal(new[] { "Image 1", "Palette 2", "Image 3" }, List(m).Items.Cast<object>().Select(o => o.ToString()));
+                AssertPixels(Images(m)[1].Imagen, 32, 32, (x, y) => C8(P4(x, y) * 9));
+                Harness.OnUI(() => List(m).SelectedIndex = 1);
+                Harness.Call(m, "EliminarImagen", null, null);
+                Assert.Equal(before, new FileInfo(Temp(m)).Length);
+                AssertBothImages(m);
+            }
         }
 
         [Fact]
