@@ -70,7 +70,7 @@ namespace Packing_Tool.Tests
             Harness.OnUI(() =>
             {
                 var manager = Harness.Get<TabControl>(m, "TabControlManager");
-                foreach (Match p in Regex.Matches(Source("MainCode.2.cs"), @"SelectedTab = (TabPage_\w+)"))
+                foreach (Match p in Regex.Matches(Source("MainCode_Window.cs"), @"SelectedTab = (TabPage_\w+)"))
                     Assert.Same(manager, Harness.Get<TabPage>(m, p.Groups[1].Value).Parent);
 
                 var roster = Harness.Get<TabPage>(m, "TabPage_Roster");
@@ -106,7 +106,7 @@ namespace Packing_Tool.Tests
                 var flags = under("AnimEventFlagTabControl");
                 for (int i = 1; i <= 12; i++) Assert.Contains("AnimEventFlags" + i, flags);
                 var p017 = under("tabControl17");
-                foreach (Match f in Regex.Matches(Source("MainCode.5.cs"), "case \"(File17Param\\w+)\"")) Assert.Contains(f.Groups[1].Value, p017);
+                foreach (Match f in Regex.Matches(Source("MainCode_UpdateValue.cs"), "case \"(File17Param\\w+)\"")) Assert.Contains(f.Groups[1].Value, p017);
             });
             Close(m);
         }
@@ -118,7 +118,7 @@ namespace Packing_Tool.Tests
             var missing = new List<string>();
             Harness.OnUI(() =>
             {
-                string src = Source("MainCode.5.cs");
+                string src = Source("MainCode_UpdateValue.cs");
                 src = src.Substring(src.IndexOf("void UpdateValue("));
                 foreach (string name in Regex.Matches(src, "case \"(\\w+)\"").Cast<Match>().Select(x => x.Groups[1].Value).Distinct())
                 {
