@@ -517,23 +517,23 @@ namespace Packing_Tool
 			int ByteDifference = 192;
 			int OriginalByteDifference = ByteDifference;
 
-			int TempUknValue = ImagesDBT[ImageList.SelectedIndex].PaletteType;
-			switch (TempUknValue)
+			int PaletteSize = ImagesDBT[ImageList.SelectedIndex].PaletteType;
+			switch (PaletteSize)
 			{
 				case 8:
-					TempUknValue = 192;
+					PaletteSize = 192;
 					break;
 				case 16:
-					TempUknValue = 1152;
+					PaletteSize = 1152;
 					break;
 				case 0:
-					TempUknValue = 1152;
+					PaletteSize = 1152;
 					break;
 			}
 
 			// The new palette data starts after the selected image's palette block, and the 64
 			// accounts for the header being inserted.
-			int newTokenPosition = (ImagesDBT[ImageList.SelectedIndex].Offset_Palette + TempUknValue + 64) / 4;
+			int newTokenPosition = (ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize + 64) / 4;
 			byte[] FinalFile = new byte[HangingFile.Length + OriginalByteDifference + 64];
 
 			int QPointer = ImageList.SelectedIndex + 1;
@@ -586,7 +586,7 @@ namespace Packing_Tool
 			#region First Part
 			//Crear algo primero de la baseDBT chunkheader hasta el imagechunk header
 			int DXStart = TempVar1 + 32 + 64;
-			int IntStart = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + TempUknValue - TempVar1 - 32;
+			int IntStart = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize - TempVar1 - 32;
 			for (int QWE = 0; QWE < IntStart; QWE++)
 			{
 				FinalFile[TempVar1 + 32 + 64 + QWE] = HangingFile[TempVar1 + 32 + QWE]; // We need the 64 header from it, this is stupid
@@ -600,7 +600,7 @@ namespace Packing_Tool
 			#region Move Headers and Palette
 			Array.Copy(PlantillaQRS, 0, FinalFile, DXStart, 96);
 			DXStart += 96;
-			long wtf = 0;
+			long ColorByte = 0;
 
 			FinalFile[DXStart - 84] = 11;
 			FinalFile[DXStart - 83] = 0;
@@ -623,11 +623,11 @@ namespace Packing_Tool
 			// The 16 BMP colours, stored as BGRX, become RGBA with alpha fixed at 128.
 			for (int i = 0; i < 16; i++)
 			{
-				FinalFile[DXStart + 0] = ImageBytes[54 + wtf + 2]; // R
-				FinalFile[DXStart + 1] = ImageBytes[54 + wtf + 1]; // G
-				FinalFile[DXStart + 2] = ImageBytes[54 + wtf + 0]; // B
+				FinalFile[DXStart + 0] = ImageBytes[54 + ColorByte + 2]; // R
+				FinalFile[DXStart + 1] = ImageBytes[54 + ColorByte + 1]; // G
+				FinalFile[DXStart + 2] = ImageBytes[54 + ColorByte + 0]; // B
 				FinalFile[DXStart + 3] = 128; // A
-				wtf += 4;
+				ColorByte += 4;
 				DXStart += 4;
 			}
 
@@ -638,11 +638,11 @@ namespace Packing_Tool
 
 			DXStart += 32;
 
-			var uknvar98 = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + TempUknValue;
+			var PaletteEnd = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize;
 
 			for (int i = 0; i < (FinalFile.Length - DXStart); i++)
 			{
-				FinalFile[DXStart + i] = HangingFile[uknvar98 + i]; // Do all the stuff down here
+				FinalFile[DXStart + i] = HangingFile[PaletteEnd + i]; // Do all the stuff down here
 			}
 			File.WriteAllBytes(OpenedTempFile, FinalFile); // Guarda los datos antes de volver a cargar el menu
 			#endregion
@@ -666,22 +666,22 @@ namespace Packing_Tool
 			// and a 64-byte header.
 			int FullByteDifference = 1024 + 128;
 			int PaletteDifference = 1024;
-			int TempUknValue = ImagesDBT[ImageList.SelectedIndex].PaletteType;
+			int PaletteSize = ImagesDBT[ImageList.SelectedIndex].PaletteType;
 
-			switch (TempUknValue)
+			switch (PaletteSize)
 			{
 				case 8:
-					TempUknValue = 192;
+					PaletteSize = 192;
 					break;
 				case 16:
-					TempUknValue = 1152;
+					PaletteSize = 1152;
 					break;
 				case 0:
-					TempUknValue = 1152;
+					PaletteSize = 1152;
 					break;
 			}
 
-			int newTokenPosition = (ImagesDBT[ImageList.SelectedIndex].Offset_Palette + TempUknValue + 64) / 4;
+			int newTokenPosition = (ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize + 64) / 4;
 			int BaseTokenPosition = 0;
 
 			byte[] FinalFile = new byte[HangingFile.Length + FullByteDifference + 64];
@@ -729,7 +729,7 @@ namespace Packing_Tool
 			FinalFile[TempVar1 + 83] = 0x10;
 			FinalFile[TempVar1 + 84] = 0x1;
 			int DXStart = TempVar1 + 32 + 64;
-			int IntStart = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + TempUknValue - TempVar1 - 32;
+			int IntStart = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize - TempVar1 - 32;
 			Array.Copy(HangingFile, TempVar1 + 32, FinalFile, TempVar1 + 32 + 64, IntStart);
 			DXStart += IntStart;
 
@@ -757,96 +757,96 @@ namespace Packing_Tool
 			FinalFile[DXStart - 16] = bloque[3];
 			FinalFile[DXStart - 15] = bloque[2];
 
-			long wtf = 0;
+			long ColorByte = 0;
 			for (int i = 0; i < 8; i++)
 			{
-				FinalFile[DXStart + 0] = ColorMap[54 + wtf + 2]; // R
-				FinalFile[DXStart + 1] = ColorMap[54 + wtf + 1]; // G
-				FinalFile[DXStart + 2] = ColorMap[54 + wtf + 0]; // B
+				FinalFile[DXStart + 0] = ColorMap[54 + ColorByte + 2]; // R
+				FinalFile[DXStart + 1] = ColorMap[54 + ColorByte + 1]; // G
+				FinalFile[DXStart + 2] = ColorMap[54 + ColorByte + 0]; // B
 				FinalFile[DXStart + 3] = 128; // A
-				wtf += 4;
+				ColorByte += 4;
 				DXStart += 4;
 			}
 
 			// The 256 entries are rearranged from the ramp file in 8-colour runs: each row of 32
-			// takes two runs of 8 and then 16 further colours, with wtf2 stepping back and forth
+			// takes two runs of 8 and then 16 further colours, with RampByte stepping back and forth
 			// to swap the middle runs.
-			long wtf2 = 64;
+			long RampByte = 64;
 			for (int i = 0; i < 7; ++i)
 			{
 				for (int j = 0; j < 8; ++j)
 				{
-					FinalFile[DXStart + 0] = ColorMap[54 + wtf2 + 2]; // R
-					FinalFile[DXStart + 1] = ColorMap[54 + wtf2 + 1]; // G
-					FinalFile[DXStart + 2] = ColorMap[54 + wtf2 + 0]; // B
+					FinalFile[DXStart + 0] = ColorMap[54 + RampByte + 2]; // R
+					FinalFile[DXStart + 1] = ColorMap[54 + RampByte + 1]; // G
+					FinalFile[DXStart + 2] = ColorMap[54 + RampByte + 0]; // B
 					FinalFile[DXStart + 3] = 128; // A
-					wtf += 4;
+					ColorByte += 4;
 					DXStart += 4;
-					wtf2 += 4;
+					RampByte += 4;
 				}
-				wtf2 -= 64;
+				RampByte -= 64;
 				for (int j = 0; j < 8; ++j)
 				{
-					FinalFile[DXStart + 0] = ColorMap[54 + wtf2 + 2]; // R
-					FinalFile[DXStart + 1] = ColorMap[54 + wtf2 + 1]; // G
-					FinalFile[DXStart + 2] = ColorMap[54 + wtf2 + 0]; // B
+					FinalFile[DXStart + 0] = ColorMap[54 + RampByte + 2]; // R
+					FinalFile[DXStart + 1] = ColorMap[54 + RampByte + 1]; // G
+					FinalFile[DXStart + 2] = ColorMap[54 + RampByte + 0]; // B
 					FinalFile[DXStart + 3] = 128; // A
-					wtf += 4;
+					ColorByte += 4;
 					DXStart += 4;
-					wtf2 += 4;
+					RampByte += 4;
 				}
-				wtf2 += 32;
+				RampByte += 32;
 				for (int j = 0; j < 16; ++j)
 				{
-					FinalFile[DXStart + 0] = ColorMap[54 + wtf2 + 2]; // R
-					FinalFile[DXStart + 1] = ColorMap[54 + wtf2 + 1]; // G
-					FinalFile[DXStart + 2] = ColorMap[54 + wtf2 + 0]; // B
+					FinalFile[DXStart + 0] = ColorMap[54 + RampByte + 2]; // R
+					FinalFile[DXStart + 1] = ColorMap[54 + RampByte + 1]; // G
+					FinalFile[DXStart + 2] = ColorMap[54 + RampByte + 0]; // B
 					FinalFile[DXStart + 3] = 128; // A
-					wtf += 4;
+					ColorByte += 4;
 					DXStart += 4;
-					wtf2 += 4;
+					RampByte += 4;
 				}
-				wtf2 += 32;
+				RampByte += 32;
 			}
 
 			for (int i = 0; i < 8; i++)
 			{
-				FinalFile[DXStart + 0] = ColorMap[54 + wtf2 + 2]; // R
-				FinalFile[DXStart + 1] = ColorMap[54 + wtf2 + 1]; // G
-				FinalFile[DXStart + 2] = ColorMap[54 + wtf2 + 0]; // B
+				FinalFile[DXStart + 0] = ColorMap[54 + RampByte + 2]; // R
+				FinalFile[DXStart + 1] = ColorMap[54 + RampByte + 1]; // G
+				FinalFile[DXStart + 2] = ColorMap[54 + RampByte + 0]; // B
 				FinalFile[DXStart + 3] = 128; // A
-				wtf += 4;
+				ColorByte += 4;
 				DXStart += 4;
-				wtf2 += 4;
+				RampByte += 4;
 			}
 
-			wtf2 -= 64;
+			RampByte -= 64;
 			for (int i = 0; i < 8; i++)
 			{
-				FinalFile[DXStart + 0] = ColorMap[54 + wtf2 + 2]; // R
-				FinalFile[DXStart + 1] = ColorMap[54 + wtf2 + 1]; // G
-				FinalFile[DXStart + 2] = ColorMap[54 + wtf2 + 0]; // B
+				FinalFile[DXStart + 0] = ColorMap[54 + RampByte + 2]; // R
+				FinalFile[DXStart + 1] = ColorMap[54 + RampByte + 1]; // G
+				FinalFile[DXStart + 2] = ColorMap[54 + RampByte + 0]; // B
 				FinalFile[DXStart + 3] = 128; // A
-				wtf += 4;
+				ColorByte += 4;
 				DXStart += 4;
-				wtf2 += 4;
+				RampByte += 4;
 			}
 
 			for (int i = 0; i < 8; i++)
 			{
-				FinalFile[DXStart + 0] = ColorMap[54 + wtf + 2]; // R
-				FinalFile[DXStart + 1] = ColorMap[54 + wtf + 1]; // G
-				FinalFile[DXStart + 2] = ColorMap[54 + wtf + 0]; // B
+				FinalFile[DXStart + 0] = ColorMap[54 + ColorByte + 2]; // R
+				FinalFile[DXStart + 1] = ColorMap[54 + ColorByte + 1]; // G
+				FinalFile[DXStart + 2] = ColorMap[54 + ColorByte + 0]; // B
 				FinalFile[DXStart + 3] = 128; // A
-				wtf += 4;
+				ColorByte += 4;
 				DXStart += 4;
 			}
 
 			Array.Copy(PlantillaQRS, 96, FinalFile, DXStart, 32);
 			DXStart += 32;
 
-			var uknvar98 = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + TempUknValue;
-			Array.Copy(HangingFile, uknvar98, FinalFile, DXStart, FinalFile.Length - DXStart);
+			var PaletteEnd = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize;
+			Array.Copy(HangingFile, PaletteEnd, FinalFile, DXStart, FinalFile.Length - DXStart);
 			#endregion
 
 			File.WriteAllBytes(OpenedTempFile, FinalFile); // Guarda los datos antes de volver a cargar el menu
@@ -901,7 +901,7 @@ namespace Packing_Tool
 			int QPointer = ImageList.SelectedIndex + 1;
 			int Temp64xValue = QPointer * 64;
 
-			int First64BytesPointingToWTF = 0;
+			int NextTextureBase = 0;
 			int TempSpot = (offsetdata + BaseChunkSize + Temp64xValue) - TempImage64Size;
 			int Offset2 = offsetdata + BaseChunkSize + Temp64xValue; // This is offset for the Referenced Image
 
@@ -945,9 +945,9 @@ namespace Packing_Tool
 			Array.Copy(bloque, 0, FinalFile, Offset2 + 16, 4);
 			if (EmptyMdl == false)
 			{
-				First64BytesPointingToWTF = C.GetIntFrom4Bytes(TempSpot + 16, HangingFile) + C.GetIntFrom4Bytes(TempSpot + 32, HangingFile);
+				NextTextureBase = C.GetIntFrom4Bytes(TempSpot + 16, HangingFile) + C.GetIntFrom4Bytes(TempSpot + 32, HangingFile);
 			}
-			bloque = C.IntToByteArray(First64BytesPointingToWTF);
+			bloque = C.IntToByteArray(NextTextureBase);
 			Array.Copy(bloque, 0, FinalFile, Offset2 + 32, 4);
 
 			if (EmptyMdl == false)
@@ -1090,8 +1090,8 @@ namespace Packing_Tool
 
 			if (EmptyMdl == false)
 			{
-				var uknvar98 = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize;
-				Array.Copy(HangingFile, uknvar98, FinalFile, DXStart, FinalFile.Length - DXStart);
+				var PaletteEnd = ImagesDBT[ImageList.SelectedIndex].Offset_Palette + PaletteSize;
+				Array.Copy(HangingFile, PaletteEnd, FinalFile, DXStart, FinalFile.Length - DXStart);
 			}
 
 			File.WriteAllBytes(OpenedTempFile, FinalFile); // Guarda los datos antes de volver a cargar el menu
