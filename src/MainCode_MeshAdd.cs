@@ -20,14 +20,14 @@ namespace Packing_Tool
 			if (opnDlg.ShowDialog() == DialogResult.OK)
 			{
 				//Header de modelo básico
-				int anadirInt = 64;
+				int BasicHeaderSize = 64;
 
-				int int1 = 0;
-				int int2 = 0;
-				int int3 = 0;
-				int int4 = 0;
-				int int5 = 0;
-				int int6 = 0;
+				int TypeHeaderSize = 0;
+				int NewPartSize = 0;
+				int NewMeshSize = 0;
+				int CopiedSize = 0;
+				int MeshesSize = 0;
+				int WriteIndex = 0;
 
 				int indexInicial = GetModelStartIndex(SelectedModel);
 
@@ -37,44 +37,44 @@ namespace Packing_Tool
 
 				for (int i = 0; i < this.ListaIndividuales.Items.Count; i++)
 				{
-					int5 += this.ListaPartes3D[SelectedModel].MeshList[i].MeshArray.Length;
+					MeshesSize += this.ListaPartes3D[SelectedModel].MeshList[i].MeshArray.Length;
 				}
 
-				int3 = meshSelected.Length;
+				NewMeshSize = meshSelected.Length;
 
 				switch (typeModel)
 				{
 					case "BT1Model":
-						int1 = 184;
+						TypeHeaderSize = 184;
 						break;
 
 					case "ExtraFace":
-						anadirInt = 0;
-						int1 = 8;
+						BasicHeaderSize = 0;
+						TypeHeaderSize = 8;
 						break;
 
 					default:
-						int1 = 40;
+						TypeHeaderSize = 40;
 						break;
 				}
 
 				// New part size is the basic header, the type header, the existing meshes and the
 				// new mesh. For example, a default part with 1000 bytes of meshes plus a 200-byte
 				// mesh gives 64+40+1200 = 1304.
-				int2 = anadirInt + int1 + (int5 + int3);
+				NewPartSize = BasicHeaderSize + TypeHeaderSize + (MeshesSize + NewMeshSize);
 
-				int4 = anadirInt + int1 + int5;
+				CopiedSize = BasicHeaderSize + TypeHeaderSize + MeshesSize;
 				// With no meshes, only the 64-byte basic header is copied and the type header is
 				// left as zeros.
-				if (this.ListaIndividuales.Items.Count <= 0) { int4 = anadirInt; }
+				if (this.ListaIndividuales.Items.Count <= 0) { CopiedSize = BasicHeaderSize; }
 
-				byte[] parteArchivoOriginalB = new byte[int2];
+				byte[] parteArchivoOriginalB = new byte[NewPartSize];
 
 				//Sustracción de header de último modelo
-				for (int i = 0; i < int4; i++)
+				for (int i = 0; i < CopiedSize; i++)
 				{
-					parteArchivoOriginalB[int6] = parteArchivoOriginalA[i];
-					int6++;
+					parteArchivoOriginalB[WriteIndex] = parteArchivoOriginalA[i];
+					WriteIndex++;
 				}
 
 				//Si el primer modelo no tiene mesh
@@ -83,14 +83,14 @@ namespace Packing_Tool
 					// A part that had no meshes gets this byte set and the type header skipped, so the
 					// new mesh lands after the blank type header.
 					parteArchivoOriginalB[99] = 0x60;
-					int6 += int1;
+					WriteIndex += TypeHeaderSize;
 				}
 
 				//Introducción de nuevos datos que reemplazan al original
 				for (int i = 0; i < meshSelected.Length; i++)
 				{
-					parteArchivoOriginalB[int6] = meshSelected[i];
-					int6++;
+					parteArchivoOriginalB[WriteIndex] = meshSelected[i];
+					WriteIndex++;
 				}
 
 				//He de aceptar que ahora es más fácil introducir los datos a través de un nuevo archivo temporal
@@ -141,33 +141,33 @@ namespace Packing_Tool
 
 				this.ListaPartes3D[SelectedModel].SetParte(parteArchivoOriginalB);
 
-				// gg1 is how much the part grew. The rest of the file shifts by this amount, and
+				// Growth is how much the part grew. The rest of the file shifts by this amount, and
 				// FixSkirtIndex is told the same delta.
-				int gg1 = parteArchivoOriginalB.Length - parteArchivoOriginalA.Length;
+				int Growth = parteArchivoOriginalB.Length - parteArchivoOriginalA.Length;
 
-				byte[] yy = new byte[archivoOriginal.Length + gg1];
+				byte[] NewFile = new byte[archivoOriginal.Length + Growth];
 				int j = 0;
 				for (int i = 0; i < indexInicial; i++)
 				{
-					yy[i] = archivoOriginal[i];
+					NewFile[i] = archivoOriginal[i];
 					j++;
 				}
 				//Introducción de nuevos datos que reemplazan al original
 				for (int i = 0; i < parteArchivoOriginalB.Length; i++)
 				{
-					yy[indexInicial + i] = parteArchivoOriginalB[i];
+					NewFile[indexInicial + i] = parteArchivoOriginalB[i];
 					j++;
 				}
-				int hh1 = indexInicial + parteArchivoOriginalA.Length;
-				for (int i = 0; i < archivoOriginal.Length - hh1; i++)
+				int RestStart = indexInicial + parteArchivoOriginalA.Length;
+				for (int i = 0; i < archivoOriginal.Length - RestStart; i++)
 				{
-					yy[j + i] = archivoOriginal[hh1 + i];
+					NewFile[j + i] = archivoOriginal[RestStart + i];
 				}
 
-				File.WriteAllBytes(this.OpenedTempFile, yy);
+				File.WriteAllBytes(this.OpenedTempFile, NewFile);
 				// Runs after the file is written so later offsets are fixed against the new
 				// layout.
-				FixSkirtIndex("Añadir", (yy.Length - archivoOriginal.Length));
+				FixSkirtIndex("Añadir", (NewFile.Length - archivoOriginal.Length));
 				this.pmdlFile(this.typeModel);
 			}
 		}

@@ -35,15 +35,15 @@ namespace Packing_Tool
 				}
 				
 				//Header de modelo básico
-				int xx2 = 64;
+				int BasicHeaderSize = 64;
 
-				int int1 = 0;
-				int int2 = 0;
-				int int3 = 0;
-				int int4 = 0;
-				int int5 = 0;
-				int int6 = 0;
-				int int7 = 0;
+				int TypeHeaderSize = 0;
+				int NewPartSize = 0;
+				int CopiedSize = 0;
+				int NewMeshSize = 0;
+				int MeshesSize = 0;
+				int ReadIndex = 0;
+				int WriteIndex = 0;
 
 				int indexInicial = GetModelStartIndex(SelectedModel);
 
@@ -52,55 +52,55 @@ namespace Packing_Tool
 
 				for (int i = 0; i < this.ListaIndividuales.Items.Count; i++)
 				{
-					int5 += this.ListaPartes3D[SelectedModel].MeshList[i].MeshArray.Length;
+					MeshesSize += this.ListaPartes3D[SelectedModel].MeshList[i].MeshArray.Length;
 				}
 
-				int4 = archPack.Length;
+				NewMeshSize = archPack.Length;
 
 				switch (typeModel)
 				{
 					case "BT1Model":
-						int1 = 184;
+						TypeHeaderSize = 184;
 						break;
 
 					case "ExtraFace":
-						xx2 = 0;
-						int1 = 8;
+						BasicHeaderSize = 0;
+						TypeHeaderSize = 8;
 						break;
 
 					default:
-						int1 = 40;
+						TypeHeaderSize = 40;
 						break;
 				}
 
-				int2 = xx2 + int1 + (int5 + int4);
+				NewPartSize = BasicHeaderSize + TypeHeaderSize + (MeshesSize + NewMeshSize);
 				
 				// With no meshes only the basic header is kept; the blank type header is added
 				// below.
-				int3 = xx2 + int1 + int5;
-				if (this.ListaIndividuales.Items.Count <= 0) { int3 = xx2; }
+				CopiedSize = BasicHeaderSize + TypeHeaderSize + MeshesSize;
+				if (this.ListaIndividuales.Items.Count <= 0) { CopiedSize = BasicHeaderSize; }
 
-				byte[] parteArchivoOriginalB = new byte[int2];
+				byte[] parteArchivoOriginalB = new byte[NewPartSize];
 
 				//Sustracción de header de último modelo
-				for (int i = 0; i < int3; i++)
+				for (int i = 0; i < CopiedSize; i++)
 				{
-					parteArchivoOriginalB[int7] = parteArchivoOriginalA[int6 + i];
-					int7++;
+					parteArchivoOriginalB[WriteIndex] = parteArchivoOriginalA[ReadIndex + i];
+					WriteIndex++;
 				}
 
 				//Si el primer modelo no tiene mesh
 				if (this.ListaIndividuales.Items.Count <= 0)
 				{
 					parteArchivoOriginalB[99] = 0x60;
-					int7 += int1;
+					WriteIndex += TypeHeaderSize;
 				}
 
 				//Introducción de nuevos datos que reemplazan al original
 				for (int i = 0; i < archPack.Length; i++)
 				{
-					parteArchivoOriginalB[int7] = archPack[i];
-					int7++;
+					parteArchivoOriginalB[WriteIndex] = archPack[i];
+					WriteIndex++;
 				}
 
 				//He de aceptar que ahora es más fácil introducir los datos a través de un nuevo archivo temporal
@@ -146,31 +146,31 @@ namespace Packing_Tool
 
 				this.ListaPartes3D[SelectedModel].SetParte(parteArchivoOriginalB);
 
-				int gg1 = parteArchivoOriginalB.Length - parteArchivoOriginalA.Length;
+				int Growth = parteArchivoOriginalB.Length - parteArchivoOriginalA.Length;
 
-				byte[] yy = new byte[archOriginalA.Length + gg1];
+				byte[] NewFile = new byte[archOriginalA.Length + Growth];
 				int j = 0;
 				for (int i = 0; i < indexInicial; i++)
 				{
-					yy[i] = archOriginalA[i];
+					NewFile[i] = archOriginalA[i];
 					j++;
 				}
 				//Introducción de nuevos datos que reemplazan al original
 				for (int i = 0; i < parteArchivoOriginalB.Length; i++)
 				{
-					yy[indexInicial + i] = parteArchivoOriginalB[i];
+					NewFile[indexInicial + i] = parteArchivoOriginalB[i];
 					j++;
 				}
-				int hh1 = indexInicial + parteArchivoOriginalA.Length;
-				for (int i = 0; i < archOriginalA.Length - hh1; i++)
+				int RestStart = indexInicial + parteArchivoOriginalA.Length;
+				for (int i = 0; i < archOriginalA.Length - RestStart; i++)
 				{
-					yy[j + i] = archOriginalA[hh1 + i];
+					NewFile[j + i] = archOriginalA[RestStart + i];
 				}
 
-				File.WriteAllBytes(this.OpenedTempFile, yy);
+				File.WriteAllBytes(this.OpenedTempFile, NewFile);
 				// The delta passed on is the growth of the whole file, which equals the growth of
 				// the part.
-				FixSkirtIndex("Añadir", (yy.Length - archOriginalA.Length));
+				FixSkirtIndex("Añadir", (NewFile.Length - archOriginalA.Length));
 				this.pmdlFile(this.typeModel);
 			}
 		}
