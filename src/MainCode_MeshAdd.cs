@@ -118,7 +118,7 @@ namespace Packing_Tool
 					case "ExtraFace":
 						// ExtraFace stores only a 3-byte field in 16-byte units. It counts 96
 						// extra bytes, which the delete and bulk-add paths do not.
-						tmpHex = C.HexToByte(C.IntToHex8((int)(parteArchivoOriginalB.Length + 96) / 16 - 8));
+						tmpHex = C.HexToByte(C.IntToHex8((parteArchivoOriginalB.Length + 96) / 16 - 8));
 						parteArchivoOriginalB[0] = tmpHex[3];
 						parteArchivoOriginalB[1] = tmpHex[2];
 						parteArchivoOriginalB[2] = tmpHex[1];

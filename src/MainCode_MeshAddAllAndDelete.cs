@@ -126,7 +126,7 @@ namespace Packing_Tool
 					case "ExtraFace":
 						// Unlike the single-mesh add, this ExtraFace length does not add 96 bytes
 						// before dividing.
-						tmpHex = C.HexToByte(C.IntToHex8((int)(parteArchivoOriginalB.Length) / 16 - 8));
+						tmpHex = C.HexToByte(C.IntToHex8(parteArchivoOriginalB.Length / 16 - 8));
 						parteArchivoOriginalB[0] = tmpHex[3];
 						parteArchivoOriginalB[1] = tmpHex[2];
 						parteArchivoOriginalB[2] = tmpHex[1];

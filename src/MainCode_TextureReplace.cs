@@ -1449,11 +1449,8 @@ namespace Packing_Tool
             cmdlMMOUT4B = TransformToPS2Order(cmdlMMOUT4B, 128, 128);
 
 
-            byte[] convt2 = new byte[(int)(cmdlMMOUT4.Length / 2)];
-            byte[] convtB2 = new byte[(int)(cmdlMMOUT4.Length / 2)];
-
-            convt2 = ConvertirTextura0XToX(cmdlMMOUT4);
-            convtB2 = ConvertirTextura0XToX(cmdlMMOUT4B);
+            byte[] convt2 = ConvertirTextura0XToX(cmdlMMOUT4);
+            byte[] convtB2 = ConvertirTextura0XToX(cmdlMMOUT4B);
 
             convt2 = Desentrelazar(convt2, convt2.Length);
             convtB2 = Desentrelazar(convtB2, convtB2.Length);
@@ -1462,7 +1459,7 @@ namespace Packing_Tool
             convtB2 = Ordenar128x128(128, 128, convtB2);
 
             //Reparticionamiento para compatibilidad con el modelo (de 8,32x128)
-            byte[] form = new byte[(int)(convt2.Length * 2)];
+            byte[] form = new byte[convt2.Length * 2];
             int cnt2 = 0;
             int cntr = 0;
             // The halves are merged again as 32 rows of 512 bytes, each row being 256 bytes from
