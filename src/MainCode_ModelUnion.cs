@@ -21,7 +21,7 @@ namespace Packing_Tool
 				if(originalBoneID != updatedBoneID)
 				{
 					this.F.UpdateIntInFile(GetModelStartIndex(SelectedModel), 4, this.OpenedTempFile, updatedBoneID, null);
-					this.ListaPartes3D[SelectedModel].Union = Convert.ToInt32(IDAnclajeBox.Text);
+					this.ListaPartes3D[SelectedModel].Union = updatedBoneID;
 					this.pmdlFile(this.typeModel);
 				}
 			}
