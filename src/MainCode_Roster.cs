@@ -292,74 +292,10 @@ namespace Packing_Tool
                 }
 
                 #endregion
-
-                #region End Update
-                Casilla1.EndUpdate();
-                SubCasilla1_1.EndUpdate();
-                SubCasilla1_2.EndUpdate();
-                SubCasilla1_3.EndUpdate();
-                SubCasilla1_4.EndUpdate();
-                SubCasilla1_5.EndUpdate();
-                SubCasilla1_6.EndUpdate();
-
-                Casilla2.EndUpdate();
-                SubCasilla2_1.EndUpdate();
-                SubCasilla2_2.EndUpdate();
-                SubCasilla2_3.EndUpdate();
-                SubCasilla2_4.EndUpdate();
-                SubCasilla2_5.EndUpdate();
-                SubCasilla2_6.EndUpdate();
-
-                Casilla3.EndUpdate();
-                SubCasilla3_1.EndUpdate();
-                SubCasilla3_2.EndUpdate();
-                SubCasilla3_3.EndUpdate();
-                SubCasilla3_4.EndUpdate();
-                SubCasilla3_5.EndUpdate();
-                SubCasilla3_6.EndUpdate();
-
-                Casilla4.EndUpdate();
-                SubCasilla4_1.EndUpdate();
-                SubCasilla4_2.EndUpdate();
-                SubCasilla4_3.EndUpdate();
-                SubCasilla4_4.EndUpdate();
-                SubCasilla4_5.EndUpdate();
-                SubCasilla4_6.EndUpdate();
-
-                Casilla5.EndUpdate();
-                SubCasilla5_1.EndUpdate();
-                SubCasilla5_2.EndUpdate();
-                SubCasilla5_3.EndUpdate();
-                SubCasilla5_4.EndUpdate();
-                SubCasilla5_5.EndUpdate();
-                SubCasilla5_6.EndUpdate();
-
-                Casilla6.EndUpdate();
-                SubCasilla6_1.EndUpdate();
-                SubCasilla6_2.EndUpdate();
-                SubCasilla6_3.EndUpdate();
-                SubCasilla6_4.EndUpdate();
-                SubCasilla6_5.EndUpdate();
-                SubCasilla6_6.EndUpdate();
-
-                Casilla7.EndUpdate();
-                SubCasilla7_1.EndUpdate();
-                SubCasilla7_2.EndUpdate();
-                SubCasilla7_3.EndUpdate();
-                SubCasilla7_4.EndUpdate();
-                SubCasilla7_5.EndUpdate();
-                SubCasilla7_6.EndUpdate();
-                #endregion
             }
             else
             {
                 //Emergency last row has been selected, is not fully read.
-                for (int i = 1; i <= 7; i++)
-                {
-                    (Controles.Find(x => x.Name.Equals("Casilla" + i)) as ComboBox).EndUpdate();
-                    for (int j = 1; j <= 6; j++)
-                        (Controles.Find(x => x.Name.Equals("SubCasilla" + i + "_" + j)) as ComboBox).EndUpdate();
-                }
                 //Back reset fix to avoid a crash
                 RosterFila.SelectedIndex -= 1; //Fix
                 // The selection is moved back first, so the row being removed is no longer the
@@ -367,6 +303,64 @@ namespace Packing_Tool
                 // chosen.
                 RosterFila.Items.RemoveAt(RosterFila.SelectedIndex + 1);
             }
+
+            #region End Update
+            Casilla1.EndUpdate();
+            SubCasilla1_1.EndUpdate();
+            SubCasilla1_2.EndUpdate();
+            SubCasilla1_3.EndUpdate();
+            SubCasilla1_4.EndUpdate();
+            SubCasilla1_5.EndUpdate();
+            SubCasilla1_6.EndUpdate();
+
+            Casilla2.EndUpdate();
+            SubCasilla2_1.EndUpdate();
+            SubCasilla2_2.EndUpdate();
+            SubCasilla2_3.EndUpdate();
+            SubCasilla2_4.EndUpdate();
+            SubCasilla2_5.EndUpdate();
+            SubCasilla2_6.EndUpdate();
+
+            Casilla3.EndUpdate();
+            SubCasilla3_1.EndUpdate();
+            SubCasilla3_2.EndUpdate();
+            SubCasilla3_3.EndUpdate();
+            SubCasilla3_4.EndUpdate();
+            SubCasilla3_5.EndUpdate();
+            SubCasilla3_6.EndUpdate();
+
+            Casilla4.EndUpdate();
+            SubCasilla4_1.EndUpdate();
+            SubCasilla4_2.EndUpdate();
+            SubCasilla4_3.EndUpdate();
+            SubCasilla4_4.EndUpdate();
+            SubCasilla4_5.EndUpdate();
+            SubCasilla4_6.EndUpdate();
+
+            Casilla5.EndUpdate();
+            SubCasilla5_1.EndUpdate();
+            SubCasilla5_2.EndUpdate();
+            SubCasilla5_3.EndUpdate();
+            SubCasilla5_4.EndUpdate();
+            SubCasilla5_5.EndUpdate();
+            SubCasilla5_6.EndUpdate();
+
+            Casilla6.EndUpdate();
+            SubCasilla6_1.EndUpdate();
+            SubCasilla6_2.EndUpdate();
+            SubCasilla6_3.EndUpdate();
+            SubCasilla6_4.EndUpdate();
+            SubCasilla6_5.EndUpdate();
+            SubCasilla6_6.EndUpdate();
+
+            Casilla7.EndUpdate();
+            SubCasilla7_1.EndUpdate();
+            SubCasilla7_2.EndUpdate();
+            SubCasilla7_3.EndUpdate();
+            SubCasilla7_4.EndUpdate();
+            SubCasilla7_5.EndUpdate();
+            SubCasilla7_6.EndUpdate();
+            #endregion
 
         }
         #endregion
