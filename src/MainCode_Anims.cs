@@ -849,17 +849,20 @@ namespace Packing_Tool
                     }
                     else
                     {
+                        AudioSelector.EndUpdate();
                         MessageBox.Show("SCEIVagi Identifier not found", "Missing Magic Identifier", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         return;
                     }
                 }
                 else
                 {
+                    AudioSelector.EndUpdate();
                     MessageBox.Show("SCEIHead Identifier not found", "Missing Magic Identifier", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
             catch (Exception)
             {
+                AudioSelector.EndUpdate();
                 MessageBox.Show("There is something wrong with the file", "Wrong Data", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }

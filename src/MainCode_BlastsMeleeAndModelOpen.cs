@@ -891,15 +891,16 @@ namespace Packing_Tool
         {
             Control asd = sender as Control;
             string name = asd.Name;
-            // The multiplier is parsed with the invariant culture, so "1.5" works on every locale.
-            // This parse runs outside the try block.
-            float Multipler = float.Parse(MeleeMultiplyBox.Text, CultureInfo.InvariantCulture);
+            float Multipler;
 
             // A disabled button does nothing.
             if (asd.Enabled == true)
             {
                 try
                 {
+                    // The multiplier is parsed with the invariant culture, so "1.5" works on every
+                    // locale.
+                    Multipler = float.Parse(MeleeMultiplyBox.Text, CultureInfo.InvariantCulture);
                     switch (name)
                     {
                         case "MeleeByte04Btn":

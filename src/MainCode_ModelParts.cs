@@ -232,11 +232,9 @@ namespace Packing_Tool
             {
                 // The Union value of the deleted part is moved to the part before it, so the chain
                 // count stays consistent. It is combined with any count the previous part already
-                // held.
-                if (ListaPartes3D[SelectedModel].Union > 1)
+                // held. The first part has no part before it.
+                if (ListaPartes3D[SelectedModel].Union > 1 && SelectedModel > 0)
                 {
-                    // SelectedModel - 1 is -1 when the first part is selected with Union above 1,
-                    // so this would be out of range.
                     if (ListaPartes3D[SelectedModel - 1].Union == 0)
                     {
                         F.UpdateIntInFile(GetModelStartIndex(SelectedModel - 1), 4, OpenedTempFile, ListaPartes3D[SelectedModel].Union - 1);

@@ -94,9 +94,9 @@ namespace Packing_Tool
                 {
                     VtxOBJTotal += ListaFaces3D[ItemIndex].MeshList[x].Vertices;
                 }
-                // Advances the running vertex offset by the model's stored count before the
+                // Advances the running vertex offset by the group's own vertex count before the
                 // comparison, so later groups stay aligned even when this one is rejected.
-                vtxCounter += VtxOBJTotal;
+                vtxCounter += Test.Count;
                 // The OBJ group must hold exactly as many "v " lines as all meshes of the model
                 // together. Otherwise nothing is written and a message names the part.
                 if (Test.Count == VtxOBJTotal)
@@ -216,9 +216,10 @@ namespace Packing_Tool
                     }
                 }
 
-                // Only this one mesh's vertex count is compared and added to vtxCounter.
+                // Only this one mesh's vertex count is compared; the object's own count is added
+                // to vtxCounter.
                 VtxOBJTotal += ListaFaces3D[ItemIndex].MeshList[PartCounter].Vertices;
-                vtxCounter += VtxOBJTotal;
+                vtxCounter += Test.Count;
                 if (Test.Count == VtxOBJTotal)
                 {
                     int[] VTIndex = new int[Test.Count];
@@ -529,13 +530,14 @@ namespace Packing_Tool
                                                 string[] Vertex = tempLine.Split(' ')[1 + o].Split('/');
                                                 //Vertex Position
                                                 Info[0 + (o * 3)] = (Int32.Parse(Vertex[0]) - 1);
-                                                // Full "p/t/n" corners are handled here. Any other
-                                                // form stores the position index, without the
-                                                // 1-based offset, as the UV and normal index too.
+                                                // Full "p/t/n" and "p//n" corners are handled here;
+                                                // a missing UV is stored as -1. Any other form
+                                                // stores the position index, without the 1-based
+                                                // offset, as the UV and normal index too.
                                                 if (Vertex.Length == 3)
                                                 {
                                                     //UV Coordinates
-                                                    Info[1 + (o * 3)] = (Int32.Parse(Vertex[1]) - 1);
+                                                    Info[1 + (o * 3)] = ((Vertex[1] == "" ? 0 : Int32.Parse(Vertex[1])) - 1);
                                                     //Vertex Normals
                                                     Info[2 + (o * 3)] = (Int32.Parse(Vertex[2]) - 1);
                                                 }
@@ -558,9 +560,9 @@ namespace Packing_Tool
                                         //New Group Found
                                         else if (tempLine.Contains("g "))
                                         {
-                                            // A group is only closed when the next "g " line is
-                                            // read. That new line then becomes the name of the
-                                            // next group.
+                                            // A group is closed when the next "g " line is read
+                                            // or the file ends. That new line then becomes the
+                                            // name of the next group.
                                             Obj_Data[1] = Vert_IDs;
                                             Obj_Data[3] = temp_VtxCount;
                                             objectData.Add(Obj_Data);
@@ -572,7 +574,14 @@ namespace Packing_Tool
                                     }
                                     //Finished Reading Object File
                                     if (inputFile.EndOfStream)
+                                    {
+                                        // The last group ends with the file, so it is stored
+                                        // here.
+                                        Obj_Data[1] = Vert_IDs;
+                                        Obj_Data[3] = temp_VtxCount;
+                                        objectData.Add(Obj_Data);
                                         break;
+                                    }
                                 }
 
                                 if (!nextGroup)
@@ -599,7 +608,7 @@ namespace Packing_Tool
 
         /// <summary>
         /// Writes one mesh's positions and UVs from the text lists into its mesh array, starting at
-        /// entry counter of VertexDataList. The text entries are negated in place, so the same
+        /// entry counter of VertexDataList. The position entries are negated in place, so the same
         /// strings must not be processed twice.
         /// </summary>
         private void FillVertexDATA(List<Model3D> _List, int Item, int j, int counter, System.Collections.Generic.List<string[]> VertexDataList, System.Collections.Generic.List<string[]> VNList, System.Collections.Generic.List<string[]> VTList, int[] VTIndex, int[] VNIndex, string TexID)
@@ -614,11 +623,11 @@ namespace Packing_Tool
                 Array.Copy(C.StringFloatToByte(VertexDataList[counter + k][1]), 0, ArrayFile, 88 + (48 * k) + 0, 4);
                 Array.Copy(C.StringFloatToByte(VertexDataList[counter + k][2]), 0, ArrayFile, 88 + (48 * k) + 4, 4);
                 Array.Copy(C.StringFloatToByte(VertexDataList[counter + k][3]), 0, ArrayFile, 88 + (48 * k) + 8, 4);
-                // UVs are found through VTIndex, so one UV line shared by several vertices is
-                // negated once for each vertex that uses it.
-                VTList[VTIndex[counter + k]][2] = (C.ByteToFloat(C.StringFloatToByte(VTList[VTIndex[counter + k]][2]), 0) * -1).ToString("0.000000", System.Globalization.CultureInfo.InvariantCulture);
+                // UVs are found through VTIndex, so one UV line may be shared by several vertices;
+                // its V is negated for each of them without being stored back.
+                string V = (C.ByteToFloat(C.StringFloatToByte(VTList[VTIndex[counter + k]][2]), 0) * -1).ToString("0.000000", System.Globalization.CultureInfo.InvariantCulture);
                 Array.Copy(C.StringFloatToByte(VTList[VTIndex[counter + k]][1]), 0, ArrayFile, 88 + (48 * k) + 32, 4);
-                Array.Copy(C.StringFloatToByte(VTList[VTIndex[counter + k]][2]), 0, ArrayFile, 88 + (48 * k) + 36, 4);
+                Array.Copy(C.StringFloatToByte(V), 0, ArrayFile, 88 + (48 * k) + 36, 4);
             }
             // An empty TexID leaves the texture ID bytes unchanged.
             if (TexID != "")
@@ -764,7 +773,7 @@ namespace Packing_Tool
                     byte[] DataView = Mesh_Data.MeshArray;
                     line = "usemtl " + Mesh_Data.Material;
                     NewModel.WriteLine(line);
-                    line = "o " + ListaFaces3D[ModelSelected].BoneID.ToString("000") + ". " + PartT + "_" + (p + 1);
+                    line = "o " + ListaFaces3D[ModelSelected].BoneID.ToString("000") + ". " + PartT + (ModelSelected + 1) + "_" + (p + 1);
                     NewModel.WriteLine(line);
                     int vertCount = Mesh_Data.Vertices;
                     float[] All_Vert_X = Mesh_Data.Vertices_X;

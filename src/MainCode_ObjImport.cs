@@ -255,7 +255,7 @@ namespace Packing_Tool
                                     // Each sub-entry starts at the offset stored in this entry
                                     // (times 4), plus 12. Each copy overwrites 20 bytes, and
                                     // sub-entries are 0x20 bytes apart.
-                                    int offsetAux3 = ((4 * C.GetIntFrom4Bytes((offsetAux2 + 4), currentFile)) + 12);
+                                    int offsetAux3 = ((4 * C.GetIntFrom4Bytes((offsetAux2 + (o * 8) + 4), currentFile)) + 12);
                                     for (int p = 0; p < HeaderCount; p++)
                                     {
                                         Array.Copy(PostPMatrix, 0, currentFile, offsetAux3, PostPMatrix.Length);
@@ -324,6 +324,9 @@ namespace Packing_Tool
                     n = AllNodes.Count;
                 }
             }
+            // A bone always takes three OBJ vertices, so the global vertex counter moves on by 3,
+            // also when no part matches the group.
+            vtxCounter += 3;
             if (aux <= ListaPartes3D.Count && aux != -1)
             {
                 for (int w = (i + 1); w < objFile.Length; w++)
@@ -342,9 +345,6 @@ namespace Packing_Tool
                         continue;
                     }
                 }
-                // A bone always takes three OBJ vertices, so the global vertex counter moves on by
-                // 3.
-                vtxCounter += 3;
                 byte[] Hex_data = ListaPartes3D[aux].Bone;
                 if (VTList.Count >= 2)
                 {
@@ -378,8 +378,8 @@ namespace Packing_Tool
                     }
                     ListaPartes3D[aux].SetBone(Hex_data);
                 }
+                F.UpdateBytesInFile(OpenedTempFile, ListaPartes3D[aux].ModelArray, GetModelStartIndex(aux));
             }
-            F.UpdateBytesInFile(OpenedTempFile, ListaPartes3D[aux].ModelArray, GetModelStartIndex(aux));
             return i;
         }
 
@@ -461,9 +461,9 @@ namespace Packing_Tool
                 {
                     VerticeCount += ListaPartes3D[aux].MeshList[q].Vertices;
                 }
-                // The counter advances by the model's own count even when the OBJ group size
-                // differs, so later groups keep their numbering.
-                vtxCounter += VerticeCount;
+                // The counter advances by the group's own vertex count even when it differs from
+                // the model's, so later groups keep their numbering.
+                vtxCounter += VXList.Count;
                 if (VXList.Count == VerticeCount)
                 {
                     int[] orderVT = new int[VXList.Count];
@@ -587,7 +587,7 @@ namespace Packing_Tool
                     }
                 }
                 VerticeCount += ListaPartes3D[aux].MeshList[aux2].Vertices;
-                vtxCounter += VerticeCount;
+                vtxCounter += VXList.Count;
                 if (VXList.Count == VerticeCount)
                 {
                     int[] orderVT = new int[VXList.Count];
@@ -708,12 +708,11 @@ namespace Packing_Tool
                 VXdata[33] = auxTable[1];
                 VXdata[34] = auxTable[2];
                 VXdata[35] = auxTable[3];
-                // The V coordinate is negated like the position Y and Z. The negated text is also
-                // stored back into VTList, so a second use of the same UV entry flips it back.
+                // The V coordinate is negated like the position Y and Z. The negated text is not
+                // stored back into VTList, so a second use of the same UV entry is negated alike.
                 auxFloat = C.ByteToFloat(C.StringFloatToByte(VTList[orderVT[VTposition]][2]), 0);
                 auxFloat *= -1;
-                VTList[orderVT[VTposition]][2] = auxFloat.ToString("0.000000", CultureInfo.InvariantCulture);
-                auxTable = C.StringFloatToByte(VTList[orderVT[VTposition]][2]);
+                auxTable = C.StringFloatToByte(auxFloat.ToString("0.000000", CultureInfo.InvariantCulture));
                 VXdata[36] = auxTable[0];
                 VXdata[37] = auxTable[1];
                 VXdata[38] = auxTable[2];
@@ -864,8 +863,7 @@ namespace Packing_Tool
                 VXdata[35] = auxTable[3];
                 auxFloat = C.ByteToFloat(C.StringFloatToByte(VTList[orderVT[VXSkirt]][2]), 0);
                 auxFloat *= -1;
-                VTList[orderVT[VXSkirt]][2] = auxFloat.ToString("0.000000", CultureInfo.InvariantCulture);
-                auxTable = C.StringFloatToByte(VTList[orderVT[VXSkirt]][2]);
+                auxTable = C.StringFloatToByte(auxFloat.ToString("0.000000", CultureInfo.InvariantCulture));
                 VXdata[36] = auxTable[0];
                 VXdata[37] = auxTable[1];
                 VXdata[38] = auxTable[2];

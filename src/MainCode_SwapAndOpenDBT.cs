@@ -419,8 +419,8 @@ namespace Packing_Tool
             DBT_UnionBox.Enabled = true;
             DBT_NumberBox.Enabled = true;
 
-            // Clears old entries before reading the file. The "Blank File" early return below
-            // leaves ImageList inside BeginUpdate without a matching EndUpdate.
+            // Clears old entries before reading the file. Every early return below ends the
+            // ImageList update first.
             ImagesDBT.RemoveRange(0, ImagesDBT.Count);
             ImageList.BeginUpdate();
             ImageList.Items.Clear();
@@ -428,6 +428,7 @@ namespace Packing_Tool
             byte[] fileInBytes = File.ReadAllBytes(OpenedTempFile);
             if (fileInBytes.Length <= 64)
             {
+                ImageList.EndUpdate();
                 System.Windows.Forms.MessageBox.Show("The file doesn't contain any image", "Blank File", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 return;
             }
@@ -562,11 +563,13 @@ namespace Packing_Tool
                     }
                     catch (Exception e) when (e.Message == "Invalid Texture Resolution")
                     {
+                        ImageList.EndUpdate();
                         System.Windows.Forms.MessageBox.Show("The Image: " + (i + 1) + " has a wrong image resolution.\nPlease rebuild your dbt file.", "Wrong Data Found", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         return;
                     }
                     catch (Exception e)
                     {
+                        ImageList.EndUpdate();
                         System.Windows.Forms.MessageBox.Show("The Image: " + (i + 1) + " has wrong data.\nPlease rebuild your dbt file.", "Wrong Data Found", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         return;
                     }
@@ -654,8 +657,9 @@ namespace Packing_Tool
                 }
             }else if(fileType == "map")
             {
-                // Same totals for maps, but measured from the image table start read at 0x54.
-                int imageLength = C.GetIntFrom4Bytes(0x54, fileInBytes) * 4;
+                // Same totals for maps, but measured from the image table start, read from 0x58
+                // or 0x54 as when the table was found above.
+                int imageLength = C.GetIntFrom4Bytes((fileInBytes[0] == 9 || fileInBytes[0] == 0x10) ? 0x58 : 0x54, fileInBytes) * 4;
                 int originalImageLength = C.GetIntFrom4Bytes(imageLength + 64, fileInBytes);
                 int originalWriteLength = C.GetIntFrom4Bytes(imageLength + 68, fileInBytes);
                 for (int i = 0; i < ImageList.Items.Count; i++)
@@ -669,7 +673,7 @@ namespace Packing_Tool
             // Check if any scrolled index where selected before the loading
             if (ImageList.Items.Count != 0 && (SelectedTexture < ImageList.Items.Count && SelectedTexture > -1))
                 ImageList.SelectedIndex = SelectedTexture;
-            else
+            else if (ImageList.Items.Count != 0)
                 ImageList.SelectedIndex = 0;
             // Get number of textures
             NumeroDeTexturas = ImageCount;

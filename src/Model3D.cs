@@ -17,6 +17,7 @@ namespace Packing_Tool
         private int Anclaje;
         private bool Reflection;
         private string SourceFile;
+        private string Type;
 
         private List<int> IndvStartOffset = new List<int>();
         private List<int> ParentBones = new List<int>();
@@ -33,6 +34,7 @@ namespace Packing_Tool
             this.ID = ID;
             this.Anclaje = Anclaje;
             this.Reflection = Reflection;
+            this.Type = Type;
 
             switch (Type)
             {
@@ -260,17 +262,18 @@ namespace Packing_Tool
                 }
             }
 
-            // Standalone files store no vertex total, so it is written only for part layouts.
+            // Standalone files store no vertex total, so it is written only for part layouts, and
+            // PCKModel keeps its original value as in the constructor.
             if(MeshStartOffset != 0x08)
             {
                 byte[] Vertex = C.IntToByteArray(this.TotalVertexAmount);
-                if (MeshStartOffset == 0xF8)
+                if (Type == "BT1Model")
                 {
                     Parte3D[0x0C] = Vertex[0x00];
                     Parte3D[0x0D] = Vertex[0x01];
                 }
 
-                else
+                else if (Type != "PCKModel")
                 {
                     Parte3D[0x08] = Vertex[0x00];
                     Parte3D[0x09] = Vertex[0x01];
