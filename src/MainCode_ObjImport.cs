@@ -668,7 +668,8 @@ namespace Packing_Tool
                     continue;
                 }
             }
-            verticeCount = ListaSkirts[0].Vertices;
+            // The counter moves on by the group's own vertex count, as for the other groups.
+            verticeCount = VXList.Count;
             vtxCounter += verticeCount;
             int[] orderVT = new int[VXList.Count];
             int[] orderVND = new int[VXList.Count];
@@ -792,8 +793,8 @@ namespace Packing_Tool
                     iVND.Add(val3);
                 }
             }
-            // A skirt object always has three vertices.
-            verticeCount = 3;
+            // A skirt object has three vertices, and the counter moves on by those the object holds.
+            verticeCount = VXList.Count;
             vtxCounter += verticeCount;
             int[] orderVT = new int[VXList.Count];
             int[] orderVND = new int[VXList.Count];
