@@ -172,6 +172,9 @@ namespace Packing_Tool.Tests
             var m = Open(path);
             try
             {
+                // An empty multiplier is reported and changes nothing.
+                Click(m, "MeleeByte0ABtn");
+                Assert.Equal("Something went wrong", Harness.Messages.Last());
                 SetText(m, "MeleeMultiplyBox", "1.5");
                 Click(m, "MeleeByte0ABtn");
                 Save(m);

@@ -97,12 +97,19 @@ namespace Packing_Tool.Tests
         }
 
         /// <summary>A map whose DBT starts at 0x60, given in words at 0x54.</summary>
-        static byte[] Map(MainCode m)
+        static byte[] Map(MainCode m) => Map(m, 1);
+
+        /// <summary>A map of this type; type 9 gives the DBT start at 0x58 and another table's at 0x54.</summary>
+        static byte[] Map(MainCode m, byte type)
         {
             byte[] f = Dbt(m, 0x80, 4, 0);
-            f[0] = 1; BitConverter.GetBytes(0x60 / 4).CopyTo(f, 84); f[0x60] = 2;
+            f[0] = type; BitConverter.GetBytes(0x60 / 4).CopyTo(f, type == 9 ? 0x58 : 0x54); f[0x60] = 2;
+            if (type == 9) BitConverter.GetBytes(0x20 / 4).CopyTo(f, 0x54);
             return f;
         }
+
+        /// <summary>The plain DBT and the type 9 map, with their file names.</summary>
+        static (Func<MainCode, byte[]>, string)[] DbtAndMap9 => new (Func<MainCode, byte[]>, string)[] { (x => Dbt(x, 32, 4, 0), "t.dbt"), (x => Map(x, 9), "00_map_main_data.mdl") };
 
         static (MainCode, string) OpenNew(Func<MainCode, byte[]> make, string name = "t.dbt") => Harness.OpenNew(make, name);
 
@@ -152,13 +159,23 @@ namespace Packing_Tool.Tests
                 return f;
             }, "12_map_water_model.mdl");
             AssertBothImages(water);
-            var (cmdl, _) = OpenNew(m =>
+            Func<MainCode, byte[]> Cmdl(byte count) => m =>
             {
                 byte[] f = Dbt(m, 0x20, 1, 0);
-                f[0] = 1; f[12] = 2; BitConverter.GetBytes(0x20).CopyTo(f, 0x10);
+                f[0] = 1; f[12] = count; BitConverter.GetBytes(0x20).CopyTo(f, 0x10);
                 return f;
-            }, "01_cmdl.mdl");
+            };
+            var (cmdl, _) = OpenNew(Cmdl(2), "01_cmdl.mdl");
             AssertBothImages(cmdl);
+            // A cmdl with no image opens with an empty list.
+            var (empty, _) = OpenNew(Cmdl(0), "01_cmdl.mdl");
+            Assert.Empty(List(empty).Items);
+            // A type 9 map: only the block and palette totals, at 8 and 12 past its table, change.
+            var (map9, path9) = OpenNew(m => Map(m, 9), "00_map_main_data.mdl");
+            AssertBothImages(map9);
+            byte[] f9 = File.ReadAllBytes(path9);
+            BitConverter.GetBytes(3).CopyTo(f9, 0x68); BitConverter.GetBytes(5).CopyTo(f9, 0x6C);
+            Assert.Equal(f9, File.ReadAllBytes(Temp(map9)));
         }
 
         [Fact]
@@ -254,20 +271,23 @@ namespace Packing_Tool.Tests
         [Fact]
         public void ReplaceImage_SameAndOtherSizeComeBackOutTheSameAfterSave()
         {
-            var (m, path) = OpenNew(x => Dbt(x, 32, 4, 0));
-            string dir = Harness.TempDir();
-            byte[] same = Bmp(32, 32, 16, (x, y) => 15 - P4(x, y), C4), other = Bmp(64, 64, 16, (x, y) => (x ^ y) & 15, C4);
-            File.WriteAllBytes(Path.Combine(dir, "same.bmp"), same);
-            File.WriteAllBytes(Path.Combine(dir, "other.bmp"), other);
-            Harness.AnswerNextDialog(Path.Combine(dir, "same.bmp"));
-            Key(m, Keys.Control | Keys.I);
-            Harness.OnUI(() => List(m).SelectedIndex = 1);
-            Harness.AnswerNextDialog(Path.Combine(dir, "other.bmp"));
-            Harness.Call(m, "ImportarImagen", null, null);
-            Harness.Call(m, "QuickSaveFile", null, null);
-            Harness.Open(m, path);
-            Assert.Equal(same.Skip(54), Exported(m, 0));
-            Assert.Equal(other.Skip(54), Exported(m, 1));
+            foreach (var (make, name) in DbtAndMap9)
+            {
+                var (m, path) = OpenNew(make, name);
+                string dir = Harness.TempDir();
+                byte[] same = Bmp(32, 32, 16, (x, y) => 15 - P4(x, y), C4), other = Bmp(64, 64, 16, (x, y) => (x ^ y) & 15, C4);
+                File.WriteAllBytes(Path.Combine(dir, "same.bmp"), same);
+                File.WriteAllBytes(Path.Combine(dir, "other.bmp"), other);
+                Harness.AnswerNextDialog(Path.Combine(dir, "same.bmp"));
+                Key(m, Keys.Control | Keys.I);
+                Harness.OnUI(() => List(m).SelectedIndex = 1);
+                Harness.AnswerNextDialog(Path.Combine(dir, "other.bmp"));
+                Harness.Call(m, "ImportarImagen", null, null);
+                Harness.Call(m, "QuickSaveFile", null, null);
+                Harness.Open(m, path);
+                Assert.Equal(same.Skip(54), Exported(m, 0));
+                Assert.Equal(other.Skip(54), Exported(m, 1));
+            }
         }
 
         [Fact]
@@ -303,7 +323,7 @@ namespace Packing_Tool.Tests
         [Fact]
         public void AddPalette_ShowsImage1InItsColours_AndDeletes()
         {
-            foreach (var (make, name) in new (Func<MainCode, byte[]>, string)[] { (x => Dbt(x, 32, 4, 0), "t.dbt"), (Map, "00_map_main_data.mdl") })
+            foreach (var (make, name) in new (Func<MainCode, byte[]>, string)[] { (x => Dbt(x, 32, 4, 0), "t.dbt"), (Map, "00_map_main_data.mdl"), (x => Map(x, 9), "00_map_main_data.mdl") })
             {
                 var (m, _) = OpenNew(make, name);
                 long before = new FileInfo(Temp(m)).Length;
@@ -339,13 +359,18 @@ namespace Packing_Tool.Tests
         [Fact]
         public void DeleteImage_LeavesTheOtherIntact()
         {
-            var (m, _) = OpenNew(x => Dbt(x, 32, 4, 0));
-            byte[] first = Exported(m, 0);
-            Harness.OnUI(() => List(m).SelectedIndex = 1);
-            Key(m, Keys.Delete);
-            Assert.Single(Images(m));
-            Assert.Equal(first, Exported(m, 0));
-            Assert.Equal(96 + 640 + 192, new FileInfo(Temp(m)).Length);
+            foreach (var (make, name) in DbtAndMap9)
+            {
+                var (m, _) = OpenNew(make, name);
+                long before = new FileInfo(Temp(m)).Length;
+                byte[] first = Exported(m, 0);
+                Harness.OnUI(() => List(m).SelectedIndex = 1);
+                Key(m, Keys.Delete);
+                Assert.Single(Images(m));
+                Assert.Equal(first, Exported(m, 0));
+                // Its 64-byte entry, 16x16 pixels and 256-colour palette are gone.
+                Assert.Equal(before - 64 - 384 - 1152, new FileInfo(Temp(m)).Length);
+            }
         }
 
         [Fact]
@@ -393,6 +418,69 @@ namespace Packing_Tool.Tests
                 return f;
             });
             AssertBothImages(m);
+        }
+
+        [Fact]
+        public void ImportMapObj_PatchWritesTheMatrixIntoTheBlocksOfEveryEntry()
+        {
+            // The count at 0x20 and the table at 0x24 give two entries: 2 blocks at a, 1 at b.
+            int a = 0, b = 0;
+            var (m, _) = OpenNew(x =>
+            {
+                byte[] map = Map(x), f = map.Concat(new byte[16 + 64 + 32]).ToArray();
+                a = map.Length + 16; b = a + 64;
+                int[] ints = { 2, map.Length / 4, 2, a / 4, 1, b / 4 }, at = { 0x20, 0x24, map.Length, map.Length + 4, map.Length + 8, map.Length + 12 };
+                for (int i = 0; i < ints.Length; i++) BitConverter.GetBytes(ints[i]).CopyTo(f, at[i]);
+                return f;
+            }, "00_map_main_data.mdl");
+            byte[] expected = File.ReadAllBytes(Temp(m));
+            string obj = Path.Combine(Harness.TempDir(), "t.obj");
+            File.WriteAllText(obj, "# no groups\n");
+            Harness.AnswerNextDialog(obj);
+            Harness.AnswerNextMessage(DialogResult.Yes);
+            Harness.Call(m, "ImportMapObj", null, null);
+            byte[] matrix = { 0x60, 0x8C, 0x5B, 0x46, 0x3A, 0x06, 0x61, 0x43, 0xC0, 0xA0, 0xBA, 0x3F, 0x7F, 0xCC, 0xA2, 0x43, 0x00, 0x00, 0x80, 0x3F };
+            foreach (int at in new[] { a + 12, a + 44, b + 12 }) matrix.CopyTo(expected, at);
+            Assert.Equal(expected, File.ReadAllBytes(Temp(m)));
+        }
+
+        [Fact]
+        public void ImportMapCollisions_ReadsBackTheMapObjExport()
+        {
+            // One collision object after the map: header, one plane, three vertices and one line,
+            // whose values (Y and Z not 0, as the export negates them) are left out when !values.
+            Func<MainCode, byte[]> ColMap(bool values) => x =>
+            {
+                byte[] map = Map(x);
+                int c = map.Length, h = c + 64, planes = h + 32, verts = planes + 32, lines = verts + 48;
+                byte[] f = map.Concat(new byte[lines + 32 - c]).ToArray();
+                void Put(int at, params object[] v) { for (int i = 0; i < v.Length; i++) (v[i] is int n ? BitConverter.GetBytes(n) : BitConverter.GetBytes((float)v[i])).CopyTo(f, at + 4 * i); }
+                Put(56, 1, c / 4); Put(c + 4, h / 4);
+                Put(h, 1, 1, 0, lines / 4, planes / 4, verts / 4);
+                if (values)
+                {
+                    Put(planes + 4, 0, 1, 2, 0.5f, 0.25f, -1f);
+                    for (int i = 0; i < 3; i++) Put(verts + 16 * i, i + 1f, i + 1.5f, -i - 2f);
+                    Put(lines, 1f, 2f, 3f, 4f, 5f, 6f);
+                }
+                return f;
+            };
+            var (m, path) = OpenNew(ColMap(true), "00_map_main_data.mdl");
+            byte[] expected = File.ReadAllBytes(Temp(m));
+            string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "OBJ Models", Path.GetFileName(Path.GetDirectoryName(path)));
+            try
+            {
+                Harness.Call(m, "ExportMapObj", null, null);
+                // The same map without the values takes them back from the export.
+                string blank = Path.Combine(Harness.TempDir(), "00_map_main_data.mdl");
+                File.WriteAllBytes(blank, ColMap(false)(m));
+                Harness.Open(m, blank);
+                Harness.AnswerNextDialog(Path.Combine(dir, Path.GetFileName(dir) + ".obj"));
+                Harness.Call(m, "ImportMapCollisions", null, null);
+                Assert.Equal("Process Completed!", Harness.Messages.Last());
+                Assert.Equal(expected, File.ReadAllBytes(Temp(m)));
+            }
+            finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
         }
 
         [Fact]
