@@ -891,7 +891,6 @@ namespace Packing_Tool
         {
             Control asd = sender as Control;
             string name = asd.Name;
-            float Multipler;
 
             // A disabled button does nothing.
             if (asd.Enabled == true)
@@ -900,7 +899,7 @@ namespace Packing_Tool
                 {
                     // The multiplier is parsed with the invariant culture, so "1.5" works on every
                     // locale.
-                    Multipler = float.Parse(MeleeMultiplyBox.Text, CultureInfo.InvariantCulture);
+                    float Multipler = float.Parse(MeleeMultiplyBox.Text, CultureInfo.InvariantCulture);
                     switch (name)
                     {
                         case "MeleeByte04Btn":

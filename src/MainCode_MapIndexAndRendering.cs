@@ -13,6 +13,15 @@ namespace Packing_Tool
     public partial class MainCode : Form
     {
         /// <summary>
+        /// Byte offset of a map's DBT: the word offset stored at 0x54, or at 0x58 in maps whose
+        /// first byte is 9 or 0x10.
+        /// </summary>
+        private int GetMapDBTOffset(byte[] MapFile)
+        {
+            return C.GetIntFrom4Bytes((MapFile[0] == 9 || MapFile[0] == 0x10) ? 0x58 : 0x54, MapFile) * 4;
+        }
+
+        /// <summary>
         /// Shifts every stored offset that lies at or after a replaced sub-section by difference
         /// bytes. SectionStart picks the first header section to fix, and each case falls through
         /// to the next, so all later sections are fixed as well. The fix order is 0x14, 0x34, 0x1C,

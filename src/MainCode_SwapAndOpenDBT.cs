@@ -657,9 +657,8 @@ namespace Packing_Tool
                 }
             }else if(fileType == "map")
             {
-                // Same totals for maps, but measured from the image table start, read from 0x58
-                // or 0x54 as when the table was found above.
-                int imageLength = C.GetIntFrom4Bytes((fileInBytes[0] == 9 || fileInBytes[0] == 0x10) ? 0x58 : 0x54, fileInBytes) * 4;
+                // Same totals for maps, but measured from the image table start, as found above.
+                int imageLength = GetMapDBTOffset(fileInBytes);
                 int originalImageLength = C.GetIntFrom4Bytes(imageLength + 64, fileInBytes);
                 int originalWriteLength = C.GetIntFrom4Bytes(imageLength + 68, fileInBytes);
                 for (int i = 0; i < ImageList.Items.Count; i++)

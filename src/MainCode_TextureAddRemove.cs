@@ -273,9 +273,9 @@ namespace Packing_Tool
 				int Offset = 0;
 				if (typeModel == "map")
 				{
-					// In map files the DBT starts at the word offset stored at 0x54 (0x58 in maps whose
-					// first byte is 9 or 0x10). For models it starts at 0.
-					Offset = C.GetIntFrom4Bytes((HangingFile[0] == 9 || HangingFile[0] == 0x10) ? 0x58 : 0x54, HangingFile) * 4;
+					// In map files the DBT starts at the offset GetMapDBTOffset reads. For models it
+					// starts at 0.
+					Offset = GetMapDBTOffset(HangingFile);
 				}
 
 				int ByteDifference = 0;
@@ -354,7 +354,7 @@ namespace Packing_Tool
 			int Offset = 0;
 			if (typeModel == "map")
 			{
-				Offset = C.GetIntFrom4Bytes((HangingFile[0] == 9 || HangingFile[0] == 0x10) ? 0x58 : 0x54, HangingFile) * 4;
+				Offset = GetMapDBTOffset(HangingFile);
 			}
 
 			int ByteDifference = ImagesDBT[ImageList.SelectedIndex].PaletteType;
@@ -511,7 +511,7 @@ namespace Packing_Tool
 			int offsetdata = 0;
 			if (typeModel == "map")
 			{
-				offsetdata = C.GetIntFrom4Bytes((HangingFile[0] == 9 || HangingFile[0] == 0x10) ? 0x58 : 0x54, HangingFile) * 4;
+				offsetdata = GetMapDBTOffset(HangingFile);
 			}
 
 			int ByteDifference = 192;
@@ -659,7 +659,7 @@ namespace Packing_Tool
 			int offsetdata = 0;
 			if (typeModel == "map")
 			{
-				offsetdata = C.GetIntFrom4Bytes((HangingFile[0] == 9 || HangingFile[0] == 0x10) ? 0x58 : 0x54, HangingFile) * 4;
+				offsetdata = GetMapDBTOffset(HangingFile);
 			}
 
 			// A shading ramp adds a 1024-byte, 256-colour palette plus 128 bytes of block wrappers
@@ -869,7 +869,7 @@ namespace Packing_Tool
 			int offsetdata = 0;
 			if (typeModel == "map")
 			{
-				offsetdata = C.GetIntFrom4Bytes((HangingFile[0] == 9 || HangingFile[0] == 0x10) ? 0x58 : 0x54, HangingFile) * 4;
+				offsetdata = GetMapDBTOffset(HangingFile);
 			}
 
 			int BaseChunkSize = 32;

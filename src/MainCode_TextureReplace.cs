@@ -58,10 +58,9 @@ namespace Packing_Tool
             {
                 case "map":
                     {
-                        // For maps, the texture table starts at the 32-bit value at byte 84 (88 in
-                        // maps whose first byte is 9 or 0x10) times 4, because that field counts
-                        // 4-byte words. For other types begin stays 0.
-                        begin = C.GetIntFrom4Bytes((DatosBinariosDBT[0] == 9 || DatosBinariosDBT[0] == 0x10) ? 88 : 84, DatosBinariosDBT) * 4;
+                        // For maps, the texture table starts at the offset GetMapDBTOffset reads.
+                        // For other types begin stays 0.
+                        begin = GetMapDBTOffset(DatosBinariosDBT);
                         break;
                     }
                 case "cmdl":
